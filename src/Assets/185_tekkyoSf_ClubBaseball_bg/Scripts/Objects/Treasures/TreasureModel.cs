@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Battle.Script.Objects.Treasures
+{
+    public class TreasureModel
+    {
+
+    }
+}
