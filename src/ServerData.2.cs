@@ -1,10 +1,8 @@
-using ExitGames.Client.Photon;
 
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using GameDefine;
 using SimpleJSON;
 
 

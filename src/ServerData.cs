@@ -5,7 +5,6 @@ using Battle.Script.Scenes;
 using Battle.Script.Units;
 using Battle.Script.Effects;
 using SimpleJSON;
-using Stores;
 
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using ServerDataDefine;
 using System.Collections.Generic;
 
 /// <summary>

@@ -5,7 +5,6 @@ namespace Battle.Script.DebugGame
     using UnityEngine.UI;
     using UniRx;
     using System;
-    using Panel;
     using Battle.Script.Stages;
     using Battle.Script.Units;
     using Battle.Script.VisualStates.UnitStates;

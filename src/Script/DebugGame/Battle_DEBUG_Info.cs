@@ -7,7 +7,6 @@ namespace Battle.Script.DebugGame
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Panel;
     using Battle.Script.Stages;
     using Battle.Script.Units;
     using Battle.Script.VisualStates.UnitStates;

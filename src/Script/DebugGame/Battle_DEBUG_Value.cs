@@ -4,7 +4,6 @@ namespace Battle.Script.DebugGame
     using UnityEngine.EventSystems;
     using UnityEngine.UI;
     using UniRx;
-    using Panel;
     using Battle.Script.Stages;
     using Battle.Script.Units;
     using Battle.Script.VisualStates.UnitStates;

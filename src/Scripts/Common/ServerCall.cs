@@ -8,7 +8,6 @@ using SimpleJSON;
 using Battle.Script.Effects;
 using Battle.Script.Units;
 using Maintenance;
-using Tutorial;
 
 public partial class ServerData : MonoBehaviour
 {

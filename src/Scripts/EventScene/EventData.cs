@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Stores;
 using Battle;
 using Battle.Script;
 using Battle.Script.Units;

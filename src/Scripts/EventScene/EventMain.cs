@@ -1,5 +1,4 @@
 using UnityEngine;
-using Stores;
 using Battle;
 using Battle.Script;
 

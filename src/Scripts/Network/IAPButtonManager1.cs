@@ -2,7 +2,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using LsHttpRequest;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 #define AUTO_PURCHASE
 using UnityEngine;
-using LsHttpRequest;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 

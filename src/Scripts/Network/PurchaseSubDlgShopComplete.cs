@@ -1,5 +1,4 @@
 using UnityEngine;
-using LsHttpRequest;
 using UnityEngine.UI;
 
 public class PurchaseSubDlgShopComplete : MonoBehaviour

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Stores;
 using Unit = GlobalData.UnitData;
 
 public class ExercisesEnemySlot : MonoBehaviour

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using Stores; 
 
 public class EquipFilterManager : MonoBehaviour {
 

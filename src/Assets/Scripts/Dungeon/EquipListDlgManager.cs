@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Stores;
 
 public class EquipListDlgManager : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ServerDataDefine;
 using UnityEngine.UI;
 
 public class EquipMain : BaseMain

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Stores;
 using UnityEngine;
 
 public class AudioManager : MonoBehaviour

@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Stores;
-using DeviceKit;
 
 public class EquipListMng : MonoBehaviour
 {

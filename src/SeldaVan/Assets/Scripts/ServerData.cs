@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Net.Sockets;
 using SimpleJSON;
-using Comm;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using Battle.Script.Skills;

@@ -1,4 +1,3 @@
-using BATTLEMISC;
 using Battle.Script.GameManager;
 using Battle.Script.UIs.Menus;
 using UnityEngine;

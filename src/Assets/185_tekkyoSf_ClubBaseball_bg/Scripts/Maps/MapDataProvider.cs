@@ -1,4 +1,3 @@
-using Packet.Response;
 using UnityEngine;
 
 namespace Battle.Script.Maps

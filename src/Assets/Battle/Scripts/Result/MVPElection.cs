@@ -4,7 +4,6 @@ using Battle.Script.Battle;
 using Battle.Script.UI;
 using Battle.Script.Process;
 using Battle.Script.Quest;
-using Stores;
 using Battle.Script.Units;
 namespace Battle.Script.Result {
 public class MvpElection : MonoBehaviour{

@@ -4,7 +4,6 @@ namespace Battle.Script.Skills {
 	using Battle.Script.Units;
 	using System;
 	using SimpleJSON;
-	using Stores;
 	using Battle.Script.Process;
 
 	public class ActiveSkillManager : MonoBehaviour {

@@ -1,6 +1,5 @@
 using SimpleJSON;
 using UnityEngine;
-using Stores;
 using Battle.Script.Process;
 using Battle.Script.Units;
 namespace Battle.Script.Skills {

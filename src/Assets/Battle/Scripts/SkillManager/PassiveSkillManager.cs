@@ -2,13 +2,11 @@ namespace Battle.Script.Skills {
 	using SimpleJSON;
 	using System.Collections.Generic;
 	using UnityEngine;
-	using Stores;
 	using Battle.Script.Units;
 	using Battle.Script.Maps;
 	using Battle.Script.UI;
 	using Battle.Script.SkillEffects;
 	using Battle.Script.Process;
-    using Wave.Essential.Soundtrack;
 
     public class PassiveSkillManager : MonoBehaviour {
 		[SerializeField] private MapDataProvider _Provider;

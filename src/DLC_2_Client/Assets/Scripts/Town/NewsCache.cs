@@ -1,4 +1,3 @@
-using Marsh;
 using SimpleJSON;
 using System;
 using System.Collections;

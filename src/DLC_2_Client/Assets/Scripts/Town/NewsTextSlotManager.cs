@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Marsh;
 
 public class NewsTextSlotMng : SceneDataBase
 {

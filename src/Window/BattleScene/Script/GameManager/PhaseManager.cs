@@ -4,7 +4,6 @@ using Battle.Script.GameManager.Phase;
 using Battle.Script.Maps;
 using Battle.Script.Process;
 using Battle.Script.Maps.Ropes;
-using ServerDataDefine;
 using System.Collections.Generic;
 using Battle.Script.UIs.Menus;
 using Battle.Script.Result;

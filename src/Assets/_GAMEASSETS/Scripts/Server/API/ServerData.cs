@@ -1,12 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CommonCalculator;
-using Transporter;
 using UnityEngine;
 using UnityEngine.UI;
 using SimpleJSON;
-using Stores;
 
 
 public partial class ServerData : MonoBehaviour

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Stores;
 
 public class RemodelMenuMng : MonoBehaviour {
 	public enum MENU_TYPE : int {

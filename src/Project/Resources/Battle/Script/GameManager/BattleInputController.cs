@@ -5,7 +5,6 @@ using Battle.Script.Units;
 using Battle.Script.Skills;
 using UniRx;
 using UnityEngine.EventSystems;
-using Stores;
 
 namespace Battle.Script.GameManager
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using GameStruct;
 
 /// <summary>
 /// 練習主界面管理

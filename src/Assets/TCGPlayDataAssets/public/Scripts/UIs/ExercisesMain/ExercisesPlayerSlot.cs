@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using GameStruct;
 
 /// <summary>
 /// プレイヤー情報スロット

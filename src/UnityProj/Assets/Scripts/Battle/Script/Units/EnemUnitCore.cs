@@ -1,7 +1,6 @@
 using UnityEngine;
 using UniRx;
 using Battle.Script.Skills;
-using DuloGames.UI;
 using Battle.Script.UIs.StatusBar;
 using Battle.Script.Battles;
 
