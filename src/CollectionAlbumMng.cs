@@ -142,6 +142,26 @@ public class CollectionAlbumMng : MonoBehaviour
         return m_collectionData.GetAlbum(AlbumId);
     }
 
+    public Sprite GetPhoto(ushort photoId)
+    {
+        return m_collectionData.GetPhoto(photoId);
+    }
+
+    // 会社の写真一覧を表示する(1行に CollectionPhotoObj.PHOTO_OBJ_COUNT 枚)
+    public void OpenPhotoList(CollectionData.PhotoCompanyData company)
+    {
+        GameObjectEx.DestroyChildObject(m_AlbumObjParent);
+        for (int i = 0; company.photo != null && i < company.photo.Length; i += CollectionPhotoObj.PHOTO_OBJ_COUNT)
+        {
+            CollectionData.PhotoData[] line = new CollectionData.PhotoData[Mathf.Min(CollectionPhotoObj.PHOTO_OBJ_COUNT, company.photo.Length - i)];
+            System.Array.Copy(company.photo, i, line, 0, line.Length);
+            GameObject obj = GameObject.Instantiate(m_AlbumObjPrefab);
+            GameObjectEx.SetParent(obj, m_AlbumObjParent, false);
+            obj.GetComponent<CollectionPhotoObj>().SetData(this, line);
+        }
+        m_AlbumListUI.SetActive(true);
+    }
+
     public void OnClickCountry()
     {
         CollectionData.SALBUM_COUNTRY = (uint)m_AlbumCountry;

@@ -3,10 +3,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Rare = GlobalDefine.eRARE;
-using PlayerPrefsKey = GlobalDefine.PlayerPrefsKey;
-using eAppOperationMode = GlobalDefine.eAppOperationMode;
-using eMessageCode = GlobalDefine.eMessageCode;
 using StockData = GlobalData.EquipItemData;
 using UniRx;
 

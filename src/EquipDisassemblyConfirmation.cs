@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using Rare = GlobalDefine.eRARE;
 
 public class EquipDisassemblyConfirmation : MonoBehaviour
 {

@@ -66,6 +66,11 @@ public static class GameInfo
   public const string VersionRevisionText = "1646";
 
   /// <summary>
+  /// Version name of this build, as shown to the player.
+  /// </summary>
+  public const string VersionName = Version;
+
+  /// <summary>
   /// Version number of this build's bundle data.
   /// </summary>
   public const int BundleVersionCode = 1109960;
@@ -89,6 +94,11 @@ public static class GameInfo
   /// Debug build.
   /// </summary>
   public const bool IsDebugBuild = false;
+
+  /// <summary>
+  /// Debug mode is on (any debug or development build).
+  /// </summary>
+  public const bool IsDebugON = IsDebugBuild || IsUnityDevBuild || IsDevBuild;
 
   /// <summary>
   /// Unity Dev build.

@@ -109,6 +109,33 @@ public partial class GlobalData : UnityEngine.MonoBehaviour
 		STRATEGY_TICKET
 	}
 
+	// 使うと演習の状態(server_status)が返るアイテム
+	public enum ITEMID
+	{
+		CLEAR = Item_ID.EXERCISES_STAMINA_TICKET
+	}
+
+	// 退役で得る戦略アイテム
+	public enum STRATEGY_ITEM_ID
+	{
+		CORE_OF_CUBE = Item_ID.CORE_CUBE
+	}
+
+	// ユニットのレアリティ
+	public enum RARE
+	{
+		N = 1,
+		R,
+		SR
+	}
+
+	// サーバーが返すアカウントの状態(user_status)
+	public enum USER_STATUS
+	{
+		NORMAL,
+		DISABLED
+	}
+
 	public enum PRESENT_TYPE
 	{
 		NONE,

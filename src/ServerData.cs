@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using Battle.Script.Scenes;
 using Battle.Script.Units;
 using Battle.Script.Effects;
 using SimpleJSON;
@@ -11,6 +10,66 @@ using SimpleJSON;
 /// サーバーとの通信をまとめたデータ.
 /// </summary>
 public partial class ServerData : MonoBehaviour{
+
+// ----------------------------
+// クエスト結果の応答データ
+// ----------------------------
+
+	/// <summary>
+	/// クエスト結果（GetQuestResult の応答）
+	/// </summary>
+	public struct QuestServerReply {
+		public ExercisesData.ServerStatuses	server_status;	// 演習の受付状態
+		public uint						exp_result;		// 取得経験値（総司令官）
+		public uint						gold;			// 取得金
+		public uint						iron;			// 取得鉄
+		public uint						money_bonus;	// 所持ボーナス資金
+		public uint						unit_exp;		// 取得経験値（ユニット）
+		public GlobalData.ItemData[]	drop_item;		// ドロップアイテム
+		public QuestReply				quest_reply;	// クエスト（イベント）の結果
+		public ExercisesReply			exercises_reply;// 演習の結果
+		public int						degree_id;		// 称号
+		public SpecialExercisesReply	special_reply;	// 特別演習の結果
+		public GlobalData.ItemData[]	perfect_item;	// 完全クリア報酬
+		public byte						cg_complete;	// CGコンプリート
+		public string					cg_complete_name;
+	}
+
+	/// <summary>
+	/// クエスト（イベント）の結果
+	/// </summary>
+	public struct QuestReply {
+		public byte		event_flg;				// イベント中か(1:イベント)
+		public byte		ex_clear0;
+		public byte		ex_clear1;
+		public byte		ex_clear2;
+		public ushort	event_item_id;
+		public uint		event_item_num;
+		public uint		get_event_item_num;
+		public ulong	get_event_point;
+		public ulong	event_point;
+		public EventData.TotalRewardData[] event_reward;
+	}
+
+	/// <summary>
+	/// 演習の結果
+	/// </summary>
+	public struct ExercisesReply {
+		public ulong	bp;				// 戦闘前のBP
+		public ulong	bp_result;		// 獲得BP
+	}
+
+	/// <summary>
+	/// 特別演習の結果（応答の special_reply には今は項目が無い）
+	/// </summary>
+	public struct SpecialExercisesReply {
+	}
+
+	/// <summary>
+	/// 再生産画面のデータ（GetRemodelData の応答。今は項目が無い）
+	/// </summary>
+	public class RemodelAllData {
+	}
 
 // ----------------------------
 // サーバーとの通信と結果処理

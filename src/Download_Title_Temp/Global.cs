@@ -1011,7 +1011,7 @@ public partial class GlobalData : MonoBehaviour
     /// <summary>
     /// 指定したアイテムの所持数を取得
     /// </summary>
-    public static uint GetItemCount( ushort item_id )
+    public static uint GetItemCount( uint item_id )
     {
         if( s_instance == null ) {
             return 0;

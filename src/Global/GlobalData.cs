@@ -8,7 +8,7 @@ using Battle.Script;
 using Battle.Script.Effects;
 using Battle.Script.Skills;
 using Battle.Script.Maps;
-using ResourceManager;
+using static ResourceManager;
 
 // ゲームのグローバルデータ
 public partial class GlobalData : MonoBehaviour
@@ -83,7 +83,7 @@ public partial class GlobalData : MonoBehaviour
     private VoiceData[] m_voiceData;
     private CostumeData[] m_costumeData;
     private List<CostumePossesionData> m_costumePossession;
-    private PassiveSkillData[] m_passiveSkillData;
+    private Battle.Script.Skills.PassiveSkillData[] m_passiveSkillData;
     private SkillLvTable[] m_skillLvTable;
     private EquipBonusData[] m_equipBonusTable;
     private int m_itemIdMax;

@@ -53,7 +53,7 @@ public class BuyDlg : MonoBehaviour
 
     private GlobalData.ItemData m_itemUsed  = null; // 使用したアイテム
 
-    private ShopData.ShopDataGroup m_shopData = null;
+    private ShopData.ShopDataGroup m_shopData = default;
 
     #region CLASSES
 

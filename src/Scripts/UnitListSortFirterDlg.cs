@@ -1,4 +1,5 @@
 using UnityEngine;
+using RodUtility;
 using System.Collections.Generic;
 
 public class UnitListSortFirterDlg : MonoBehaviour {

@@ -8,6 +8,75 @@ using Battle.Script.Maps;
 public partial class ServerData : MonoBehaviour {
 
 	// -----------------------------------------------------------------
+	// クエスト画面のデータ（GetQuestData の応答）
+	public class QuestAllData
+	{
+		// 特効ドロップ
+		public uint		bonus_item_id;
+		public uint		bonus_item_value;
+		public float	bonus_item_expiration;			// 終了時刻(realtimeSinceStartup)
+		public uint		bonus_item_type;
+
+		// クエストマップのボーナス
+		public uint		bonus_event_exp;
+		public uint		bonus_event_gold;
+		public uint		bonus_event_point;
+		public uint		bonus_event_drop;
+		public float	bonus_event_exp_expiration;		// 終了時刻(realtimeSinceStartup)
+		public float	bonus_event_gold_expiration;
+		public float	bonus_event_points_expiration;
+		public float	bonus_event_drops_expiration;
+
+		// アルバムのボーナス
+		public int		bonus_album_exp;
+		public int		bonus_album_gold;
+		public int		bonus_album_point;
+		public int		bonus_album_drop;
+
+		// VIPのボーナス
+		public int		vip_bonus_gold;
+		public int		vip_bonus_points;
+
+		public QuestCountryData[]					country_data;		// 国家データ
+		public QuestStageData[]						stage_data;			// ステージデータ
+		public uint[]								stage_data_open;	// 開放済みステージID
+		public QuestMapData[]						map_data;			// マップデータ
+		public GlobalData.FriendData[]				friend_data;		// フレンドデータ
+		public GlobalData.UnitGrowTable[]			grow_table;			// 成長テーブル
+		public QuestData.BattleGaugeData			battle_gauge_data;	// バトルゲージ
+		public Battle.Script.Skills.ActiveSkillData[] skill_data;		// スキルデータ
+		public byte									day_of_the_week;	// 曜日
+		public GlobalData.ItemData[]				oil_supply_can_itemData;	// 燃料補給缶
+		public byte									goal_complete_get_coin_num;	// コイン取得数
+	}
+
+	// 国家データ
+	public class QuestCountryData
+	{
+		public ushort	country_id;
+		public byte		country_type;
+		public byte		week_day;
+		public ulong	map_id;
+		public byte		is_select;
+		public string	country_name;
+		public ushort	cost_item_id;
+		public QuestData.CompanyScenarioData scenario_data;		// メーカーシナリオ
+	}
+
+	// ステージデータ
+	public class QuestStageData
+	{
+		public uint		stage_id;
+		public ushort	country_id;
+		public string	stage_name;
+		public uint		card_id_0;
+		public uint		card_id_1;
+		public ushort	stage_param0;
+		public ushort	stage_param1;
+		public ushort	stage_param2;
+	}
+
+	// -----------------------------------------------------------------
 	// クエストデータ取得
 	public static IEnumerator GetQuestData()
 	{

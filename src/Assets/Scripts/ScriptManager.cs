@@ -30,6 +30,7 @@ public class ScriptManager : ScriptDLL
 		END_RESERVE_ADV,
 		/// <summary>体験版ADV</summary>
 		PLAY_TRIAL_ADV,
+		TITLE_PLAY_ADV,	// タイトルから再生するADV
 	};
 
 	/// <summary>

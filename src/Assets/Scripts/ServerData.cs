@@ -6,11 +6,22 @@ using SimpleJSON;
 using Battle;
 using Battle.Script;
 using Battle.Script.Units;
-using Battle.Script.Interpreter;
 using Battle.Script.Effects;
 
 public partial class ServerData : MonoBehaviour
 {
+    /// <summary>
+    /// ADVの表情とボイスの対応（GetAdvData の応答）
+    /// </summary>
+    public struct FaceVoiceData
+    {
+        public ushort face_voice_id;
+        public string stand_name;       // 立ち絵の名前
+        public byte face_no;            // 表情番号
+        public string voice_file_name;  // ボイスファイル名
+        public byte voice_type;
+    }
+
     private IEnumerator PreloadGetAdvData()
     {
         preloadGetAdvDataActive = true;

@@ -507,7 +507,7 @@ public class EquipSortFilterManager : MonoBehaviour
 			{
 				if (s_instance.m_sortDlg != null)
 				{
-					if (s_instance.m_sortDlg.EquipSort == EquipSortManager.EquipSortState.SORT_NONE)
+					if (s_instance.m_sortDlg.EquipSort == EquipSortManager.EquipSortState.NONE)
 					{
 						EquipSort = EquipSortManager.EquipSortState.LV;
 					}
@@ -515,7 +515,7 @@ public class EquipSortFilterManager : MonoBehaviour
 					{
 						EquipSort = s_instance.m_sortDlg.EquipSort;
 					}
-					if (s_instance.m_sortDlg.ElementSort == EquipSortManager.ElementSortState.SORT_NONE)
+					if (s_instance.m_sortDlg.ElementSort == EquipSortManager.ElementSortState.NONE)
 					{
 						ElementSort = EquipSortManager.ElementSortState.RARE;
 					}
@@ -765,7 +765,7 @@ public class EquipSortFilterManager : MonoBehaviour
 	public static void SetEquipSort(ref List<GlobalData.EquipItemData> list, EquipSortManager.EquipSortState sort)
 	{
 		if (list == null) { return; }
-		if (sort != EquipSortManager.EquipSortState.SORT_NONE)
+		if (sort != EquipSortManager.EquipSortState.NONE)
 		{
 			list.Sort((a, b) => { return b.item_id - a.item_id; });
 
@@ -875,7 +875,7 @@ public class EquipSortFilterManager : MonoBehaviour
 			}
 		}
 
-		if (EquipSort != EquipSortManager.EquipSortState.SORT_NONE)
+		if (EquipSort != EquipSortManager.EquipSortState.NONE)
 		{
 			if(s_isAscendingOrder == true)
 			{
@@ -1061,7 +1061,7 @@ public class EquipSortFilterManager : MonoBehaviour
 			}
 		}
 
-		if (ElementSort != EquipSortManager.ElementSortState.SORT_NONE)
+		if (ElementSort != EquipSortManager.ElementSortState.NONE)
 		{
 			if(s_isAscendingOrder == true)
 			{

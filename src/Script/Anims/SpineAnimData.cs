@@ -26,7 +26,7 @@ namespace Battle.Script.Anims
 
             for (int i = 0; i < this.BattleAnimSpineObject.Length; i++)
             {
-                if (i != (int)STAGING_TYPE_SPINE.STARTCUTIN_TITLE)
+                if (i != (int)SPINE_TYPE.COMBAT)
                 {
                     continue;
                 }

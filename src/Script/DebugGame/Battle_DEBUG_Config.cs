@@ -5,10 +5,7 @@ namespace Battle.Script.DebugGame
     using UnityEngine.UI;
     using UniRx;
     using System;
-    using Battle.Script.Stages;
     using Battle.Script.Units;
-    using Battle.Script.VisualStates.UnitStates;
-    using Battle.Script.Stages.StageUI;
 
     /// <summary>
     /// BattleDebug

@@ -7,10 +7,7 @@ namespace Battle.Script.DebugGame
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Battle.Script.Stages;
     using Battle.Script.Units;
-    using Battle.Script.VisualStates.UnitStates;
-    using Battle.Script.Stages.StageUI;
 
     /// <summary>
     /// BattleDebug

@@ -4,10 +4,7 @@ namespace Battle.Script.DebugGame
     using UnityEngine.EventSystems;
     using UnityEngine.UI;
     using UniRx;
-    using Battle.Script.Stages;
     using Battle.Script.Units;
-    using Battle.Script.VisualStates.UnitStates;
-    using Battle.Script.Stages.StageUI;
 
     /// <summary>
     /// BattleDebug

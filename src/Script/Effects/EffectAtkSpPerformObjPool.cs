@@ -2,7 +2,6 @@ namespace Battle.Script.Effects
 {
     using System.Collections.Generic;
     using UnityEngine;
-    using Battle.Script.Stages;
 
     public class EffectAtkSpPerformObjPool : MonoBehaviour
     {

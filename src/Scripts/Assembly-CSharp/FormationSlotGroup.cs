@@ -93,7 +93,7 @@ public class FormationSlotGroup : MonoBehaviour
 		}
 	}
 
-	public void Init(bool isFormationScene, bool isExercisesScene)
+	public void Init(bool isFormationScene, bool isExercisesScene = false)
 	{
 		this.m_bg.sprite = ((!isFormationScene) ? this.m_bg2 : this.m_bg1);
 		if (isExercisesScene)
@@ -349,7 +349,7 @@ public class FormationSlotGroup : MonoBehaviour
 		}
 	}
 
-	public void IconPress(GlobalData.UnitData data, UnitIcon icon)
+	public void IconPress(GlobalData.UnitData data, UnitIcon icon = null)
 	{
 		this.OpenCharInfoDlg(data, icon);
 	}

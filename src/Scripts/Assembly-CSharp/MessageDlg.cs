@@ -50,7 +50,7 @@ public class MessageDlg : MonoBehaviour
 		MessageDlg.s_instance.m_messageDlg.SetActive(false);
 	}
 
-	public static IEnumerator ViewMessage(string message)
+	public static IEnumerator ViewMessage(string message, System.Action onClosed = null)
 	{
 		if (MessageDlg.s_instance == null)
 		{
@@ -71,6 +71,10 @@ public class MessageDlg : MonoBehaviour
 			}
 		}
 		MessageDlg.s_instance.m_messageDlg.SetActive(false);
+		if (onClosed != null)
+		{
+			onClosed();
+		}
 		yield return null;
 		yield break;
 	}

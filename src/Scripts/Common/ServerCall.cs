@@ -7,7 +7,7 @@ using Battle.Script.Skills;
 using SimpleJSON;
 using Battle.Script.Effects;
 using Battle.Script.Units;
-using Maintenance;
+using static Maintenance;
 
 public partial class ServerData : MonoBehaviour
 {
@@ -312,6 +312,426 @@ public partial class ServerData : MonoBehaviour
         var node = ((SimpleJSON.JSONNode)result.Current);
 
         yield return null;
+    }
+
+    /// <summary>
+    /// グローバルデータ取得（ログイン時にユーザーの全データを取得する）
+    /// 応答の user_status でアカウントの状態を決める
+    /// </summary>
+    public static IEnumerator GetGlobalData()
+    {
+        IEnumerator result = null;
+        yield return result = FuncBase(
+            new FuncBaseParams("type", "GetGlobalData"));
+        if (result.Current == null)
+        {
+            GlobalData.UserData.AccountStatus = GlobalData.UserData.UserAccountStatus.None;
+            yield break;
+        }
+
+        var node = ((SimpleJSON.JSONNode)result.Current);
+
+        // 別の端末に引き継がれたアカウントはプレイ不可能
+        int userStatus = string.IsNullOrEmpty(node["user_status"]) ? 0 : node["user_status"].AsByte;
+        if (node.Count == 0 || userStatus == (int)GlobalData.USER_STATUS.DISABLED)
+        {
+            GlobalData.UserData.AccountStatus = GlobalData.UserData.UserAccountStatus.Disabled;
+            yield break;
+        }
+        GlobalData.UserData.AccountStatus = GlobalData.UserData.UserAccountStatus.Normal;
+
+        GlobalData.GlobalDataGroup data = new GlobalData.GlobalDataGroup();
+
+        // ユニット
+        data.unit_data = null;
+        if (node["unit_data"].Count > 0)
+        {
+            data.unit_data = new GlobalData.UnitData[node["unit_data"].Count];
+            for (int i = 0; i < data.unit_data.Length; ++i)
+            {
+                data.unit_data[i] = new GlobalData.UnitData(node["unit_data"][i]);
+            }
+        }
+
+        // ユニット：成長テーブル
+        data.unit_grow_table = null;
+        if (node["unit_grow_table"].Count > 0)
+        {
+            data.unit_grow_table = new GlobalData.UnitGrowTable[node["unit_grow_table"].Count];
+            for (int i = 0; i < data.unit_grow_table.Length; ++i)
+            {
+                SimpleJSON.JSONNode node_grow = node["unit_grow_table"][i];
+                data.unit_grow_table[i].grow_id = node_grow["grow_id"].AsULong;
+                data.unit_grow_table[i].hp = node_grow["hp"].AsUShort;
+                data.unit_grow_table[i].atk = node_grow["atk"].AsUShort;
+                data.unit_grow_table[i].def = node_grow["def"].AsUShort;
+                data.unit_grow_table[i].hit = node_grow["hit"].AsUShort;
+                data.unit_grow_table[i].avoid = node_grow["avoid"].AsUShort;
+                data.unit_grow_table[i].luck = node_grow["luck"].AsUShort;
+            }
+        }
+
+        // ユニット：経験値テーブル
+        data.unit_exp_table = null;
+        if (node["unit_exp_table"].Count > 0)
+        {
+            data.unit_exp_table = new GlobalData.UnitExpTable[node["unit_exp_table"].Count];
+            for (int i = 0; i < data.unit_exp_table.Length; ++i)
+            {
+                data.unit_exp_table[i].lv = node["unit_exp_table"][i]["lv"].AsUShort;
+                data.unit_exp_table[i].exp = node["unit_exp_table"][i]["exp"].AsULong;
+            }
+        }
+
+        // スキル：テーブル
+        data.skill_data = null;
+        if (node["skill_data"].Count > 0)
+        {
+            data.skill_data = new ActiveSkillData[node["skill_data"].Count];
+            for (int i = 0; i < data.skill_data.Length; ++i)
+            {
+                data.skill_data[i] = new ActiveSkillData(node["skill_data"][i]);
+            }
+        }
+
+        // 陣形
+        data.formation_formard_index = node["formation_formard_index"].AsByte;
+        data.formation = null;
+        if (node["formation"].Count > 0)
+        {
+            data.formation = new GlobalData.UserFormationData[node["formation"].Count];
+            for (int i = 0; i < data.formation.Length; ++i)
+            {
+                SimpleJSON.JSONNode node_form = node["formation"][i];
+                data.formation[i] = new GlobalData.UserFormationData();
+                data.formation[i].id = node_form["id"].AsUShort;
+                data.formation[i].name = node_form["name"];
+                data.formation[i].pcard_id = new ulong[node_form["pcard_id"].Count];
+                for (int j = 0; j < data.formation[i].pcard_id.Length; ++j)
+                {
+                    data.formation[i].pcard_id[j] = node_form["pcard_id"][j].AsULong;
+                }
+            }
+        }
+
+        // 陣形効果
+        data.formation_effect_data = null;
+        if (node["formation_effect_data"].Count > 0)
+        {
+            data.formation_effect_data = new GlobalData.FormationEffectData[node["formation_effect_data"].Count];
+            for (int i = 0; i < data.formation_effect_data.Length; ++i)
+            {
+                SimpleJSON.JSONNode node_effect = node["formation_effect_data"][i];
+                data.formation_effect_data[i].effect_id = node_effect["effect_id"].AsUInt;
+                data.formation_effect_data[i].name = node_effect["name"];
+                data.formation_effect_data[i].detail = node_effect["detail"];
+                data.formation_effect_data[i].card_id = new uint[node_effect["card_id"].Count];
+                for (int j = 0; j < data.formation_effect_data[i].card_id.Length; ++j)
+                {
+                    data.formation_effect_data[i].card_id[j] = node_effect["card_id"][j].AsUInt;
+                }
+                data.formation_effect_data[i].hp = node_effect["hp"].AsByte;
+                data.formation_effect_data[i].atk = node_effect["atk"].AsByte;
+                data.formation_effect_data[i].def = node_effect["def"].AsByte;
+                data.formation_effect_data[i].avoid = node_effect["avoid"].AsByte;
+                data.formation_effect_data[i].luck = node_effect["luck"].AsByte;
+                data.formation_effect_data[i].speed = node_effect["speed"].AsByte;
+            }
+        }
+
+        // ユーザー
+        data.user_data = null;
+        if (node["user_data"].Count > 0)
+        {
+            data.user_data = new GlobalData.UserData(node["user_data"]);
+        }
+
+        // ユーザー：成長テーブル
+        data.user_grow_data = null;
+        if (node["user_grow_data"].Count > 0)
+        {
+            data.user_grow_data = new GlobalData.UserGrowData[node["user_grow_data"].Count];
+            for (int i = 0; i < data.user_grow_data.Length; ++i)
+            {
+                data.user_grow_data[i].lv = node["user_grow_data"][i]["lv"].AsUInt;
+                data.user_grow_data[i].exp = node["user_grow_data"][i]["exp"].AsUInt;
+                data.user_grow_data[i].oil = node["user_grow_data"][i]["oil"].AsUInt;
+            }
+        }
+
+        // アイテム
+        data.item_data = null;
+        if (node["item_data"].Count > 0)
+        {
+            data.item_data = new GlobalData.ItemData[node["item_data"].Count];
+            for (int i = 0; i < data.item_data.Length; ++i)
+            {
+                data.item_data[i] = new GlobalData.ItemData(node["item_data"][i]);
+                data.item_data[i].num = node["item_data"][i]["item_num"].AsUInt;
+            }
+        }
+
+        // 装備
+        data.equip_data = null;
+        if (node["equip_data"].Count > 0)
+        {
+            data.equip_data = new GlobalData.EquipItemData[node["equip_data"].Count];
+            for (int i = 0; i < data.equip_data.Length; ++i)
+            {
+                SimpleJSON.JSONNode node_data = node["equip_data"][i];
+                data.equip_data[i] = new GlobalData.EquipItemData();
+                data.equip_data[i].pitem_id = node_data["pitem_id"].AsULong;
+                data.equip_data[i].type = (GlobalData.EQUIP_TYPE)node_data["type"].AsByte;
+                data.equip_data[i].shape = (GlobalData.EQUIP_SHAPE)node_data["shape"].AsByte;
+                data.equip_data[i].item_id = node_data["item_id"].AsUShort;
+                data.equip_data[i].rare = node_data["rare"].AsByte;
+                data.equip_data[i].lock_flg = node_data["lock_flg"].AsByte;
+                data.equip_data[i].name = node_data["name"];
+                data.equip_data[i].detail = node_data["detail"];
+                data.equip_data[i].limit_break_lv = node_data["limit_break_lv"].AsUShort;
+                data.equip_data[i].status = node_data["status"].AsInt;
+                data.equip_data[i].bonus_id = node_data["bonus_id"].AsUShort;
+                data.equip_data[i].bonus0 = node_data["bonus0"].AsByte;
+                data.equip_data[i].bonus1 = node_data["bonus1"].AsByte;
+                data.equip_data[i].bonus2 = node_data["bonus2"].AsByte;
+                data.equip_data[i].price = node_data["price"].AsUShort;
+            }
+        }
+
+        // 装備：効果テーブル
+        data.equip_bonus_table = null;
+        if (node["equip_bonus_table"].Count > 0)
+        {
+            data.equip_bonus_table = new GlobalData.EquipBonusData[node["equip_bonus_table"].Count];
+            for (int i = 0; i < data.equip_bonus_table.Length; ++i)
+            {
+                SimpleJSON.JSONNode node_bonus = node["equip_bonus_table"][i];
+                data.equip_bonus_table[i] = new GlobalData.EquipBonusData();
+                data.equip_bonus_table[i].bonus_id = node_bonus["bonus_id"].AsUShort;
+                data.equip_bonus_table[i].status0 = (GlobalData.EQUIP_STATUS)node_bonus["status0"].AsByte;
+                data.equip_bonus_table[i].status0_param = node_bonus["status0_param"].AsUShort;
+                data.equip_bonus_table[i].status1 = (GlobalData.EQUIP_STATUS)node_bonus["status1"].AsByte;
+                data.equip_bonus_table[i].status1_param = node_bonus["status1_param"].AsUShort;
+                data.equip_bonus_table[i].status2 = (GlobalData.EQUIP_STATUS)node_bonus["status2"].AsByte;
+                data.equip_bonus_table[i].status2_param = node_bonus["status2_param"].AsUShort;
+            }
+        }
+
+        // ユニット：進化テーブル
+        data.evo_table = null;
+        if (node["evo_table"].Count > 0)
+        {
+            data.evo_table = new GlobalData.UnitEvolutionTable[node["evo_table"].Count];
+            for (int i = 0; i < data.evo_table.Length; ++i)
+            {
+                SimpleJSON.JSONNode node_evo = node["evo_table"][i];
+                data.evo_table[i].evo_id = node_evo["evo_id"].AsUShort;
+                data.evo_table[i].gold = node_evo["gold"].AsUInt;
+                data.evo_table[i].item_id = new ushort[node_evo["item_id"].Count];
+                data.evo_table[i].item_num = new uint[node_evo["item_id"].Count];
+                for (int j = 0; j < data.evo_table[i].item_id.Length; ++j)
+                {
+                    data.evo_table[i].item_id[j] = node_evo["item_id"][j].AsUShort;
+                    data.evo_table[i].item_num[j] = node_evo["item_num"][j].AsUInt;
+                }
+            }
+        }
+
+        // 報酬
+        data.present_data = null;
+        if (node["present_data"].Count > 0)
+        {
+            data.present_data = new GlobalData.PresentData[node["present_data"].Count];
+            for (int i = 0; i < data.present_data.Length; ++i)
+            {
+                data.present_data[i] = new GlobalData.PresentData();
+                data.present_data[i].present_id = node["present_data"][i]["present_id"].AsULong;
+                data.present_data[i].received = node["present_data"][i]["received"].AsByte;
+                data.present_data[i].type = (GlobalData.PRESENT_TYPE)node["present_data"][i]["type"].AsByte;
+                data.present_data[i].name = node["present_data"][i]["name"];
+                data.present_data[i].info = node["present_data"][i]["info"];
+                data.present_data[i].id = node["present_data"][i]["id"].AsUInt;
+                data.present_data[i].rare = node["present_data"][i]["rare"].AsByte;
+                data.present_data[i].show_flg = node["present_data"][i]["show_flg"].AsByte;
+                data.present_data[i].num = node["present_data"][i]["num"].AsULong;
+                data.present_data[i].upd = System.DateTime.ParseExact(node["present_data"][i]["upd"], "yyyy-MM-dd HH:mm:ss", null);
+            }
+        }
+        data.present_max = node["present_max"].AsInt;
+        data.present_limit = node["present_limit"].AsDouble;
+
+        // チュートリアル：ステップ
+        data.tutorial_step_data = null;
+        if (node["tutorial_step_data"].Count > 0)
+        {
+            data.tutorial_step_data = new GlobalData.TutorialStepData[node["tutorial_step_data"].Count];
+            for (int i = 0; i < data.tutorial_step_data.Length; ++i)
+            {
+                SimpleJSON.JSONNode node_step = node["tutorial_step_data"][i];
+                data.tutorial_step_data[i].black_bg_on = node_step["black_bg_on"].AsByte;
+                data.tutorial_step_data[i].tutorial_step_id = node_step["tutorial_step_id"].AsUShort;
+                data.tutorial_step_data[i].tutorial_text = node_step["tutorial_text"];
+                data.tutorial_step_data[i].voice_name = node_step["voice_name"];
+                data.tutorial_step_data[i].face_no = node_step["face_no"].AsByte;
+                data.tutorial_step_data[i].text_back_pos_x = node_step["text_back_pos_x"].AsUShort;
+                data.tutorial_step_data[i].text_back_pos_y = node_step["text_back_pos_y"].AsUShort;
+                data.tutorial_step_data[i].scene_no = node_step["scene_no"].AsByte;
+                data.tutorial_step_data[i].arrow_kind = node_step["arrow_kind"].AsByte;
+                data.tutorial_step_data[i].arrow_direction = node_step["arrow_direction"].AsByte;
+                data.tutorial_step_data[i].arrow_pos_x = (short)node_step["arrow_pos_x"].AsInt;
+                data.tutorial_step_data[i].arrow_pos_y = (short)node_step["arrow_pos_y"].AsInt;
+                data.tutorial_step_data[i].picture_name = node_step["picture_name"];
+                data.tutorial_step_data[i].picture_pos_x = node_step["picture_pos_x"].AsUShort;
+                data.tutorial_step_data[i].picture_pos_y = node_step["picture_pos_y"].AsUShort;
+                data.tutorial_step_data[i].button_name = node_step["button_name"];
+                data.tutorial_step_data[i].button_no = node_step["button_no"].AsByte;
+                data.tutorial_step_data[i].wait_spine_name = node_step["wait_spine_name"];
+                data.tutorial_step_data[i].wait_spine_no = node_step["wait_spine_no"].AsByte;
+                data.tutorial_step_data[i].wait_anime_object_name = node_step["wait_anime_object_name"];
+                data.tutorial_step_data[i].wait_anime_name = node_step["wait_anime_name"];
+                data.tutorial_step_data[i].wait_anime_no = node_step["wait_anime_no"].AsByte;
+                data.tutorial_step_data[i].skip_id = node_step["skip_id"].AsUShort;
+                data.tutorial_step_data[i].end_id = node_step["end_id"].AsUShort;
+                data.tutorial_step_data[i].next_id = node_step["next_id"].AsUShort;
+            }
+        }
+
+        // チュートリアル：初回
+        data.tutorial_first_data = null;
+        if (node["tutorial_first_data"].Count > 0)
+        {
+            data.tutorial_first_data = new GlobalData.TutorialFirstData[node["tutorial_first_data"].Count];
+            for (int i = 0; i < data.tutorial_first_data.Length; ++i)
+            {
+                SimpleJSON.JSONNode node_first = node["tutorial_first_data"][i];
+                data.tutorial_first_data[i].black_bg_on = node_first["black_bg_on"].AsByte;
+                data.tutorial_first_data[i].tutorial_first_id = node_first["tutorial_first_id"].AsUShort;
+                data.tutorial_first_data[i].tutorial_text = node_first["tutorial_text"];
+                data.tutorial_first_data[i].voice_name = node_first["voice_name"];
+                data.tutorial_first_data[i].face_no = node_first["face_no"].AsByte;
+                data.tutorial_first_data[i].text_back_pos_x = node_first["text_back_pos_x"].AsUShort;
+                data.tutorial_first_data[i].text_back_pos_y = node_first["text_back_pos_y"].AsUShort;
+                data.tutorial_first_data[i].next_id = node_first["next_id"].AsUShort;
+            }
+        }
+
+        // チュートリアル：ユニット
+        data.tutorial_unit_data = null;
+        if (node["tutorial_unit_data"].Count > 0)
+        {
+            data.tutorial_unit_data = new GlobalData.TutorialUnitData[node["tutorial_unit_data"].Count];
+            for (int i = 0; i < data.tutorial_unit_data.Length; ++i)
+            {
+                SimpleJSON.JSONNode node_tunit = node["tutorial_unit_data"][i];
+                data.tutorial_unit_data[i].unit_no = node_tunit["unit_no"].AsByte;
+                data.tutorial_unit_data[i].hp = node_tunit["hp"].AsUShort;
+                data.tutorial_unit_data[i].atk = node_tunit["atk"].AsUShort;
+                data.tutorial_unit_data[i].def = node_tunit["def"].AsUShort;
+                data.tutorial_unit_data[i].avoid = node_tunit["avoid"].AsUShort;
+                data.tutorial_unit_data[i].luck = node_tunit["luck"].AsUShort;
+                data.tutorial_unit_data[i].critical = node_tunit["critical"].AsUShort;
+                data.tutorial_unit_data[i].atk_speed = node_tunit["atk_speed"].AsUShort;
+            }
+        }
+
+        // ボイス
+        data.voice_data = null;
+        if (node["voice_data"].Count > 0)
+        {
+            data.voice_data = new GlobalData.VoiceData[node["voice_data"].Count];
+            for (int i = 0; i < data.voice_data.Length; ++i)
+            {
+                SimpleJSON.JSONNode node_voice = node["voice_data"][i];
+                data.voice_data[i].card_id = node_voice["card_id"].AsUInt;
+                data.voice_data[i].gacha = node_voice["gacha"];
+                data.voice_data[i].home0 = node_voice["home0"];
+                data.voice_data[i].home1 = node_voice["home1"];
+                data.voice_data[i].home2 = node_voice["home2"];
+                data.voice_data[i].attack = node_voice["attack"];
+                data.voice_data[i].damage = node_voice["damage"];
+                data.voice_data[i].skill0 = node_voice["skill0"];
+                data.voice_data[i].skill1 = node_voice["skill1"];
+                data.voice_data[i].training = node_voice["training"];
+                data.voice_data[i].win = node_voice["win"];
+                data.voice_data[i].lose = node_voice["lose"];
+                data.voice_data[i].battle_select = node_voice["battle_select"];
+                data.voice_data[i].battle_start = node_voice["battle_start"];
+            }
+        }
+
+        // 衣装
+        data.costume_data = null;
+        if (node["costume_data"].Count > 0)
+        {
+            data.costume_data = new GlobalData.CostumeData[node["costume_data"].Count];
+            for (int i = 0; i < data.costume_data.Length; ++i)
+            {
+                SimpleJSON.JSONNode node_costume = node["costume_data"][i];
+                data.costume_data[i].costume_id = node_costume["costume_id"].AsUInt;
+                data.costume_data[i].costume_name = node_costume["costume_name"];
+                data.costume_data[i].status_exp_per = node_costume["status_exp_per"].AsByte;
+                data.costume_data[i].status_gold_per = node_costume["status_gold_per"].AsByte;
+                data.costume_data[i].status_point_per = node_costume["status_point_per"].AsByte;
+                data.costume_data[i].status_interpersonal_point_per = node_costume["status_interpersonal_point_per"].AsByte;
+                data.costume_data[i].card_id = node_costume["card_id"].AsUInt;
+                data.costume_data[i].equip_terms = (GlobalData.CostumeData.TERMS)node_costume["equip_terms"].AsByte;
+                data.costume_data[i].stand_image = node_costume["stand_image"];
+                data.costume_data[i].sd_id = node_costume["sd_id"].AsULong;
+            }
+        }
+
+        // 所持衣装
+        data.costume_possesion = null;
+        if (node["costume_possesion"].Count > 0)
+        {
+            data.costume_possesion = new GlobalData.CostumePossesionData[node["costume_possesion"].Count];
+            for (int i = 0; i < data.costume_possesion.Length; ++i)
+            {
+                data.costume_possesion[i].owner = GlobalData.CostumeOwnership.User;
+                data.costume_possesion[i].pcostume_id = node["costume_possesion"][i]["pcostume_id"].AsULong;
+                data.costume_possesion[i].costume_id = node["costume_possesion"][i]["costume_id"].AsUInt;
+            }
+        }
+
+        // パッシブスキル：テーブル
+        data.passive_skill_data = null;
+        if (node["passive_skill_data"].Count > 0)
+        {
+            data.passive_skill_data = new PassiveSkillData[node["passive_skill_data"].Count];
+            for (int i = 0; i < data.passive_skill_data.Length; ++i)
+            {
+                data.passive_skill_data[i] = new PassiveSkillData(node["passive_skill_data"][i]);
+            }
+        }
+
+        // スキルレベル：テーブル
+        data.skill_lv_table = null;
+        if (node["skill_lv_table"].Count > 0)
+        {
+            data.skill_lv_table = new GlobalData.SkillLvTable[node["skill_lv_table"].Count];
+            for (int i = 0; i < data.skill_lv_table.Length; ++i)
+            {
+                SimpleJSON.JSONNode node_lv = node["skill_lv_table"][i];
+                data.skill_lv_table[i] = new GlobalData.SkillLvTable();
+                data.skill_lv_table[i].skill_lv = node_lv["skill_lv"].AsUShort;
+                data.skill_lv_table[i].item_id = new ushort[node_lv["item_id"].Count];
+                data.skill_lv_table[i].item_num = new uint[node_lv["item_id"].Count];
+                for (int j = 0; j < data.skill_lv_table[i].item_id.Length; ++j)
+                {
+                    data.skill_lv_table[i].item_id[j] = node_lv["item_id"][j].AsUShort;
+                    data.skill_lv_table[i].item_num[j] = node_lv["item_num"][j].AsUInt;
+                }
+            }
+        }
+
+        data.item_id_max = node["item_id_max"].AsInt;
+        data.enemy_change_remaining_time = node["enemy_change_remaining_time"].AsFloat;
+        data.shop_gold_buy.price = node["shop_gold_buy"]["price"].AsUInt;
+        data.shop_gold_buy.gold = node["shop_gold_buy"]["gold"].AsUInt;
+        GlobalData.SetShopGoldBuy(data.shop_gold_buy);
+        data.ChargedThisMonth = node["ChargedThisMonth"].AsUInt;
+
+        yield return data;
     }
 
     /// <summary>
@@ -854,4 +1274,101 @@ public partial class ServerData : MonoBehaviour
         s_Instance.StartCoroutine(s_Instance.PreloadGetAdvData());
     }
 
+
+    /// <summary>
+    /// ミッションの種類（サーバーの mission_type）
+    /// </summary>
+    public enum MISSION_TYPE
+    {
+        NONE,       // なし
+        NORMAL,     // エクストラ
+        DAILY,      // デイリー
+        WEEKLY,     // ウィークリー
+        MONTHLY,    // マンスリー
+        SPECIAL,    // イベント
+    }
+
+    /// <summary>
+    /// ミッションの達成状態（サーバーの mission_state）
+    /// </summary>
+    public enum MISSION_STATE
+    {
+        NONE,       // 未達成
+        CLEAR,      // 達成
+    }
+
+    /// <summary>
+    /// ログインボーナスの種類
+    /// </summary>
+    public enum LOGINBONUS_TYPE
+    {
+        NONE,       // ログインボーナスなし
+        NORMAL,     // 通常のログインボーナス
+    }
+
+    /// <summary>
+    /// ログインボーナスの報酬１日分
+    /// </summary>
+    public struct LoginItem
+    {
+        public uint money;          // 萌えコイン
+        public uint gold;           // 金
+        public uint iron;           // 鉄
+        public ushort item_id;      // アイテムID
+        public uint item_num;       // アイテム数
+    }
+
+    /// <summary>
+    /// ログインボーナス
+    /// </summary>
+    public struct LoginBonus
+    {
+        public LOGINBONUS_TYPE type;    // 種類
+        public ushort login_count;      // ログイン日数
+        public byte login_already;      // 本日受け取り済みか(1:済み)
+        public LoginItem[] item;        // 日ごとの報酬
+    }
+
+    /// <summary>
+    /// ミッションの状態と報酬
+    /// </summary>
+    public struct MissionStatusData
+    {
+        public ulong mission_id;
+        public MISSION_TYPE mission_type;
+        public string name;
+        public string detail;
+        public MISSION_STATE state;
+        public byte reward_flg;         // 報酬受け取り済みか(1:済み)
+        public ulong clear_count;
+        public ulong clear_count_max;
+        public uint exp;
+        public uint money;
+        public uint gold;
+        public uint iron;
+        public string item_name;
+        public ushort item_id;
+        public uint item_num;
+        public string card_name;
+        public uint card_id;
+        public byte card_rare;
+        public uint card_num;
+        public int degree_id;           // 称号
+    }
+
+    /// <summary>
+    /// ホーム画面のデータ（GetHomeData の応答）
+    /// </summary>
+    public struct HomeDataGroup
+    {
+        public BannerData[] banner;                             // バナー
+        public GlobalData.PresentData[] present_data;           // 報酬
+        public MissionStatusData[] mission;                     // ミッション
+        public bool is_new_mission;                             // 達成したミッションがあるか
+        public LoginBonus[] login_bonus;                        // ログインボーナス
+        public GlobalData.FriendData[] friend_data;             // フレンド
+        public GlobalData.UnitGrowTable[] grow_table;           // ユニット成長テーブル
+        public ActiveSkillData[] skill_data;                    // スキルテーブル
+        public GlobalData.ItemData[] oil_supply_can_itemData;   // オイル補給所のアイテム
+    }
 }

@@ -1240,7 +1240,7 @@ public partial class GlobalData : MonoBehaviour
     //-------------------------------------------------------------------------------
     // ユニットアイコン
 
-    public static Sprite GetUnitIconSprite(uint cardId, byte rare, ulong equip_pcostume_id, uint costumeId = 0)
+    public static Sprite GetUnitIconSprite(uint cardId, byte rare = 0, ulong equip_pcostume_id = 0, uint costumeId = 0)
     {
         if (s_instance == null)
         {

@@ -70,7 +70,7 @@ public class ResourceManager
     /// <summary>
     /// ローディング処理開始
     /// </summary>
-    public bool LoadResourceAsync(string assetName, string fileName, ResourceList inList, bool isAsync = true, bool isModel = false, bool isSound = false, bool isElementary = false )
+    public bool LoadResourceAsync(string assetName, string fileName, ResourceList inList = null, bool isAsync = true, bool isModel = false, bool isSound = false, bool isElementary = false )
     {
         // 使用不可だったら
         if (isResourceManagerEnable == false)
@@ -359,7 +359,7 @@ public class ResourceManager
     /// </summary>
     public class AssetInfo
     {
-        public AssetInfo(string assetName, ushort fileNo)
+        public AssetInfo(string assetName, ushort fileNo = 0)
         {
             this.assetName = assetName;
             this.fileNo = fileNo;

@@ -44,20 +44,20 @@ public class BaseMain : SceneMainBase
 	/// ステートを設定
 	/// </summary>
 	/// <param name="s"></param>
-	protected void SetState(Updater updater,byte state)
+	protected void SetState(Updater updater,uint state)
 	{
 		if (m_State == null) {
 			return;
 		}
 		m_State.updater = updater;
-		m_State.state = state;
+		m_State.state = (byte)state;
 	}
 
 	/// <summary>
 	/// ステートを取得
 	/// </summary>
 	/// <returns></returns>
-	protected byte GetState()
+	protected uint GetState()
 	{
 		if (m_State == null) {
 			return 0xFF;

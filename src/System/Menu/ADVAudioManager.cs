@@ -37,6 +37,7 @@ public class ADVAudioManager : MonoBehaviour
 		ADV_VOICE_WOMAN,// ADV用ボイス女の子
 		ADV_VOICE_BG,	// ADV用背景で流してるボイス
 		ADV_SE,			// ADV用SE
+		ADV_SE_1 = ADV_SE, SOUND_TYPE_SE = ADV_SE,	// SEの1番目（別名）
 	};
 
 	private enum CurrentBGMNo
@@ -111,7 +112,7 @@ public class ADVAudioManager : MonoBehaviour
 		data.pan = (int)pan;
 	}
 
-	public void Replay( int ID )
+	public void Replay( int ID = 0 )
 	{
 		Init();
 	}

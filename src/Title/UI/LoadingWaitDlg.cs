@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using ServerData;
+using static ServerData;
 
 public class LoadWaitDlgManager : MonoBehaviour
 {

@@ -612,7 +612,7 @@ public class HomeMain : BaseMain
             return;
         }
 
-        if( PreRegistrationDlgMng.PREREGIST.NOT_OPEN == m_PreRegistrationDlgMng.PreRegist ||
+        if( PreRegistrationDlgMng.PREREGIST.CHECKING == m_PreRegistrationDlgMng.PreRegist ||
             PreRegistrationDlgMng.PREREGIST.OPEN == m_PreRegistrationDlgMng.PreRegist )
         {
             return;

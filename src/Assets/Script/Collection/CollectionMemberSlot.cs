@@ -4,7 +4,7 @@ using Battle.Script.Units;
 public class CollectionMemberSlot : MonoBehaviour
 {
 
-	private CollectionMemberMng m_MemberMng;
+	private CollectionGroupMng m_MemberMng;
 	
 	public UnityEngine.UI.Text m_MemberName;
 	public UnityEngine.UI.Text m_Information;
@@ -38,7 +38,7 @@ public class CollectionMemberSlot : MonoBehaviour
 	
 	}
 
-	public void SetData(CollectionMemberMng mng,CollectionData.MemberData Member)
+	public void SetData(CollectionGroupMng mng,CollectionData.MemberData Member)
 	{
 		GameObjectEx.Find(this,"Plate").GetComponent<UnityEngine.UI.Image>().sprite = Member.is_collect == 1 ?m_collectBg:m_normalBg;
 

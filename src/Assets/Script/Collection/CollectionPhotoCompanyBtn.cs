@@ -7,7 +7,7 @@ public class CollectionPhotoCompanyBtn : MonoBehaviour
 	public UnityEngine.UI.Image m_companyImg;
 	public CollectionData.PhotoCompanyData m_companyData;
 
-	private CollectionPhotoMng m_photoMng;
+	private CollectionAlbumMng m_photoMng;
 
 	// Use this for initialization
 	void Start ()
@@ -21,7 +21,7 @@ public class CollectionPhotoCompanyBtn : MonoBehaviour
 	
 	}
 
-	public void SetData(CollectionPhotoMng mng,CollectionData.PhotoCompanyData data)
+	public void SetData(CollectionAlbumMng mng,CollectionData.PhotoCompanyData data)
 	{
 		m_photoMng = mng;
 

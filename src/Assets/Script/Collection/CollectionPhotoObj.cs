@@ -5,7 +5,7 @@ public class CollectionPhotoObj : MonoBehaviour
 {
 	public const int PHOTO_OBJ_COUNT = 5;
 
-	private CollectionPhotoMng m_photoMng;
+	private CollectionAlbumMng m_photoMng;
 	
 	public GameObject[] m_obj;
 	
@@ -31,7 +31,7 @@ public class CollectionPhotoObj : MonoBehaviour
 	{
 	}
 
-	public void SetData(CollectionPhotoMng mng,CollectionData.PhotoData[] data)
+	public void SetData(CollectionAlbumMng mng,CollectionData.PhotoData[] data)
 	{
 		m_photoMng = mng;
 		m_photoData = data;

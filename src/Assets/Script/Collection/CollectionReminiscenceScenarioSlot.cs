@@ -3,7 +3,7 @@ using UnityEngine;
 public class CollectionReminiscenceScenarioSlot : MonoBehaviour
 {
 
-	public CollectionData.ReminiscenceData m_reminiscenceData = null;
+	public CollectionData.ReminiscenceData m_reminiscenceData = default;
 	private CollectionReminiscenceMng m_reminiscenceMng;
 	
 	public UnityEngine.UI.Text m_scenarioName;

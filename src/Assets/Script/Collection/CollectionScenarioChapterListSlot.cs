@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class CollectionScenarioChapterListSlot : MonoBehaviour 
 {
-	public CollectionData.ScenarioViewData m_ScenarioViewData = null;
+	public CollectionData.ScenarioViewData m_ScenarioViewData = default;
 
 	public ServerData.QuestStageData m_ScenarioChapterData = null;
 

@@ -4,7 +4,7 @@ using System.Collections;
 public class CollectionScenarioStageListSlot : MonoBehaviour 
 {
 	public CollectionData.ScenarioViewDataGroup m_ScenarioViewDataGroup;
-	public CollectionData.ScenarioViewData m_ScenarioViewData = null;
+	public CollectionData.ScenarioViewData m_ScenarioViewData = default;
 	public ServerData.QuestStageData m_ScenarioStageData = null;
 
 	public ulong map_id;

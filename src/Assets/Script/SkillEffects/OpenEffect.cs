@@ -64,7 +64,7 @@ namespace Battle.Script.SkillEffects
             eff.SetEnable(true);
         }
 
-        public void PassiveEnable(UnitCore unitcore, bool enable)
+        public void PassiveEnable(UnitCore unitcore, bool enable = true)
         {
             for (int i = 0; i < Passive.Count; i++)
             {

@@ -660,7 +660,7 @@ public partial class GlobalData : MonoBehaviour {
 		}
 	}
 
-	public static Sprite GetMoneyIconSprite(bool flame)
+	public static Sprite GetMoneyIconSprite(bool flame = true)
 	{
 		if (s_instance == null)
 		{
@@ -695,7 +695,7 @@ public partial class GlobalData : MonoBehaviour {
 		}
 	}
 
-	public static Sprite GetIronIconSprite(bool flame)
+	public static Sprite GetIronIconSprite(bool flame = true)
 	{
 		if (s_instance == null)
 		{

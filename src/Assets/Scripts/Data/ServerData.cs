@@ -7,12 +7,38 @@ using System.Text;
 using Battle.Script.Effects;
 using Battle.Script.Maps;
 using Battle.Script.Units;
-using Maintenance;
+using static Maintenance;
 using SimpleJSON;
 using UnityEngine;
 
 public partial class ServerData : MonoBehaviour
 {
+	public enum MAP_DIFFICULTY
+	{
+		NORMAL,
+		HARD
+	}
+
+	public struct UnitSynthesisResult
+	{
+		public ushort soulSteelItemId;
+
+		public uint soulSteelItemNum;
+
+		public GlobalData.UnitData synthesizedUnit;
+	}
+
+	public struct ItemSynthesisResult
+	{
+		public ushort soulSteelItemId;
+
+		public uint soulSteelItemNum;
+
+		public ushort synthesizedItemId;
+
+		public uint synthesizedItemNum;
+	}
+
 	public struct MapKey
 	{
 		public uint stageId;
@@ -569,7 +595,7 @@ public partial class ServerData : MonoBehaviour
 		}
 	}
 
-	public struct BannerData
+	public class BannerData
 	{
 		public uint id;
 

@@ -149,7 +149,7 @@ public class AudioMain : MonoBehaviour
     private Dictionary<BGM, string> m_BgmDict = new Dictionary<BGM, string>();
     private BGM m_Bgm = BGM.HOME;
 
-    public static void PlayBGM(BGM name, bool isPlay, uint fadeTime = 0, bool bLoop = false, float pan = 0.0f, bool bStack = false, bool bSameChk = false, bool isSystemSE = false)
+    public static void PlayBGM(BGM name, bool isPlay = true, uint fadeTime = 0, bool bLoop = false, float pan = 0.0f, bool bStack = false, bool bSameChk = false, bool isSystemSE = false)
     {
         if (instance == null)
             return;
@@ -188,6 +188,11 @@ public class AudioMain : MonoBehaviour
         {
             instance.m_iAdv.SoundLoad((AudioManager.SOUND_TYPE)((int)AudioManager.SOUND_TYPE.SLG_SE + channel), instance.m_Se_Generic[name], true, 0, false, 0.0f, false, false, true);
         }
+    }
+
+    public static void PlaySE_Battle(SE_BATTLE name)
+    {
+        PlaySE_Battle(0, name);
     }
 
     public static void PlaySE_Battle(int channel, SE_BATTLE name)
@@ -255,6 +260,10 @@ public class AudioMain : MonoBehaviour
             return; // 忍者対策
 
         instance.m_iAdv.VoiceLoad(type, card_id, true, 0, false, 0.0f, false, false, true);
+    }
+    public static void PlayVoice(AudioManager.VOICE_TYPE type, int card_id)
+    {
+        PlayVoice(type, (uint)card_id);
     }
     public static void PlayVoice(string file, bool isWaitSwitchScene = false)
     {

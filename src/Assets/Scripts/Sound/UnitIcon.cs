@@ -8,6 +8,8 @@ public class UnitIcon : MonoBehaviour {
 		EQUIPMENT,
 		SKILL,
 		SKILL_SP,
+		SELECT_EQUIP,		// 装備画面の装備中ユニット
+		ENABLE_DESELECT,	// 装備画面の未装備ユニット
 	}
 
 	public ButtonExtention			m_iconBtn;				// ボタン.

@@ -5,13 +5,7 @@ using SimpleJSON;
 using UniRx;
 using UnityEngine;
 using Color = UnityEngine.Color;
-using ConstantParam = Battle.ConstantParameter;
-using ConstValue = GlobalData.ConstValue;
-using LimitParam = Battle.LimitParameter;
-using Resources = GlobalDefine.Resources;
 using Unit = GlobalData.UnitData;
-using Util = Battle.Util;
-using UnitMaster = GlobalData.UnitMaster;
 
 public class ExercisesData : SceneDataBase
 {
@@ -90,7 +84,7 @@ public class ExercisesData : SceneDataBase
     public Sprite[] m_rankItemNumSprite;
     public static RankUpReward rankUpReward;
 
-    public enum   ServerStatuses{ Available, GracePeriod, Locked }
+    public enum   ServerStatuses{ Available, GracePeriod, Locked, Success = Available, OK = Available, Completed = Available }
 
     public struct ExercisesDataGroup
     {

@@ -9,7 +9,6 @@ using Battle.Script.Units;
 using Battle.Script.Effects;
 using Battle.Script.Objects.Treasures;
 using Battle.Script.Skills;
-using Battle.Script.Skills.ClientParameters;
 using Battle.Script.ScriptableObjects;
 using Battle.Script.GameManager.Phase;
 

@@ -18,6 +18,7 @@ public class AudioManager : MonoBehaviour
 		ADV_VOICE_WOMAN,
 		ADV_VOICE_BG,
 		ADV_SE,
+		SLG_SE = ADV_SE,	//ゲーム側(AudioMain)のSEもADVのSE用AudioSourceで鳴らす
 	}
 
 	public enum VOICE_TYPE
@@ -35,6 +36,13 @@ public class AudioManager : MonoBehaviour
 		LOSE,
 		SELECT,
 		SORITE,
+		BATTLE_OH,		//13 戦闘開始（チュートリアル）
+		VOICE_14,		//14 勝利（チュートリアル）
+		VOICE_15,		//15 戦闘終了（チュートリアル）
+		SUMMON,			//出撃（チュートリアル）
+		SKILL,			//スキル
+		DEATH_ENEM,		//撃破（チュートリアル）
+		SPECIAL,		//必殺スキル
 	}
 
 	private enum CurrentBGMNo

@@ -319,7 +319,7 @@ public class EquipListMng : MonoBehaviour
     /// <summary>
     /// 売却する装備品一覧をセットする 
     /// </summary>
-    public void SetSaleList(List<GlobalData.EquipItemData> item, int selectMax, ulong pitemId)
+    public void SetSaleList(List<GlobalData.EquipItemData> item, int selectMax, ulong pitemId = 0)
     {
         m_selectpItemId = pitemId;
         m_listType = LIST_TYPE.MULTI_ELEMENT;

@@ -1,7 +1,4 @@
 using UnityEngine;
-using Battle.Script.Enemys;
-using Battle.Script.Battle;
-using Battle.Script.UI;
 using Battle.Script.Process;
 using Battle.Script.Quest;
 using Battle.Script.Units;

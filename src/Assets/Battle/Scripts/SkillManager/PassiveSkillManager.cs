@@ -4,7 +4,6 @@ namespace Battle.Script.Skills {
 	using UnityEngine;
 	using Battle.Script.Units;
 	using Battle.Script.Maps;
-	using Battle.Script.UI;
 	using Battle.Script.SkillEffects;
 	using Battle.Script.Process;
 

@@ -601,7 +601,7 @@ public partial class GlobalData : MonoBehaviour
     /// <param name="itemId">アイテムID</param>
     /// <param name="flameOn">フレームON/OFF</param>
     /// <returns>アイテム画像</returns>
-    public static Sprite GetItemIconSprite(ushort itemId, bool flameOn)
+    public static Sprite GetItemIconSprite(ushort itemId, bool flameOn = true)
     {
         if (s_instance == null)
         {

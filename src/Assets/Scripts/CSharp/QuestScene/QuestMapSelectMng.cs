@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using ServerData;
+using static ServerData;
 
 public class QuestMapSelectMng : MonoBehaviour
 {

@@ -8,7 +8,6 @@ using Battle.Script.Effects;
 using Battle.Script.Skills;
 using Battle.Script.GameManager;
 using Battle.Script.Maps;
-using Battle.Script.Utility;
 
 //ダメージ計算に関する処理。選択肢を出すなどはName Space内のクラスに任せる
 namespace Battle.Script.Process

@@ -11,6 +11,18 @@ using Battle.Script.Units;
 
 public partial class ServerData : UnityEngine.MonoBehaviour
 {
+	/**
+	 *	VSデータ（GetVsUserData の応答）
+	 */
+	public struct VsData
+	{
+		public uint vs_point;		// 勝利ポイント
+		public uint vs_lanking;		// 順位
+		public uint win_count;		// 勝利数
+		public uint lose_count;		// 敗北数
+		public uint winning_count;	// 連勝数
+	}
+
 //=========================================================================================================
 //サーバコネクタ部分
 //=========================================================================================================
@@ -211,6 +223,56 @@ public partial class ServerData : UnityEngine.MonoBehaviour
 			}
 		}
 		yield return data;//PM上で定義してある関数の末尾に必ずつける(emit_yield_return())。
+	}
+
+
+	/**
+	 * 課金成功時のレシート検証
+	 * サーバーがレシートを認めたときだけ、購入後の所持数を返す
+	 */
+	public static IEnumerator PurchaseSuccess( string productId, string receipt, string transactionId, bool isX2Flag )
+	{
+		IEnumerator result = null;
+		yield return result = FuncBase (new FuncBaseParams ("type", "PurchaseSuccess"),
+			new FuncBaseParams ("productId", productId),
+			new FuncBaseParams ("receipt", receipt),
+			new FuncBaseParams ("transactionId", transactionId),
+			new FuncBaseParams ("isX2Flag", isX2Flag ? "1" : "0"));
+		if(result.Current == null)
+		{
+			yield break;
+		}
+		SimpleJSON.JSONNode json = (SimpleJSON.JSONNode)result.Current;
+		
+		if(json == null || json.Count == 0 || !json["success"].AsBool)
+		{
+			// レシートが認められなかった
+			yield break;
+		}
+
+		IAPButtonManager.ProductPurchaseData data = new IAPButtonManager.ProductPurchaseData();
+		data.money = json["money"].AsUInt;
+		data.money_bonus = json["money_bonus"].AsUInt;
+		data.money_total = json["money_total"].AsUInt;
+		data.gold = json["gold"].AsUInt;
+		data.Purachina = json["Purachina"].AsInt;
+		data.item_data = null;
+		if(json["item_data"].Count > 0)
+		{
+			data.item_data = new GlobalData.ItemData[json["item_data"].Count];
+			for(int i = 0; i < data.item_data.Length; i++)
+			{
+				data.item_data[i] = new GlobalData.ItemData();
+				data.item_data[i].item_id = json["item_data"][i]["item_id"].AsUShort;
+				data.item_data[i].item_type = (GlobalData.ITEM_TYPE)json["item_data"][i]["item_type"].AsByte;
+				data.item_data[i].name = (string)json["item_data"][i]["item_name"];
+				data.item_data[i].data = (string)json["item_data"][i]["item_detail"];
+				data.item_data[i].num = json["item_data"][i]["item_num"].AsUInt;
+				data.item_data[i].value = json["item_data"][i]["item_value"].AsUInt;
+				data.item_data[i].rare = json["item_data"][i]["rare"].AsByte;
+			}
+		}
+		yield return data;
 	}
 
 

@@ -43,7 +43,7 @@ public class EquipListIcon : MonoBehaviour
 	{
 	}
 
-	public void SetData(GlobalData.EquipItemData data , bool isequiped, bool isClick , bool isList, bool isSelected)
+	public void SetData(GlobalData.EquipItemData data , bool isequiped = false, bool isClick = false, bool isList = false, bool isSelected = false)
 	{
 		m_isSaleElement = false;
 
@@ -179,7 +179,7 @@ public class EquipListIcon : MonoBehaviour
 	}
 
 	//選択したときの表示
-	public void SetSelected( bool selected )
+	public void SetSelected( bool selected = true )
 	{
 		m_selectedObj.SetActive(selected);
 	}

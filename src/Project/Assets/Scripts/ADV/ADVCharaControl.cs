@@ -181,6 +181,8 @@ public class ADVCharaControl : MonoBehaviour{
 
 	public const int MAX_CHARA_PARTS = 4;		//アニメーションで使用できるパーツ数
 	public const int MAX_CHARA_EXPRESSION = 11;	//パーツ切り替えで可能な表情モード総数
+	public enum PARTS { BASE, EYE, MOUTH, MAX = MAX_CHARA_PARTS }					//パーツ番号
+	public enum PAT { NORMAL, EYE_CLOSE, LIP, NUM = MAX_CHARA_EXPRESSION }		//表情番号
 
 	const int m_GCStartCount = 5;		//GC発動までの待ちフレーム数
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using RodUtility;
 using UnityEngine.UI;
 using System.Collections.Generic;
 

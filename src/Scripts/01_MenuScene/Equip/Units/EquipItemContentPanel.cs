@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using RodUtility;
 using UnityEngine.UI;
 
 public class EquipItemContentPanel : MonoBehaviour

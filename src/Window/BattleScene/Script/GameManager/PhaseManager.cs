@@ -3,7 +3,6 @@ using System.Collections;
 using Battle.Script.GameManager.Phase;
 using Battle.Script.Maps;
 using Battle.Script.Process;
-using Battle.Script.Maps.Ropes;
 using System.Collections.Generic;
 using Battle.Script.UIs.Menus;
 using Battle.Script.Result;

@@ -119,7 +119,7 @@ public class ADVScriptAnime : MonoBehaviour
 	public Image m_mouth02;
 
 	//Anim
-	public void AddVerAnimation(AnimeKind aKind, int no, float x, float y, float z, float w, float time, int firstNo, int nextNo, int state = 0)
+	public void AddVerAnimation(AnimeKind aKind, int no, float x, float y, float z, float w, float time, int firstNo = 0, int nextNo = 0, int state = 0)
 	{
 		Init();
 

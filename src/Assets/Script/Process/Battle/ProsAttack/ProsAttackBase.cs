@@ -3,7 +3,6 @@ namespace Battle.Script.Process {
 	using UnityEngine.UI;
 	using Battle.Script.Maps;
 	using Battle.Script.Units;
-	using Battle.Script.Info.Tips;
 	using Battle.Script.Effects;
 	using Battle.Script.Skills;
 	using Battle.Script.Anims;

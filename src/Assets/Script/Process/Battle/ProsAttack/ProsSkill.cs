@@ -4,7 +4,6 @@ namespace Battle.Script.Process {
 	using System.Collections;
 	using System.Collections.Generic;
 	using Battle.Script.Maps;
-	using Battle.Script.Info;
 	using Battle.Script.Anims;
 	using Battle.Script.Units;
 	using Battle.Script.Skills;
@@ -12,7 +11,6 @@ namespace Battle.Script.Process {
 	using Battle.Script.UIs;
 	using Battle.Script.Cameras;
 	using Battle.Script.UIs.Numbers;
-	using Battle.Script.Sounds;
 	using Battle.Script.UIs.SkillBuffInfo;
 	
 	public class ProsSkill : MonoBehaviour {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Battle.Script.Skills;
 using Battle.Script.UIs.ActiveLanes;
 using Battle.Script.UIs.StatusBar;
-using Battle.Script.Utilties;
 using UniRx;
 using UnityEngine;
 

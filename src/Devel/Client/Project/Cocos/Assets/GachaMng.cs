@@ -34,6 +34,14 @@ public class GachaMng : MonoBehaviour
 
 	public static int LastClickBtn = 0;
 
+	// 最後に押したガチャボタン(LastClickBtn の値)
+	public enum MODE
+	{
+		DAILY = 0,		// デイリー無料
+		NORMAL = 1,		// 通常
+		EVENT = 10,		// おきにめし祭り(BOX)
+	}
+
     //ガチャ内容
     private const string GACHA_INFO_TEXT_SSR = "\n<color=#ea68a2>SSR</color>\n";
     private const string GACHA_INFO_TEXT_SR = "\n<color=#7ecef4>SR</color>\n";

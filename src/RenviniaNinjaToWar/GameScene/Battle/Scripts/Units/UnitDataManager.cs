@@ -748,7 +748,7 @@ namespace Battle.Script.Units
                             data[len].fix.terrain = unit.terrain;
                             data[len].fix.attack = unit.attack_kind;
                             data[len].fix.attackEffect = unit.attack_effect;
-                            data[len].fix.equip_pcostume_id = unit.equip_pcostume_id;
+                            data[len].fix.equip_pcostume_id = (uint)unit.equip_pcostume_id;
                             data[len].fluct.lv = GlobalData.GetUnitLv(unit.exp);
                             data[len].fluct.hp = GlobalData.GetUnitHp(unit, GlobalData.GetUnitLv(unit.exp));
                             data[len].fluct.attack = GlobalData.GetUnitAtk(unit, GlobalData.GetUnitLv(unit.exp));
@@ -766,7 +766,7 @@ namespace Battle.Script.Units
                             data[len].fluct.passive_skill_id0 = unit.passive_skill_id0;
                             data[len].fluct.passive_skill_id1 = unit.passive_skill_id1;
                             data[len].special_exercises_index = i;
-                            data[len].pcostume_id = unit.equip_pcostume_id;
+                            data[len].pcostume_id = (uint)unit.equip_pcostume_id;
 
                             if (GlobalData.GetUserData().tutorial_step != 0)
                             {
@@ -858,7 +858,7 @@ namespace Battle.Script.Units
 						data[len].fix.terrain = unit.terrain;
 						data[len].fix.attack = unit.attack_kind;
 						data[len].fix.attackEffect = unit.attack_effect;
-						data[len].fix.equip_pcostume_id = unit.equip_pcostume_id;
+						data[len].fix.equip_pcostume_id = (uint)unit.equip_pcostume_id;
 						data[len].fluct.lv = GlobalData.GetUnitLv(unit.exp);
 						data[len].fluct.hp = GlobalData.GetUnitHp(unit, GlobalData.GetUnitLv(unit.exp));
 						data[len].fluct.attack = GlobalData.GetUnitAtk(unit, GlobalData.GetUnitLv(unit.exp));
@@ -876,7 +876,7 @@ namespace Battle.Script.Units
 						data[len].fluct.passive_skill_id0 = unit.passive_skill_id0;
 						data[len].fluct.passive_skill_id1 = unit.passive_skill_id1;
 						data[len].special_exercises_index = 0;
-						data[len].pcostume_id = unit.equip_pcostume_id;
+						data[len].pcostume_id = (uint)unit.equip_pcostume_id;
 
 						if (GlobalData.GetUserData().tutorial_step != 0)
 						{

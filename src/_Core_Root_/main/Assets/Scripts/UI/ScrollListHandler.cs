@@ -73,7 +73,7 @@ public static class ScrollListHandler
 
     public static ScrollListContentController SetupScrollList(SellItemManager sellItemManager, List<GlobalData.EquipItemData> itemList,
         GameObject iconPrefab, Transform content, int cols, int width, int height, int spacing, float scale,
-        System.Action<ulong> onSelection, System.Action<GlobalData.EquipItemData, EquipListIcon, System.Action> onDetail, bool isElement = false)
+        System.Action<ulong> onSelection, System.Action<GlobalData.EquipItemData, EquipListIcon, System.Action> onDetail = null, bool isElement = false)
     {
         if (iconPrefab == null) return null;
         if (content == null) return null;
@@ -89,7 +89,7 @@ public static class ScrollListHandler
 
     public static ScrollListContentController SetupScrollList(SellItemManager sellItemManager, List<GlobalData.ItemData> itemList,
         GameObject iconPrefab, Transform content, int cols, int width, int height, int spacing, float scale,
-        System.Action<ushort> onSelection, System.Action<GlobalData.EquipItemData, EquipListIcon, System.Action> onDetail, bool isElement = false)
+        System.Action<ushort> onSelection, System.Action<GlobalData.EquipItemData, EquipListIcon, System.Action> onDetail = null, bool isElement = false)
     {
         if (iconPrefab == null) return null;
         if (content == null) return null;
@@ -126,7 +126,7 @@ public static class ScrollListHandler
 
     public static ScrollListContentController SetupScrollList(EquipListMng equipListMng, ListTypes listType,
         GameObject itemPrefab, TemplateTypes templateType, Transform content, int cols, int width, int height, int spacing, float iconScale,
-        bool isEquipped, bool ignoreIsEquipItem)
+        bool isEquipped, bool ignoreIsEquipItem = false)
     {
         if (equipListMng == null) return null;
         if (itemPrefab == null) return null;

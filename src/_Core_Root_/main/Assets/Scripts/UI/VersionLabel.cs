@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using ServerData;
+using static ServerData;
 
 [RequireComponent(typeof (Text))]
 [RequireComponent(typeof (CanvasGroup))]

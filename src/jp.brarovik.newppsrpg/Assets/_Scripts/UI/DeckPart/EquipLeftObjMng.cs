@@ -55,7 +55,7 @@ public class EquipLeftObjMng : MonoBehaviour {
 	//=============================================
 	// @brief 初期化
 	//=============================================
-	public void Init (bool isDrilling) {
+	public void Init (bool isDrilling = false) {
 
 		// ユニットデータ情報をクリア
 		m_unitData = null;

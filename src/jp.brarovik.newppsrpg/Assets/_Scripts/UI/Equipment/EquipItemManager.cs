@@ -9,7 +9,8 @@ public class EquipItemManager : MonoBehaviour {
 
 	public enum ScreenTypes {
 		ItemInstall,
-		ItemEnhancement
+		ItemEnhancement,
+		Confirmation = ItemInstall,	// 装着確認(ConfirmationWindow)の画面
 	}
 
 	[SerializeField]

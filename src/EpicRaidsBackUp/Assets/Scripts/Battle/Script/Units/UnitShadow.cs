@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UniRx;
 using Battle.Script.Effects;
 
 namespace Battle.Script.Units

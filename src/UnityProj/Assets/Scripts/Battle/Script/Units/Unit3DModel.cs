@@ -6,9 +6,7 @@ using Battle.Script.GameManager;
 using Battle.Script;
 using Battle.Script.Units;
 using UniRx;
-using Battle.Script.BATTLE;
 using Battle.Script.Skills;
-using Battle.Script.Battles;
 
 namespace Battle.Script.Units
 {

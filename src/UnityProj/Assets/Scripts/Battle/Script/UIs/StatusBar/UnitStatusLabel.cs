@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using Battle.Script.Skills;
 using Battle.Script.Units;
-using Battle.Script.Utilities;
 
 namespace Battle.Script.UIs.StatusBar
 {

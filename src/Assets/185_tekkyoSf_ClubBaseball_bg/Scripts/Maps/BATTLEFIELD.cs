@@ -1,0 +1,55 @@
+namespace Battle.Script.Maps
+{
+	/// <summary>
+	/// 戦場
+	/// </summary>
+	public enum BATTLEFIELD
+	{
+		NONE = 0,
+		SOGEN1 = 1,	// 値は fieldmodel のファイル名
+		SOGEN2,
+		SOGEN3,
+		SOGEN4,
+		SOGEN5,
+		SABAKU1,
+		SABAKU2,
+		SABAKU3,
+		SABAKU4,
+		SABAKU5,
+		SHINRIN1,
+		SHINRIN2,
+		SHINRIN3,
+		SHINRIN4,
+		SHINRIN5,
+		SIGAITHI1,
+		SIGAITHI2,
+		SIGAITHI3,
+		SIGAITHI4,
+		SIGAITHI5,
+		KUKO1,
+		KUKO2,
+		KUKO3,
+		KUKO4,
+		KUKO5,
+		SIGAITHI2_1,
+		SIGAITHI2_2,
+		SIGAITHI2_3,
+		SIGAITHI2_4,
+		SIGAITHI2_5,
+		JYANGURU1,
+		JYANGURU2,
+		JYANGURU3,
+		JYANGURU4,
+		JYANGURU5,
+		ASIA1,
+		ASIA2,
+		ASIA3,
+		ASIA4,
+		ASIA5,
+		SIGAITHI3_1,
+		SIGAITHI3_2,
+		SIGAITHI3_3,
+		SIGAITHI3_4,
+		SIGAITHI3_5,
+	}
+}

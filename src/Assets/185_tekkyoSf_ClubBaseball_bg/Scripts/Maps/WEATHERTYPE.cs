@@ -1,0 +1,10 @@
+namespace Battle.Script.Maps
+{
+	/// <summary>
+	/// 天候
+	/// </summary>
+	public enum WEATHERTYPE
+	{
+		SEITEN,	// 晴天
+	}
+}

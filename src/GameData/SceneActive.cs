@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// バックグラウンドロードしたシーンでも非表示にしないシーンルートに付ける印
+/// </summary>
+public class SceneActive : MonoBehaviour
+{
+}

@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine.Analytics.AnalyticsResult: what Analytics.CustomEvent answers.
+namespace UnityEngine.Analytics
+{
+	public enum AnalyticsResult
+	{
+		Ok
+	}
+}

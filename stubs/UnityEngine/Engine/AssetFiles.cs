@@ -1,0 +1,83 @@
+// Shared by the Resources and AssetBundle stand-ins: finds an asset, which is a file of a folder, by its name, and makes
+// the engine object of the asked type from it. Text and binary data come from the file's bytes and images get the file's
+// size; other art and media are blank placeholders, as nothing is drawn or played here.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+	static class AssetFiles
+	{
+		// The file under folder named by name: its path relative to the folder, with or without the extension, or (byFileName)
+		// its file name without the extension (case is ignored, as in Unity). null when there is none.
+		public static string Find(string folder, string name, bool byFileName)
+		{
+			if (name == null || !Directory.Exists(folder)) return null;
+			string want = name.Replace('\\', '/');
+			string found = null;
+			foreach (string file in Directory.EnumerateFiles(folder, "*", SearchOption.AllDirectories))
+			{
+				string rel = Path.GetRelativePath(folder, file).Replace('\\', '/');
+				string relNoExt = rel.Substring(0, rel.Length - Path.GetExtension(rel).Length);
+				if (string.Equals(rel, want, StringComparison.OrdinalIgnoreCase) || string.Equals(relNoExt, want, StringComparison.OrdinalIgnoreCase))
+					return file;
+				if (byFileName && found == null && string.Equals(Path.GetFileNameWithoutExtension(file), want, StringComparison.OrdinalIgnoreCase))
+					found = file;
+			}
+			return found;
+		}
+
+		// The asset of the given type from the file (null: no file). Without a file, art and media are blank placeholders
+		// when placeholders is true; data (TextAsset) is null.
+		public static Object Load(string file, string name, Type type, bool placeholders)
+		{
+			if (type == null) type = typeof(Object);
+			Object asset = null;
+			if (type == typeof(TextAsset) || type == typeof(Object))
+			{
+				if (file != null) asset = new TextAsset(File.ReadAllBytes(file));
+			}
+			else if (type == typeof(Texture2D) || type == typeof(Texture))
+			{
+				if (file != null || placeholders) asset = Image(file);
+			}
+			else if (type == typeof(Sprite))
+			{
+				if (file != null || placeholders)
+				{
+					Texture2D texture = Image(file);
+					texture.name = Path.GetFileNameWithoutExtension(name);
+					asset = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+				}
+			}
+			else if (type == typeof(AudioClip))
+			{
+				if (file != null || placeholders) asset = new AudioClip();
+			}
+			else if (type == typeof(GameObject))
+			{
+				if (file != null || placeholders) asset = Prefab(Path.GetFileNameWithoutExtension(name));
+			}
+			if (asset != null) asset.name = Path.GetFileNameWithoutExtension(name);
+			return asset;
+		}
+
+		// A model (prefab) as an asset: in no scene until it is instantiated, and answering GetComponent<T>() with a new T.
+		static GameObject Prefab(string name)
+		{
+			GameObject go = new GameObject(name);
+			SceneManagement.SceneData.RemoveRoot(go);
+			go.m_scene = null;
+			go.m_sceneMade = true;
+			return go;
+		}
+
+		// the image of the file, or a blank texture when there is no file
+		static Texture2D Image(string file)
+		{
+			Texture2D texture = new Texture2D();
+			if (file != null) texture.LoadImage(File.ReadAllBytes(file));
+			return texture;
+		}
+	}
+}

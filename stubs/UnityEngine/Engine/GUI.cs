@@ -1,0 +1,65 @@
+// Stand-in for Unity's immediate-mode GUI (GUILayout, GUIStyle, GUIStyleState, TextAnchor), used by debug scenes from OnGUI.
+// Nothing is drawn: GUILayout records what each frame's OnGUI shows, and a host "clicks" a button by its label.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum TextAnchor
+	{
+		UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8,
+	}
+
+	public class GUIStyleState
+	{
+		public Color textColor { get; set; }
+		public Texture2D background { get; set; }
+	}
+
+	public class GUIStyle
+	{
+		public GUIStyleState normal { get; set; } = new GUIStyleState();
+		public int fontSize { get; set; }
+		public TextAnchor alignment { get; set; }
+	}
+
+	public static class GUILayout
+	{
+		static readonly List<string> s_drawn = new List<string>();
+		static int s_drawnFrame = -1;
+		static readonly List<string> s_clicks = new List<string>();
+
+		// what OnGUI showed in the latest frame that drew anything: "Label: text", "Button: text", "TextField: text", "BeginHorizontal", "EndHorizontal"
+		public static IList<string> drawn { get { return s_drawn.AsReadOnly(); } }
+
+		// the player clicks the button with this label: the next Button drawn with it answers true
+		public static void Click(string label) { s_clicks.Add(label); }
+
+		public static void Label(string text, GUIStyle style) { Record("Label: " + text); }
+
+		public static bool Button(string text, GUIStyle style)
+		{
+			Record("Button: " + text);
+			return s_clicks.Remove(text);
+		}
+
+		// the text as the player left it (no typing reaches IMGUI fields here)
+		public static string TextField(string text, GUIStyle style)
+		{
+			Record("TextField: " + text);
+			return text;
+		}
+
+		public static void BeginHorizontal(GUIStyle style) { Record("BeginHorizontal"); }
+		public static void EndHorizontal() { Record("EndHorizontal"); }
+
+		static void Record(string entry)
+		{
+			if (s_drawnFrame != Time.frameCount)
+			{
+				s_drawn.Clear();
+				s_drawnFrame = Time.frameCount;
+			}
+			s_drawn.Add(entry);
+		}
+	}
+}
