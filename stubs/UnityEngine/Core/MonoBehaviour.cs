@@ -12,10 +12,6 @@ namespace UnityEngine
 		internal bool m_enableCalled;
 		internal bool m_started;
 
-		public bool useGUILayout { get; set; } = true;
-
-		public static void print(object message) { Debug.Log(message); }
-
 		// ---- coroutines ----
 
 		public Coroutine StartCoroutine(IEnumerator routine)

@@ -13,7 +13,6 @@ namespace UnityEngine
 	{
 		struct PendingDestroy { public Object obj; public float time; }
 		static readonly List<PendingDestroy> s_pendingDestroy = new List<PendingDestroy>();
-		internal static float s_levelLoadTime;
 
 		public static void RunFrames(int count)
 		{
@@ -59,7 +58,6 @@ namespace UnityEngine
 			Coroutines.Clear();
 			Invokes.Clear();
 			Time.Reset();
-			s_levelLoadTime = 0f;
 			HasQuit = false;
 			Application.CancelQuit();
 		}

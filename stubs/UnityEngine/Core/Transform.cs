@@ -79,8 +79,6 @@ namespace UnityEngine
 			return cur;
 		}
 
-		public Transform FindChild(string n) { return Find(n); }
-
 		public Transform root
 		{
 			get {

@@ -52,7 +52,7 @@ namespace UnityEngine
 			}
 			else if (type == typeof(AudioClip))
 			{
-				if (file != null || placeholders) asset = new AudioClip();
+				if (file != null || placeholders) asset = file != null ? new AudioClip(name, File.ReadAllBytes(file)) : new AudioClip();
 			}
 			else if (type == typeof(GameObject))
 			{

@@ -31,7 +31,6 @@ namespace UnityEngine.SceneManagement
 		// ---- scenes ----
 
 		public static int sceneCount { get { return SceneData.s_loaded.Count; } }
-		public static int sceneCountInBuildSettings { get { return s_table.Count; } }
 
 		public static Scene GetSceneAt(int index)
 		{
@@ -154,10 +153,7 @@ namespace UnityEngine.SceneManagement
 			}
 			finally {
 				SceneData.s_building = null;
-				if (mode == LoadSceneMode.Single || SceneData.s_active == null || !SceneData.s_loaded.Contains(SceneData.s_active)) {
-					SceneData.s_active = scene;
-					PlayerLoop.s_levelLoadTime = Time.time;
-				}
+				if (mode == LoadSceneMode.Single || SceneData.s_active == null || !SceneData.s_loaded.Contains(SceneData.s_active)) SceneData.s_active = scene;
 				var roots = new List<GameObject>();
 				foreach (Transform t in scene.m_roots.ToArray()) roots.Add(t.gameObject);
 				Lifecycle.EndDefer(roots);
