@@ -39,7 +39,8 @@ public sealed partial class GameServer
 		m_api["DoesPlayerNameExist"] = req => new JsonObject { ["name_exists"] = FindByName(req["playerName"]) != null };
 		m_api["CreateAccount"] = CreateAccount;
 		m_api["SendPlayerName"] = req => { req.Player.Name = req["playerName"] ?? req.Player.Name; return Ok(); };
-		m_api["GetInheritingCode"] = req => new JsonObject { ["inheriting_code"] = req.Player.InheritingCode };
+		// 0 while no code is set: the client then makes one and sends it (InheritingDlgMng)
+		m_api["GetInheritingCode"] = req => new JsonObject { ["inheriting_code"] = req.Player.InheritingCodeSet ? req.Player.InheritingCode : 0 };
 		m_api["SendInheritingCode"] = req =>
 		{
 			ulong code;
@@ -52,11 +53,11 @@ public sealed partial class GameServer
 		};
 		m_api["UserID_InheritingCodeCheck"] = UserIdInheritingCodeCheck;
 		m_api["SendInheritingCodeCheck"] = SendInheritingCodeCheck;
-		m_api["ajax_session_start"] = req => Ok();
+		m_api["ajax_session_start"] = req => { req.Player.LastLogin = DateTime.Now; return Ok(); };
 		m_api["GetNewsAutoOpenFlag"] = req => new JsonObject
 		{
 			["CheckTime"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
-			["NewsAutoOpenFlag"] = req.Player.NewsStopDay != DateTime.Today,
+			["NewsAutoOpenFlag"] = req.Player.NewsStopDay != DateTime.Today ? 1 : 0,	// read with AsInt
 		};
 		m_api["SetAutoNewsStop"] = req => { req.Player.NewsStopDay = DateTime.Today; return Ok(); };
 		m_api["GetPlayerWarning"] = req => Ok();
@@ -81,14 +82,83 @@ public sealed partial class GameServer
 				case "GetNGWordData": answer[call] = new JsonArray(Master("ngwords").AsArray().Select(w => (JsonNode)new JsonObject { ["name"] = w.GetValue<string>() }).ToArray()); break;
 				case "GetSoundData": answer[call] = Master("sounds"); break;
 				case "GetAssetData":
-					var assets = Master("assets").AsObject();
-					assets["bundlePath"] = new Uri(Path.Combine(DataDir, "bundles") + Path.DirectorySeparatorChar).AbsoluteUri;
-					answer[call] = assets;
+					string news = Path.Combine(DataDir, "news");
+					Directory.CreateDirectory(news);
+					answer[call] = new JsonObject
+					{
+						["newsPath"] = new Uri(news + Path.DirectorySeparatorChar).AbsoluteUri,
+						["bundlePath"] = new Uri(Path.Combine(DataDir, "bundles") + Path.DirectorySeparatorChar).AbsoluteUri,
+						["bundleCrcs"] = m_bundles.DeepClone(),
+					};
 					break;
 				default: answer[call] = Master(call); break;
 			}
 		}
 		return answer;
+	}
+
+	/// <summary>The bundles of data/assets.json as GetAssetData lists them: {name, fileno, crc}.</summary>
+	JsonArray m_bundles;
+
+	/// <summary>
+	/// Makes data/bundles as the client reads it (ResourceManager): a folder NAME.FILENO for each bundle of assets.json, where an
+	/// asset is a file, and for each bundle name the list file NAME naming its assets with their file numbers. A bundle's assets
+	/// are the files in its folder and the names its "assets" gives (models and sounds, which the engine stand-in makes blank when
+	/// the file is missing). The CRC of a bundle is computed from its files, so that a changed bundle is downloaded again.
+	/// </summary>
+	void BuildBundles()
+	{
+		string root = Path.Combine(DataDir, "bundles");
+		var lists = new Dictionary<string, List<KeyValuePair<string, int>>>();
+		m_bundles = new JsonArray();
+		foreach (JsonNode bundle in Master("assets")["bundles"].AsArray())
+		{
+			string name = (string)bundle["name"];
+			int fileNo = (int)bundle["fileno"];
+			string folder = Path.Combine(root, name + "." + fileNo);
+			Directory.CreateDirectory(folder);
+			var assets = new SortedSet<string>(StringComparer.Ordinal);
+			uint crc = 2166136261;
+			foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
+			{
+				if (Path.GetFileName(file).StartsWith(".")) continue;
+				assets.Add(Path.GetFileNameWithoutExtension(file));
+				crc = Fnv(crc, System.Text.Encoding.UTF8.GetBytes(Path.GetRelativePath(folder, file)));
+				crc = Fnv(crc, File.ReadAllBytes(file));
+			}
+			if (bundle["assets"] != null)
+			{
+				foreach (JsonNode asset in bundle["assets"].AsArray()) assets.Add((string)asset);
+			}
+			List<KeyValuePair<string, int>> list;
+			if (!lists.TryGetValue(name, out list)) lists[name] = list = new List<KeyValuePair<string, int>>();
+			foreach (string asset in assets) list.Add(new KeyValuePair<string, int>(asset, fileNo));
+			m_bundles.Add(new JsonObject { ["name"] = name, ["fileno"] = fileNo, ["crc"] = crc });
+		}
+		foreach (var pair in lists)
+		{
+			// a count, then each asset: name length, name (ASCII), file number; all coded as the client's code.cs
+			var bytes = new List<byte> { (byte)pair.Value.Count, (byte)(pair.Value.Count >> 8) };
+			foreach (var asset in pair.Value)
+			{
+				bytes.Add((byte)asset.Key.Length);
+				bytes.AddRange(System.Text.Encoding.ASCII.GetBytes(asset.Key));
+				bytes.Add((byte)asset.Value);
+				bytes.Add((byte)(asset.Value >> 8));
+			}
+			byte[] data = bytes.ToArray();
+			byte[] key = System.Text.Encoding.ASCII.GetBytes("MoeSteel");
+			for (int i = 0; i < data.Length; i++) data[i] ^= (byte)(key[i % key.Length] + i / key.Length);
+			string path = Path.Combine(root, pair.Key);
+			if (!File.Exists(path) || !File.ReadAllBytes(path).SequenceEqual(data)) File.WriteAllBytes(path, data);
+		}
+	}
+
+	/// <summary>FNV-1a, continued from hash over bytes.</summary>
+	static uint Fnv(uint hash, byte[] bytes)
+	{
+		foreach (byte b in bytes) hash = (hash ^ b) * 16777619;
+		return hash;
 	}
 
 	Player FindByName(string name)

@@ -8,6 +8,8 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.Encodings.Web;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading;
 using System.Web;
@@ -16,9 +18,13 @@ public sealed partial class GameServer : IDisposable
 {
 	readonly HttpListener m_listener = new HttpListener();
 	readonly Thread m_thread;
-	readonly Dictionary<string, Func<Request, JsonObject>> m_api = new Dictionary<string, Func<Request, JsonObject>>();
+	// an answer is a JSON object, or an array for the functions whose reply is a list (GetNewsInfo, GetNoitce...)
+	readonly Dictionary<string, Func<Request, JsonNode>> m_api = new Dictionary<string, Func<Request, JsonNode>>();
 	readonly Dictionary<ulong, Player> m_players = new Dictionary<ulong, Player>();
 	readonly object m_lock = new object();
+
+	// Japanese text is written as it is, not as \u escapes
+	static readonly JsonSerializerOptions s_jsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
 	public string Url { get; private set; }
 	public string DataDir { get; private set; }
@@ -33,7 +39,12 @@ public sealed partial class GameServer : IDisposable
 	{
 		DataDir = dataDir ?? Path.Combine(AppContext.BaseDirectory, "data");
 		LoadMaster();
+		BuildBundles();
 		RegisterBoot();
+		RegisterGlobal();
+		RegisterHome();
+		RegisterQuest();
+		RegisterShop();
 		if (port == 0)
 		{
 			var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -80,19 +91,19 @@ public sealed partial class GameServer : IDisposable
 		}
 		var form = HttpUtility.ParseQueryString(ctx.Request.Url.Query);
 		form.Add(HttpUtility.ParseQueryString(body));
-		JsonObject answer;
+		JsonNode answer;
 		lock (m_lock)
 		{
 			answer = Handle(new Request(form));
 		}
-		byte[] bytes = Encoding.UTF8.GetBytes(answer.ToJsonString());
+		byte[] bytes = Encoding.UTF8.GetBytes(answer.ToJsonString(s_jsonOptions));
 		ctx.Response.ContentType = "application/json; charset=utf-8";
 		ctx.Response.ContentLength64 = bytes.Length;
 		ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
 		ctx.Response.Close();
 	}
 
-	JsonObject Handle(Request req)
+	JsonNode Handle(Request req)
 	{
 		string func = req["type"] ?? req["script"] ?? "";
 		CallLog.Add(func);
@@ -100,7 +111,7 @@ public sealed partial class GameServer : IDisposable
 		{
 			return new JsonObject { ["maintenance_data"] = Maintenance.DeepClone() };
 		}
-		Func<Request, JsonObject> api;
+		Func<Request, JsonNode> api;
 		if (!m_api.TryGetValue(func, out api))
 		{
 			return new JsonObject { ["connection_error"] = "unknown function " + func };
@@ -148,6 +159,19 @@ public sealed partial class GameServer : IDisposable
 		public ulong UserId { get { ulong v; ulong.TryParse(this["userId"], out v); return v; } }
 		public int UserSeed { get { int v; int.TryParse(this["userSeed"], out v); return v; } }
 		public long Long(string name) { long v; long.TryParse(this[name], out v); return v; }
+		public ulong ULong(string name) { ulong v; ulong.TryParse(this[name], out v); return v; }
+
+		/// <summary>The numbers of a comma-separated field (presentId=1,2,3).</summary>
+		public List<ulong> Ids(string name)
+		{
+			var ids = new List<ulong>();
+			foreach (string part in (this[name] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
+			{
+				ulong v;
+				if (ulong.TryParse(part.Trim(), out v)) ids.Add(v);
+			}
+			return ids;
+		}
 	}
 
 	public static void Main(string[] args)

@@ -16,10 +16,134 @@ public sealed class Player
 	/// <summary>Mission progress notes not yet shown (GetMissionLog).</summary>
 	public readonly List<JsonObject> MissionLog = new List<JsonObject>();
 
+	// commander (user_data)
+	public ulong Exp;
+	public uint Oil;
+	/// <summary>When the oil last changed or recovered a step: recovery counts from here.</summary>
+	public DateTime OilTime = DateTime.Now;
+	public uint Money;			// bought coins
+	public uint MoneyBonus;		// free coins
+	public uint MoneyTotal;		// coins ever bought
+	public uint Gold;
+	public uint Iron;
+	public int UnitBoxLv;
+	public ulong HomeChar;		// pcard_id of the unit on the home screen
+	public ulong HelpChar;		// pcard_id of the unit lent to other players
+	public string AWord = string.Empty;
+	public ulong Degree;		// degree (title) shown
+	public ushort TutorialStep;
+	public uint TutorialFlg;
+	public DateTime LastLogin = DateTime.Now;
+	public uint ChargedThisMonth;
+
+	// possessions
+	public readonly List<Unit> Units = new List<Unit>();
+	public readonly SortedDictionary<int, uint> Items = new SortedDictionary<int, uint>();
+	public readonly List<Equip> Equips = new List<Equip>();
+	public readonly List<Present> Presents = new List<Present>();
+	public readonly List<Costume> Costumes = new List<Costume>();
+	public readonly List<int> Degrees = new List<int>();
+	public readonly Formation[] Formations = new Formation[8];	// 0-5 quest teams, 6 exercises, 7 special exercises
+	public byte FormationIndex;
+
+	/// <summary>Other players and this player's connection to them (GlobalData.FRIEND_CONNECTION_TYPE).</summary>
+	public readonly Dictionary<ulong, byte> Friends = new Dictionary<ulong, byte>();
+
+	// daily things
+	public int LoginCount;				// login bonus stamps: days % 100, plus 100 for each extra stamp bought
+	public DateTime LoginDay;			// the last day a login stamp was given
+	public int NewPlayerBonusDays;		// days of the new-player bonus received (of 14)
+	public DateTime? NewPlayerBonusTime;	// when the last one was received
+	public DateTime? PreRegistered;		// set for a player with a pre-registration reward to collect
+	public int PackageDaysLeft;			// days left of a bought daily package
+	public DateTime PackageDay;			// the last day the package was handed out
+	public byte? DayOfTheWeekCount;		// weekday quests left today (null: none played today)
+	public DateTime DayOfTheWeekDay;
+
+	// exercises (PvP)
+	public uint Bp;						// battle points
+	public uint WinCount, LoseCount, WinStreak;
+
+	// quests
+	public readonly Dictionary<ulong, MapRecord> Maps = new Dictionary<ulong, MapRecord>();
+	public readonly HashSet<int> ScenariosRead = new HashSet<int>();	// country_id of the company scenarios read
+
 	public Player(ulong id, int seed, string name)
 	{
 		Id = id;
 		Seed = seed;
 		Name = name;
+		for (int i = 0; i < Formations.Length; i++)
+		{
+			Formations[i] = new Formation { Id = (ushort)(i + 1), Name = "第" + (i + 1) + "部隊" };
+		}
+	}
+
+	public Unit FindUnit(ulong pcardId)
+	{
+		return Units.Find(u => u.PcardId == pcardId);
+	}
+
+	public uint ItemCount(int itemId)
+	{
+		uint n;
+		return Items.TryGetValue(itemId, out n) ? n : 0;
+	}
+
+	public sealed class Unit
+	{
+		public ulong PcardId;
+		public uint CardId;
+		public byte Rare;
+		public ulong Exp;
+		public ulong LimitBreakLv;
+		public byte LockFlg;
+		public byte NewFlg;
+		public ulong EquipPcostumeId;
+		public readonly ulong[] PitemId = new ulong[4];
+		public ushort SkillLv0 = 1, SkillLv1 = 1, SkillLvSp = 1;
+	}
+
+	public sealed class Equip
+	{
+		public ulong PitemId;
+		public ushort ItemId;
+		public byte LockFlg;
+		public ushort LimitBreakLv;
+		public byte Bonus0, Bonus1, Bonus2;
+	}
+
+	public sealed class Present
+	{
+		public ulong PresentId;
+		public byte Type;			// GlobalData.PRESENT_TYPE
+		public uint Id;				// item_id, card_id, costume_id or degree_id
+		public ulong Num;
+		public byte Rare;
+		public string Name;
+		public string Info;
+		public bool Received;
+		public bool Shown;			// show_flg: the reward notice was shown
+		public DateTime Upd = DateTime.Now;
+	}
+
+	public sealed class Costume
+	{
+		public ulong PcostumeId;
+		public uint CostumeId;
+	}
+
+	public sealed class Formation
+	{
+		public ushort Id;
+		public string Name;
+		public readonly ulong[] PcardId = new ulong[5];	// 0: empty slot
+	}
+
+	public sealed class MapRecord
+	{
+		public uint ClearCount;
+		public byte ExClear0, ExClear1, ExClear2;
+		public ulong Score;
 	}
 }

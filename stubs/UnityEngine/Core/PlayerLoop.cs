@@ -58,6 +58,7 @@ namespace UnityEngine
 			Coroutines.Clear();
 			Invokes.Clear();
 			Time.Reset();
+			Input.ResetInputAxes();
 			HasQuit = false;
 			Application.CancelQuit();
 		}
