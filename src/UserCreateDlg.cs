@@ -23,6 +23,10 @@ public class UserCreateDlg : MonoBehaviour {
 	TouchScreenKeyboard		m_keyboard = null;
 	bool	m_isOpenKeyBoard = false;
 
+    void Update(){
+        InputKeyboardUpdate();
+    }
+
     /////////////////////////
     // キーボード入力
     /////////////////////////

@@ -94,7 +94,16 @@ public sealed partial class GameServer : IDisposable
 		JsonNode answer;
 		lock (m_lock)
 		{
-			answer = Handle(new Request(form));
+			try
+			{
+				answer = Handle(new Request(form));
+			}
+			catch (Exception e)
+			{
+				Console.Error.WriteLine("game server: " + e);
+				ctx.Response.StatusCode = 500;
+				answer = new JsonObject { ["connection_error"] = e.Message };
+			}
 		}
 		byte[] bytes = Encoding.UTF8.GetBytes(answer.ToJsonString(s_jsonOptions));
 		ctx.Response.ContentType = "application/json; charset=utf-8";

@@ -25,6 +25,9 @@ namespace UnityEngine
 		public static void RunFrame()
 		{
 			if (HasQuit) return;
+			// the server's answers come within the frame they were asked in (at most 10 s), as on a fast network
+			System.Diagnostics.Stopwatch wait = System.Diagnostics.Stopwatch.StartNew();
+			while (WWW.requestsInFlight > 0 && wait.ElapsedMilliseconds < 10000) System.Threading.Thread.Sleep(1);
 			Time.Advance();
 			SceneManager.ProcessOperations();
 			MonoBehaviour[] all = Lifecycle.s_behaviours.ToArray();

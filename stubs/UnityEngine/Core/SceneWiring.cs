@@ -124,7 +124,10 @@ namespace UnityEngine
 				if (ct == null) return null;
 				GameObject child = NewChild(owner, name, depth, ct == typeof(RectTransform));
 				if (typeof(Transform).IsAssignableFrom(ct)) return child.transform;
-				return child.AddComponent(ct);
+				Component made = child.AddComponent(ct);
+				// a button made in the editor carries its label as a child Text
+				if (made is UI.Button) NewChild(child, "Text", depth + 1, true).AddComponent<UI.Text>();
+				return made;
 			}
 			if (typeof(ScriptableObject).IsAssignableFrom(t)) {
 				Type st = Concrete(t);

@@ -96,13 +96,19 @@ namespace UnityEngine
 			if (!m_isDone) throw new UnityException("WWW is not ready downloading yet");
 		}
 
+		static int s_inFlight;
+
+		// requests whose answer has not come yet; the player loop waits for them before a frame, so that runs repeat exactly
+		public static int requestsInFlight { get { return Volatile.Read(ref s_inFlight); } }
+
 		void Run(Func<Task> work)
 		{
+			Interlocked.Increment(ref s_inFlight);
 			Task.Run(async () =>
 			{
 				try { await work(); }
 				catch (Exception e) { m_error = e is OperationCanceledException ? "Request aborted" : e.Message; }
-				finally { m_isDone = true; }
+				finally { m_isDone = true; Interlocked.Decrement(ref s_inFlight); }
 			});
 		}
 
