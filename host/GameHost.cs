@@ -110,7 +110,9 @@ public sealed class GameHost
 		Component target = FindActive(type, objectName);
 		if (target == null) throw new HostException("no active " + type.Name + (objectName != null ? " on " + objectName : "") + " on screen");
 		MethodInfo method = FindMethod(type, methodName, arg != null);
-		object[] args = method.GetParameters().Length == 0 ? null : new[] { Convert(arg, method.GetParameters()[0].ParameterType) };
+		ParameterInfo[] ps = method.GetParameters();
+		object[] args = new object[ps.Length];
+		for (int i = 0; i < ps.Length; i++) args[i] = i == 0 && arg != null ? Convert(arg, ps[0].ParameterType) : System.Type.Missing;
 		object result;
 		try { result = method.Invoke(target, args); }
 		catch (TargetInvocationException e) {

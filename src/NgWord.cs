@@ -11,6 +11,11 @@ public static class NgWord
 	private static string[] s_ngWordList = new string[0];
 
 	/// <summary>
+	/// NGワードの伏せ字
+	/// </summary>
+	private const char CENSOR_MARK = '*';
+
+	/// <summary>
 	/// NGワードを登録する
 	/// </summary>
 	public static void LoadNGWordList(string[] list)
@@ -37,7 +42,7 @@ public static class NgWord
 			int index = text.IndexOf(word, StringComparison.OrdinalIgnoreCase);
 			while (index >= 0) {
 				for (int i = 0; i < word.Length; i++) {
-					sb[index + i] = '*';
+					sb[index + i] = CENSOR_MARK;
 				}
 				index = text.IndexOf(word, index + word.Length, StringComparison.OrdinalIgnoreCase);
 			}
@@ -46,7 +51,7 @@ public static class NgWord
 	}
 
 	/// <summary>
-	/// 名前に使えるか(絵文字・特殊文字・空白を含まない)
+	/// 名前に使えるか(絵文字・特殊文字・空白・NGワードの伏せ字を含まない)
 	/// </summary>
 	public static bool IsValidName(string name)
 	{
@@ -54,7 +59,7 @@ public static class NgWord
 			return false;
 		}
 		foreach (char c in name) {
-			if (char.IsWhiteSpace(c) || !IsValidChar(c)) {
+			if (char.IsWhiteSpace(c) || c == CENSOR_MARK || !IsValidChar(c)) {
 				return false;
 			}
 		}
