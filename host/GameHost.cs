@@ -187,8 +187,8 @@ public sealed class GameHost
 
 	// ---- type ----
 
-	// The text goes to the open on-screen keyboard (Done pressed), else into the last active input field; the method the
-	// field's end-edit would call in the editor's wiring is then tapped.
+	// The text goes to the open on-screen keyboard (Done pressed), else into the first empty input field on screen (the last
+	// one when all are filled); the method the field's end-edit would call in the editor's wiring is then tapped.
 	public void Type(string text)
 	{
 		TouchScreenKeyboard keyboard = TouchScreenKeyboard.current;
@@ -196,9 +196,11 @@ public sealed class GameHost
 			keyboard.Submit(text);
 			return;
 		}
+		// the player fills a dialog's fields in order: the first empty one, else the last
 		InputField field = null;
 		foreach (InputField f in UnityEngine.Object.FindObjectsOfType<InputField>()) {
-			if (f.IsInteractable()) field = f;
+			if (!f.IsInteractable()) continue;
+			if (field == null || field.text.Length > 0) field = f;
 		}
 		if (field == null) throw new HostException("no keyboard open and no input field on screen");
 		field.text = text;

@@ -85,7 +85,19 @@ sealed class Game : IDisposable
 
 	static void Set(object target, string name, object value) { target.GetType().GetProperty(name).SetValue(target, value); }
 
-	static object Call(object target, string name, params object[] args)
+	/// <summary>An active component of the game by its type's name.</summary>
+	public object Find(string typeName)
+	{
+		System.Type engineObject = null, type = null;
+		foreach (Assembly asm in m_context.Assemblies)
+		{
+			engineObject ??= asm.GetType("UnityEngine.Object");
+			type ??= asm.GetType(typeName);
+		}
+		return engineObject.GetMethod("FindObjectOfType", new[] { typeof(System.Type) }).Invoke(null, new object[] { type });
+	}
+
+	public static object Call(object target, string name, params object[] args)
 	{
 		try
 		{

@@ -31,13 +31,36 @@ public class StartUpTests
 	{
 		OpenCreateDialog(game);
 		EnterName(game, name);
-		Assert.True(game.RunUntil(() => game.Shows("InheritingCodeText") || game.Shows("Home(4)")), game.Screen());
-		if (game.Shows("InheritingCodeText"))
+		return GoHome(game, name);
+	}
+
+	/// <summary>Waits for home, closing the transfer-code reminder on the way; the player id.</summary>
+	static ulong GoHome(Game game, string name)
+	{
+		Assert.True(game.RunUntil(() => game.Shows("InheritingCodeText: ") || game.Shows("Home(4)")), game.Screen());
+		if (game.Shows("InheritingCodeText: "))
 		{
+			TransferCode = Line(game.Screen(), "InheritingCodeText: ");
 			game.Tap("InheritingDlgMng.CloseInheritingDlg");
 		}
 		Assert.True(game.RunUntil(() => game.Shows("Home(4)") && game.Shows("UserName: " + name)), game.Screen());
 		return (ulong)game.Static("GlobalData.playerId");
+	}
+
+	/// <summary>The transfer code the reminder showed last.</summary>
+	static string TransferCode;
+
+	static string Line(string screen, string label)
+	{
+		int at = screen.IndexOf(label) + label.Length;
+		return screen.Substring(at, screen.IndexOf('\n', at) - at).Trim();
+	}
+
+	static void StartFromTitle(Game game)
+	{
+		Assert.True(game.RunUntil(() => (bool)game.Static("TitleMain.m_IsCreated") && game.Shows("Title(1)")), game.Screen());
+		game.Frames(120);
+		game.Tap("TitleMain.PushTitleButton");
 	}
 
 	[Fact]
@@ -87,5 +110,127 @@ public class StartUpTests
 			Assert.True(game.RunUntil(() => game.Shows(NAME_TAKEN)), game.Screen());
 			Assert.Single(server.CallLog, "CreateAccount");
 		}
+	}
+
+	[Fact]
+	public void LoggingInDownloadsTheAssetsAndOpensHomeAndASecondStartLogsStraightIn()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using (var game = device.Start())
+		{
+			CreateAccountAndGoHome(game, "Hero");
+			var calls = server.CallLog;
+			Assert.True(calls.IndexOf("GetGlobalData") < calls.IndexOf("GetPlayerWarning"));
+			Assert.True(calls.IndexOf("GetPlayerWarning") < calls.IndexOf("GetHomeData"));
+			Assert.True(game.RunUntil(() => (bool)Game.Call(game.Find("HomeData"), "IsFinish")));
+			Assert.NotEmpty(Directory.GetDirectories(Path.Combine(device.Data, "UnityCache")));
+		}
+		server.CallLog.Clear();
+		using (var game = device.Start())
+		{
+			StartFromTitle(game);
+			GoHome(game, "Hero");
+			Assert.DoesNotContain("CreateAccount", server.CallLog);
+			Assert.Contains("GetGlobalData", server.CallLog);
+		}
+	}
+
+	[Fact]
+	public void ATransferCodeMovesTheAccountAndAWrongOneIsRefused()
+	{
+		using var server = new GameServer();
+		using var old = new Device(server);
+		ulong id;
+		using (var game = old.Start())
+		{
+			id = CreateAccountAndGoHome(game, "Alice");
+		}
+		string code = TransferCode;
+		Assert.Equal(16, code.Length);
+
+		using var next = new Device(server);
+		using (var game = next.Start())
+		{
+			Assert.True(game.RunUntil(() => game.Shows("Title(1)")));
+			game.Frames(120);
+			game.Tap("TitleMain.ClickInheritingBtn");
+			game.Type(id.ToString());
+			game.Tap("UserInheritingDlg.InputUserId");
+			game.Type(code.Substring(0, 15) + (code[15] == '1' ? "2" : "1"));
+			game.Tap("UserInheritingDlg.InputInheritingCode");
+			game.Tap("UserInheritingDlg.ClickInheritingBtn");
+			Assert.True(game.RunUntil(() => game.Shows("引継ぎコードが間違っています")), game.Screen());
+
+			game.Tap("UserInheritingDlg.ErrorDlgClose");
+			game.Type(code);
+			game.Tap("UserInheritingDlg.InputInheritingCode");
+			game.Tap("UserInheritingDlg.ClickInheritingBtn");
+			Assert.Equal(id, GoHome(game, "Alice"));
+		}
+
+		// the old device's copy of the account no longer plays
+		using (var game = old.Start())
+		{
+			StartFromTitle(game);
+			Assert.True(game.RunUntil(() => game.Shows("このユーザーアカウントは別の端末で")), game.Screen());
+			Assert.Equal(0UL, (ulong)game.Static("GlobalData.playerId"));
+		}
+	}
+
+	[Fact]
+	public void MaintenanceShowsItsMessageAndDates()
+	{
+		using var server = new GameServer();
+		server.Maintenance = new JsonObject
+		{
+			["maintenance_id"] = 12, ["text"] = "定期メンテナンス中です", ["energency"] = 0,
+			["start"] = "2026-12-10 10:00:00", ["end"] = "2026-12-10 15:00:00", ["dur"] = 3600,
+		};
+		using var device = new Device(server);
+		using var game = device.Start();
+		Assert.True(game.RunUntil(() => game.Shows("Maintenance(18)") && game.Shows("定期メンテナンス中です")), game.Screen());
+		Assert.Contains("2026/12/10 10:00～15:00", game.Screen());
+		game.Frames(600);
+		Assert.True(game.Shows("Maintenance(18)"), game.Screen());
+
+		// the screen polls the server and asks for a restart once the maintenance is over
+		server.Maintenance = null;
+		Assert.True(game.RunUntil(() => game.Shows("メンテナンスが終了しました")), game.Screen());
+	}
+
+	[Fact]
+	public void ALostServerShowsTheConnectionErrorAfterTheRetriesAndTheCallGoesThroughWhenItIsBack()
+	{
+		var server = new GameServer();
+		using var device = new Device(server);
+		int port = new System.Uri(server.Url).Port;
+		server.Dispose();
+		using var game = device.Start();
+		Assert.True(game.RunUntil(() => game.Shows("通信エラーが発生しました")), game.Screen());
+		Assert.False(game.Shows("Title(1)"));
+
+		using var back = new GameServer(port);
+		Assert.True(game.RunUntil(() => game.Shows("Title(1)")), game.Screen());
+		Assert.False(game.Shows("通信エラーが発生しました"));
+		Assert.Equal(new[] { "CheckVersion", "GetData" }, back.CallLog.ToArray());
+	}
+
+	[Fact]
+	public void ScenesAreAddedOverHomeAndRemovedAgain()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = device.Start();
+		CreateAccountAndGoHome(game, "Hero");
+		game.Frames(300);
+		game.Tap("HomeMain.OpenHelpScene");
+		Assert.True(game.RunUntil(() => game.Shows("Help(14)") && game.Shows("ゲームの流れ")), game.Screen());
+		Assert.Contains("Home(4)", game.Screen());
+		Assert.Contains("GetHelpContentData", server.CallLog);
+
+		game.Tap("HELP.HelpMain.DelScene");
+		Assert.True(game.RunUntil(() => !game.Shows("Help(14)")), game.Screen());
+		Assert.Contains("Home(4)", game.Screen());
 	}
 }

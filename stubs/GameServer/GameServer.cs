@@ -45,6 +45,7 @@ public sealed partial class GameServer : IDisposable
 		RegisterHome();
 		RegisterQuest();
 		RegisterShop();
+		RegisterHelp();
 		if (port == 0)
 		{
 			var probe = new TcpListener(IPAddress.Loopback, 0);
