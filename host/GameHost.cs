@@ -96,7 +96,7 @@ public sealed class GameHost
 	// ---- tap ----
 
 	// Calls the public method on the active component of the type, as a button wired to it in the editor would: a method
-	// that returns IEnumerator is started as a coroutine of that component. "Object/Type.Method" names the object too, where
+	// that returns IEnumerator is started as a coroutine of that component. "Button.onClick" taps the button itself. "Object/Type.Method" names the object too, where
 	// several carry the type (the menu's MenuSceneBtn). Returns the method's result.
 	public object Tap(string typeAndMethod, string arg = null)
 	{
@@ -109,6 +109,16 @@ public sealed class GameHost
 		string methodName = typeAndMethod.Substring(dot + 1);
 		Component target = FindActive(type, objectName);
 		if (target == null) throw new HostException("no active " + type.Name + (objectName != null ? " on " + objectName : "") + " on screen");
+		// a button's (or toggle's) event itself, "Button.onClick": what the player's tap on it sets off
+		PropertyInfo evt = type.GetProperty(methodName);
+		if (evt != null && typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(evt.PropertyType)) {
+			Selectable selectable = target as Selectable;
+			if (selectable != null && !selectable.IsInteractable()) throw new HostException(Path(target.transform) + " is not interactable");
+			object e = evt.GetValue(target);
+			MethodInfo invoke = e.GetType().GetMethod("Invoke");
+			ParameterInfo[] eps = invoke.GetParameters();
+			return invoke.Invoke(e, eps.Length == 0 ? null : new[] { Convert(arg, eps[0].ParameterType) });
+		}
 		MethodInfo method = FindMethod(type, methodName, arg != null);
 		ParameterInfo[] ps = method.GetParameters();
 		object[] args = new object[ps.Length];

@@ -233,4 +233,25 @@ public class StartUpTests
 		Assert.True(game.RunUntil(() => !game.Shows("Help(14)")), game.Screen());
 		Assert.Contains("Home(4)", game.Screen());
 	}
+
+	[Fact]
+	public void TheTitleShowsItsVersionAndServerAndItsInquiryButtonWritesAMail()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = device.Start();
+		Assert.True(game.RunUntil(() => game.Shows("Title(1)")), game.Screen());
+		Assert.Contains("VersionLabel: 1.0.3r1109960", game.Screen());
+		Assert.Contains("ConnectedServerLabel/Label: Local stand-in", game.Screen());
+
+		game.Tap("InquiryBtn/Button.onClick");
+		game.Frames(1);
+		Assert.ThrowsAny<System.Exception>(() => game.Tap("SendBtn/Button.onClick"));
+		game.Tap("DATA_TAKEOVER/Toggle.set_isOn", "true");
+		game.Frames(1);
+		game.Tap("SendBtn/Button.onClick");
+		string mail = (string)game.Static("UnityEngine.Application.openedURL");
+		Assert.StartsWith("mailto:support@moesteel.example?subject=", mail);
+		Assert.Contains(System.Uri.EscapeDataString("お問い合わせ(DATA_TAKEOVER)"), mail);
+	}
 }
