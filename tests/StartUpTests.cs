@@ -119,7 +119,18 @@ public class StartUpTests
 		using var device = new Device(server);
 		using (var game = device.Start())
 		{
-			CreateAccountAndGoHome(game, "Hero");
+			OpenCreateDialog(game);
+			EnterName(game, "Hero");
+			// the download's progress bar fills up (sampled every 10 frames) before home opens
+			float progress = 0f;
+			Assert.True(game.RunUntil(() =>
+			{
+				object download = game.Find("DownloadObjManager");
+				if (download != null) progress = System.Math.Max(progress, (float)Game.Member(Game.Member(download, "m_downloadSlider"), "value"));
+				if (game.Shows("InheritingCodeText: ")) game.Tap("InheritingDlgMng.CloseInheritingDlg");
+				return game.Shows("Home(4)");
+			}), game.Screen());
+			Assert.InRange(progress, 0.9f, 1f);
 			var calls = server.CallLog;
 			Assert.True(calls.IndexOf("GetGlobalData") < calls.IndexOf("GetPlayerWarning"));
 			Assert.True(calls.IndexOf("GetPlayerWarning") < calls.IndexOf("GetHomeData"));
