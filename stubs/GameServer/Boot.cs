@@ -174,7 +174,6 @@ public sealed partial class GameServer
 			return new JsonObject { ["player_id"] = 0 };
 		}
 		var player = new Player(m_nextPlayerId++, m_random.Next(1, int.MaxValue), name);
-		player.InheritingCode = (ulong)m_random.NextInt64(1000000000000000L, 9999999999999999L);
 		NewPlayer(player);
 		m_players[player.Id] = player;
 		return new JsonObject { ["player_id"] = player.Id, ["account_seed"] = player.Seed };
@@ -214,7 +213,6 @@ public sealed partial class GameServer
 		// the account moves to the new device: a new seed, and the code is used up
 		player.Seed = m_random.Next(1, int.MaxValue);
 		player.InheritingCodeSet = false;
-		player.InheritingCode = (ulong)m_random.NextInt64(1000000000000000L, 9999999999999999L);
 		return new JsonObject { ["success"] = true, ["account_seed"] = player.Seed };
 	}
 }

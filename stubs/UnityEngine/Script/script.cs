@@ -271,18 +271,10 @@ public static class script
 		Array.Clear(s_waitAfterCmd, 0, s_waitAfterCmd.Length);
 		s_funcBL = null;
 		s_funcRand = null;
-		s_prog.Clear();
-		s_labels.Clear();
-		s_labelNames.Clear();
-		s_labelFiles.Clear();
-		s_eventLabels.Clear();
-		s_swValue.Clear();
-		s_swName.Clear();
-		s_swIndex.Clear();
+		ClearScenario();
 		s_watchList.Clear();
 		Array.Clear(s_talkSw, 0, s_talkSw.Length);
 		s_loadScriptNo = -1;
-		s_errMessage = string.Empty;
 		ResetRun(0);
 		s_finished = true;
 	}
@@ -307,7 +299,8 @@ public static class script
 	//==================================================================
 	//	シナリオの読み込み
 	//==================================================================
-	public static bool SetScript(int no, byte[] sd, byte[] sw, byte[] lb, byte[] tko, byte[] lbn, byte[] sfn, byte[] ev, byte[] bl, byte[] talkIn, byte[] talkOut)
+	// the loaded scenario: its program, labels and switches
+	static void ClearScenario()
 	{
 		s_prog.Clear();
 		s_labels.Clear();
@@ -317,8 +310,13 @@ public static class script
 		s_swValue.Clear();
 		s_swName.Clear();
 		s_swIndex.Clear();
-		s_talkCount = 0;
 		s_errMessage = string.Empty;
+	}
+
+	public static bool SetScript(int no, byte[] sd, byte[] sw, byte[] lb, byte[] tko, byte[] lbn, byte[] sfn, byte[] ev, byte[] bl, byte[] talkIn, byte[] talkOut)
+	{
+		ClearScenario();
+		s_talkCount = 0;
 		s_loadScriptNo = no;
 
 		string[] names = Lines(sfn);

@@ -13,15 +13,7 @@ namespace Spine.Unity
 
 		[NonSerialized] SkeletonInstance m_Instance;
 
-		SkeletonInstance Instance
-		{
-			get
-			{
-				if (m_Instance == null) m_Instance = new SkeletonInstance();
-				m_Instance.Initialize(false, initialSkinName);
-				return m_Instance;
-			}
-		}
+		SkeletonInstance Instance { get { Initialize(false); return m_Instance; } }
 
 		public Spine.AnimationState AnimationState { get { return Instance.State; } }
 		public Skeleton Skeleton { get { return Instance.Skeleton; } }
