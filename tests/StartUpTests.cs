@@ -9,7 +9,7 @@ public class StartUpTests
 	const string NAME_TAKEN = "既に登録されている名前です";
 	const string BAD_NAME = "絵文字、特殊文字は使用できません。";
 
-	static void OpenCreateDialog(Game game)
+	internal static void OpenCreateDialog(Game game)
 	{
 		Assert.True(game.RunUntil(() => (bool)game.Static("TitleMain.m_IsCreated") && game.Shows("Title(1)")), game.Screen());
 		game.Frames(120);
@@ -19,7 +19,7 @@ public class StartUpTests
 		game.Frames(2);
 	}
 
-	static void EnterName(Game game, string name)
+	internal static void EnterName(Game game, string name)
 	{
 		game.Type(name);
 		game.Tap("UserCreateDlg.InputUserName");
@@ -27,7 +27,7 @@ public class StartUpTests
 	}
 
 	/// <summary>Creates an account on a fresh start and goes home; the player id.</summary>
-	static ulong CreateAccountAndGoHome(Game game, string name)
+	internal static ulong CreateAccountAndGoHome(Game game, string name)
 	{
 		OpenCreateDialog(game);
 		EnterName(game, name);
@@ -35,7 +35,7 @@ public class StartUpTests
 	}
 
 	/// <summary>Waits for home, closing the transfer-code reminder on the way; the player id.</summary>
-	static ulong GoHome(Game game, string name)
+	internal static ulong GoHome(Game game, string name)
 	{
 		Assert.True(game.RunUntil(() => game.Shows("InheritingCodeText: ") || game.Shows("Home(4)")), game.Screen());
 		if (game.Shows("InheritingCodeText: "))
@@ -56,7 +56,7 @@ public class StartUpTests
 		return screen.Substring(at, screen.IndexOf('\n', at) - at).Trim();
 	}
 
-	static void StartFromTitle(Game game)
+	internal static void StartFromTitle(Game game)
 	{
 		Assert.True(game.RunUntil(() => (bool)game.Static("TitleMain.m_IsCreated") && game.Shows("Title(1)")), game.Screen());
 		game.Frames(120);

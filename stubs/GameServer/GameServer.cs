@@ -35,6 +35,16 @@ public sealed partial class GameServer : IDisposable
 	/// <summary>Each function called, in order (what the client asked).</summary>
 	public List<string> CallLog { get; } = new List<string>();
 
+	/// <summary>A player's state by id, or null: for a test to read or arrange it between frames.</summary>
+	public Player FindPlayer(ulong id)
+	{
+		lock (m_lock)
+		{
+			Player p;
+			return m_players.TryGetValue(id, out p) ? p : null;
+		}
+	}
+
 	public GameServer(int port = 0, string dataDir = null)
 	{
 		DataDir = dataDir ?? Path.Combine(AppContext.BaseDirectory, "data");
