@@ -97,7 +97,9 @@ public sealed class GameHost
 
 	// Calls the public method on the active component of the type, as a button wired to it in the editor would: a method
 	// that returns IEnumerator is started as a coroutine of that component. "Button.onClick" taps the button itself. "Object/Type.Method" names the object too, where
-	// several carry the type (the menu's MenuSceneBtn). Returns the method's result.
+	// several carry the type (the menu's MenuSceneBtn). A public static method is called as it is: "Application.Quit" (the player
+	// closes the app), "GUILayout.Click LABEL" (a click on a button of the immediate-mode GUI), "SceneManager.SetScene MODEL_DEBUG"
+	// (the developer opens a scene, as from the editor). Returns the method's result.
 	public object Tap(string typeAndMethod, string arg = null)
 	{
 		int dot = typeAndMethod.LastIndexOf('.');
@@ -107,11 +109,16 @@ public sealed class GameHost
 		if (slash >= 0) { objectName = typeName.Substring(0, slash); typeName = typeName.Substring(slash + 1); }
 		System.Type type = FindType(typeName);
 		string methodName = typeAndMethod.Substring(dot + 1);
-		Component target = FindActive(type, objectName);
-		if (target == null) throw new HostException("no active " + type.Name + (objectName != null ? " on " + objectName : "") + " on screen");
 		// a button's (or toggle's) event itself, "Button.onClick": what the player's tap on it sets off
 		PropertyInfo evt = type.GetProperty(methodName);
-		if (evt != null && typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(evt.PropertyType)) {
+		bool isEvent = evt != null && typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(evt.PropertyType);
+		MethodInfo method = isEvent ? null : FindMethod(type, methodName, arg != null);
+		Component target = null;
+		if (isEvent || !method.IsStatic) {
+			target = FindActive(type, objectName);
+			if (target == null) throw new HostException("no active " + type.Name + (objectName != null ? " on " + objectName : "") + " on screen");
+		}
+		if (isEvent) {
 			Selectable selectable = target as Selectable;
 			if (selectable != null && !selectable.IsInteractable()) throw new HostException(Path(target.transform) + " is not interactable");
 			object e = evt.GetValue(target);
@@ -119,7 +126,6 @@ public sealed class GameHost
 			ParameterInfo[] eps = invoke.GetParameters();
 			return invoke.Invoke(e, eps.Length == 0 ? null : new[] { Convert(arg, eps[0].ParameterType) });
 		}
-		MethodInfo method = FindMethod(type, methodName, arg != null);
 		ParameterInfo[] ps = method.GetParameters();
 		object[] args = new object[ps.Length];
 		for (int i = 0; i < ps.Length; i++) args[i] = i == 0 && arg != null ? Convert(arg, ps[0].ParameterType) : System.Type.Missing;
@@ -165,7 +171,7 @@ public sealed class GameHost
 	static MethodInfo FindMethod(System.Type type, string name, bool withArg)
 	{
 		MethodInfo found = null;
-		foreach (MethodInfo m in type.GetMethods(BindingFlags.Instance | BindingFlags.Public)) {
+		foreach (MethodInfo m in type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public)) {
 			if (m.Name != name || m.IsGenericMethodDefinition) continue;
 			ParameterInfo[] ps = m.GetParameters();
 			bool fits = withArg ? ps.Length >= 1 && Optional(ps, 1) : Optional(ps, 0);
@@ -198,7 +204,8 @@ public sealed class GameHost
 	// ---- type ----
 
 	// The text goes to the open on-screen keyboard (Done pressed), else into the first empty input field on screen (the last
-	// one when all are filled); the method the field's end-edit would call in the editor's wiring is then tapped.
+	// one when all are filled), else into the text field of the immediate-mode GUI; the method the field's end-edit would call in
+	// the editor's wiring is then tapped.
 	public void Type(string text)
 	{
 		TouchScreenKeyboard keyboard = TouchScreenKeyboard.current;
@@ -212,7 +219,12 @@ public sealed class GameHost
 			if (!f.IsInteractable()) continue;
 			if (field == null || field.text.Length > 0) field = f;
 		}
-		if (field == null) throw new HostException("no keyboard open and no input field on screen");
+		if (field == null) {
+			foreach (string drawn in GUILayout.drawn) {
+				if (drawn.StartsWith("TextField: ")) { GUILayout.Type(text); return; }
+			}
+			throw new HostException("no keyboard open and no input field on screen");
+		}
 		field.text = text;
 	}
 
@@ -234,6 +246,11 @@ public sealed class GameHost
 			string name = t.gameObject.scene.name;
 			if (name != scene) { scene = name; sb.Append('[').Append(name).AppendLine("]"); }
 			sb.Append("  ").Append(Path(t.transform)).Append(": ").AppendLine(t.text.Replace("\r", "").Replace("\n", " / "));
+		}
+		// what the immediate-mode GUI drew in this frame (the debug scenes' OnGUI)
+		if (GUILayout.drawn.Count > 0) sb.AppendLine("[OnGUI]");
+		foreach (string drawn in GUILayout.drawn) {
+			if (!drawn.EndsWith("Horizontal")) sb.Append("  ").AppendLine(drawn.Replace("\n", " / "));
 		}
 		return sb.ToString();
 	}

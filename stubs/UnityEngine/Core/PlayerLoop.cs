@@ -1,5 +1,5 @@
 // Stand-in for the Unity player loop: PlayerLoop.RunFrame() runs one frame (scene loads, Start, Update, Invoke, coroutines,
-// LateUpdate, end of frame, Destroy); the host and the tests call it. Lifecycle calls Awake / OnEnable / OnDisable / OnDestroy,
+// LateUpdate, OnGUI, end of frame, Destroy); the host and the tests call it. Lifecycle calls Awake / OnEnable / OnDisable / OnDestroy,
 // found by reflection like Unity's messages. An exception thrown by a script is printed and the loop goes on.
 using System;
 using System.Collections;
@@ -41,6 +41,10 @@ namespace UnityEngine
 			Coroutines.Run(false);
 			foreach (MonoBehaviour mb in all) {
 				if (mb.m_started && mb.isActiveAndEnabled) Lifecycle.Call(mb, "LateUpdate");
+			}
+			// the immediate-mode GUI, drawn once a frame (GUILayout records it)
+			foreach (MonoBehaviour mb in all) {
+				if (mb.m_started && mb.isActiveAndEnabled) Lifecycle.Call(mb, "OnGUI");
 			}
 			Coroutines.Run(true);
 			RunPendingDestroys();

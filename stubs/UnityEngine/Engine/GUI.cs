@@ -1,5 +1,6 @@
 // Stand-in for Unity's immediate-mode GUI (GUILayout, GUIStyle, GUIStyleState, TextAnchor), used by debug scenes from OnGUI.
-// Nothing is drawn: GUILayout records what each frame's OnGUI shows, and a host "clicks" a button by its label.
+// Nothing is drawn: GUILayout records what each frame's OnGUI shows, a host "clicks" a button by its label and types into the
+// text field.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -27,9 +28,13 @@ namespace UnityEngine
 		static readonly List<string> s_drawn = new List<string>();
 		static int s_drawnFrame = -1;
 		static readonly List<string> s_clicks = new List<string>();
+		static string s_typed;
 
-		// what OnGUI showed in the latest frame that drew anything: "Label: text", "Button: text", "TextField: text", "BeginHorizontal", "EndHorizontal"
-		public static IList<string> drawn { get { return s_drawn.AsReadOnly(); } }
+		// what OnGUI showed in this frame: "Label: text", "Button: text", "TextField: text", "BeginHorizontal", "EndHorizontal"
+		public static IList<string> drawn { get { return s_drawnFrame == Time.frameCount ? s_drawn.AsReadOnly() : new List<string>().AsReadOnly(); } }
+
+		// the player types this text into the text field: the next TextField drawn answers it
+		public static void Type(string text) { s_typed = text; }
 
 		// the player clicks the button with this label: the next Button drawn with it answers true
 		public static void Click(string label) { s_clicks.Add(label); }
@@ -42,9 +47,10 @@ namespace UnityEngine
 			return s_clicks.Remove(text);
 		}
 
-		// the text as the player left it (no typing reaches IMGUI fields here)
+		// the text as the player left it, or as the player typed it
 		public static string TextField(string text, GUIStyle style)
 		{
+			if (s_typed != null) { text = s_typed; s_typed = null; }
 			Record("TextField: " + text);
 			return text;
 		}
