@@ -91,7 +91,7 @@ public sealed partial class GameServer
 						["bundleCrcs"] = m_bundles.DeepClone(),
 					};
 					break;
-				default: answer[call] = Master(call); break;
+				default: answer[call] = m_dataCalls.ContainsKey(call) ? m_dataCalls[call]() : Master(call); break;
 			}
 		}
 		return answer;
@@ -117,6 +117,12 @@ public sealed partial class GameServer
 			int fileNo = (int)bundle["fileno"];
 			string folder = Path.Combine(root, name + "." + fileNo);
 			Directory.CreateDirectory(folder);
+			// the bundle's data and images kept as plain files under data/bundle_files/NAME.FILENO, coded as the client reads them
+			string plain = Path.Combine(DataDir, "bundle_files", name + "." + fileNo);
+			foreach (string file in Directory.Exists(plain) ? Directory.GetFiles(plain) : new string[0])
+			{
+				WriteIfChanged(Path.Combine(folder, Path.GetFileName(file)), Code(File.ReadAllBytes(file)));
+			}
 			var assets = new SortedSet<string>(StringComparer.Ordinal);
 			uint crc = 2166136261;
 			foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
@@ -146,12 +152,21 @@ public sealed partial class GameServer
 				bytes.Add((byte)asset.Value);
 				bytes.Add((byte)(asset.Value >> 8));
 			}
-			byte[] data = bytes.ToArray();
-			byte[] key = System.Text.Encoding.ASCII.GetBytes("MoeSteel");
-			for (int i = 0; i < data.Length; i++) data[i] ^= (byte)(key[i % key.Length] + i / key.Length);
-			string path = Path.Combine(root, pair.Key);
-			if (!File.Exists(path) || !File.ReadAllBytes(path).SequenceEqual(data)) File.WriteAllBytes(path, data);
+			WriteIfChanged(Path.Combine(root, pair.Key), Code(bytes.ToArray()));
 		}
+	}
+
+	static void WriteIfChanged(string path, byte[] data)
+	{
+		if (!File.Exists(path) || !File.ReadAllBytes(path).SequenceEqual(data)) File.WriteAllBytes(path, data);
+	}
+
+	/// <summary>The bytes coded as the client's code.cs decodes a bundle's data.</summary>
+	static byte[] Code(byte[] data)
+	{
+		byte[] key = System.Text.Encoding.ASCII.GetBytes("MoeSteel");
+		for (int i = 0; i < data.Length; i++) data[i] ^= (byte)(key[i % key.Length] + i / key.Length);
+		return data;
 	}
 
 	/// <summary>FNV-1a, continued from hash over bytes.</summary>

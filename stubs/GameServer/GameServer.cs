@@ -20,8 +20,12 @@ public sealed partial class GameServer : IDisposable
 	readonly Thread m_thread;
 	// an answer is a JSON object, or an array for the functions whose reply is a list (GetNewsInfo, GetNoitce...)
 	readonly Dictionary<string, Func<Request, JsonNode>> m_api = new Dictionary<string, Func<Request, JsonNode>>();
+	// the GetData calls computed from the master data (the others answer a data file by their name)
+	readonly Dictionary<string, Func<JsonNode>> m_dataCalls = new Dictionary<string, Func<JsonNode>>();
 	readonly Dictionary<ulong, Player> m_players = new Dictionary<ulong, Player>();
 	readonly object m_lock = new object();
+	// the servers of one process (tests) share data/bundles
+	static readonly object s_bundlesLock = new object();
 
 	// Japanese text is written as it is, not as \u escapes
 	static readonly JsonSerializerOptions s_jsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
@@ -49,13 +53,14 @@ public sealed partial class GameServer : IDisposable
 	{
 		DataDir = dataDir ?? Path.Combine(AppContext.BaseDirectory, "data");
 		LoadMaster();
-		BuildBundles();
+		lock (s_bundlesLock) BuildBundles();
 		RegisterBoot();
 		RegisterGlobal();
 		RegisterHome();
 		RegisterQuest();
 		RegisterShop();
 		RegisterHelp();
+		RegisterMenu();
 		if (port == 0)
 		{
 			var probe = new TcpListener(IPAddress.Loopback, 0);
