@@ -112,6 +112,7 @@ namespace Zalletix
         //============================
         public void LoadModel(uint modelId)
         {
+            m_currentIdIndex = m_allIds.IndexOf(modelId);
             StartCoroutine(LoadModel(modelId, Vector3.zero, Quaternion.identity));
         }
 

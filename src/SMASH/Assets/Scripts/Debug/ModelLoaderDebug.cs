@@ -268,6 +268,7 @@ namespace Zalletix
 		/// <param name="modelId"></param>
 		public void LoadModel(uint modelId)
 		{
+			m_currentIdIndex = m_allIds.IndexOf( modelId );
 			StartCoroutine( LoadModel( modelId, Vector3.zero, Quaternion.identity ) );
 		}
 		private IEnumerator LoadModel(uint modelId, Vector3 loc, Quaternion rot)
