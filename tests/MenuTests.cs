@@ -49,11 +49,12 @@ public class MenuTests
 		game.Tap("MenuMain.MenuOpen");
 		Assert.True(Active(game, "m_openMenuUI") && !Active(game, "m_closeMenuUI"));
 		// while a server call is under way the menu does nothing
-		game.Find("MenuMain").GetType().Assembly.GetType("ServerData").GetField("ServerAccess").SetValue(null, true);
+		var serverAccess = game.Find("MenuMain").GetType().Assembly.GetType("ServerData").GetField("ServerAccess");
+		serverAccess.SetValue(null, true);
 		game.Tap("GachaBtn/Button.onClick");
 		game.Frames(120);
 		Assert.True(game.Shows("Quest(8)") && !game.Shows("Gacha(5)"), game.Screen());
-		game.Find("MenuMain").GetType().Assembly.GetType("ServerData").GetField("ServerAccess").SetValue(null, false);
+		serverAccess.SetValue(null, false);
 		game.Tap("GachaBtn/Button.onClick");
 		Assert.True(game.RunUntil(() => game.Shows("Gacha(5)")), game.Screen());
 		game.Tap("MenuMain.MenuClose");

@@ -27,7 +27,7 @@ namespace UnityEngine
 	{
 		static readonly List<string> s_drawn = new List<string>();
 		static int s_drawnFrame = -1;
-		static readonly List<string> s_clicks = new List<string>();
+		static readonly List<KeyValuePair<string, int>> s_clicks = new List<KeyValuePair<string, int>>();	// label, frame of the click
 		static string s_typed;
 
 		// what OnGUI showed in this frame: "Label: text", "Button: text", "TextField: text", "BeginHorizontal", "EndHorizontal"
@@ -36,15 +36,17 @@ namespace UnityEngine
 		// the player types this text into the text field: the next TextField drawn answers it
 		public static void Type(string text) { s_typed = text; }
 
-		// the player clicks the button with this label: the next Button drawn with it answers true
-		public static void Click(string label) { s_clicks.Add(label); }
+		// the player clicks the button with this label: the Button drawn with it in the next frame answers true
+		public static void Click(string label) { s_clicks.Add(new KeyValuePair<string, int>(label, Time.frameCount)); }
 
 		public static void Label(string text, GUIStyle style) { Record("Label: " + text); }
 
 		public static bool Button(string text, GUIStyle style)
 		{
 			Record("Button: " + text);
-			return s_clicks.Remove(text);
+			int click = s_clicks.FindIndex(c => c.Key == text);
+			if (click >= 0) s_clicks.RemoveAt(click);
+			return click >= 0;
 		}
 
 		// the text as the player left it, or as the player typed it
@@ -64,6 +66,8 @@ namespace UnityEngine
 			{
 				s_drawn.Clear();
 				s_drawnFrame = Time.frameCount;
+				// a click on no button drawn in the frame after it is lost
+				s_clicks.RemoveAll(c => c.Value < Time.frameCount - 1);
 			}
 			s_drawn.Add(entry);
 		}
