@@ -53,6 +53,7 @@ public sealed partial class GameServer : IDisposable
 		RegisterBoot();
 		RegisterGlobal();
 		RegisterHome();
+		RegisterGacha();
 		RegisterQuest();
 		RegisterShop();
 		RegisterHelp();

@@ -249,6 +249,29 @@ public sealed partial class GameServer
 		return unit;
 	}
 
+	/// <summary>Adds to an answer that hands out units the tables they need, each row once: their grow rows (under growKey), evolution
+	/// rows (under evoKey) and skills (skill_data).</summary>
+	JsonObject WithUnitTables(JsonObject answer, JsonArray units, string growKey, string evoKey)
+	{
+		var grows = new SortedDictionary<long, JsonObject>();
+		var evos = new SortedDictionary<long, JsonObject>();
+		var skills = new SortedDictionary<long, JsonObject>();
+		foreach (JsonNode unit in units)
+		{
+			grows[(long)unit["grow_id"]] = Row("grow", "grow_id", (long)unit["grow_id"]);
+			evos[(long)unit["evo_id"]] = Row("evolution", "evo_id", (long)unit["evo_id"]);
+			foreach (string skill in new[] { "skill_id0", "skill_id1", "skill_id_sp" })
+			{
+				skills[(long)unit[skill]] = Row("skills", "skill_id", (long)unit[skill]);
+			}
+		}
+		answer["unit_data"] = units;
+		answer[growKey] = Rows(grows.Values);
+		answer[evoKey] = Rows(evos.Values);
+		answer["skill_data"] = Rows(skills.Values);
+		return answer;
+	}
+
 	/// <summary>An item of data/items.json with the number owned.</summary>
 	JsonObject ItemJson(int itemId, uint num)
 	{

@@ -177,10 +177,6 @@ public sealed partial class GameServer
 		Player p = req.Player;
 		var received = new JsonArray();
 		var units = new JsonArray();
-		// the tables the new units need, each row once
-		var grows = new SortedDictionary<long, JsonObject>();
-		var evos = new SortedDictionary<long, JsonObject>();
-		var skills = new SortedDictionary<long, JsonObject>();
 		var items = new SortedSet<int>();
 		var costumes = new JsonArray();
 		var degrees = new JsonArray();
@@ -198,17 +194,7 @@ public sealed partial class GameServer
 					items.Add((int)present.Id);
 					break;
 				case PRESENT_UNIT:
-					for (ulong n = 0; n < present.Num; n++)
-					{
-						JsonObject unit = UnitJson(GiveUnit(p, present.Id));
-						units.Add(unit);
-						grows[(long)unit["grow_id"]] = Row("grow", "grow_id", (long)unit["grow_id"]);
-						evos[(long)unit["evo_id"]] = Row("evolution", "evo_id", (long)unit["evo_id"]);
-						foreach (string skill in new[] { "skill_id0", "skill_id1", "skill_id_sp" })
-						{
-							skills[(long)unit[skill]] = Row("skills", "skill_id", (long)unit[skill]);
-						}
-					}
+					for (ulong n = 0; n < present.Num; n++) units.Add(UnitJson(GiveUnit(p, present.Id)));
 					break;
 				case PRESENT_COSTUME:
 					var costume = new Player.Costume { PcostumeId = m_nextId++, CostumeId = present.Id };
@@ -223,14 +209,12 @@ public sealed partial class GameServer
 			present.Received = true;
 			received.Add(id);
 		}
-		return new JsonObject
+		return WithUnitTables(new JsonObject
 		{
 			["money_bonus"] = p.MoneyBonus, ["gold"] = p.Gold, ["iron"] = p.Iron,
-			["unit_data"] = units, ["unit_grow_table"] = Rows(grows.Values),
 			["item_data"] = new JsonArray(items.Select(i => (JsonNode)ItemJson(i, p.ItemCount(i))).ToArray()),
-			["unit_evo_table"] = Rows(evos.Values), ["receive_present_id"] = received, ["skill_data"] = Rows(skills.Values),
-			["costume_possesion"] = costumes, ["degree_id"] = degrees,
-		};
+			["receive_present_id"] = received, ["costume_possesion"] = costumes, ["degree_id"] = degrees,
+		}, units, "unit_grow_table", "unit_evo_table");
 	}
 
 	static JsonArray Rows(IEnumerable<JsonObject> rows)

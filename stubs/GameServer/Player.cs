@@ -68,6 +68,11 @@ public sealed class Player
 	public readonly Dictionary<ulong, MapRecord> Maps = new Dictionary<ulong, MapRecord>();
 	public readonly HashSet<int> ScenariosRead = new HashSet<int>();	// country_id of the company scenarios read
 
+	// gacha
+	public readonly Dictionary<uint, DateTime> GachaDailyDay = new Dictionary<uint, DateTime>();	// gacha_id: the day of its last daily pull
+	public readonly List<GachaDraw> GachaLog = new List<GachaDraw>();		// what each pull gave, oldest first
+	public readonly Dictionary<uint, GachaKeep> GachaKeeps = new Dictionary<uint, GachaKeep>();	// keep gacha_id: its pull, until reset
+
 	public Player(ulong id, int seed, string name)
 	{
 		Id = id;
@@ -138,6 +143,22 @@ public sealed class Player
 		public ushort Id;
 		public string Name;
 		public readonly ulong[] PcardId = new ulong[5];	// 0: empty slot
+	}
+
+	public sealed class GachaDraw
+	{
+		public uint GachaId;
+		public uint Id;				// card_id, or item_id of the equipment gacha
+		public byte Rare;
+		public string Name;
+		public DateTime Time = DateTime.Now;
+	}
+
+	/// <summary>A keep gacha's pull: its units wait until they are bought (or the pull is reset).</summary>
+	public sealed class GachaKeep
+	{
+		public readonly List<GachaDraw> Units = new List<GachaDraw>();
+		public bool Bought;
 	}
 
 	public sealed class MapRecord

@@ -148,6 +148,7 @@ public class GachaMain : BaseMain
 
 			// dataのセット
 			m_gachaMng.GetComponent<GachaMng>().SetData(false);
+			GetComponentInChildren<GachaMenuMng>().SetData();
 
 			// 状態を設定
 			SetState( new Updater(LoadGachaDataWait), (int)STATE.LOAD_GACHA_DATA_WAIT );

@@ -1,0 +1,75 @@
+using System.Collections;
+using System.Linq;
+using Xunit;
+
+/// <summary>The gacha: its pages, pulls (single, daily, 10x box, again), the equipment gacha and the keep gacha.</summary>
+public class GachaTests
+{
+	const string COIN_SHORTAGE = "萌えコインが不足しています。";
+
+	/// <summary>From home, the menu's gacha button; waits for the first page.</summary>
+	static void OpenGacha(Game game)
+	{
+		game.Tap("GachaBtn/MenuSceneBtn.SceneChange");
+		Assert.True(game.RunUntil(() => game.Shows("Gacha(5)") && game.Find("GachaMng") != null
+			&& !(bool)Game.Member(game.Find("GachaMng"), "m_isLoading")), game.Screen());
+	}
+
+	/// <summary>Skips the pull's animation and waits for the result grid; the unit icons it shows.</summary>
+	static object[] SkipToResult(Game game)
+	{
+		Assert.True(game.RunUntil(() => game.Find("GachaAnimMng") != null), game.Screen());
+		game.Tap("GachaAnimMng.ClickSkipBtn");
+		Assert.True(game.RunUntil(() => game.Find("GachaResultMng") != null), game.Screen());
+		object result = game.Find("GachaResultMng");
+		System.Type icon = result.GetType().Assembly.GetType("UnitIcon");
+		var icons = (IEnumerable)result.GetType().GetMethod("GetComponentsInChildren", new[] { typeof(System.Type), typeof(bool) })
+			.Invoke(result, new object[] { icon, false });
+		return icons.Cast<object>().ToArray();
+	}
+
+	static uint Card(object icon) { return (uint)Game.Member(Game.Member(icon, "m_unitData"), "card_id"); }
+
+	static int ClientUnitCount(Game game) { return ((ICollection)Game.Member(game.Find("GlobalData"), "m_unitData")).Count; }
+
+	[Fact]
+	public void APullTakesTheCoinsAndPutsTheUnitInTheBoxAndPullAgainRepeatsIt()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = device.Start();
+		Player player = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Hero"));
+		OpenGacha(game);
+		// the first page's rates, and a banner for each page
+		Assert.Contains("GachaSSRParText: 3.00%", game.Screen());
+		Assert.Contains("GachaNParText: 30.00%", game.Screen());
+		object menu = game.Find("GachaMenuMng");
+		Assert.Equal(6, (int)Game.Member(Game.Member(Game.Member(menu, "m_gachaSelectBtnParent"), "transform"), "childCount"));
+
+		game.Tap("GachaMng.ClickNormalBtn");
+		Assert.True(game.RunUntil(() => game.Shows("25個</color>使用して / 【萌えコインガチャ】から鋼の乙女を1体召集します。")), game.Screen());
+		Assert.Contains("PostMoneyBonusText: <color=#FFFF00FF>25</color>", game.Screen());
+		game.Tap("GachaDlg.ClickGachaBtn");
+		object[] icons = SkipToResult(game);
+		Assert.Single(icons);
+		Assert.Equal(25u, player.MoneyBonus);
+		Assert.Equal(4, player.Units.Count);
+		Assert.Equal(player.Units[3].CardId, Card(icons[0]));
+		Assert.Equal(4, ClientUnitCount(game));
+
+		// again: the same button, the dialog says so
+		game.Tap("GachaMain.GachaAgain");
+		Assert.True(game.RunUntil(() => game.Shows("もう1回")), game.Screen());
+		game.Tap("GachaDlg.ClickGachaBtn");
+		Assert.Single(SkipToResult(game));
+		Assert.Equal(0u, player.MoneyBonus);
+		Assert.Equal(5, player.Units.Count);
+
+		// again with no coins left: nothing is sent and no shortage dialog opens
+		game.Tap("GachaMain.GachaAgain");
+		game.Frames(30);
+		Assert.Equal(2, server.CallLog.Count(c => c == "SendGacha"));
+		Assert.DoesNotContain(COIN_SHORTAGE, game.Screen());
+		Assert.NotNull(game.Find("GachaMng"));
+	}
+}
