@@ -71,5 +71,59 @@ public class GachaTests
 		Assert.Equal(2, server.CallLog.Count(c => c == "SendGacha"));
 		Assert.DoesNotContain(COIN_SHORTAGE, game.Screen());
 		Assert.NotNull(game.Find("GachaMng"));
+
+		// the lineup with its rates, and the history of the pulls
+		game.Tap("GachaMng.OpenGachaInfoDlg");
+		game.Frames(1);
+		Assert.Contains("SSR</color> / ナギサ / ", game.Screen());
+		Assert.Contains("3.00% / ", game.Screen());
+		game.Tap("GachaMng.CloseGachaInfoDlg");
+		game.Tap("GachaMng.OpenGachaLogDlg");
+		game.Frames(1);
+		Assert.Contains("GachaLogTitleText: 萌えコインガチャ履歴(過去100件)", game.Screen());
+		string log = (string)Game.Member(Game.Member(game.Find("GachaMng"), "m_gachaLogText"), "text");
+		Assert.Equal(new[] { player.GachaLog[1].Name, player.GachaLog[0].Name }, log.Split('\n', System.StringSplitOptions.RemoveEmptyEntries).Select(l => l.Substring(l.LastIndexOf(' ') + 1)));
+	}
+
+	[Fact]
+	public void ABoxPullsTenTheDailyPullIsFreeOnceADayAndShortCurrencyShowsTheShortageDialog()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = device.Start();
+		Player player = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Hero"));
+		OpenGacha(game);
+		// 50 coins do not pay for a box of the coin gacha (250)
+		game.Tap("GachaMng.ClickBoxBtn");
+		Assert.True(game.RunUntil(() => game.Shows(COIN_SHORTAGE)), game.Screen());
+		game.Tap("ConfirmationDlg.ClickCancelBtn");
+		Assert.True(game.RunUntil(() => !game.Shows(COIN_SHORTAGE)), game.Screen());
+
+		// the iron gacha: a box of ten for 1000 iron
+		game.Tap("GachaMng.ClickRightAllow");
+		game.Tap("GachaMng.ClickBoxBtn");
+		Assert.True(game.RunUntil(() => game.Shows("1000</color>使用して / 【萌えポイントガチャ】から鋼の乙女を10体召集します。")), game.Screen());
+		game.Tap("GachaDlg.ClickGachaBtn");
+		Assert.Equal(10, SkipToResult(game).Length);
+		Assert.Equal(0u, player.Iron);
+		Assert.Equal(13, player.Units.Count);
+
+		// the daily pull: no dialog, no price, once a day
+		game.Tap("GachaMain.ClickReturnBtn");
+		game.Tap("GachaMng.ClickDairyBtn");
+		Assert.Single(SkipToResult(game));
+		Assert.Equal(14, player.Units.Count);
+		game.Tap("GachaMain.ClickReturnBtn");
+		game.Frames(1);
+		Assert.False((bool)Game.Member(Game.Member(game.Find("GachaMng"), "m_dairyBtn"), "interactable"));
+		game.Tap("GachaMng.ClickNormalBtn");
+		Assert.True(game.RunUntil(() => game.Shows("萌えポイントが不足しています。")), game.Screen());
+		game.Tap("ConfirmationDlg.ClickCompleteBtn");
+		// the server refuses a second daily pull; the game says the gacha changed and goes home
+		game.Tap("GachaMng.ClickDairyBtn");
+		Assert.True(game.RunUntil(() => game.Shows("内容が更新されました")), game.Screen());
+		Assert.Equal(14, player.Units.Count);
+		game.Tap("ConfirmationDlg.ClickCompleteBtn");
+		Assert.True(game.RunUntil(() => game.Shows("Home(4)")), game.Screen());
 	}
 }

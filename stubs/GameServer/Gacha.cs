@@ -234,7 +234,8 @@ public sealed partial class GameServer
 
 	/// <summary>
 	/// Clears the keep gacha's pull for its reset price (reset_cost, free coins first), or for nothing (cost 0) once its time is
-	/// over: at the 15th or the 1st after the pull, or when the gacha closes.
+	/// over, as GachaMng.UpdateKeepTime counts it: from the 15th (for a pull up to that day) or the 1st of the next month, or
+	/// when the gacha closes.
 	/// </summary>
 	JsonObject ResetKeepGacha(Request req)
 	{
@@ -246,7 +247,7 @@ public sealed partial class GameServer
 		if (gacha != null && p.GachaKeeps.TryGetValue(id, out keep))
 		{
 			DateTime t = keep.Units[0].Time;
-			DateTime end = t.Day < 15 ? new DateTime(t.Year, t.Month, 15) : new DateTime(t.Year, t.Month, 1).AddMonths(1);
+			DateTime end = t.Day < 16 ? new DateTime(t.Year, t.Month, 15) : new DateTime(t.Year, t.Month, 1).AddMonths(1);
 			bool over = DateTime.Now >= end || DateTime.Now >= DateTime.Parse((string)gacha["close"]);
 			done = req.Long("cost") == 0 ? over : req.Long("cost") == (long)gacha["reset_cost"] && PayCoins(p, (uint)gacha["reset_cost"], false);
 			if (done) p.GachaKeeps.Remove(id);

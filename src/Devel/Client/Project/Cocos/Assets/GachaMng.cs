@@ -677,6 +677,7 @@ public class GachaMng : MonoBehaviour
 		m_normalBtn.interactable = false;
 		m_gachaDataCell.credit = GlobalData.GetUserData().money;
 		m_gachaDataCell.credit_bonus = GlobalData.GetUserData().money_bonus;
+		if(m_gachaDataCell.gacha_type >= 20 && m_gachaDataCell.gacha_type < CreditForReset){ m_gachaDataCell.credit = GlobalData.GetUserData().iron; m_gachaDataCell.credit_bonus = 0; }	// 鉄Gは萌えポイントで払う
         
 		if(( ( m_gachaDataCell.normal_cost  > ( m_gachaDataCell.credit + m_gachaDataCell.credit_bonus ) && m_gachaDataCell.gacha_type  < 40 ) ||
 		     ( m_gachaDataCell.normal_cost  > m_gachaDataCell.credit                                  && m_gachaDataCell.gacha_type == 40 ) ||
@@ -722,6 +723,7 @@ public class GachaMng : MonoBehaviour
 		m_normalBtn.interactable = false;
 		m_gachaDataCell.credit = GlobalData.GetUserData().money;
 		m_gachaDataCell.credit_bonus = GlobalData.GetUserData().money_bonus;
+		if(m_gachaDataCell.gacha_type >= 20 && m_gachaDataCell.gacha_type < CreditForReset){ m_gachaDataCell.credit = GlobalData.GetUserData().iron; m_gachaDataCell.credit_bonus = 0; }	// 鉄Gは萌えポイントで払う
         
 		if(( m_gachaDataCell.daily_cost > m_gachaDataCell.credit && m_gachaDataCell.gacha_type < 100 ) ||
 		   ( m_gachaDataCell.gacha_type >= 200 && m_gachaDataCell.gacha_type < 300 ) ||
@@ -761,6 +763,7 @@ public class GachaMng : MonoBehaviour
 		m_normalBtn.interactable = false;
 		m_gachaDataCell.credit = GlobalData.GetUserData().money;
 		m_gachaDataCell.credit_bonus = GlobalData.GetUserData().money_bonus;
+		if(m_gachaDataCell.gacha_type >= 20 && m_gachaDataCell.gacha_type < CreditForReset){ m_gachaDataCell.credit = GlobalData.GetUserData().iron; m_gachaDataCell.credit_bonus = 0; }	// 鉄Gは萌えポイントで払う
         
 		if(( ( m_gachaDataCell.normal_cost * 10  > ( m_gachaDataCell.credit + m_gachaDataCell.credit_bonus ) && m_gachaDataCell.gacha_type  < 40 ) ||
 		     ( m_gachaDataCell.normal_cost * 10  > m_gachaDataCell.credit                                      && m_gachaDataCell.gacha_type == 40 ) ||
