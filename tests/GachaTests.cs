@@ -20,6 +20,12 @@ public class GachaTests
 	{
 		Assert.True(game.RunUntil(() => game.Find("GachaAnimMng") != null), game.Screen());
 		game.Tap("GachaAnimMng.ClickSkipBtn");
+		return SkipToResultGrid(game);
+	}
+
+	/// <summary>Waits for the result grid; the unit icons it shows.</summary>
+	static object[] SkipToResultGrid(Game game)
+	{
 		Assert.True(game.RunUntil(() => game.Find("GachaResultMng") != null), game.Screen());
 		object result = game.Find("GachaResultMng");
 		System.Type icon = result.GetType().Assembly.GetType("UnitIcon");
@@ -126,4 +132,90 @@ public class GachaTests
 		game.Tap("ConfirmationDlg.ClickCompleteBtn");
 		Assert.True(game.RunUntil(() => game.Shows("Home(4)")), game.Screen());
 	}
+
+	[Fact]
+	public void TheEquipmentGachaGivesAnOreAndTheKeepGachaIsViewedBoughtAndResetAndAFullBoxOpensTheBuyDialog()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		Player player;
+		using (var game = device.Start())
+		{
+			player = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Hero"));
+		}
+		// two SR equipment tickets, 200 bought coins, a unit-box ticket and 490 units, read at the next start
+		player.Items[40] = 2;
+		player.Items[66] = 1;
+		player.Money = 200;
+		while (player.Units.Count < 490) player.Units.Add(new Player.Unit { PcardId = 9000000 + (ulong)player.Units.Count, CardId = 4, Rare = 1 });
+		using var again = device.Start();
+		StartUpTests.StartFromTitle(again);
+		StartUpTests.GoHome(again, "Hero");
+		OpenGacha(again);
+
+		// the equipment gacha (the last page): a ticket for an ore; the animation skipped, then played through
+		again.Tap("GachaMng.ClickLeftAllow");
+		again.Tap("GachaMng.ClickNormalBtn");
+		Assert.True(again.RunUntil(() => again.Shows("SR装備ガチャチケットを使用して / 【装備ガチャ】を1回まわします。")), again.Screen());
+		again.Tap("GachaDlg.ClickGachaBtn");
+		Assert.True(again.RunUntil(() => (bool)Game.Member(Game.Member(again.Find("GachaMng"), "m_equipGachaAnimPanel"), "activeSelf")), again.Screen());
+		again.Tap("GachaMng.ClickSkipBtn");
+		Assert.True(again.RunUntil(() => again.Shows("ElementNameText: ")), again.Screen());
+		Assert.Equal(1u, player.ItemCount(40));
+		Player.GachaDraw ore = player.GachaLog.Last();
+		Assert.Contains("ElementNameText: " + ore.Name, again.Screen());
+		Assert.Equal(1u, player.ItemCount((int)ore.Id));
+		Assert.Contains("PreTicketCount: 1", again.Screen());
+		again.Tap("GachaMng.ClickElementRepetBtn");
+		Assert.True(again.RunUntil(() => player.ItemCount(40) == 0 && again.Shows("ElementNameText: ")), again.Screen());
+		Assert.Contains("PostTicketCount: <color=#aaaaaa>0</color>", again.Screen());
+		Assert.False((bool)Game.Member(Game.Member(again.Find("GachaMng"), "m_elementRepetBtn"), "interactable"));
+		again.Tap("GachaMng.CloseElementGachaResultDlg");
+
+		// the keep gacha (page 4): ten units kept, not yet given nor paid
+		again.Tap("GachaMng.ClickLeftAllow");
+		again.Tap("GachaMng.ClickLeftAllow");
+		again.Tap("GachaMng.ClickKeepBtn");
+		Assert.Equal(10, SkipToResult(again).Length);
+		Assert.Equal(10, player.GachaKeeps[4].Units.Count);
+		Assert.Equal(490, player.Units.Count);
+		// bought with 150 bought coins: the units join the box
+		again.Tap("GachaResultMng.ClickKeepEnterBtn");
+		Assert.True(again.RunUntil(() => again.Shows("150個</color>使用して / この結果を購入しますか？")), again.Screen());
+		again.Tap("GachaDlg.ClickGachaBtn");
+		Assert.True(again.RunUntil(() => player.Units.Count == 500 && again.Find("GachaResultMng") == null), again.Screen());
+		Assert.Equal(50u, player.Money);
+		Assert.Equal(500, ClientUnitCount(again));
+
+		// reset for 30 coins, the free ones first; pulled again, the countdown runs and the kept result can be viewed
+		again.Tap("GachaMng.ClickKeepResetBtn");
+		Assert.True(again.RunUntil(() => again.Shows("TotalCoinNext: 70")), again.Screen());
+		again.Tap("KeepResetMoecoinDlg.ClickCoinBtn");
+		Assert.True(again.RunUntil(() => !player.GachaKeeps.ContainsKey(4) && again.Find("KeepResetMoecoinDlg") == null), again.Screen());
+		Assert.Equal(20u, player.MoneyBonus);
+		again.Tap("GachaMng.ClickKeepBtn");
+		SkipToResult(again);
+		again.Tap("GachaResultMng.ClickKeepBtn");
+		if (System.DateTime.Today.Day != 15)
+		{
+			Assert.True(again.RunUntil(() => again.Shows("KeepCheckBtn/Text: あと")), again.Screen());
+			again.Tap("GachaMng.ClickKeepCheckBtn");
+			Assert.Equal(10, SkipToResultGrid(again).Length);
+			again.Tap("GachaMain.ClickReturnBtn");
+		}
+		else
+		{
+			// on the 15th the half month of a pull is over: the game resets it for nothing
+			Assert.True(again.RunUntil(() => !player.GachaKeeps.ContainsKey(4)), again.Screen());
+		}
+
+		// the box is full: the unit-box ticket's dialog opens
+		again.Tap("GachaMng.ClickRightAllow");
+		again.Tap("GachaMng.ClickRightAllow");
+		again.Tap("GachaMng.ClickRightAllow");
+		again.Tap("GachaMng.ClickNormalBtn");
+		Assert.True(again.RunUntil(() => again.Shows("ユニットの所持可能枠が不足しています。 / 所持枠チケットを消費して枠を増やしますか？")), again.Screen());
+		Assert.Equal(500, player.Units.Count);
+	}
 }
+

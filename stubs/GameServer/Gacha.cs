@@ -83,7 +83,7 @@ public sealed partial class GameServer
 	/// A pull (box: the 10x box, daily: the daily pull or the top ticket). The price is taken as GachaMng counts it: coins with
 	/// the free ones first (the daily pull and the paid-only gacha take bought coins), iron, or one ticket; the keep gacha takes
 	/// nothing until its pull is bought. sucess 0 when the gacha is closed, the price can't be paid, the daily pull was used today,
-	/// the keep gacha holds a pull, or the units would not fit in the box.
+	/// the keep gacha holds a pull, or the units given would not fit in the box.
 	/// </summary>
 	JsonObject SendGacha(Request req)
 	{
@@ -100,7 +100,7 @@ public sealed partial class GameServer
 		bool equip = type >= 300 && type < 400, keep = type >= 400;
 		int count = keep || box && type < 100 ? 10 : 1;
 		if ((daily && type < 100 && ((int)gacha["daily"] != 1 || DailyUsed(p, id))) || (keep && p.GachaKeeps.ContainsKey(id))
-			|| (!equip && p.Units.Count + count > UnitBoxMax(p)) || !PayGacha(p, gacha, box, daily))
+			|| (!equip && !keep && p.Units.Count + count > UnitBoxMax(p)) || !PayGacha(p, gacha, box, daily))
 		{
 			return fail;
 		}
@@ -213,22 +213,28 @@ public sealed partial class GameServer
 		return list;
 	}
 
+	/// <summary>The keep gacha that the request names (gacha_id) and the player's pull of it; null when it holds none.</summary>
+	Player.GachaKeep RequestedKeep(Request req, out JsonObject gacha)
+	{
+		gacha = Row("gacha", "gacha_id", req.Long("gacha_id"));
+		Player.GachaKeep keep;
+		return gacha != null && req.Player.GachaKeeps.TryGetValue((uint)req.Long("gacha_id"), out keep) ? keep : null;
+	}
+
 	/// <summary>Buys the keep gacha's pull with bought coins (normal_cost): its units join the box.</summary>
 	JsonObject SendGachaKeepChange(Request req)
 	{
 		Player p = req.Player;
-		uint id = (uint)req.Long("gacha_id");
-		JsonObject gacha = Row("gacha", "gacha_id", id);
-		Player.GachaKeep keep;
-		if (gacha == null || !p.GachaKeeps.TryGetValue(id, out keep) || keep.Bought || p.Units.Count + keep.Units.Count > UnitBoxMax(p)
-			|| !PayCoins(p, (uint)gacha["normal_cost"], true))
+		JsonObject gacha;
+		Player.GachaKeep keep = RequestedKeep(req, out gacha);
+		if (keep == null || keep.Bought || p.Units.Count + keep.Units.Count > UnitBoxMax(p) || !PayCoins(p, (uint)gacha["normal_cost"], true))
 		{
 			return new JsonObject { ["sucess"] = 0 };
 		}
 		keep.Bought = true;
 		JsonArray units = GiveGachaUnits(p, keep.Units, new JsonArray());
-		JsonObject answer = WithUnitTables(new JsonObject { ["sucess"] = 1, ["money"] = p.Money }, units, "grow_table", "evo_table");
-		answer["gacha_data"] = new JsonArray(new JsonObject { ["log_data"] = GachaLogJson(p, id) });
+		JsonObject answer = WithUnitTables(new JsonObject { ["sucess"] = 1 }, units, "grow_table", "evo_table");
+		answer["gacha_data"] = new JsonArray(new JsonObject { ["log_data"] = GachaLogJson(p, (uint)gacha["gacha_id"]) });
 		return answer;
 	}
 
@@ -240,17 +246,16 @@ public sealed partial class GameServer
 	JsonObject ResetKeepGacha(Request req)
 	{
 		Player p = req.Player;
-		uint id = (uint)req.Long("gacha_id");
-		JsonObject gacha = Row("gacha", "gacha_id", id);
-		Player.GachaKeep keep;
+		JsonObject gacha;
+		Player.GachaKeep keep = RequestedKeep(req, out gacha);
 		bool done = false;
-		if (gacha != null && p.GachaKeeps.TryGetValue(id, out keep))
+		if (keep != null)
 		{
 			DateTime t = keep.Units[0].Time;
 			DateTime end = t.Day < 16 ? new DateTime(t.Year, t.Month, 15) : new DateTime(t.Year, t.Month, 1).AddMonths(1);
 			bool over = DateTime.Now >= end || DateTime.Now >= DateTime.Parse((string)gacha["close"]);
 			done = req.Long("cost") == 0 ? over : req.Long("cost") == (long)gacha["reset_cost"] && PayCoins(p, (uint)gacha["reset_cost"], false);
-			if (done) p.GachaKeeps.Remove(id);
+			if (done) p.GachaKeeps.Remove((uint)gacha["gacha_id"]);
 		}
 		return new JsonObject { ["success"] = done ? 1 : 0, ["money"] = p.Money, ["money_bonus"] = p.MoneyBonus };
 	}
