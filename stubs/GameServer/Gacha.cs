@@ -91,10 +91,9 @@ public sealed partial class GameServer
 		uint id = (uint)req.Long("gacha_id");
 		bool box = req["box"] == "1", daily = req["daily"] == "1";
 		JsonObject gacha = Row("gacha", "gacha_id", id);
-		var fail = new JsonObject { ["sucess"] = 0, ["gacha_data"] = GachaPagesJson(p) };
 		if (gacha == null || DateTime.Parse((string)gacha["close"]) < DateTime.Now)
 		{
-			return fail;
+			return new JsonObject { ["sucess"] = 0 };
 		}
 		int type = GachaType(gacha);
 		bool equip = type >= 300 && type < 400, keep = type >= 400;
@@ -102,7 +101,7 @@ public sealed partial class GameServer
 		if ((daily && type < 100 && ((int)gacha["daily"] != 1 || DailyUsed(p, id))) || (keep && p.GachaKeeps.ContainsKey(id))
 			|| (!equip && !keep && p.Units.Count + count > UnitBoxMax(p)) || !PayGacha(p, gacha, box, daily))
 		{
-			return fail;
+			return new JsonObject { ["sucess"] = 0 };
 		}
 		if (daily && type < 100) p.GachaDailyDay[id] = DateTime.Today;
 
