@@ -57,6 +57,7 @@ public sealed partial class GameServer : IDisposable
 		RegisterBoot();
 		RegisterGlobal();
 		RegisterHome();
+		RegisterGacha();
 		RegisterQuest();
 		RegisterShop();
 		RegisterHelp();
