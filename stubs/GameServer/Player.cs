@@ -35,6 +35,7 @@ public sealed class Player
 	public uint TutorialFlg;
 	public DateTime LastLogin = DateTime.Now;
 	public uint ChargedThisMonth;
+	public int Platinum;		// platinum coins, exchanged in the shop
 
 	// possessions
 	public readonly List<Unit> Units = new List<Unit>();
@@ -45,6 +46,8 @@ public sealed class Player
 	public readonly List<int> Degrees = new List<int>();
 	public readonly Formation[] Formations = new Formation[8];	// 0-5 quest teams, 6 exercises, 7 special exercises
 	public byte FormationIndex;
+	/// <summary>How many times the player bought each shop row (shop_id), for the rows with a limit.</summary>
+	public readonly Dictionary<ulong, int> ShopBought = new Dictionary<ulong, int>();
 
 	/// <summary>Other players and this player's connection to them (GlobalData.FRIEND_CONNECTION_TYPE).</summary>
 	public readonly Dictionary<ulong, byte> Friends = new Dictionary<ulong, byte>();

@@ -1,14 +1,13 @@
-// Stand-in for UnityEngine.Purchasing.ProductCatalog: the products the app sells. The default catalog is the
-// plain file IAPProductCatalog.txt under Application.streamingAssetsPath, one product id a line (blank lines and
-// lines starting with # are skipped); without the file the catalog is empty.
+// Stand-in for UnityEngine.Purchasing.ProductCatalog: the products the app sells. The default catalog is built into the
+// player as Unity IAP keeps it, the resource IAPProductCatalog (here the plain file host/Resources/IAPProductCatalog.txt), one
+// product id a line (blank lines and lines starting with # are skipped); without the resource the catalog is empty.
 using System.Collections.Generic;
-using System.IO;
 
 namespace UnityEngine.Purchasing
 {
 	public class ProductCatalog
 	{
-		public const string FileName = "IAPProductCatalog.txt";
+		public const string ResourceName = "IAPProductCatalog";
 
 		readonly List<ProductCatalogItem> m_Products = new List<ProductCatalogItem>();
 
@@ -17,9 +16,9 @@ namespace UnityEngine.Purchasing
 		public static ProductCatalog LoadDefaultCatalog()
 		{
 			ProductCatalog catalog = new ProductCatalog();
-			string path = Path.Combine(Application.streamingAssetsPath, FileName);
-			if (!File.Exists(path)) return catalog;
-			foreach (string line in File.ReadAllLines(path))
+			TextAsset asset = Resources.Load<TextAsset>(ResourceName);
+			if (asset == null) return catalog;
+			foreach (string line in asset.text.Split('\n'))
 			{
 				string id = line.Trim();
 				if (id.Length == 0 || id.StartsWith("#")) continue;
