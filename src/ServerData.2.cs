@@ -621,13 +621,29 @@ public partial class ServerData : MonoBehaviour
                     }
                 }
 
-                data.event_data.top_rank = null;
+                data.event_data.top_rank = GetEventUserData(node["event_data"]["top_rank"]);
 
-                data.event_data.user_rank = null;
+                data.event_data.user_rank = GetEventUserData(node["event_data"]["user_rank"]);
             }
         }
 
         yield return data;
+    }
+
+    // ランキングユーザー情報
+    static EventData.EventUserData[] GetEventUserData(JSONNode node)
+    {
+        EventData.EventUserData[] users = new EventData.EventUserData[node.Count];
+        for (int i = 0; i < users.Length; i++)
+        {
+            users[i].user_name = (string)node[i]["user_name"];
+            users[i].card_id = node[i]["card_id"].AsUInt;
+            users[i].rare = node[i]["rare"].AsByte;
+            users[i].weapon_type = (Battle.Script.Units.WEAPON_KIND)node[i]["weapon_type"].AsByte;
+            users[i].event_point = node[i]["event_point"].AsULong;
+            users[i].rank = node[i]["rank"].AsULong;
+        }
+        return users;
     }
 
     public static void PreloadExercisesData()

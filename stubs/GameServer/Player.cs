@@ -64,6 +64,9 @@ public sealed class Player
 	public uint Bp;						// battle points
 	public uint WinCount, LoseCount, WinStreak;
 
+	// events: the points in each event (event_id of data/events.json), which quest results add to
+	public readonly Dictionary<int, ulong> EventPoints = new Dictionary<int, ulong>();
+
 	// quests
 	public readonly Dictionary<ulong, MapRecord> Maps = new Dictionary<ulong, MapRecord>();
 	public readonly HashSet<int> ScenariosRead = new HashSet<int>();	// country_id of the company scenarios read
