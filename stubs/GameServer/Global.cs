@@ -72,11 +72,6 @@ public sealed partial class GameServer
 		RecoverOil(p);
 		var units = new JsonArray();
 		foreach (Player.Unit u in p.Units) units.Add(UnitJson(u));
-		var formations = new JsonArray();
-		foreach (Player.Formation f in p.Formations)
-		{
-			formations.Add(new JsonObject { ["id"] = f.Id, ["name"] = f.Name, ["pcard_id"] = new JsonArray(f.PcardId.Select(id => (JsonNode)id).ToArray()) });
-		}
 		var items = new JsonArray();
 		foreach (var item in p.Items) items.Add(ItemJson(item.Key, item.Value));
 		var equips = new JsonArray();
@@ -92,7 +87,7 @@ public sealed partial class GameServer
 			["unit_exp_table"] = Master("unit_exp"),
 			["skill_data"] = Master("skills"),
 			["formation_formard_index"] = p.FormationIndex,
-			["formation"] = formations,
+			["formation"] = FormationsJson(p),
 			["formation_effect_data"] = Master("formation_effects"),
 			["user_data"] = UserDataJson(p),
 			["user_grow_data"] = Master("user_grow"),

@@ -62,10 +62,12 @@ namespace UnityEngine
 			return asset;
 		}
 
-		// A model (prefab) as an asset: in no scene until it is instantiated, and answering GetComponent<T>() with a new T.
+		// A model (prefab) as an asset: in no scene until it is instantiated, with the renderer a model has (its material a
+		// placeholder), and answering GetComponent<T>() with a new T.
 		static GameObject Prefab(string name)
 		{
 			GameObject go = new GameObject(name);
+			go.AddComponent<SkinnedMeshRenderer>();
 			SceneManagement.SceneData.RemoveRoot(go);
 			go.m_scene = null;
 			go.m_sceneMade = true;
