@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+/// <summary>The formation scene (team pages, member changes, names, retire, formation effects), the unit list's sort and filter,
+/// the character info dialog and the change of the home character from the profile.</summary>
+public class FormationTests
+{
+	/// <summary>From home to the formation scene's menu, its data loaded.</summary>
+	static void OpenFormation(Game game)
+	{
+		game.Tap("FormationBtn/MenuSceneBtn.SceneChange");
+		Assert.True(game.RunUntil(() => game.Shows("Formation(6)") && game.Find("FormationData") != null
+			&& (bool)Game.Call(game.Find("FormationData"), "IsFinish")), game.Screen());
+		game.Frames(10);
+	}
+
+	/// <summary>The active components of a game type.</summary>
+	static IEnumerable<object> All(Game game, string typeName)
+	{
+		Type sceneManager = game.Find("SceneManager").GetType(), engineObject = sceneManager;
+		while (engineObject.FullName != "UnityEngine.Object") engineObject = engineObject.BaseType;
+		object found = engineObject.GetMethod("FindObjectsOfType", new[] { typeof(Type) }).Invoke(null, new object[] { sceneManager.Assembly.GetType(typeName) });
+		return (IEnumerable<object>)found;
+	}
+
+	/// <summary>Taps the icon of the unit named so in the open unit list.</summary>
+	static void TapUnit(Game game, string name)
+	{
+		object icon = All(game, "UnitIcon").FirstOrDefault(i => (string)Game.Member(Game.Member(i, "m_unitData"), "name") == name);
+		Assert.True(icon != null, name + " is not in the list: " + game.Screen());
+		Game.Call(icon, "IconClick");
+		game.Frames(10);
+	}
+
+	/// <summary>The number a DisplayNumbers2D shows: its digits' sprites, the ones place first.</summary>
+	static long Number(object display)
+	{
+		long number = 0, place = 1;
+		foreach (object image in (Array)Game.Member(display, "m_numberImage"))
+		{
+			string sprite = (string)Game.Member(Game.Member(image, "sprite"), "name");
+			number += (sprite[sprite.Length - 1] - '0') * place;
+			place *= 10;
+		}
+		return number;
+	}
+
+	/// <summary>The team power the formation screen shows, and the power the game reckons for the units given.</summary>
+	static long Power(Game game) { return Number(Game.Member(game.Find("FormationScore"), "m_display2D")); }
+	static long Power(Game game, params ulong[] team)
+	{
+		return (int)game.Find("FormationScore").GetType().GetMethod("GetFormationScore", new[] { typeof(ulong[]) }).Invoke(null, new object[] { team });
+	}
+
+	static ulong Card(Player p, uint cardId) { return p.Units.First(u => u.CardId == cardId).PcardId; }
+
+	[Fact]
+	public void ATeamsMemberIsChangedSwappedAndTakenOutAndEachChangeIsSavedWithTheTeamPower()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = device.Start();
+		Player p = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Hero"));
+		ulong misaki = Card(p, 2), reika = Card(p, 1), shizuku = Card(p, 3);
+		OpenFormation(game);
+		game.Tap("FormationMain.ClickFormBtn");
+		game.Frames(10);
+		Assert.Contains("Team1/Slot1-1/UnitStatusObj/Status/Name: ミサキ", game.Screen());
+		Assert.Contains("Team1/Slot1-3/UnitStatusObj/Status/Name: シズク", game.Screen());
+		Assert.Equal(Power(game, misaki, reika, shizuku, 0, 0), Power(game));
+
+		// a member taken into an empty slot leaves her old one
+		game.Tap("Slot1-4/UnitSlot.ClickSlot");
+		game.Frames(10);
+		Assert.Contains("UnitCountText: 3/", game.Screen());
+		TapUnit(game, "シズク");
+		Assert.True(game.RunUntil(() => game.Shows("Slot1-4/UnitStatusObj/Status/Name: シズク")), game.Screen());
+		Assert.Equal(new[] { misaki, reika, 0UL, shizuku, 0UL }, p.Formations[0].PcardId);
+		Assert.DoesNotContain("Slot1-3/UnitStatusObj", game.Screen());
+
+		// the slot's own member chosen again is taken out; the power follows
+		game.Tap("Slot1-1/UnitSlot.ClickSlot");
+		game.Frames(10);
+		TapUnit(game, "ミサキ");
+		Assert.True(game.RunUntil(() => !game.Shows("Slot1-1/UnitStatusObj")), game.Screen());
+		Assert.Equal(0UL, p.Formations[0].PcardId[0]);
+		Assert.Equal(Power(game, 0, reika, 0, shizuku, 0), Power(game));
+		Assert.True(Power(game) < Power(game, misaki, reika, shizuku, 0, 0));
+
+		// another page makes its team the one sent out; a member set there is saved in that team
+		game.Tap("Team2Btn/FormationNumberBtn.OnClick");
+		game.Frames(10);
+		Assert.Contains("FormationName: 第2部隊", game.Screen());
+		game.Tap("Slot2-1/UnitSlot.ClickSlot");
+		game.Frames(10);
+		TapUnit(game, "ミサキ");
+		Assert.True(game.RunUntil(() => game.Shows("Slot2-1/UnitStatusObj/Status/Name: ミサキ")), game.Screen());
+		Assert.Equal(misaki, p.Formations[1].PcardId[0]);
+		Assert.Equal(1, p.FormationIndex);
+	}
+}
