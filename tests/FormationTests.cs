@@ -100,4 +100,47 @@ public class FormationTests
 		Assert.Equal(misaki, p.Formations[1].PcardId[0]);
 		Assert.Equal(1, p.FormationIndex);
 	}
+
+	[Fact]
+	public void ATeamIsRenamedWithNgWordsCensoredAndANameOfMoreThanTenCharactersIsRefused()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = device.Start();
+		Player p = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Hero"));
+		OpenFormation(game);
+		game.Tap("FormationMain.ClickFormBtn");
+		game.Tap("FormationInputName.ClickNameBtn");
+		game.Type("第一艦隊ばか");
+		Assert.True(game.RunUntil(() => p.Formations[0].Name == "第一艦隊**"), game.Screen());
+		Assert.Contains("FormationName: 第一艦隊**", game.Screen());
+
+		game.Tap("FormationInputName.ClickNameBtn");
+		game.Type("ABCDEFGHIJK");
+		game.Frames(30);
+		Assert.Contains("チーム名は10文字以内で入力してください。", game.Screen());
+		Assert.Contains("FormationName: 第一艦隊**", game.Screen());
+		Assert.Equal("第一艦隊**", p.Formations[0].Name);
+	}
+
+	[Fact]
+	public void TheFormationEffectDialogListsThePassiveSkillsOfTheTeam()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = device.Start();
+		StartUpTests.CreateAccountAndGoHome(game, "Hero");
+		OpenFormation(game);
+		game.Tap("FormationMain.ClickEffectBtn");
+		game.Frames(10);
+		string screen = game.Screen();
+		Assert.Contains("FormationSkillEffectSlot(Clone)/Name: 制空権", screen);
+		Assert.Contains("FormationSkillEffectSlot(Clone)/Detail: 前衛にいると味方全体の攻撃力が10%上がる", screen);
+		Assert.Contains("FormationSkillEffectSlot(Clone)/Name: 反撃態勢", screen);
+		Assert.Equal(3, All(game, "FormationSkillEffectSlot").Count());
+
+		game.Tap("FormationMain.ClickReturnBtn");
+		game.Frames(10);
+		Assert.DoesNotContain("FormationSkillEffectSlot", game.Screen());
+	}
 }
