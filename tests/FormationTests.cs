@@ -25,12 +25,12 @@ public class FormationTests
 		return (IEnumerable<object>)found;
 	}
 
-	/// <summary>Taps the icon of the unit named so in the open unit list.</summary>
+	/// <summary>Taps the icon (its button) of the unit named so in the open unit list.</summary>
 	static void TapUnit(Game game, string name)
 	{
 		object icon = All(game, "UnitIcon").FirstOrDefault(i => (string)Game.Member(Game.Member(i, "m_unitData"), "name") == name);
 		Assert.True(icon != null, name + " is not in the list: " + game.Screen());
-		Game.Call(icon, "IconClick");
+		Game.Call(Game.Member(Game.Member(icon, "m_iconBtn"), "onClick"), "Invoke");
 		game.Frames(10);
 	}
 
@@ -55,6 +55,27 @@ public class FormationTests
 	}
 
 	static ulong Card(Player p, uint cardId) { return p.Units.First(u => u.CardId == cardId).PcardId; }
+
+	/// <summary>Creates the account, lets the test arrange the player's state on the server, and starts the game again, which
+	/// reads that state at log-in; home.</summary>
+	static Game StartArranged(GameServer server, Device device, Action<Player> arrange)
+	{
+		using (var first = device.Start())
+		{
+			arrange(server.FindPlayer(StartUpTests.CreateAccountAndGoHome(first, "Hero")));
+		}
+		Game game = device.Start();
+		StartUpTests.StartFromTitle(game);
+		StartUpTests.GoHome(game, "Hero");
+		return game;
+	}
+
+	static Player.Unit AddUnit(Player p, ulong pcardId, uint cardId, byte rare, byte lockFlg = 0)
+	{
+		var unit = new Player.Unit { PcardId = pcardId, CardId = cardId, Rare = rare, LockFlg = lockFlg };
+		p.Units.Add(unit);
+		return unit;
+	}
 
 	[Fact]
 	public void ATeamsMemberIsChangedSwappedAndTakenOutAndEachChangeIsSavedWithTheTeamPower()
@@ -142,5 +163,56 @@ public class FormationTests
 		game.Tap("FormationMain.ClickReturnBtn");
 		game.Frames(10);
 		Assert.DoesNotContain("FormationSkillEffectSlot", game.Screen());
+	}
+
+	[Fact]
+	public void RetiredUnitsGiveCoreCubesByRarityAndSrUnitsAskForACaution()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		Player p = null;
+		using var game = StartArranged(server, device, player =>
+		{
+			p = player;
+			AddUnit(p, 9000001, 4, 1);
+			AddUnit(p, 9000002, 4, 1);
+			AddUnit(p, 9000003, 6, 4);
+			AddUnit(p, 9000004, 5, 3, lockFlg: 1);
+		});
+		OpenFormation(game);
+		game.Tap("FormationMain.ClickRetireBtn");
+		game.Frames(10);
+		// the list leaves out the team, the home and help unit and the locked one
+		Assert.Equal(new[] { "アオイ", "アオイ", "ナギサ" }, All(game, "UnitIcon").Select(i => (string)Game.Member(Game.Member(i, "m_unitData"), "name")).OrderBy(n => n));
+		Assert.False((bool)Game.Member(Game.Member(game.Find("FormationRetireDlg"), "m_runBtn"), "interactable"));
+
+		// the N toggle picks every N unit: 5 cubes each
+		game.Tap("ToggleN/Toggle.set_isOn", "true");
+		game.Frames(1);
+		Assert.Contains("FormationRetireDlg/GetCoreNum: 10", game.Screen());
+		game.Tap("RunBtn/Button.onClick");
+		game.Frames(1);
+		Assert.Contains("選択したユニットを退役させますか？", game.Screen());
+		game.Tap("RetireConfirmationDlgYes/Button.onClick");
+		Assert.True(game.RunUntil(() => game.Shows("コアキューブ10を獲得しました。")), game.Screen());
+		Assert.Equal(10u, p.ItemCount(6));
+		Assert.Null(p.FindUnit(9000001));
+		Assert.Null(p.FindUnit(9000002));
+		game.Tap("RetireResultDlgClose/Button.onClick");
+
+		// an SR unit asks again before it goes
+		TapUnit(game, "ナギサ");
+		Assert.Contains("FormationRetireDlg/GetCoreNum: 1000", game.Screen());
+		game.Tap("RunBtn/Button.onClick");
+		game.Tap("RetireConfirmationDlgYes/Button.onClick");
+		game.Frames(1);
+		Assert.Contains("SR以上のユニットが含まれています。", game.Screen());
+		Assert.NotNull(p.FindUnit(9000003));
+		game.Tap("RetireCautionDlgYes/Button.onClick");
+		Assert.True(game.RunUntil(() => game.Shows("コアキューブ1000を獲得しました。")), game.Screen());
+		Assert.Equal(1010u, p.ItemCount(6));
+		Assert.Null(p.FindUnit(9000003));
+		Assert.NotNull(p.FindUnit(9000004));
+		Assert.Empty(All(game, "UnitIcon"));
 	}
 }
