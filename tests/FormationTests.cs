@@ -215,4 +215,153 @@ public class FormationTests
 		Assert.NotNull(p.FindUnit(9000004));
 		Assert.Empty(All(game, "UnitIcon"));
 	}
+
+	static string[] Listed(Game game)
+	{
+		return All(game, "UnitIcon").Select(i => (string)Game.Member(Game.Member(i, "m_unitData"), "name")).ToArray();
+	}
+
+	[Fact]
+	public void TheUnitListsSortAndFilterAreChosenInTheirDialogAndKeptForTheNextStart()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using (var game = device.Start())
+		{
+			StartUpTests.CreateAccountAndGoHome(game, "Hero");
+			OpenFormation(game);
+			game.Tap("FormationMain.ClickListBtn");
+			game.Frames(10);
+			Assert.Contains("UnitIconGroup(Clone)/SortText: ソート/入手順", game.Screen());
+			Assert.Equal(3, Listed(game).Length);
+
+			game.Tap("UnitIconGroup.ClickSortBtn");
+			game.Frames(1);
+			game.Tap("LV/UnitListSortBtn.OnClick");
+			game.Tap("UnitListSortFirterDlg.UpdateState");
+			game.Frames(2);
+			Assert.Contains("UnitIconGroup(Clone)/SortText: ソート/レベル", game.Screen());
+			Assert.Contains("ListUnitIcon(Clone)/SortText: レベル", game.Screen());
+
+			game.Tap("UnitIconGroup.ClickFilterBtn");
+			game.Frames(1);
+			game.Tap("OCEAN/UnitListFilterBtn.OnClick");
+			game.Tap("UnitListSortFirterDlg.UpdateState");
+			game.Frames(2);
+			Assert.Equal(new[] { "シズク" }, Listed(game));
+
+			// the formation scene keeps them when it closes
+			game.Tap("FormationMain.ClickReturnBtn");
+			game.Tap("FormationMain.ClickReturnBtn");
+			Assert.True(game.RunUntil(() => game.Shows("Home(4)") && !game.Shows("Formation(6)")), game.Screen());
+		}
+		using (var game = device.Start())
+		{
+			StartUpTests.StartFromTitle(game);
+			StartUpTests.GoHome(game, "Hero");
+			OpenFormation(game);
+			game.Tap("FormationMain.ClickListBtn");
+			game.Frames(10);
+			Assert.Contains("UnitIconGroup(Clone)/SortText: ソート/レベル", game.Screen());
+			Assert.Equal(new[] { "シズク" }, Listed(game));
+
+			// the dialog's reset clears the filter
+			game.Tap("UnitIconGroup.ClickFilterBtn");
+			game.Frames(1);
+			game.Tap("UnitListSortFirterDlg.Reset");
+			game.Frames(2);
+			Assert.Equal(3, Listed(game).Length);
+		}
+	}
+
+	/// <summary>Opens the character info of the unit named so from the formation's unit list, and waits for it.</summary>
+	static object OpenCharInfo(Game game, string name)
+	{
+		game.Tap("FormationMain.ClickListBtn");
+		game.Frames(2);
+		TapUnit(game, name);
+		object dlg = game.Find("CharInformationDlg");
+		Assert.True(game.RunUntil(() => (bool)Game.Member(Game.Member(dlg, "m_cardNameImg"), "enabled")), game.Screen());
+		Assert.Equal(name, Game.Member(Game.Member(Game.Member(dlg, "m_infomationData"), "unit"), "name"));
+		game.Frames(30);
+		return dlg;
+	}
+
+	static void CloseCharInfo(Game game)
+	{
+		game.Tap("CharInformationDlg.CloseInfoDlg");
+		game.Tap("FormationMain.ClickReturnBtn");
+		Assert.True(game.RunUntil(() => game.Find("CharInformationDlg") == null), game.Screen());
+	}
+
+	static bool Interactable(object dlg, string button) { return (bool)Game.Member(Game.Member(dlg, button), "interactable"); }
+
+	[Fact]
+	public void TheCharacterInfoShowsItsTabsAndLocksSetsTheHomeAndHelpUnitAndChangesTheCostume()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		Player p = null;
+		using var game = StartArranged(server, device, player =>
+		{
+			p = player;
+			Player.Unit reika = p.FindUnit(Card(p, 1));
+			reika.NewFlg = 1;
+			reika.PitemId[0] = p.Equips.First(e => e.ItemId == 1).PitemId;
+			p.Costumes.Add(new Player.Costume { PcostumeId = 9100001, CostumeId = 1 });
+		});
+		Player.Unit unit = p.FindUnit(Card(p, 1));
+		OpenFormation(game);
+		object dlg = OpenCharInfo(game, "レイカ");
+		Assert.Equal(0, unit.NewFlg);
+		Assert.Contains("Status/Atk: 1440", game.Screen());
+		Assert.Contains("Status/AtkPlus: 240", game.Screen());
+		Assert.Contains("Status/TerrainText: 陸", game.Screen());
+		game.Tap("CharInformationDlg.OpenSkillTab");
+		Assert.Contains("Skill/Passive0/Name: 指揮官の鼓舞", game.Screen());
+		Assert.DoesNotContain("Status/Hp", game.Screen());
+		game.Tap("CharInformationDlg.OpenDataTab");
+		Assert.Contains("Data/Cv: 高橋 みなみ", game.Screen());
+		Assert.Contains("Data/Info: 第一小隊を率いる戦車乗り。", game.Screen());
+		game.Tap("CharInformationDlg.OpenEquipTab");
+		Assert.Contains("Equip/AtkText: 20％", game.Screen());
+
+		// lock and unlock
+		game.Tap("CharInformationDlg.ClickRockBtn");
+		Assert.True(game.RunUntil(() => game.Shows("レイカ / ロックしました。")), game.Screen());
+		Assert.Equal(1, unit.LockFlg);
+		game.Frames(300);
+		game.Tap("CharInformationDlg.ClickRockBtn");
+		Assert.True(game.RunUntil(() => game.Shows("レイカ / アンロックしました。")), game.Screen());
+		Assert.Equal(0, unit.LockFlg);
+
+		// the home and help unit already: their buttons are off
+		Assert.False(Interactable(dlg, "m_homeBtn"));
+		Assert.False(Interactable(dlg, "m_helpBtn"));
+
+		// a costume of hers put on
+		game.Tap("CharInformationDlg.ChangeCostume");
+		game.Frames(10);
+		game.Tap("CharInfoCostume.ClickSlot", "9100001");
+		game.Frames(10);
+		Assert.Contains("CostumeEffectText: EXP獲得量+10%増加", game.Screen());
+		game.Tap("CharInfoCostume.ClickEquipBtn");
+		Assert.True(game.RunUntil(() => game.Shows("コスチュームを変更しました")), game.Screen());
+		Assert.Equal(9100001UL, unit.EquipPcostumeId);
+		game.Frames(300);
+		CloseCharInfo(game);
+
+		// another unit made the home and help unit
+		dlg = OpenCharInfo(game, "ミサキ");
+		Assert.True(Interactable(dlg, "m_homeBtn"));
+		game.Tap("CharInformationDlg.ClickHomeBtn");
+		Assert.True(game.RunUntil(() => game.Shows("ミサキ / お気に入りに登録しました。")), game.Screen());
+		Assert.Equal(Card(p, 2), p.HomeChar);
+		Assert.False(Interactable(dlg, "m_homeBtn"));
+		game.Frames(300);
+		game.Tap("CharInformationDlg.ClickHelpBtn");
+		Assert.True(game.RunUntil(() => game.Shows("ミサキ / 戦友リーダーに登録しました。")), game.Screen());
+		Assert.Equal(Card(p, 2), p.HelpChar);
+		Assert.False(Interactable(dlg, "m_helpBtn"));
+	}
 }

@@ -39,12 +39,12 @@ public class CharInfoStatus : UnityEngine.MonoBehaviour
 		m_luck.text = GlobalData.GetUnitLuck( unitData, unitLv ).ToString();
 		m_atkSpeed.text = GlobalData.GetUnitSpeed( unitData ).ToString();
 
-		m_hpPlus.text = ( GlobalData.GetUnitHp(unitData, GlobalData.GetUnitLv(unitData.exp), false ) - GlobalData.GetUnitHp(unitData, GlobalData.GetUnitLv(unitData.exp)) ).ToString();
-		m_atkPlus.text = ( GlobalData.GetUnitAtk(unitData, GlobalData.GetUnitLv(unitData.exp), false ) - GlobalData.GetUnitAtk(unitData, GlobalData.GetUnitLv(unitData.exp)) ).ToString();
-		m_defPlus.text = ( GlobalData.GetUnitDef(unitData, GlobalData.GetUnitLv(unitData.exp), false ) - GlobalData.GetUnitDef(unitData, GlobalData.GetUnitLv(unitData.exp)) ).ToString();
-		m_avoidPlus.text = ( GlobalData.GetUnitCritical(unitData, false ) - GlobalData.GetUnitCritical(unitData) ).ToString();
-		m_luckPlus.text = ( GlobalData.GetUnitLuck(unitData, GlobalData.GetUnitLv(unitData.exp), false ) - GlobalData.GetUnitLuck(unitData, GlobalData.GetUnitLv(unitData.exp)) ).ToString();
-		m_atkSpeedPlus.text = ( GlobalData.GetUnitSpeed(unitData, false ) - GlobalData.GetUnitSpeed(unitData) ).ToString();
+		m_hpPlus.text = ( GlobalData.GetUnitHp(unitData, GlobalData.GetUnitLv(unitData.exp), false ) - GlobalData.GetUnitHp(unitData, GlobalData.GetUnitLv(unitData.exp), true) ).ToString();
+		m_atkPlus.text = ( GlobalData.GetUnitAtk(unitData, GlobalData.GetUnitLv(unitData.exp), false ) - GlobalData.GetUnitAtk(unitData, GlobalData.GetUnitLv(unitData.exp), true) ).ToString();
+		m_defPlus.text = ( GlobalData.GetUnitDef(unitData, GlobalData.GetUnitLv(unitData.exp), false ) - GlobalData.GetUnitDef(unitData, GlobalData.GetUnitLv(unitData.exp), true) ).ToString();
+		m_avoidPlus.text = ( GlobalData.GetUnitCritical(unitData, false ) - GlobalData.GetUnitCritical(unitData, true) ).ToString();
+		m_luckPlus.text = ( GlobalData.GetUnitLuck(unitData, GlobalData.GetUnitLv(unitData.exp), false ) - GlobalData.GetUnitLuck(unitData, GlobalData.GetUnitLv(unitData.exp), true) ).ToString();
+		m_atkSpeedPlus.text = ( GlobalData.GetUnitSpeed(unitData, false ) - GlobalData.GetUnitSpeed(unitData, true) ).ToString();
 
 		switch ( m_charinformationDlg.m_infomationData.unit.terrain )
 		{

@@ -2,7 +2,7 @@
 // No controller graph is loaded, so the stand-in's controller works as the game's are built: it starts in the state "Default",
 // a trigger leads to the state named like it (without a "Trg" ending), and Play enters the state named. The time in the
 // current state grows with game time (times speed) while the animator is enabled on an active object, so normalizedTime
-// reaches 1 after the state's clip length.
+// reaches 1 after the state's clip length. Deactivating its object takes it back to "Default", as Unity does.
 using System;
 using System.Collections.Generic;
 
@@ -124,6 +124,15 @@ namespace UnityEngine
 			Sync();
 			m_State = stateName.StartsWith(BaseLayer) ? stateName.Substring(BaseLayer.Length) : stateName;
 			m_StateTime = 0f;
+		}
+
+		// its object was deactivated: back to the default state, from its start
+		internal void ResetState()
+		{
+			m_State = k_DefaultState;
+			m_StateTime = 0f;
+			m_Running = false;
+			m_Triggers.Clear();
 		}
 
 		// Steps the animation by deltaTime seconds (times speed), on top of the game-time steps.
