@@ -364,4 +364,30 @@ public class FormationTests
 		Assert.Equal(Card(p, 2), p.HelpChar);
 		Assert.False(Interactable(dlg, "m_helpBtn"));
 	}
+
+	[Fact]
+	public void TheProfileChangesTheHomeCharacterThroughTheUnitListAndHomeShowsHer()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = device.Start();
+		Player p = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Hero"));
+		game.Tap("HomeMain.ClickUserLv");
+		game.Frames(2);
+		game.Tap("HomeMilitaryHistory.UnitList");
+		game.Frames(2);
+		TapUnit(game, "ミサキ");
+		object dlg = game.Find("CharInformationDlg");
+		Assert.True(game.RunUntil(() => (bool)Game.Member(Game.Member(dlg, "m_cardNameImg"), "enabled")), game.Screen());
+		game.Tap("CharInformationDlg.ClickHomeBtn");
+		Assert.True(game.RunUntil(() => game.Shows("ミサキ / お気に入りに登録しました。")), game.Screen());
+		Assert.Equal(Card(p, 2), p.HomeChar);
+
+		game.Tap("CharInformationDlg.CloseInfoDlg");
+		game.Tap("ChangeStandChara.ClickReturnBtn");
+		object home = Game.Member(game.Find("HomeMain"), "m_standCharMng");
+		Assert.True(game.RunUntil(() => (string)Game.Member(home, "m_fileName") == "misaki_A"), game.Screen());
+		game.Frames(1);
+		Assert.Null(game.Find("UnitIconGroup"));
+	}
 }
