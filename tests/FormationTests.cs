@@ -120,6 +120,11 @@ public class FormationTests
 		Assert.True(game.RunUntil(() => game.Shows("Slot2-1/UnitStatusObj/Status/Name: ミサキ")), game.Screen());
 		Assert.Equal(misaki, p.Formations[1].PcardId[0]);
 		Assert.Equal(1, p.FormationIndex);
+
+		// a swipe to the next page brings its team forward
+		game.Tap("PageScrollRect.ChangeRightPage");
+		game.Frames(2);
+		Assert.Contains("FormationName: 第3部隊", game.Screen());
 	}
 
 	[Fact]
