@@ -52,11 +52,11 @@ public sealed partial class GameServer : IDisposable
 		BuildBundles();
 		RegisterBoot();
 		RegisterGlobal();
+		RegisterFormation();
 		RegisterHome();
 		RegisterQuest();
 		RegisterShop();
 		RegisterHelp();
-		RegisterFormation();
 		if (port == 0)
 		{
 			var probe = new TcpListener(IPAddress.Loopback, 0);

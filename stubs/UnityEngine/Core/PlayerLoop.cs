@@ -1,7 +1,6 @@
 // Stand-in for the Unity player loop: PlayerLoop.RunFrame() runs one frame (scene loads, Start, Update, Invoke, coroutines,
 // LateUpdate, end of frame, Destroy); the host and the tests call it. Lifecycle calls Awake / OnEnable / OnDisable / OnDestroy,
-// found by reflection like Unity's messages, and resets an Animator whose object is deactivated. An exception thrown by a
-// script is printed and the loop goes on.
+// found by reflection like Unity's messages. An exception thrown by a script is printed and the loop goes on.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -219,7 +218,7 @@ namespace UnityEngine
 		internal static void Deactivate(GameObject go)
 		{
 			foreach (Component c in go.m_components.ToArray()) {
-				if (c is Animator) ((Animator)c).ResetState();
+				if (c is Animator) ((Animator)c).ResetState();	// as Unity, which keeps no animator state on disable
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb == null || mb.m_destroyed) continue;
 				Coroutines.Stop(mb, co => true);
