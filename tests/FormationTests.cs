@@ -188,7 +188,7 @@ public class FormationTests
 		game.Tap("FormationMain.ClickRetireBtn");
 		game.Frames(10);
 		// the list leaves out the team, the home and help unit and the locked one
-		Assert.Equal(new[] { "アオイ", "アオイ", "ナギサ" }, All(game, "UnitIcon").Select(i => (string)Game.Member(Game.Member(i, "m_unitData"), "name")).OrderBy(n => n));
+		Assert.Equal(new[] { "アオイ", "アオイ", "ナギサ" }, Listed(game).OrderBy(n => n));
 		Assert.False((bool)Game.Member(Game.Member(game.Find("FormationRetireDlg"), "m_runBtn"), "interactable"));
 
 		// the N toggle picks every N unit: 5 cubes each
