@@ -56,6 +56,7 @@ public sealed partial class GameServer : IDisposable
 		lock (s_bundlesLock) BuildBundles();
 		RegisterBoot();
 		RegisterGlobal();
+		RegisterFormation();
 		RegisterHome();
 		RegisterGacha();
 		RegisterQuest();

@@ -222,6 +222,7 @@ namespace UnityEngine
 		internal static void Deactivate(GameObject go)
 		{
 			foreach (Component c in go.m_components.ToArray()) {
+				if (c is Animator) ((Animator)c).ResetState();	// as Unity, which keeps no animator state on disable
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb == null || mb.m_destroyed) continue;
 				Coroutines.Stop(mb, co => true);
