@@ -122,7 +122,7 @@ public sealed class GameHost
 		MethodInfo method = FindMethod(type, methodName, arg != null);
 		ParameterInfo[] ps = method.GetParameters();
 		object[] args = new object[ps.Length];
-		for (int i = 0; i < ps.Length; i++) args[i] = i == 0 && arg != null ? Convert(arg, ps[0].ParameterType) : System.Type.Missing;
+		for (int i = 0; i < ps.Length; i++) args[i] = i == 0 && arg != null ? Convert(arg, ps[0].ParameterType, target) : System.Type.Missing;
 		object result;
 		try { result = method.Invoke(target, args); }
 		catch (TargetInvocationException e) {
@@ -181,9 +181,14 @@ public sealed class GameHost
 		return true;
 	}
 
-	// the argument as the parameter's type (an enum by name or number)
-	static object Convert(string arg, System.Type type)
+	// the argument as the parameter's type (an enum by name or number; a component by the name of its object under the target,
+	// as a button wired in the editor hands its own label)
+	static object Convert(string arg, System.Type type, Component target = null)
 	{
+		if (target != null && typeof(Component).IsAssignableFrom(type)) {
+			foreach (Component c in target.GetComponentsInChildren(type, true)) if (c.name == arg) return c;
+			throw new HostException("no " + type.Name + " " + arg + " under " + Path(target.transform));
+		}
 		try {
 			if (type == typeof(string)) return arg;
 			if (type.IsEnum) return Enum.Parse(type, arg, true);

@@ -63,6 +63,7 @@ public sealed partial class GameServer
 		m_api["GetPlayerWarning"] = req => Ok();
 		m_api["GetMissionLog"] = req =>
 		{
+			NoteClearedMissions(req.Player);
 			var log = new JsonArray(req.Player.MissionLog.Select(l => (JsonNode)l.DeepClone()).ToArray());
 			req.Player.MissionLog.Clear();
 			return new JsonObject { ["log"] = log };

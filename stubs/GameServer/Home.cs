@@ -19,8 +19,14 @@ public sealed partial class GameServer
 	/// evolution when a player gets an SSR unit.</summary>
 	readonly List<JsonObject> m_notices = new List<JsonObject>();
 
+	/// <summary>The notices of the whole server, for a test to arrange.</summary>
+	public List<JsonObject> Notices { get { return m_notices; } }
+
 	void RegisterHome()
 	{
+		RegisterMissions();
+		RegisterFriends();
+		m_api["GetVipLevelDescription"] = req => Master("vip");
 		m_api["GetHomeData"] = GetHomeData;
 		m_api["SendAddLoginBonus"] = SendAddLoginBonus;
 		m_api["GetHomePresentData"] = req => new JsonObject { ["present_data"] = PresentsJson(req.Player) };
@@ -90,7 +96,7 @@ public sealed partial class GameServer
 			["day_of_the_week_count"] = DayOfTheWeekCount(p),
 			["banner"] = Master("banners"),
 			["present_data"] = PresentsJson(p),
-			["is_new_mission"] = false,	// no missions are kept yet (GetMissionData comes with them), so none waits for its reward
+			["is_new_mission"] = HasMissionReward(p),
 			["login_bonus"] = new JsonArray(LoginBonusJson(p, !stamped)),
 			["friend_item_data"] = friendItems,
 			["friend_data"] = friends,

@@ -15,6 +15,8 @@ public sealed class Player
 
 	/// <summary>Mission progress notes not yet shown (GetMissionLog).</summary>
 	public readonly List<JsonObject> MissionLog = new List<JsonObject>();
+	/// <summary>When each mission's reward was taken, and when its clearing was noted, by mission_id.</summary>
+	public readonly Dictionary<int, DateTime> MissionRewards = new Dictionary<int, DateTime>(), MissionNoted = new Dictionary<int, DateTime>();
 
 	// commander (user_data)
 	public ulong Exp;
