@@ -5,10 +5,11 @@ using Xunit;
 /// <summary>The home screen and its dialogs: status bar, login bonus, presents, missions, friends, profile, news, config.</summary>
 public class HomeTests
 {
-	/// <summary>Whether the GameObject in the field of a component of the game is active in the scene.</summary>
+	/// <summary>Whether the object in the field of a component of the game (a GameObject, or a component's) is active in the scene.</summary>
 	static bool Open(object component, string field)
 	{
-		return (bool)Game.Member(Game.Member(component, field), "activeInHierarchy");
+		object o = Game.Member(component, field);
+		return (bool)Game.Member(o.GetType().Name == "GameObject" ? o : Game.Member(o, "gameObject"), "activeInHierarchy");
 	}
 
 	/// <summary>Starts the game, creates the account and waits for home's start (the login bonus's "got" popup).</summary>
@@ -62,5 +63,164 @@ public class HomeTests
 		// the stand character talks
 		game.Tap("HomeMain.ClickTalkBtn");
 		Assert.True(game.RunUntil(() => (bool)Game.Call(Game.Member(game.Static("AudioMain.instance"), "m_iAdv"), "IsPlayVoice"), 120));
+	}
+
+	/// <summary>Closes what the first home opens by itself: the login bonus, the new-player bonus and the news.</summary>
+	static void CloseFirstDialogs(Game game, Player player)
+	{
+		game.Tap("LoginBonusMng.ClickWindow");
+		Assert.True(game.RunUntil(() => player.NewPlayerBonusDays == 1), game.Screen());
+		game.Tap("NewPlayerBonusMng.CloseNewPlayerBonusCanvas");
+		Assert.True(game.RunUntil(() => game.Shows("TextTitle(Clone)/Text: ")), game.Screen());
+		game.Tap("NewsDlgManager.DlgClose");
+		game.Frames(10);
+	}
+
+	[Fact]
+	public void TheHomeButtonsOpenTheirScenesAndDialogs()
+	{
+		using var server = new GameServer();
+		server.Notices.Add(new System.Text.Json.Nodes.JsonObject { ["Type"] = 1, ["PlayerName"] = "Alice", ["UnitName"] = "レイカ", ["Rare"] = 5, ["Ins"] = "2026-01-02 03:04:05" });
+		using var device = new Device(server);
+		using var game = device.Start();
+		Player player = server.FindPlayer(Home(game));
+		CloseFirstDialogs(game, player);
+
+		// the gacha ticker and its detail list
+		Assert.True(game.RunUntil(() => game.Shows("NoticeTextSlot(Clone): <color=#00FFAAFF>Alice</color>さんがガチャで<color=#FF0000FF>SSR</color>の<color=#FFAA00FF>レイカ</color>をGET！")), game.Screen());
+		game.Tap("NoticeMng.NoticeDetailOpen");
+		Assert.Contains("Detail: <color=#00FFAAFF>Alice</color>", game.Screen());
+		Assert.Contains("Date: 1/2 03:04:05", game.Screen());
+		game.Tap("NoticeMng.NoticeDetailClose");
+
+		// a home banner opens the news at its banner's detail
+		game.Tap("HomeBannerButtonMng.HomeBannerClick", "BannerNewsid");
+		Assert.True(Open(game.Find("NewsMng"), "m_NewsDetail"));
+		Assert.Contains("NewsDetailText(Clone): 本日よりサービスを開始しました。", game.Screen());
+		game.Tap("NewsDlgManager.DlgClose");
+
+		// the VIP dialog: the level from the coins ever bought, and a page of benefits a level
+		game.Tap("HomeVip.OnVipTrg");
+		Assert.True(game.RunUntil(() => game.Shows("First: 初回特典: 萌えコイン150枚")), game.Screen());
+		Assert.Contains("VipLvText: 00", game.Screen());
+		Assert.Contains("VIPPlayerMoney: 0/100", game.Screen());
+		game.Tap("VipDlg.ClickRightBtn");
+		Assert.Contains("VIPLvRewardTitle: Lv.2特典", game.Screen());
+
+		// the config panel shows the version; its inquiry dialog issues the transfer code again and copies it
+		game.Tap("HomeMain.OpenConfigDlg");
+		game.Frames(2);
+		Assert.Contains("VersionLabel: 1.0.3r1109960", game.Screen());
+		game.Tap("ConfigInheritingDlg/InheritingDlgMng.OpenInheritingDlg");
+		Assert.True(game.RunUntil(() => game.Shows("UserIdText: " + player.Id)), game.Screen());
+		Assert.Contains("InheritingCodeText: " + player.InheritingCode, game.Screen());
+		ulong first = player.InheritingCode;
+		game.Tap("ConfigInheritingDlg/InheritingDlgMng.ClickInheritingBtn");
+		Assert.True(game.RunUntil(() => player.InheritingCode != first && game.Shows("InheritingCodeText: " + player.InheritingCode)), game.Screen());
+		game.Tap("ConfigInheritingDlg/InheritingDlgMng.ClickCopyBtn");
+		Assert.Equal("UserId:" + player.Id + "\n引継ぎコード:" + player.InheritingCode, game.Static("UniClipboard.s_Text"));
+		Assert.True(game.RunUntil(() => game.Shows("Message: コピー完了"), 30));
+
+		// the coin shop's purchase dialog (asking the age first), the oil refill (the oil is full) and the help
+		game.Tap("HomeMain.ClickPurchaseBtn");
+		Assert.True(Open(game.Find("IAPButtonManager"), "m_ageVerificationDlg"));
+		game.Tap("HomeMain.ClickOil");
+		Assert.True(game.RunUntil(() => game.Shows("Message: オイルは満タンです"), 30));
+		game.Tap("HomeMain.OpenHelpScene");
+		Assert.True(game.RunUntil(() => game.Shows("Help(14)")), game.Screen());
+		game.Tap("HELP.HelpMain.DelScene");
+		Assert.True(game.RunUntil(() => !game.Shows("Help(14)")), game.Screen());
+
+		// the scenes, each left by the menu's home button
+		foreach (var (button, scene) in new[] { ("ClickQuestBtn", "Quest(8)"), ("ClickSPExercisesBtn", "SpecialExercises(17)"), ("ClickExercisesBtn", "Exercises(15)"), ("ClickEventBtn", "Event(13)"), ("ClickGold", "Shop(12)") })
+		{
+			game.Tap("HomeMain." + button);
+			Assert.True(game.RunUntil(() => game.Shows(scene)), button + ": " + game.Screen());
+			game.Tap("MenuMain.MenuOpen");
+			game.Tap("HomeBtn/MenuSceneBtn.SceneChange");
+			Assert.True(game.RunUntil(() => game.Shows("Home(4)") && game.Find("HomeMain") != null && !(bool)game.Static("ServerData.ServerAccess")), game.Screen());
+			game.Frames(30);
+		}
+	}
+
+	[Fact]
+	public void ANewDayGivesThePreRegistrationRewardTheDailyPackageOnceAndAStampAndAnExtraStampCostsACoin()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		Player player;
+		using (var game = device.Start())
+		{
+			player = server.FindPlayer(Home(game));
+			// without a bought coin the card offers no extra stamp
+			game.Tap("LoginBonusMng.ClickAddLoginBonusBtn");
+			Assert.False(Open(game.Find("LoginBonusMng"), "m_loginAddDlg"));
+			Assert.False(Open(game.Find("LoginBonusMng"), "m_addLoginBtn"));
+			CloseFirstDialogs(game, player);
+			// the sound volume set in the config panel
+			game.Tap("HomeMain.OpenConfigDlg");
+			game.Tap("BGMSlider/UnityEngine.UI.Slider.set_value", "0.25");
+		}
+
+		// the next day: a pre-registered player with a daily package, three bought coins, oil spent, and last week's ranking rewards
+		player.LoginDay = DateTime.Today.AddDays(-1);
+		player.PreRegistered = DateTime.Now;
+		player.PackageDaysLeft = 2;
+		player.Money = 3;
+		player.Oil = 10;
+		var ranking = new Player.Present { PresentId = 900001, Type = 8, Id = 3, Num = 2, Rare = 4, Name = "SSRガチャチケット" };
+		player.Presents.Add(ranking);
+		int stamps = player.LoginDay.Month == DateTime.Today.Month ? 2 : 1;
+		server.CallLog.Clear();
+		using (var game = device.Start())
+		{
+			StartUpTests.StartFromTitle(game);
+			StartUpTests.GoHome(game, "Hero");
+			// the ranking reward shows once
+			Assert.True(game.RunUntil(() => ranking.Shown), game.Screen());
+			Assert.Contains("ItemName: SSRガチャチケット", game.Screen());
+			Assert.Contains("ItemAmount: 2", game.Screen());
+
+			// the pre-registration reward is given, then the login bonus stamps the day and the daily package is handed out
+			Assert.True(game.RunUntil(() => player.PreRegistered == null), game.Screen());
+			Assert.Contains(player.Presents, p => p.Info == "事前登録報酬");
+			Assert.True(Open(game.Find("PreRegistrationDlgMng"), "m_PreRegistrationDlg"));
+			Assert.False(game.Shows("GetLoginBonusGetNum"));
+			game.Tap("PreRegistrationDlgMng.PreRegistWindowEnd");
+			Assert.True(game.RunUntil(() => game.Shows("GetLoginBonusGetNum: ")), game.Screen());
+			Assert.Equal(stamps, player.LoginCount);
+			Assert.True(game.RunUntil(() => player.PackageDaysLeft == 1));
+			Assert.Contains(player.Presents, p => p.Info == "デイリーパック");
+
+			// an extra stamp for one bought coin
+			game.Tap("LoginBonusMng.ClickAddLoginBonusBtn");
+			Assert.Contains("BeforeCoinTotalText: 3", game.Screen());
+			Assert.Contains("AfterCoinTotalText: 2", game.Screen());
+			game.Tap("AddLoginYesBtn/Button.onClick");
+			Assert.True(game.RunUntil(() => player.Money == 2 && game.Shows("GetLoginBonusGetNum: ")), game.Screen());
+			Assert.Equal(stamps + 100, player.LoginCount);
+
+			// the new-player bonus comes once a day: the news follows
+			game.Tap("LoginBonusMng.ClickWindow");
+			Assert.True(game.RunUntil(() => game.Shows("TextTitle(Clone)/Text: ")), game.Screen());
+			Assert.Equal(1, player.NewPlayerBonusDays);
+			game.Tap("NewsDlgManager.DlgClose");
+
+			// the volume was kept; the oil refill offers the supply cans
+			game.Tap("HomeMain.OpenConfigDlg");
+			Assert.Equal(0.25f, (float)Game.Member(((Array)Game.Member(game.Find("HomeSoundConfig"), "_Sliders")).GetValue(0), "value"));
+			game.Tap("HomeMain.ClickOil");
+			Assert.True(Open(game.Find("QuestOilOverDlg"), "m_supplyDlgObj"));
+
+			// home again on a new day: a stamp, but no second package in the session
+			player.LoginDay = DateTime.Today.AddDays(-1);
+			game.Tap("HomeMain.ClickQuestBtn");
+			Assert.True(game.RunUntil(() => game.Shows("Quest(8)")), game.Screen());
+			game.Tap("MenuMain.MenuOpen");
+			game.Tap("HomeBtn/MenuSceneBtn.SceneChange");
+			Assert.True(game.RunUntil(() => player.LoginDay == DateTime.Today && game.Shows("GetLoginBonusGetNum: ")), game.Screen());
+			Assert.Single(server.CallLog, "DailyDistributionOfPackage");
+			Assert.Equal(1, player.PackageDaysLeft);
+		}
 	}
 }
