@@ -12,6 +12,13 @@ public class HomeTests
 		return (bool)Game.Member(o.GetType().Name == "GameObject" ? o : Game.Member(o, "gameObject"), "activeInHierarchy");
 	}
 
+	/// <summary>Whether a mission tab shows its red dot (its child 0).</summary>
+	static bool RedDot(object mission, string tab)
+	{
+		object dot = Game.Call(Game.Member(Game.Member(mission, tab), "transform"), "GetChild", 0);
+		return (bool)Game.Member(Game.Member(dot, "gameObject"), "activeSelf");
+	}
+
 	/// <summary>Starts the game, creates the account and waits for home's start (the login bonus's "got" popup).</summary>
 	static ulong Home(Game game, string name = "Hero")
 	{
@@ -276,5 +283,58 @@ public class HomeTests
 		game.Frames(30);
 		Assert.Equal(500, player.Units.Count);
 		Assert.Contains("NameText: ナギサ", game.Screen());
+	}
+
+	[Fact]
+	public void MissionsShowByTabAndAClaimedRewardReachesThePlayerAndItsExpALevel()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = device.Start();
+		Player player = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Hero"));
+
+		// the progress toast of the mission the login cleared, then the home's badge
+		Assert.True(game.RunUntil(() => game.Shows("Info: ログインする 達成")), game.Screen());
+		Assert.Contains("Type: デイリー", game.Screen());
+		Assert.True(game.RunUntil(() => game.Shows("GetLoginBonusGetNum: ")), game.Screen());
+		CloseFirstDialogs(game, player);
+		object main = game.Find("HomeMain");
+		Assert.True(Open(main, "m_newMissionObj"));
+
+		// the daily tab first, the cleared mission on top with the tab's red dot; the other tabs
+		game.Tap("HomeMain.OpenMissionDlg");
+		Assert.True(game.RunUntil(() => game.Shows("AcieveText: 0 / 3")), game.Screen());
+		string screen = game.Screen();
+		Assert.True(screen.IndexOf("Tite: ログインする") < screen.IndexOf("Tite: 戦線を3回クリアする"), screen);
+		Assert.Contains("AcieveText: 1 / 1", screen);
+		object mission = game.Find("MissionMng");
+		Assert.True(RedDot(mission, "m_dailyTabBtn"));
+		Assert.False(RedDot(mission, "m_normalTabBtn"));
+		game.Tap("MissionMng.OpenNormalTab");
+		Assert.Contains("Tite: ユニットを5体集める", game.Screen());
+		Assert.Contains("AcieveText: 3 / 5", game.Screen());
+		Assert.Contains("AcieveText: 1 / 5", game.Screen());
+		Assert.DoesNotContain("Tite: ログインする", game.Screen());
+		game.Tap("MissionMng.OpenWeeklyTab");
+		Assert.Contains("Tite: 戦友を1人作る", game.Screen());
+		Assert.False((bool)Game.Member(Game.Member(game.Find("MissionSlotPrefab"), "m_receiveBtn"), "interactable"));
+
+		// the reward: its dialog, the exp that reaches level 2 (the level-up and a full oil tank), the gold as a present
+		game.Tap("MissionMng.OpenDailyTab");
+		game.Tap("MissionSlotPrefab.ClickRewardBtn");
+		Assert.True(game.RunUntil(() => game.Shows("ItemNum: 1000")), game.Screen());
+		Assert.Contains("Title: ログインする", game.Screen());
+		Assert.Contains("ItemName: ゴールド", game.Screen());
+		Assert.True((bool)game.Static("LevelUpDlg.IsShowing"));
+		Assert.Equal(150UL, player.Exp);
+		Assert.Equal(52u, player.Oil);
+		Assert.Contains(player.Presents, p => p.Info == "ミッション報酬 ログインする" && p.Num == 1000);
+		Assert.DoesNotContain("Tite: ログインする", game.Screen());
+		Assert.False(RedDot(mission, "m_dailyTabBtn"));
+		game.Tap("MissionMng.CloseReceiveDlg");
+		game.Tap("MissionMng.CloseDlg");
+		Assert.False(Open(main, "m_newMissionObj"));
+		Assert.Contains("Oil: 52", game.Screen());
+		Assert.Contains("OilMax: 52", game.Screen());
 	}
 }
