@@ -337,4 +337,115 @@ public class HomeTests
 		Assert.Contains("Oil: 52", game.Screen());
 		Assert.Contains("OilMax: 52", game.Screen());
 	}
+
+	/// <summary>Another player's call to the server, as his own device would make it: the answer.</summary>
+	static System.Text.Json.Nodes.JsonNode Call(GameServer server, string form)
+	{
+		using var http = new System.Net.Http.HttpClient();
+		var content = new System.Net.Http.StringContent(form, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded");
+		return System.Text.Json.Nodes.JsonNode.Parse(http.PostAsync(server.Url, content).Result.Content.ReadAsStringAsync().Result);
+	}
+
+	/// <summary>Another player's account: its id, and the form fields that sign his calls.</summary>
+	static (ulong, string) Account(GameServer server, string name)
+	{
+		var answer = Call(server, "type=CreateAccount&playerName=" + name);
+		return ((ulong)answer["player_id"], "userId=" + answer["player_id"] + "&userSeed=" + answer["account_seed"]);
+	}
+
+	[Fact]
+	public void FriendsAreRequestedAcceptedDeniedRemovedAndSearchedById()
+	{
+		using var server = new GameServer();
+		var (bob, _) = Account(server, "Bob");
+		var (_, carol) = Account(server, "Carol");
+		var (_, dave) = Account(server, "Dave");
+		using var device = new Device(server);
+		Player player;
+		using (var game = device.Start())
+		{
+			player = server.FindPlayer(Home(game));
+			CloseFirstDialogs(game, player);
+			game.Tap("HomeMain.OpenFriendDlg");
+			Assert.Contains("NonSlotText: 現在戦友はいません。", game.Screen());
+
+			// an unknown id is an error; a found player is offered a request
+			game.Tap("FriendMng.ClickSearchBtn");
+			game.Type("99999");
+			game.Tap("FriendMng.StartEnterSearchID");
+			game.Tap("FriendMng.ClickSearchRunBtn");
+			Assert.True(game.RunUntil(() => game.Shows("FriendResultErrMes: 存在しないIDです。")), game.Screen());
+			game.Tap("FriendMng.CloseResultDlg");
+			game.Type(bob.ToString());
+			game.Tap("FriendMng.StartEnterSearchID");
+			game.Tap("FriendMng.ClickSearchRunBtn");
+			Assert.True(game.RunUntil(() => game.Shows("UserName: Bob")), game.Screen());
+			game.Tap("HomeFriendSlotPrefab.ClickSurpriseBtn");
+			Assert.Contains("ActDlgText: Bobさんに / 戦友の申請を送ります。", game.Screen());
+			game.Tap("FriendMng.ClickActDlgBtn");
+			Assert.True(game.RunUntil(() => player.Friends.Count == 1), game.Screen());
+			Assert.Equal(2, server.FindPlayer(bob).Friends[player.Id]);
+
+			// the request tab lists it, and it is cancelled
+			game.Tap("REQUESTTab/HomeFriendListStateBtn.OnClick");
+			Assert.Contains("UserName: Bob", game.Screen());
+			game.Tap("HomeFriendSlotPrefab.ClickSurpriseBtn");
+			Assert.Contains("ActDlgText: Bobさんへの / 戦友の申請を取り消します。", game.Screen());
+			game.Tap("FriendMng.ClickActDlgBtn");
+			Assert.True(game.RunUntil(() => game.Shows("Message: 戦友の申請を取り消しました。")), game.Screen());
+			Assert.Empty(player.Friends);
+			Assert.Empty(server.FindPlayer(bob).Friends);
+
+			// a player at the friend limit cannot send more requests
+			for (ulong i = 1; i <= 40; i++) player.Friends[i] = 1;
+			game.Tap("FriendMng.ClickSearchBtn");
+			game.Type(bob.ToString());
+			game.Tap("FriendMng.StartEnterSearchID");
+			game.Tap("FriendMng.ClickSearchRunBtn");
+			Assert.True(game.RunUntil(() => game.Shows("UserName: Bob")), game.Screen());
+			game.Tap("HomeFriendSlotPrefab.ClickSurpriseBtn");
+			game.Tap("FriendMng.ClickActDlgBtn");
+			Assert.True(game.RunUntil(() => game.Shows("ConfirmationCheckText: 最大戦友数に達しているため、戦友の申請を送信できません。")), game.Screen());
+			Assert.Equal(40, player.Friends.Count);
+			player.Friends.Clear();
+		}
+
+		// two other players ask to be friends; the next start shows their requests
+		Call(server, "type=SendPlayerConnection&connection=3&friendId=" + player.Id + "&" + carol);
+		Call(server, "type=SendPlayerConnection&connection=3&friendId=" + player.Id + "&" + dave);
+		using (var game = device.Start())
+		{
+			StartUpTests.StartFromTitle(game);
+			StartUpTests.GoHome(game, "Hero");
+			Assert.True(game.RunUntil(() => Open(game.Find("HomeMain"), "m_newFriendEntryObj")), game.Screen());
+			game.Tap("LoginBonusMng.ClickWindow");
+			game.Tap("HomeMain.OpenFriendDlg");
+			Assert.True(Open(game.Find("FriendMng"), "m_entryTabObj"));
+			game.Tap("ENTRYTab/HomeFriendListStateBtn.OnClick");
+			string screen = game.Screen();
+			Assert.True(screen.IndexOf("UserName: Carol") < screen.IndexOf("UserName: Dave"), screen);
+			Assert.Contains("UnitName: レイカ", screen);
+
+			// Carol's is accepted, Dave's denied
+			game.Tap("HomeFriendSlotPrefab.ClickSurpriseBtn");
+			Assert.Contains("ActDlgText: Carolさんからの / 戦友の申請を承認します。", game.Screen());
+			game.Tap("FriendMng.ClickActDlgBtn");
+			Assert.True(game.RunUntil(() => game.Shows("Message: 戦友の申請を承認しました。")), game.Screen());
+			Assert.DoesNotContain("UserName: Carol", game.Screen());
+			game.Tap("HomeFriendSlotPrefab.ClickSurpriseBtn");
+			Assert.Contains("ActDlgText: Daveさんからの", game.Screen());
+			game.Tap("FriendMng.ClickActDlgCalsel");
+			Assert.True(game.RunUntil(() => game.Shows("Message: 戦友の申請を取り消しました。") && !game.Shows("UserName: Dave")), game.Screen());
+			Assert.Single(player.Friends);
+
+			// the friend tab lists Carol, who is removed
+			game.Tap("FRIENDTab/HomeFriendListStateBtn.OnClick");
+			Assert.Contains("UserName: Carol", game.Screen());
+			game.Tap("HomeFriendSlotPrefab.ClickSurpriseBtn");
+			Assert.Contains("ActDlgText: Carolさんを / 戦友から解除します。", game.Screen());
+			game.Tap("FriendMng.ClickActDlgBtn");
+			Assert.True(game.RunUntil(() => game.Shows("Message: 戦友から解除しました。")), game.Screen());
+			Assert.Empty(player.Friends);
+		}
+	}
 }
