@@ -114,7 +114,7 @@ public class HomeTests
 		game.Tap("VipDlg.ClickRightBtn");
 		Assert.Contains("VIPLvRewardTitle: Lv.2特典", game.Screen());
 
-		// the config panel shows the version; its inquiry dialog issues the transfer code again and copies it
+		// the config panel shows the version; its inquiry dialog issues the transfer code again, mails and copies it
 		game.Tap("HomeMain.OpenConfigDlg");
 		game.Frames(2);
 		Assert.Contains("VersionLabel: 1.0.3r1109960", game.Screen());
@@ -124,6 +124,8 @@ public class HomeTests
 		ulong first = player.InheritingCode;
 		game.Tap("ConfigInheritingDlg/InheritingDlgMng.ClickInheritingBtn");
 		Assert.True(game.RunUntil(() => player.InheritingCode != first && game.Shows("InheritingCodeText: " + player.InheritingCode)), game.Screen());
+		game.Tap("ConfigInheritingDlg/InheritingDlgMng.ClickMailBtn");
+		Assert.Contains(Uri.EscapeDataString("引継ぎコード: " + player.InheritingCode), (string)game.Static("UnityEngine.Application.openedURL"));
 		game.Tap("ConfigInheritingDlg/InheritingDlgMng.ClickCopyBtn");
 		Assert.Equal("UserId:" + player.Id + "\n引継ぎコード:" + player.InheritingCode, game.Static("UniClipboard.s_Text"));
 		Assert.True(game.RunUntil(() => game.Shows("Message: コピー完了"), 30));
@@ -446,6 +448,60 @@ public class HomeTests
 			game.Tap("FriendMng.ClickActDlgBtn");
 			Assert.True(game.RunUntil(() => game.Shows("Message: 戦友から解除しました。")), game.Screen());
 			Assert.Empty(player.Friends);
+		}
+	}
+
+	[Fact]
+	public void TheProfileCensorsTheCommentChoosesADegreeAndShowsThePvpRecord()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		Player player;
+		using (var game = device.Start())
+		{
+			player = server.FindPlayer(Home(game));
+			CloseFirstDialogs(game, player);
+			game.Tap("HomeMain.ClickUserLv");
+			Assert.Contains("MilitaryHistoryUI/UserId: " + player.Id, game.Screen());
+			Assert.Contains("MilitaryHistoryUI/UserLevel: 1", game.Screen());
+			game.Tap("HomeMilitaryHistory.IDCopyClick");
+			Assert.Equal(player.Id.ToString(), game.Static("UniClipboard.s_Text"));
+
+			// the comment is censored before it is kept
+			game.Tap("HomeMilitaryHistory.UserAWord");
+			game.Type("よろしくばかです");
+			Assert.True(game.RunUntil(() => player.AWord == "よろしく**です"), game.Screen());
+			Assert.Contains("UserAWord: よろしく**です", game.Screen());
+
+			// the PvP record: emblem from the points, rank, points, wins and streak
+			player.Bp = 1200;
+			player.WinCount = 3;
+			player.LoseCount = 1;
+			player.WinStreak = 2;
+			game.Tap("HomeMilitaryHistory.CompetitionRecordBtnClick");
+			Assert.True(game.RunUntil(() => game.Shows("WinPoint: 1200pt")), game.Screen());
+			foreach (string shown in new[] { "Emblem: 一等兵", "Rank: 1位", "WinRate: 4戦 3勝 (75%)", "WinConsecutive: 2連勝中" }) Assert.Contains(shown, game.Screen());
+			Assert.DoesNotContain("MilitaryHistoryUI/UserName", game.Screen());
+		}
+
+		// with a second degree, the degree window offers both and the one chosen is kept
+		player.Degrees.Add(3);
+		using (var game = device.Start())
+		{
+			StartUpTests.StartFromTitle(game);
+			StartUpTests.GoHome(game, "Hero");
+			Assert.True(game.RunUntil(() => (bool)Game.Member(game.Find("HomeData"), "m_isLoadedDegree")), game.Screen());
+			game.Tap("HomeMain.ClickUserLv");
+			game.Tap("HomeMilitaryHistory.OnDegreePush", "true");
+			Assert.Contains("TextNm: 2", game.Screen());
+			Assert.Contains("TextMax: 4", game.Screen());
+			object window = game.Find("HomeDegreeWindow");
+			var buttons = (System.Collections.IList)Game.Member(window, "m_BtnList");
+			Assert.Equal(2, buttons.Count);
+			Game.Call(buttons[1], "OnPush");
+			Assert.True(game.RunUntil(() => player.Degree == 3), game.Screen());
+			Assert.Equal(3UL, Game.Member(Game.Member(game.Static("GlobalData.s_instance"), "m_userData"), "degree"));
+			Assert.False(Open(window, "gameObject"));
 		}
 	}
 }
