@@ -43,7 +43,7 @@ public class HomeTests
 		}
 		object main = game.Find("HomeMain");
 		Assert.True(Open(main, "m_newPresentObj"));
-		Assert.NotNull(Game.Member(Game.Member(main, "m_standCharMng"), "m_charaBase"));
+		Assert.Equal("reika_A", Game.Member(Game.Member(main, "m_standCharMng"), "m_fileName"));
 		var calls = server.CallLog;
 		Assert.True(calls.IndexOf("GetUserDegree") > calls.IndexOf("GetHomeData"));
 		Assert.True(calls.IndexOf("PreRegistrationCheck") < calls.IndexOf("DailyDistributionOfPackage"));
