@@ -61,6 +61,7 @@ public sealed partial class GameServer : IDisposable
 		RegisterShop();
 		RegisterHelp();
 		RegisterMenu();
+		RegisterRemodel();
 		if (port == 0)
 		{
 			var probe = new TcpListener(IPAddress.Loopback, 0);

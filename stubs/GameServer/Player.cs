@@ -101,7 +101,7 @@ public sealed class Player
 		public byte NewFlg;
 		public ulong EquipPcostumeId;
 		public readonly ulong[] PitemId = new ulong[4];
-		public ushort SkillLv0 = 1, SkillLv1 = 1, SkillLvSp = 1;
+		public ushort SkillLv0, SkillLv1, SkillLvSp;	// from 0 (Lv.1)
 	}
 
 	public sealed class Equip
