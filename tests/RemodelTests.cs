@@ -1,0 +1,252 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+/// <summary>The remodel scene: the hub with its gold bar and the unit picked from the list with its next rarity, training with
+/// exp books, evolution, limit break, the skill and SP-skill level-ups, and gold bought with coins when it is short.</summary>
+public class RemodelTests
+{
+	const string ITEMS_SHORT = "ShortnessItemDlg/Message: 素材が足りません。";
+	const string COINS_SHORT = "ShortnessCoinDlg/Message: 萌えコインが足りません。";
+
+	/// <summary>Creates the account, lets the test arrange the player's state on the server, and starts the game again, which
+	/// reads that state at log-in; home.</summary>
+	static Game StartArranged(GameServer server, Device device, Action<Player> arrange)
+	{
+		using (var first = device.Start())
+		{
+			arrange(server.FindPlayer(StartUpTests.CreateAccountAndGoHome(first, "Hero")));
+		}
+		Game game = device.Start();
+		StartUpTests.StartFromTitle(game);
+		StartUpTests.GoHome(game, "Hero");
+		return game;
+	}
+
+	static Player.Unit Unit(Player p, uint cardId) { return p.Units.First(u => u.CardId == cardId); }
+
+	/// <summary>From home to the remodel scene's menu, its data loaded.</summary>
+	static void OpenRemodel(Game game)
+	{
+		// the menu does nothing while the home screen still calls the server
+		Assert.True(game.RunUntil(() => (bool)Game.Call(game.Find("HomeData"), "IsFinish") && !(bool)game.Static("ServerData.ServerAccess")));
+		game.Tap("RemodelBtn/Button.onClick");
+		Assert.True(game.RunUntil(() => game.Shows("Remodel(9)") && game.Find("RemodelData") != null
+			&& Game.Call(game.Find("RemodelMain"), "GetRemodelState").ToString() == "MENU_SELECT"), game.Screen());
+	}
+
+	/// <summary>Opens a remodel menu (its button) and picks the unit from the unit list.</summary>
+	static void Pick(Game game, string menu, ulong pcardId)
+	{
+		game.Tap(menu + "Btn/Button.onClick");
+		game.Tap("CharSelectBtn/Button.onClick");
+		Choose(game, pcardId);
+	}
+
+	/// <summary>Picks the unit from the open unit list.</summary>
+	static void Choose(Game game, ulong pcardId)
+	{
+		TapIcon(game, pcardId);
+		Assert.True(game.RunUntil(() => game.Find("RemodelUnitMng") is object unit && Game.Member(unit, "m_selectUnit") is object picked
+			&& (ulong)Game.Member(picked, "pcard_id") == pcardId && (bool)Game.Member(unit, "IsEndCharaChange"), 600), game.Screen());
+		game.Frames(10);
+	}
+
+	/// <summary>The pcard ids of the units the open list shows.</summary>
+	static ulong[] Listed(Game game)
+	{
+		game.Frames(10);
+		return All(game, "UnitIcon").Select(i => (ulong)Game.Member(Game.Member(i, "m_unitData"), "pcard_id")).ToArray();
+	}
+
+	/// <summary>Taps the icon (its button) of the unit in the open unit list.</summary>
+	static void TapIcon(Game game, ulong pcardId)
+	{
+		Assert.Contains(pcardId, Listed(game));
+		object icon = All(game, "UnitIcon").First(i => (ulong)Game.Member(Game.Member(i, "m_unitData"), "pcard_id") == pcardId);
+		Game.Call(Game.Member(Game.Member(icon, "m_iconBtn"), "onClick"), "Invoke");
+		game.Frames(10);
+	}
+
+	/// <summary>The active components of a game type.</summary>
+	static IEnumerable<object> All(Game game, string typeName)
+	{
+		Type sceneManager = game.Find("SceneManager").GetType(), engineObject = sceneManager;
+		while (engineObject.FullName != "UnityEngine.Object") engineObject = engineObject.BaseType;
+		object found = engineObject.GetMethod("FindObjectsOfType", new[] { typeof(Type) }).Invoke(null, new object[] { sceneManager.Assembly.GetType(typeName) });
+		return (IEnumerable<object>)found;
+	}
+
+	/// <summary>Taps a button of an open dialog and waits for the server's answer to be shown.</summary>
+	static void TapAndWait(Game game, string button)
+	{
+		game.Tap(button + "/Button.onClick");
+		game.Frames(10);
+		Assert.True(game.RunUntil(() => !(bool)Game.Member(game.Find("RemodelData"), "IsDataLoding")), game.Screen());
+		game.Frames(60);
+	}
+
+	[Fact]
+	public void TheHubPicksAUnitWithItsNextRarityAndTrainingWithExpBooksLevelsItUpForGold()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = device.Start();
+		Player p = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Hero"));
+		OpenRemodel(game);
+		Pick(game, "UNIT_TRAINING", Unit(p, 1).PcardId);
+		Assert.Contains("GoldText: 10000", game.Screen());
+		Assert.Contains("UnitRare", server.CallLog);
+		object nextRare = Game.Member(game.Find("RemodelUnitMng"), "m_selectUnitRare");
+		Assert.Equal((byte)4, Game.Member(nextRare, "rare"));
+		// the small books, five of them: 500 exp for 50 gold, Lv.1 to Lv.5
+		game.Tap("RemodelTrainingMng.ClickExpItemBtn", "2");
+		game.Tap("ExpItem2/RemodelExpItemObj.ClickMaxBtn");
+		game.Tap("RemodelTrainingMng.ClickTrainingBtn");
+		game.Frames(2);
+		Assert.Contains("ConfirmDlg/BeforeGoldDlgText: 10000", game.Screen());
+		Assert.Contains("ConfirmDlg/AfterGoldDlgText: 9950", game.Screen());
+		TapAndWait(game, "YesBtn");
+		Assert.Equal(500UL, Unit(p, 1).Exp);
+		Assert.Equal(9950u, p.Gold);
+		Assert.Equal(0u, p.ItemCount(32));
+		Assert.Contains("LevelUp/NameLv: レイカ", game.Screen());
+		game.Tap("CloseBtn/Button.onClick");
+		Assert.Contains("GoldText: 9950", game.Screen());
+		Assert.Contains("TrainingUI/ExpText: 0/250", game.Screen());
+
+		// evolution needs medals the new player has none of; the gold bar leads to the shop
+		game.Tap("RemodelMain.ClickReturnBtn");
+		Pick(game, "UNIT_EVOLUTION", Unit(p, 1).PcardId);
+		game.Tap("RemodelEvolutionMng.ClickEvoBtn");
+		Assert.Contains(ITEMS_SHORT, game.Screen());
+		Assert.Equal((byte)3, Unit(p, 1).Rare);
+		game.Tap("RemodelMain.ClickGold");
+		Assert.True(game.RunUntil(() => game.Shows("Shop(12)")), game.Screen());
+	}
+
+	[Fact]
+	public void EvolutionTakesItsGoldAndItemsAndGoldShortIsBoughtWithCoins()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		Player p = null;
+		using var game = StartArranged(server, device, player => { p = player; p.Items[35] = 3; p.Items[36] = 1; });
+		ulong reika = Unit(p, 1).PcardId;
+		OpenRemodel(game);
+		Pick(game, "UNIT_EVOLUTION", reika);
+		// 30000 gold needed, 10000 owned: two packs of 10000 for 10 coins each
+		game.Tap("RemodelEvolutionMng.ClickEvoBtn");
+		game.Frames(2);
+		Assert.Contains("GoldBuyDlg/GoldBuyText: 萌えコイン<color=#e4007f>20個</color>を使用してゴールドを<color=#e4007f>20000</color>購入しますか？", game.Screen());
+		Assert.Contains("GoldBuyDlg/GoaldBuyNextTotalCoinText: 30", game.Screen());
+		game.Tap("YesBtn/Button.onClick");
+		Assert.True(game.RunUntil(() => game.Shows("GoldText: 30000") && !game.Shows("GoldBuyText")), game.Screen());
+		Assert.Equal((30000u, 30u), (p.Gold, p.MoneyBonus));
+
+		game.Tap("RemodelEvolutionMng.ClickEvoBtn");
+		game.Frames(2);
+		Assert.Contains("ConfirmationDlg/CautionText: 必要なアイテム・ゴールドを消費してユニットを進化させます。", game.Screen());
+		TapAndWait(game, "YesBtn");
+		Assert.Equal((byte)4, Unit(p, 1).Rare);
+		Assert.Equal((0u, 0u, 0u), (p.Gold, p.ItemCount(35), p.ItemCount(36)));
+		Assert.Equal(1u, p.Costumes.Single().CostumeId);
+		// the result shows the stats before and after; the unit now has the next rarity's card, which evolves no further
+		Assert.Contains("ResultDlg/DurableValuePlusTextResult: ", game.Screen());
+		Assert.Equal((byte)4, Game.Member(Game.Member(game.Find("RemodelUnitMng"), "m_selectUnit"), "rare"));
+		game.Tap("CloseBtn/Button.onClick");
+		game.Tap("CharSelectBtn/Button.onClick");
+		Assert.DoesNotContain(reika, Listed(game));
+	}
+
+	[Fact]
+	public void ALimitBreakRaisesTheCapOfAUnitAtItAndCoinsShortForTheGoldGiveTheirDialog()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		Player p = null;
+		using var game = StartArranged(server, device, player =>
+		{
+			p = player;
+			p.Gold = 60000;
+			p.MoneyBonus = 0;
+			p.Items[35] = 2;
+			Unit(p, 1).Exp = Unit(p, 2).Exp = 39000;	// Lv.40, the cap
+		});
+		OpenRemodel(game);
+		game.Tap("UNIT_LIMIT_BREAKBtn/Button.onClick");
+		game.Tap("CharSelectBtn/Button.onClick");
+		Assert.Equal(new[] { Unit(p, 1).PcardId, Unit(p, 2).PcardId }, Listed(game).OrderBy(id => id));
+		Choose(game, Unit(p, 1).PcardId);
+		game.Tap("RemodelLimitBreakMng.ClickLimitBreakBtn");
+		game.Frames(2);
+		Assert.Contains("ConfirmationDlg/AfterGoldDlgText: 10000", game.Screen());
+		TapAndWait(game, "YesBtn");
+		Assert.Equal((1UL, 10000u, 1u), (Unit(p, 1).LimitBreakLv, p.Gold, p.ItemCount(35)));
+		Assert.Equal(1UL, Game.Member(Game.Member(game.Find("RemodelUnitMng"), "m_selectUnit"), "limit_break_lv"));
+		game.Tap("CloseBtn/Button.onClick");
+
+		// the next one needs 50000 gold, 40000 more: 40 coins, and the player has none
+		game.Tap("RemodelMain.ClickReturnBtn");
+		Pick(game, "UNIT_LIMIT_BREAK", Unit(p, 2).PcardId);
+		game.Tap("RemodelLimitBreakMng.ClickLimitBreakBtn");
+		game.Tap("YesBtn/Button.onClick");
+		game.Frames(10);
+		Assert.Contains(COINS_SHORT, game.Screen());
+		Assert.Equal((0UL, 10000u), (Unit(p, 2).LimitBreakLv, p.Gold));
+	}
+
+	[Fact]
+	public void SkillsLevelUpForItemsOrByFeedingAUnitAndItemsShortGiveTheirDialog()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		Player p = null;
+		Player.Unit nagisa = null, material = null;
+		using var game = StartArranged(server, device, player =>
+		{
+			p = player;
+			p.Gold = 20;
+			p.Items[33] = 1;
+			nagisa = new Player.Unit { PcardId = 9001, CardId = 6, Rare = 5 };
+			material = new Player.Unit { PcardId = 9002, CardId = 6, Rare = 5, SkillLvSp = 1 };
+			p.Units.AddRange(new[] { nagisa, material });
+		});
+		OpenRemodel(game);
+		// training with the five small books costs 50 gold, 30 more than the player has: a pack of gold is offered
+		Pick(game, "UNIT_TRAINING", Unit(p, 1).PcardId);
+		game.Tap("RemodelTrainingMng.ClickExpItemBtn", "2");
+		game.Tap("ExpItem2/RemodelExpItemObj.ClickMaxBtn");
+		game.Tap("RemodelTrainingMng.ClickTrainingBtn");
+		Assert.Contains("GoldBuyText: 萌えコイン<color=#e4007f>10個</color>を使用してゴールドを<color=#e4007f>10000</color>購入しますか？", game.Screen());
+		game.Tap("NoBtn/Button.onClick");
+		game.Tap("RemodelMain.ClickReturnBtn");
+
+		// Lv.1 to 2: two small books and a middle one
+		Pick(game, "UNIT_SKILL", Unit(p, 1).PcardId);
+		game.Tap("RemodelSkillMng.OpenConfirmationDlg");
+		TapAndWait(game, "YesBtn");
+		Assert.Equal((1, 3u, 0u), ((int)Unit(p, 1).SkillLv0, p.ItemCount(32), p.ItemCount(33)));
+		Assert.Contains("Dlg/DlgText: アクティブスキルがLv.1からLV.2に覚醒しました。", game.Screen());
+		game.Tap("CloseBtn/Button.onClick");
+		game.Tap("RemodelSkillMng.OpenConfirmationDlg");
+		Assert.Contains(ITEMS_SHORT, game.Screen());
+		Assert.Equal(1, (int)Unit(p, 1).SkillLv0);
+
+		// the SP skill: fed a unit of the same card whose own SP level is 1, which the game warns of
+		game.Tap("NoBtn/Button.onClick");
+		game.Tap("RemodelMain.ClickReturnBtn");
+		Pick(game, "UNIT_SKILL_SP", nagisa.PcardId);
+		game.Tap("MaterialBtn/Button.onClick");
+		TapIcon(game, material.PcardId);
+		game.Tap("RemodelSkillSPMng.OpenConfirmationDlg");
+		game.Tap("YesBtn/Button.onClick");
+		game.Frames(2);
+		Assert.True((bool)Game.Member(Game.Member(game.Find("RemodelSkillSPMng"), "m_materialLvConfirmationDlg"), "activeSelf"));
+		TapAndWait(game, "YesBtn");
+		Assert.Equal(2, (int)nagisa.SkillLvSp);
+		Assert.DoesNotContain(material, p.Units);
+		Assert.Contains("Dlg/DlgText: 必殺技がLv.1からLV.3に覚醒しました。", game.Screen());
+	}
+}
