@@ -59,9 +59,9 @@ public sealed partial class GameServer : IDisposable
 		RegisterHome();
 		RegisterQuest();
 		RegisterShop();
+		RegisterRemodel();
 		RegisterHelp();
 		RegisterMenu();
-		RegisterRemodel();
 		if (port == 0)
 		{
 			var probe = new TcpListener(IPAddress.Loopback, 0);

@@ -232,7 +232,7 @@ public sealed partial class GameServer
 	/// <summary>A unit: its card (data/units.json) with what belongs to this one.</summary>
 	JsonObject UnitJson(Player.Unit u)
 	{
-		JsonObject unit = CardRow(u.CardId, u.Rare) ?? new JsonObject();
+		JsonObject unit = CardRow(u.CardId, u.Rare) ?? Row("units", "card_id", u.CardId) ?? new JsonObject();
 		unit["pcard_id"] = u.PcardId;
 		unit["card_id"] = u.CardId;
 		unit["ori_card_id"] = u.CardId;

@@ -16,8 +16,8 @@ public sealed partial class GameServer
 	const int LV_CAP = 40, LV_CAP_STEP = 5, LIMIT_BREAK_MAX = 4;
 	// skill levels count from 0 (Lv.1): the active skill up to 9, the SP skill up to 4 (RemodelUnitListMng)
 	const int SKILL_LV_MAX = 9, SKILL_SP_LV_MAX = 4;
-	// the rarity from which SP skills are fed and evolution is the hyper one, and the level that needs (GlobalData.HYPER_EVO_LV)
-	const int RARE_SSR = 5, HYPER_EVO_LV = 60;
+	// SSR, the rarity from which SP skills are fed and evolution is the hyper one, and the level that needs (GlobalData.HYPER_EVO_LV)
+	const int SSR_RARE = 5, HYPER_EVO_LV = 60;
 	// NoticeMng: type 2 is an evolution to SSR or beyond
 	const int NOTICE_EVOLUTION = 2;
 
@@ -43,18 +43,14 @@ public sealed partial class GameServer
 		return card;
 	}
 
-	/// <summary>The unit's level from its exp (data/unit_exp.json).</summary>
-	int UnitLv(ulong exp)
+	/// <summary>The exp a unit reaches a level with (data/unit_exp.json).</summary>
+	ulong LvExp(int lv)
 	{
-		return m_master["unit_exp"].AsArray().Where(r => (ulong)r["exp"] <= exp).Select(r => (int)r["lv"]).DefaultIfEmpty(1).Max();
+		return m_master["unit_exp"].AsArray().Where(r => (int)r["lv"] <= lv).Select(r => (ulong)r["exp"]).DefaultIfEmpty(0ul).Max();
 	}
 
 	/// <summary>The exp of the level cap of a unit's limit break.</summary>
-	ulong ExpMax(Player.Unit u)
-	{
-		int cap = LV_CAP + (int)u.LimitBreakLv * LV_CAP_STEP;
-		return m_master["unit_exp"].AsArray().Where(r => (int)r["lv"] <= cap).Select(r => (ulong)r["exp"]).DefaultIfEmpty(0ul).Max();
-	}
+	ulong ExpMax(Player.Unit u) { return LvExp(LV_CAP + (int)u.LimitBreakLv * LV_CAP_STEP); }
 
 	/// <summary>Takes items of an {item_id[], item_num[]} row when the player has them all.</summary>
 	static bool TakeItems(Player p, JsonNode row)
@@ -120,7 +116,7 @@ public sealed partial class GameServer
 		JsonObject next = u == null ? null : CardRow(u.CardId, u.Rare + 1);
 		JsonObject evo = card == null ? null : Row("evolution", "evo_id", (long)card["evo_id"]);
 		if (evo == null || next == null) return Refuse("the unit can't evolve");
-		if (u.Rare == RARE_SSR && (UnitLv(u.Exp) < HYPER_EVO_LV || u.SkillLv0 < SKILL_LV_MAX || u.SkillLvSp < SKILL_SP_LV_MAX)) return Refuse("not ready for hyper evolution");
+		if (u.Rare == SSR_RARE && (u.Exp < LvExp(HYPER_EVO_LV) || u.SkillLv0 < SKILL_LV_MAX || u.SkillLvSp < SKILL_SP_LV_MAX)) return Refuse("not ready for hyper evolution");
 		if (p.Gold < (uint)evo["gold"]) return Refuse("not enough gold");
 		if (!TakeItems(p, evo)) return Refuse("not enough items");
 		p.Gold -= (uint)evo["gold"];
@@ -133,7 +129,7 @@ public sealed partial class GameServer
 			p.Costumes.Add(owned);
 			costume = CostumeJson(owned);
 		}
-		if (u.Rare >= RARE_SSR)
+		if (u.Rare >= SSR_RARE)
 		{
 			m_notices.Add(new JsonObject { ["Type"] = NOTICE_EVOLUTION, ["PlayerName"] = p.Name, ["UnitName"] = next["name"].DeepClone(), ["Rare"] = u.Rare, ["Ins"] = DateTime.Now.ToString(DATE_FORMAT) });
 		}
@@ -152,7 +148,7 @@ public sealed partial class GameServer
 		Player p = req.Player;
 		Player.Unit u = p.FindUnit(req.ULong("pcardId"));
 		if (u == null || u.LimitBreakLv >= LIMIT_BREAK_MAX) return Refuse("the unit can't break its limit");
-		if (UnitLv(u.Exp) < LV_CAP + (int)u.LimitBreakLv * LV_CAP_STEP) return Refuse("the unit is not at its level cap");
+		if (u.Exp < ExpMax(u)) return Refuse("the unit is not at its level cap");
 		JsonObject cost = Row("limit_break", "limit_break_lv", (long)u.LimitBreakLv + 1);
 		if (p.Gold < (uint)cost["gold"]) return Refuse("not enough gold");
 		if (!TakeItems(p, cost)) return Refuse("not enough medals");
@@ -179,7 +175,7 @@ public sealed partial class GameServer
 		Player p = req.Player;
 		Player.Unit u = p.FindUnit(req.ULong("pcardId"));
 		Player.Unit material = p.FindUnit(req.ULong("materialId"));
-		if (u == null || material == null || u == material || u.CardId != material.CardId || u.Rare < RARE_SSR || material.Rare < RARE_SSR
+		if (u == null || material == null || u == material || u.CardId != material.CardId || u.Rare < SSR_RARE || material.Rare < SSR_RARE
 			|| u.SkillLvSp >= SKILL_SP_LV_MAX || material.LockFlg != 0 || p.Formations.Any(f => f.PcardId.Contains(material.PcardId)))
 		{
 			return new JsonObject { ["success"] = false };
