@@ -63,7 +63,7 @@ public sealed partial class GameServer
 
 	static JsonObject Refuse(string why) { return new JsonObject { ["connection_error"] = why }; }
 
-	/// <summary>Exp books (itemIdArray, itemNumArray) fed to a unit up to its level cap, for a gold a 10 exp of the books.</summary>
+	/// <summary>Exp books (itemIdArray, itemNumArray) fed to a unit up to its level cap, for a gold every 10 exp the books give.</summary>
 	JsonObject UnitTraining(Request req)
 	{
 		Player p = req.Player;
