@@ -61,6 +61,7 @@ public sealed partial class GameServer : IDisposable
 		RegisterGacha();
 		RegisterQuest();
 		RegisterShop();
+		RegisterRemodel();
 		RegisterHelp();
 		RegisterMenu();
 		RegisterEvent();
