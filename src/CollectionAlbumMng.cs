@@ -135,6 +135,15 @@ public class CollectionAlbumMng : MonoBehaviour
     {
         m_AlbumMenuUI.SetActive(true);
         m_AlbumListUI.SetActive(true);
+
+        // 会社ごとの写真一覧ボタン
+        GameObjectEx.DestroyChildObject(m_AlbumCompanyParent);
+        for (int i = 0; m_collectionData.m_collectionDataGroup.photo_company != null && i < m_collectionData.m_collectionDataGroup.photo_company.Length; i++)
+        {
+            GameObject btn = GameObject.Instantiate(m_AlbumCompanyPrefab);
+            GameObjectEx.SetParent(btn, m_AlbumCompanyParent, false);
+            btn.GetComponent<CollectionPhotoCompanyBtn>().SetData(this, m_collectionData.m_collectionDataGroup.photo_company[i]);
+        }
     }
 
     public Sprite GetAlbum(ushort AlbumId)

@@ -69,6 +69,8 @@ public class CollectionConfigMng : MonoBehaviour
 
     public void UserRename()
     {
+        m_keyboard = TouchScreenKeyboard.Open(m_useName.text, TouchScreenKeyboardType.Default);
+        m_isOpenKeyBoard = true;
     }
 
     /// <summary>

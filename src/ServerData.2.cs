@@ -398,6 +398,32 @@ public partial class ServerData : MonoBehaviour
                 }
             }
 
+            // 回想(ユニット・会社ごと)
+            data.reminiscence = new CollectionData.ReminiscenceDataGroup[node["reminiscence"].Count];
+            for (int i = 0; i < data.reminiscence.Length; i++)
+            {
+                JSONNode group = node["reminiscence"][i];
+                data.reminiscence[i] = new CollectionData.ReminiscenceDataGroup()
+                {
+                    name = (string)group["name"],
+                    stand_char = (string)group["stand_char"],
+                    reminiscence_type = (CollectionData.REMINISCENCE_TYPE)group["reminiscence_type"].AsInt,
+                    card_id = group["card_id"].AsUInt,
+                    company_id = group["company_id"].AsUShort,
+                    reminiscence_data = new CollectionData.ReminiscenceData[group["reminiscence_data"].Count]
+                };
+                for (int j = 0; j < data.reminiscence[i].reminiscence_data.Length; j++)
+                {
+                    JSONNode memory = group["reminiscence_data"][j];
+                    data.reminiscence[i].reminiscence_data[j] = new CollectionData.ReminiscenceData()
+                    {
+                        reminiscence_id = memory["reminiscence_id"].AsUShort,
+                        name = (string)memory["name"],
+                        label = (string)memory["label"],
+                        is_open = memory["is_open"].AsByte
+                    };
+                }
+            }
         }
 
         yield return data;

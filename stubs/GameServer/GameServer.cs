@@ -56,6 +56,7 @@ public sealed partial class GameServer : IDisposable
 		RegisterQuest();
 		RegisterShop();
 		RegisterHelp();
+		RegisterCollection();
 		if (port == 0)
 		{
 			var probe = new TcpListener(IPAddress.Loopback, 0);

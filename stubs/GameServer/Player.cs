@@ -63,6 +63,12 @@ public sealed class Player
 	// exercises (PvP)
 	public uint Bp;						// battle points
 	public uint WinCount, LoseCount, WinStreak;
+	public uint Stamina = GameServer.STAMINA_MAX;	// sorties left
+
+	// collection
+	public int TicketInUse;				// the exp ticket (item id) in use until TicketEnd
+	public DateTime TicketEnd;
+	public readonly HashSet<int> GroupRewards = new HashSet<int>();	// group sets whose reward was taken
 
 	// quests
 	public readonly Dictionary<ulong, MapRecord> Maps = new Dictionary<ulong, MapRecord>();

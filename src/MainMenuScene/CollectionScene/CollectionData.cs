@@ -166,7 +166,7 @@ public class CollectionData : SceneDataBase
 	{
 		ResourceManager res = null;
 		res = new ResourceManager();
-		res.LoadListAsync("em_emblem");
+		res.LoadListAsync("em_emblem", false);
 		ResourceManager.ResourceList itemList = res.UpdatList();
 		res.ReleaseResource();
 		res.Finalization();
@@ -334,6 +334,10 @@ public class CollectionData : SceneDataBase
 	{
 		IEnumerator async = ServerData.ReadScenario(ScenarioViewId);
 		yield return async;
+		if (async.Current is ScenarioViewDataGroup)
+		{
+			m_collectionDataGroup.ScenarioView = new ScenarioViewDataGroup[] { (ScenarioViewDataGroup)async.Current };
+		}
 		for (int N = 0; N < m_collectionDataGroup.ScenarioView.Length; N++)
 		{
 			if (m_collectionDataGroup.ScenarioView[N].ScenarioView_data == null)
@@ -358,6 +362,14 @@ public class CollectionData : SceneDataBase
 		{
 			LoadStop();
 			yield break;
+		}
+		// 受け取り済みにする(スロットはこのデータから作り直される)
+		for (int N = 0; N < m_collectionDataGroup.Member.Length; N++)
+		{
+			if (m_collectionDataGroup.Member[N].Member_id == MemberId)
+			{
+				m_collectionDataGroup.Member[N].is_reward = 1;
+			}
 		}
 	}
 

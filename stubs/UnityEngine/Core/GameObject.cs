@@ -215,8 +215,9 @@ namespace UnityEngine
 					if (rootOnly && go.transform.m_parent != null) continue;
 					if (go.name != first || !go.activeInHierarchy) continue;
 					if (rest == null) return go;
+					// as in Unity, the rest of the path is found by Transform.Find, inactive objects too
 					Transform found = go.transform.Find(rest);
-					if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
+					if (found != null) return found.gameObject;
 				}
 				return null;
 			}

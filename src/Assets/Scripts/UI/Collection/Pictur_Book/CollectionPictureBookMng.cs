@@ -297,7 +297,10 @@ public class CollectionPictureBookMng : BaseMain
     /// </summary>
     public bool CheckUnitListEnableFilter(CollectionData.PictureBookUnit unit)
     {
-		bool is_enable = true;
+		// Sort/filter dialog's filter (the same states as the unit list's)
+		GlobalData.UnitData filterUnit = new GlobalData.UnitData { weapon = unit.weapon, rare = unit.rare, terrain = unit.terrain, company_id = unit.company_id };
+		bool is_enable = m_unitListFilterState == null || UnitListSortFilterDlgManager.CheckUnitListEnableFilter(filterUnit,
+			System.Array.ConvertAll(m_unitListFilterState, f => (UnitListSortFirterDlg.FILTER_STATE)f));
 
 		// only for formation changes
         if (m_selectMember != 268435455)

@@ -123,6 +123,23 @@ public class CollectionSoulSteelMng : MonoBehaviour
                 }
             }
         }
+        else
+        {
+            for (int i = 0; i < allUserItems.Count; i++)    //ユーザ所持のユニット欠片、レアリティのボタンを出して選択中のものを表示
+            {
+                if (allUserItems[i].item_type == GlobalData.ITEM_TYPE.UNIT_PARTS_10)
+                {
+                    ActivateRareButton(allUserItems[i].rare);
+                    if (currentlySelectedRarity == 0 || currentlySelectedRarity == allUserItems[i].rare)
+                    {
+                        GameObject slot = Instantiate(m_itemSlot, m_itemSlotParent.transform, false);
+                        slot.GetComponent<CollectionSoulSteelSlot>().Init(this);
+                        slot.GetComponent<CollectionSoulSteelSlot>().SetData(allUserItems[i]);
+                        itemNums++;
+                    }
+                }
+            }
+        }
         m_noItemsWarning.SetActive(itemNums == 0);
         m_refreshRarity = currentlySelectedRarity;
         SelectRareButton(currentlySelectedRarity);
