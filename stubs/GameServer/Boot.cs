@@ -97,9 +97,6 @@ public sealed partial class GameServer
 		return answer;
 	}
 
-	/// <summary>The key of the client's coding of its data files (code.cs).</summary>
-	static readonly byte[] CODE_KEY = System.Text.Encoding.ASCII.GetBytes("MoeSteel");
-
 	/// <summary>The bundles of data/assets.json as GetAssetData lists them: {name, fileno, crc}.</summary>
 	JsonArray m_bundles;
 
@@ -107,9 +104,7 @@ public sealed partial class GameServer
 	/// Makes data/bundles as the client reads it (ResourceManager): a folder NAME.FILENO for each bundle of assets.json, where an
 	/// asset is a file, and for each bundle name the list file NAME naming its assets with their file numbers. A bundle's assets
 	/// are the files in its folder and the names its "assets" gives (models and sounds, which the engine stand-in makes blank when
-	/// the file is missing); the files of its "source" folder of data/ are written into it coded as the client decodes its text
-	/// assets (scenarios, images read as bytes). The CRC of a bundle is computed from its files, so that a changed bundle is
-	/// downloaded again.
+	/// the file is missing). The CRC of a bundle is computed from its files, so that a changed bundle is downloaded again.
 	/// </summary>
 	void BuildBundles()
 	{
@@ -122,15 +117,11 @@ public sealed partial class GameServer
 			int fileNo = (int)bundle["fileno"];
 			string folder = Path.Combine(root, name + "." + fileNo);
 			Directory.CreateDirectory(folder);
-			if (bundle["source"] != null)
+			// the bundle's data and images kept as plain files under data/bundle_files/NAME.FILENO, coded as the client reads them
+			string plain = Path.Combine(DataDir, "bundle_files", name + "." + fileNo);
+			foreach (string file in Directory.Exists(plain) ? Directory.GetFiles(plain) : new string[0])
 			{
-				// data the client reads as text assets, which it decodes: the files of the source folder, coded as code.cs
-				foreach (string file in Directory.GetFiles(Path.Combine(DataDir, (string)bundle["source"])))
-				{
-					byte[] bytes = File.ReadAllBytes(file);
-					for (int i = 0; i < bytes.Length; i++) bytes[i] ^= (byte)(CODE_KEY[i % CODE_KEY.Length] + i / CODE_KEY.Length);
-					File.WriteAllBytes(Path.Combine(folder, Path.GetFileName(file)), bytes);
-				}
+				WriteIfChanged(Path.Combine(folder, Path.GetFileName(file)), Code(File.ReadAllBytes(file)));
 			}
 			var assets = new SortedSet<string>(StringComparer.Ordinal);
 			uint crc = 2166136261;
@@ -161,11 +152,21 @@ public sealed partial class GameServer
 				bytes.Add((byte)asset.Value);
 				bytes.Add((byte)(asset.Value >> 8));
 			}
-			byte[] data = bytes.ToArray();
-			for (int i = 0; i < data.Length; i++) data[i] ^= (byte)(CODE_KEY[i % CODE_KEY.Length] + i / CODE_KEY.Length);
-			string path = Path.Combine(root, pair.Key);
-			if (!File.Exists(path) || !File.ReadAllBytes(path).SequenceEqual(data)) File.WriteAllBytes(path, data);
+			WriteIfChanged(Path.Combine(root, pair.Key), Code(bytes.ToArray()));
 		}
+	}
+
+	static void WriteIfChanged(string path, byte[] data)
+	{
+		if (!File.Exists(path) || !File.ReadAllBytes(path).SequenceEqual(data)) File.WriteAllBytes(path, data);
+	}
+
+	/// <summary>The bytes coded as the client's code.cs decodes a bundle's data.</summary>
+	static byte[] Code(byte[] data)
+	{
+		byte[] key = System.Text.Encoding.ASCII.GetBytes("MoeSteel");
+		for (int i = 0; i < data.Length; i++) data[i] ^= (byte)(key[i % key.Length] + i / key.Length);
+		return data;
 	}
 
 	/// <summary>FNV-1a, continued from hash over bytes.</summary>
