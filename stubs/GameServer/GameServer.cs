@@ -54,9 +54,9 @@ public sealed partial class GameServer : IDisposable
 		RegisterGlobal();
 		RegisterHome();
 		RegisterQuest();
+		RegisterCollection();
 		RegisterShop();
 		RegisterHelp();
-		RegisterCollection();
 		if (port == 0)
 		{
 			var probe = new TcpListener(IPAddress.Loopback, 0);
