@@ -30,7 +30,7 @@ public sealed partial class GameServer
 		{
 			["costume_id"] = g.Key, ["costume_name"] = (string)Row("costumes", "costume_id", g.Key)["costume_name"], ["count"] = g.Count(),
 		}).ToArray());
-		m_api["ItemUse"] = ItemUse;
+		m_api["ItemUse"] = UseOneItem;
 		m_api["HandleUnitSynthesis"] = req => Synthesize(req, ITEM_TYPE_UNIT_PARTS, req.Long("newUnitId"));
 		m_api["HandleItemSynthesis"] = req => Synthesize(req, ITEM_TYPE_ITEM_PARTS, req.Long("newItemId"));
 	}
@@ -182,7 +182,7 @@ public sealed partial class GameServer
 
 	/// <summary>Uses one item: supply cans give oil up to the limit, the exercises ticket fills the sorties, an exp ticket runs for a
 	/// while (not beside the other one), the unit-box ticket adds a level of slots; refused (Locked) without the item or at the cap.</summary>
-	JsonObject ItemUse(Request req)
+	JsonObject UseOneItem(Request req)
 	{
 		Player p = req.Player;
 		int id = (int)req.Long("itemId");

@@ -54,8 +54,8 @@ public sealed partial class GameServer : IDisposable
 		RegisterGlobal();
 		RegisterHome();
 		RegisterQuest();
-		RegisterCollection();
 		RegisterShop();
+		RegisterCollection();
 		RegisterHelp();
 		if (port == 0)
 		{
