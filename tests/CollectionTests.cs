@@ -13,10 +13,27 @@ public class CollectionTests
 	{
 		Player player = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Hero"));
 		arrange?.Invoke(player);
+		EnterCollection(game);
+		return player;
+	}
+
+	static void EnterCollection(Game game)
+	{
 		game.Tap("CollectionBtn/MenuSceneBtn.SceneChange");
 		Assert.True(game.RunUntil(() => game.Shows("Collection(11)") && !game.Shows("Home(4)")), game.Screen());
 		game.Frames(120);
-		return player;
+	}
+
+	/// <summary>A player with these items (id, number), which the game reads at the log-in: the account is made on a first start,
+	/// the items given, and the collection opened on the next start.</summary>
+	static Game StartWithItems(GameServer server, Device device, out Player player, params (int, uint)[] items)
+	{
+		using (Game first = device.Start()) player = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(first, "Hero"));
+		foreach (var (id, num) in items) player.Items[id] = num;
+		Game game = device.Start();
+		StartUpTests.StartFromTitle(game);
+		StartUpTests.GoHome(game, "Hero");
+		return game;
 	}
 
 	/// <summary>The slots of a list: the active copies of a script.</summary>
@@ -56,12 +73,11 @@ public class CollectionTests
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		using var game = device.Start();
-		Player player = OpenCollection(server, game, p =>
-		{
-			p.Stamina = 2;
-			p.Costumes.Add(new Player.Costume { PcostumeId = 1, CostumeId = 1 });
-		});
+		Player player;
+		using var game = StartWithItems(server, device, out player, (1, 1), (42, 2), (64, 1), (65, 1), (66, 1));
+		player.Stamina = 2;
+		player.Costumes.Add(new Player.Costume { PcostumeId = 1, CostumeId = 1 });
+		EnterCollection(game);
 		Assert.Contains("GetCollectionData", server.CallLog);
 		game.Tap("CollectionMain.ClickItemBtn");
 		game.Frames(10);
@@ -113,8 +129,9 @@ public class CollectionTests
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		using var game = device.Start();
-		Player player = OpenCollection(server, game);
+		Player player;
+		using var game = StartWithItems(server, device, out player, (101, 5), (102, 10), (111, 12));
+		EnterCollection(game);
 		game.Tap("CollectionMain.ClickSoulSteelBtn");
 		game.Frames(10);
 
@@ -151,8 +168,8 @@ public class CollectionTests
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		using var game = device.Start();
-		OpenCollection(server, game);
+		using var game = StartWithItems(server, device, out _, (7, 1));
+		EnterCollection(game);
 		game.Tap("CollectionMain.ClickItemBtn");
 		game.Frames(10);
 		UseItem(game, 7);
@@ -319,5 +336,10 @@ public class CollectionTests
 		game.Tap("MilitaryHistory.CompetitionRecordBtnClick");
 		Assert.True(game.RunUntil(() => game.Shows("InterpersonalRecord(Clone)/WinRate: 0戦 0勝 (0%)")), game.Screen());
 		Assert.Contains("InterpersonalRecord(Clone)/Emblem: 新兵", game.Screen());
+
+		// back to the menu, then home
+		game.Tap("CollectionMain.ClickReturnBtn");
+		game.Tap("CollectionMain.ClickReturnBtn");
+		Assert.True(game.RunUntil(() => game.Shows("Home(4)") && !game.Shows("Collection(11)")), game.Screen());
 	}
 }
