@@ -7,6 +7,8 @@ using Xunit;
 public class CollectionTests
 {
 	const string ITEM_USED = "アイテムを使用しました。";
+	// the item's dialog, open until the use is answered
+	const string DETAIL = "ItemDetailCanUse/";
 
 	/// <summary>Goes home with a new account, lets the test arrange the server's player, and opens the collection from the menu.</summary>
 	static Player OpenCollection(GameServer server, Game game, Action<Player> arrange = null)
@@ -96,11 +98,10 @@ public class CollectionTests
 
 		// one more unit-box level; the exercises ticket fills the sorties once, then the full sorties refuse it
 		UseItem(game, 66);
-		Assert.True(game.RunUntil(() => player.UnitBoxLv == 1), game.Screen());
+		Assert.True(game.RunUntil(() => player.UnitBoxLv == 1 && !game.Shows(DETAIL)), game.Screen());
 		Assert.Equal(0u, player.ItemCount(66));
 		UseItem(game, 42);
-		Assert.True(game.RunUntil(() => player.Stamina == GameServer.STAMINA_MAX), game.Screen());
-		game.Frames(10);
+		Assert.True(game.RunUntil(() => player.Stamina == GameServer.STAMINA_MAX && !game.Shows(DETAIL)), game.Screen());
 		UseItem(game, 42);
 		Assert.True(game.RunUntil(() => game.Shows("対人戦回数が最大のため使用できません")), game.Screen());
 		Assert.Equal(1u, player.ItemCount(42));
@@ -189,12 +190,13 @@ public class CollectionTests
 		game.Tap("CollectionMain.ClickGroupBtn");
 		game.Frames(10);
 		Assert.Contains("GroupCountText: 1 / 2", game.Screen());
+		object[] before = Slots(game, "CollectionGroupSlot");
 		game.Tap("CollectionGroupSlot.ClickRewardBtn");
-		Assert.True(game.RunUntil(() => player.GroupRewards.Contains(1)), game.Screen());
+		// once answered, the slots are made again from the kept data: the reward is not offered twice
+		Assert.True(game.RunUntil(() => !Slots(game, "CollectionGroupSlot").Intersect(before).Any()), game.Screen());
+		Assert.Contains(1, player.GroupRewards);
 		Assert.Contains(player.Presents, p => p.Type == 4 && p.Id == 5 && p.Num == 2);
 		Assert.Contains(4, player.Degrees);
-		// the slots are made again from the kept data: the reward is not offered twice
-		game.Frames(10);
 		Assert.Equal(2, Slots(game, "CollectionGroupSlot").Length);
 		Assert.All(Slots(game, "CollectionGroupSlot"), slot => Assert.False((bool)Game.Member(Game.Member(slot, "m_rewardBtn"), "interactable")));
 		game.Tap("CollectionMain.ClickReturnBtn");
@@ -330,12 +332,12 @@ public class CollectionTests
 		Assert.Contains("DegreeWindow/TextNm: 2", game.Screen());
 		Assert.Contains("DegreeWindow/TextMax: 4", game.Screen());
 		game.Tap("CollectionDegreeBtn.OnPush");
-		Assert.True(game.RunUntil(() => player.Degree == 4), game.Screen());
-		Assert.DoesNotContain("DegreeWindow/TextNm", game.Screen());
+		Assert.True(game.RunUntil(() => player.Degree == 4 && !game.Shows("DegreeWindow/TextNm")), game.Screen());
 
 		game.Tap("MilitaryHistory.CompetitionRecordBtnClick");
 		Assert.True(game.RunUntil(() => game.Shows("InterpersonalRecord(Clone)/WinRate: 0戦 0勝 (0%)")), game.Screen());
 		Assert.Contains("InterpersonalRecord(Clone)/Emblem: 新兵", game.Screen());
+		Assert.True((bool)Game.Member(game.Find("CollectionData"), "m_isLoadedEmblemSprite"));
 
 		// back to the menu, then home
 		game.Tap("CollectionMain.ClickReturnBtn");
