@@ -255,6 +255,15 @@ public class CollectionTests
 		Assert.Equal("company_01", Game.Member(game.Find("ScriptManager"), "m_labelName"));
 	}
 
+	/// <summary>Opens the picture book's sort or filter dialog, taps the button, and closes it.</summary>
+	static void SortOrFilter(Game game, string button)
+	{
+		game.Tap("CollectionPictureBookMng.OpenUnitListSortFilterDlg", button.EndsWith("SortBtn") ? "true" : "false");
+		game.Tap(button + ".OnClick");
+		game.Tap("CollectionPictureBookMng.CloseUnitListSortFilterDlg");
+		game.Frames(2);
+	}
+
 	[Fact]
 	public void ThePictureBookCountsTheUnitsOwnedSortsFiltersAndOpensAUnit()
 	{
@@ -267,10 +276,7 @@ public class CollectionTests
 		Assert.Contains("NumDisplay: 3/6", game.Screen());
 
 		// by rarity, low to high, then high to low
-		game.Tap("CollectionPictureBookMng.OpenUnitListSortFilterDlg", "true");
-		game.Tap("RARITY/PictureBookUnitListSortBtn.OnClick");
-		game.Tap("CollectionPictureBookMng.CloseUnitListSortFilterDlg");
-		game.Frames(2);
+		SortOrFilter(game, "RARITY/PictureBookUnitListSortBtn");
 		string screen = game.Screen();
 		Assert.Contains("SortText: ソート/レアリティ", screen);
 		Assert.True(screen.IndexOf("CardName: アオイ") < screen.IndexOf("CardName: レイカ") && screen.IndexOf("CardName: レイカ") < screen.IndexOf("CardName: ナギサ"), screen);
@@ -280,21 +286,12 @@ public class CollectionTests
 		Assert.True(screen.IndexOf("CardName: ナギサ") < screen.IndexOf("CardName: アオイ"), screen);
 
 		// the tanks (レイカ), then the tanks of the sky: none
-		game.Tap("CollectionPictureBookMng.OpenUnitListSortFilterDlg", "false");
-		game.Tap("SENSYA/PictureBookUnitListFilterBtn.OnClick");
-		game.Tap("CollectionPictureBookMng.CloseUnitListSortFilterDlg");
-		game.Frames(2);
+		SortOrFilter(game, "SENSYA/PictureBookUnitListFilterBtn");
 		Assert.Contains("NumDisplay: 1/1", game.Screen());
 		Assert.Single(Slots(game, "PictureBookUnitIcon"));
-		game.Tap("CollectionPictureBookMng.OpenUnitListSortFilterDlg", "false");
-		game.Tap("SKY/PictureBookUnitListFilterBtn.OnClick");
-		game.Tap("CollectionPictureBookMng.CloseUnitListSortFilterDlg");
-		game.Frames(2);
+		SortOrFilter(game, "SKY/PictureBookUnitListFilterBtn");
 		Assert.Contains("NumDisplay: 0/0", game.Screen());
-		game.Tap("CollectionPictureBookMng.OpenUnitListSortFilterDlg", "false");
-		game.Tap("SKY/PictureBookUnitListFilterBtn.OnClick");
-		game.Tap("CollectionPictureBookMng.CloseUnitListSortFilterDlg");
-		game.Frames(2);
+		SortOrFilter(game, "SKY/PictureBookUnitListFilterBtn");
 
 		// the unit's dialog
 		game.Tap("PictureBookUnitIcon.IconClick");
