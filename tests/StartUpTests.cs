@@ -72,7 +72,7 @@ public class StartUpTests
 		Assert.True(game.RunUntil(() => game.Shows("Title(1)")), game.Screen());
 		Assert.Equal(new[] { "CheckVersion", "GetData" }, server.CallLog.ToArray());
 		Assert.Equal(server.Url, game.Static("ServerData+ServerCall.ServerUrl"));
-		Assert.Equal(21, ((ICollection)game.Static("GlobalData.s_defaultItemData")).Count);
+		Assert.Equal(JsonNode.Parse(File.ReadAllText(Path.Combine(server.DataDir, "items.json"))).AsArray().Count, ((ICollection)game.Static("GlobalData.s_defaultItemData")).Count);
 		Assert.Contains("ばか", (string[])game.Static("NgWord.s_ngWordList"));
 		Assert.NotEmpty((IDictionary)Game.Member(game.Static("AudioMain.instance"), "m_BgmDict"));
 		Assert.NotEmpty((IDictionary)game.Static("ServerData+AssetBundles.Assets"));
