@@ -101,7 +101,7 @@ public class CollectionTests
 		Assert.True(game.RunUntil(() => player.UnitBoxLv == 1 && !game.Shows(DETAIL)), game.Screen());
 		Assert.Equal(0u, player.ItemCount(66));
 		UseItem(game, 42);
-		Assert.True(game.RunUntil(() => player.Stamina == GameServer.STAMINA_MAX && !game.Shows(DETAIL)), game.Screen());
+		Assert.True(game.RunUntil(() => player.Stamina == GameServer.EXERCISES_STAMINA_MAX && !game.Shows(DETAIL)), game.Screen());
 		UseItem(game, 42);
 		Assert.True(game.RunUntil(() => game.Shows("対人戦回数が最大のため使用できません")), game.Screen());
 		Assert.Equal(1u, player.ItemCount(42));

@@ -11,13 +11,13 @@ public sealed partial class GameServer
 	// GlobalData.ITEM_TYPE
 	const int ITEM_TYPE_EXP_TICKET = 4, ITEM_TYPE_INTERPERSONAL = 14, ITEM_TYPE_UNIT_PARTS = 18, ITEM_TYPE_ITEM_PARTS = 19, ITEM_TYPE_UNIT_FRAME = 20;
 	// ExercisesData.ServerStatuses
-	const int STATUS_AVAILABLE = 0, STATUS_LOCKED = 2;
+	const int EXERCISES_AVAILABLE = 0, EXERCISES_LOCKED = 2;
 	// soul steel fragments that make one unit or item (CollectionSoulSteelSlot)
 	const int SOUL_STEEL_NEEDED = 10;
 	// the unit box: GlobalData.DEFAULT_CARD_MAX + unit_box_lv * CARD_BOX_LV_BONUS, up to CARD_NUMBER_LIMIT
 	const int UNIT_BOX_MAX_LV = (900 - 500) / 10;
 	// exercises sorties a day (CollectionItemSlot's cap)
-	public const uint STAMINA_MAX = 5;
+	public const uint EXERCISES_STAMINA_MAX = 5;
 
 	void RegisterCollection()
 	{
@@ -187,7 +187,7 @@ public sealed partial class GameServer
 		Player p = req.Player;
 		int id = (int)req.Long("itemId");
 		JsonObject item = Row("items", "item_id", id);
-		var answer = new JsonObject { ["server_status"] = STATUS_LOCKED };
+		var answer = new JsonObject { ["server_status"] = EXERCISES_LOCKED };
 		if (item == null || p.ItemCount(id) == 0) return answer;
 		RecoverOil(p);
 		switch ((int)item["item_type"])
@@ -199,8 +199,8 @@ public sealed partial class GameServer
 				answer["update_time_oil"] = p.OilTime.ToString(DATE_FORMAT);
 				break;
 			case ITEM_TYPE_INTERPERSONAL:
-				if (p.Stamina >= STAMINA_MAX) return answer;
-				p.Stamina = STAMINA_MAX;
+				if (p.Stamina >= EXERCISES_STAMINA_MAX) return answer;
+				p.Stamina = EXERCISES_STAMINA_MAX;
 				break;
 			case ITEM_TYPE_EXP_TICKET:
 				if (TicketInUse(p) != 0 && p.TicketInUse != id) return answer;
@@ -213,7 +213,7 @@ public sealed partial class GameServer
 				break;
 		}
 		p.Items[id]--;
-		answer["server_status"] = STATUS_AVAILABLE;
+		answer["server_status"] = EXERCISES_AVAILABLE;
 		return answer;
 	}
 

@@ -63,7 +63,7 @@ public sealed class Player
 	// exercises (PvP)
 	public uint Bp;						// battle points
 	public uint WinCount, LoseCount, WinStreak;
-	public uint Stamina = GameServer.STAMINA_MAX;	// sorties left
+	public uint Stamina = GameServer.EXERCISES_STAMINA_MAX;	// sorties left
 
 	// collection
 	public int TicketInUse;				// the exp ticket (item id) in use until TicketEnd
