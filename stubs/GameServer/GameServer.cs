@@ -62,6 +62,7 @@ public sealed partial class GameServer : IDisposable
 		RegisterQuest();
 		RegisterShop();
 		RegisterRemodel();
+		RegisterCollection();
 		RegisterHelp();
 		RegisterMenu();
 		RegisterEvent();

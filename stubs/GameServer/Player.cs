@@ -68,6 +68,12 @@ public sealed class Player
 	// exercises (PvP)
 	public uint Bp;						// battle points
 	public uint WinCount, LoseCount, WinStreak;
+	public uint Stamina = GameServer.EXERCISES_STAMINA_MAX;	// sorties left
+
+	// collection
+	public int TicketInUse;				// the exp ticket (item id) in use until TicketEnd
+	public DateTime TicketEnd;
+	public readonly HashSet<int> GroupRewards = new HashSet<int>();	// group sets whose reward was taken
 
 	// events: the points in each event (event_id of data/events.json), which quest results add to
 	public readonly Dictionary<int, ulong> EventPoints = new Dictionary<int, ulong>();

@@ -10,10 +10,8 @@ public sealed partial class GameServer
 {
 	// ShopData.SHOP_COST_TYPE_NORMAL
 	const int COST_MONEY = 1, COST_GOLD = 2, COST_IRON = 3, COST_MONEY_LIMIT = 4, COST_PLATINUM = 5;
-	// GlobalData.ITEM_TYPE.ADD_UNIT_NUMBER_OF_FRAME and the items BuyDlg buys with coins
-	const int ITEM_TYPE_ADD_UNIT_NUMBER_OF_FRAME = 20, ITEM_UNIT_BOX_TICKET = 66, ITEM_DAY_OF_THE_WEEK_SUPPLEMENT = 37;
-	// a unit box holds 500 units and 10 more a level, up to 900 (GlobalData.DEFAULT_CARD_MAX, CARD_BOX_LV_BONUS, CARD_NUMBER_LIMIT)
-	const int UNIT_BOX_LV_MAX = 40;
+	// the items BuyDlg buys with coins
+	const int ITEM_UNIT_BOX_TICKET = 66, ITEM_DAY_OF_THE_WEEK_SUPPLEMENT = 37;
 
 	void RegisterShop()
 	{
@@ -33,7 +31,6 @@ public sealed partial class GameServer
 		};
 		m_api["PurchaseSuccess"] = req => new JsonObject { ["success"] = false };
 		m_api["BuyUnitBoxLv"] = BuyUnitBoxLv;
-		m_api["ItemUse"] = ItemUse;
 		m_api["SendResetDayOfTheWeekCountCoin"] = SendResetDayOfTheWeekCountCoin;
 	}
 
@@ -146,27 +143,10 @@ public sealed partial class GameServer
 		Player p = req.Player;
 		uint paid = 0, bonus = 0;
 		string error = null;
-		if (p.UnitBoxLv >= UNIT_BOX_LV_MAX) error = "the unit box is at its largest";
+		if (p.UnitBoxLv >= UNIT_BOX_MAX_LV) error = "the unit box is at its largest";
 		else if (!SpendCoins(p, CoinPrice(ITEM_UNIT_BOX_TICKET), false, out paid, out bonus)) error = "not enough coins";
 		else p.UnitBoxLv++;
 		return new JsonObject { ["box_lv"] = p.UnitBoxLv, ["money_used"] = paid, ["money_bonus_used"] = bonus, ["error"] = error };
-	}
-
-	/// <summary>Uses one of the player's items (itemId); a unit-box ticket adds a level to the unit box.</summary>
-	JsonObject ItemUse(Request req)
-	{
-		Player p = req.Player;
-		int itemId = (int)req.Long("itemId");
-		JsonObject item = Row("items", "item_id", itemId);
-		var answer = new JsonObject { ["server_status"] = 0 };
-		if (item == null || p.ItemCount(itemId) == 0) return answer;
-		if ((int)item["item_type"] == ITEM_TYPE_ADD_UNIT_NUMBER_OF_FRAME)
-		{
-			if (p.UnitBoxLv >= UNIT_BOX_LV_MAX) return answer;
-			answer["unit_box_lv"] = ++p.UnitBoxLv;
-		}
-		p.Items[itemId]--;
-		return answer;
 	}
 
 	/// <summary>Gives back today's weekday quest attempts for coins.</summary>
