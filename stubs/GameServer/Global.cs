@@ -286,10 +286,16 @@ public sealed partial class GameServer
 		return cans;
 	}
 
-	/// <summary>Weekday quests left today, -1 when none was played today (the client then counts its maximum).</summary>
+	/// <summary>Weekday quests played this week (the client counts what is left of QuestData.GetWeekCountMax()).</summary>
 	static int DayOfTheWeekCount(Player p)
 	{
-		return p.DayOfTheWeekCount.HasValue && p.DayOfTheWeekDay == DateTime.Today ? p.DayOfTheWeekCount.Value : -1;
+		return p.DayOfTheWeekCount.HasValue && p.DayOfTheWeekDay == WeekStart() ? p.DayOfTheWeekCount.Value : 0;
+	}
+
+	/// <summary>The Sunday that starts this week.</summary>
+	static DateTime WeekStart()
+	{
+		return DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek);
 	}
 
 	/// <summary>Another player as a friend or helper (F): their lent unit with its equipment and costume into items / costumes.</summary>

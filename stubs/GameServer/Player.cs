@@ -57,7 +57,7 @@ public sealed class Player
 	public DateTime? PreRegistered;		// set for a player with a pre-registration reward to collect
 	public int PackageDaysLeft;			// days left of a bought daily package
 	public DateTime PackageDay;			// the last day the package was handed out
-	public byte? DayOfTheWeekCount;		// weekday quests left today (null: none played today)
+	public byte? DayOfTheWeekCount;		// weekday quests played in the week of DayOfTheWeekDay (its Sunday)
 	public DateTime DayOfTheWeekDay;
 
 	// exercises (PvP)
@@ -67,6 +67,7 @@ public sealed class Player
 	// quests
 	public readonly Dictionary<ulong, MapRecord> Maps = new Dictionary<ulong, MapRecord>();
 	public readonly HashSet<int> ScenariosRead = new HashSet<int>();	// country_id of the company scenarios read
+	public ulong QuestMapId, QuestFriendId;	// the quest started and its helper, until its result
 
 	public Player(ulong id, int seed, string name)
 	{

@@ -434,6 +434,8 @@ public class ResourceManager
         private bool  m_isBreak       = false;
         private void OnDestroy()
         {
+            // 読み込み中に破棄された(シーンと共に)ら、そのアセットの読み込み中を解く
+            s_loadAsset.Remove(m_loadAssetName);
         }
 
         public void LoadReleaseWhenSwitchScene()

@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+/// <summary>The quests: from the country, stage and map lists through the map's detail and the party to the battle, the skip to
+/// the result, the weekday and event tabs, the weekly attempts and the oil.</summary>
+public class QuestTests
+{
+	/// <summary>A new account at home, then the quest scene with its countries; the player id.</summary>
+	static ulong OpenQuest(Game game)
+	{
+		ulong id = StartUpTests.CreateAccountAndGoHome(game, "Hero");
+		GoToQuest(game);
+		return id;
+	}
+
+	static void GoToQuest(Game game)
+	{
+		game.Tap("HomeMain.ClickQuestBtn");
+		Assert.True(game.RunUntil(() => game.Shows("Quest(8)") && Slots(game, "QuestCountrySlot").Count > 0), game.Screen());
+	}
+
+	/// <summary>A new account whose state is then arranged on the server, and a new start of the game that logs in with it and
+	/// opens the quests.</summary>
+	static Game StartArranged(Device device, GameServer server, Action<Player> arrange)
+	{
+		using (Game first = device.Start())
+		{
+			arrange(server.FindPlayer(StartUpTests.CreateAccountAndGoHome(first, "Hero")));
+		}
+		Game game = device.Start();
+		StartUpTests.StartFromTitle(game);
+		StartUpTests.GoHome(game, "Hero");
+		GoToQuest(game);
+		return game;
+	}
+
+	/// <summary>The active components of a game type: the slots of a list on screen.</summary>
+	static List<object> Slots(Game game, string type)
+	{
+		object main = game.Find("QuestMain") ?? game.Find("ResultDlgMng");
+		Type engineObject = main.GetType();
+		while (engineObject.FullName != "UnityEngine.Object") engineObject = engineObject.BaseType;
+		var found = (Array)engineObject.GetMethod("FindObjectsOfType", new[] { typeof(Type) }).Invoke(null, new object[] { main.GetType().Assembly.GetType(type) });
+		return found.Cast<object>().ToList();
+	}
+
+	/// <summary>Taps the slot that the player picks out, as the tap on it calls its OnClick.</summary>
+	static void TapSlot(Game game, string type, Func<object, bool> pick)
+	{
+		Game.Call(Slots(game, type).First(pick), "OnClick");
+	}
+
+	static string Text(object component, string field) { return (string)Game.Member(Game.Member(component, field), "text"); }
+
+	static Func<object, bool> Named(string field, string label) { return slot => Text(slot, field) == label; }
+
+	/// <summary>Country, stage and map picked, the map's detail open.</summary>
+	static void OpenMap(Game game, string stage, string map)
+	{
+		TapSlot(game, "QuestCountrySlot", slot => (ushort)Game.Member(Game.Member(slot, "m_countryData"), "country_id") == 1);
+		TapSlot(game, "QuestStageSlot", Named("m_stageName", stage));
+		TapSlot(game, "QuestMapSlot", Named("m_mapName", map));
+		game.Frames(2);
+	}
+
+	[Fact]
+	public void AQuestGoesFromTheMapListThroughThePartyToTheBattle()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = device.Start();
+		Player player = server.FindPlayer(OpenQuest(game));
+		uint oil = player.Oil;
+
+		OpenMap(game, "第1章 防衛線", "1-1 上陸阻止");
+		Assert.Contains("ExpText: 30", game.Screen());
+		Assert.Contains("GoldText: 150", game.Screen());
+		Assert.Contains("Goal0: 初回達成", game.Screen());
+		game.Tap("QuestMapDataDlg.ClickCheckBtn");
+		game.Frames(2);
+		Assert.Contains("Formation0/UnitSlot0/UnitStatusObj/Status/Name: ミサキ", game.Screen());
+
+		game.Tap("QuestStartMng.QuestStart", "false");
+		Assert.True(game.RunUntil(() => game.Shows("Battle(7)")), game.Screen());
+		Assert.Equal(oil - 5, player.Oil);
+		Assert.Equal(1UL, player.QuestMapId);
+		Assert.Contains("SendFormationData", server.CallLog);
+		Assert.Contains("GetBattleData", server.CallLog);
+	}
+
+	[Fact]
+	public void ACompletedMapSkipsItsBattleWithATicketToTheResultAndTheChaptersLastMapOpensTheNextChapter()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		var sw = new System.IO.StringWriter(); Console.SetOut(sw); Console.SetError(sw);
+		try {
+		// maps 1-1 and 1-2 cleared, the chapter's last map 1-3 with its three EX goals done but not yet cleared; a ticket
+		Player player = null;
+		using var game = StartArranged(device, server, p =>
+		{
+			player = p;
+			p.Maps[1] = new Player.MapRecord { ClearCount = 1 };
+			p.Maps[2] = new Player.MapRecord { ClearCount = 1 };
+			p.Maps[3] = new Player.MapRecord { ExClear0 = 1, ExClear1 = 1, ExClear2 = 1 };
+			p.Items[68] = 1;
+		});
+		uint oil = player.Oil, gold = player.Gold;
+		ulong exp = player.Exp;
+
+		OpenMap(game, "第1章 防衛線", "1-3 敵旗艦撃破");
+		game.Tap("QuestMapDataDlg.ClickCheckBtn");
+		game.Frames(2);
+		game.Tap("QuestStartMng.CheckStrategyTicket");
+		game.Frames(2);
+		Assert.Contains("UseStrategyTicketConfirmationPrevNum: 1", game.Screen());
+		game.Tap("QuestStartMng.QuestStart", "true");
+		Assert.True(game.RunUntil(() => game.Shows("Result(10)") && game.Shows("/Exp: 70")), game.Screen() + game.Output + string.Join(",", server.CallLog));
+		Assert.Equal(0U, player.ItemCount(68));
+		Assert.Equal(oil - 8, player.Oil);
+		Assert.Equal(exp + 70, player.Exp);
+		Assert.True(player.Gold >= gold + 350);
+		Assert.Equal(1U, player.Maps[3].ClearCount);
+		System.IO.File.WriteAllText("/tmp/i9/result.txt", game.Screen());
+
+		// on to the popup that the next chapter is open, and back to the map list
+		Assert.True(game.RunUntil(() => (bool)Game.Member(game.Find("ResultDlg"), "m_isEnd")), game.Output);
+		game.Tap("ResultDlg.GoNext");
+		Assert.True(game.RunUntil(() => (bool)game.Static("ChapterOpenDlg.IsShowing")), game.Screen());
+		Assert.True(game.RunUntil(() => game.Shows("Quest(8)") && game.Shows("MapName: 1-3 敵旗艦撃破")), game.Screen() + game.Output);
+		System.IO.File.WriteAllText("/tmp/i9/result2.txt", game.Screen() + game.Output);
+		} finally { System.IO.File.WriteAllText("/tmp/i9/console.txt", sw.ToString()); }
+	}
+}
