@@ -42,23 +42,33 @@ public sealed partial class GameServer
 		m_api["UseItem"] = UseItem;
 	}
 
-	/// <summary>The maps the player may play: a story map once the one before it (data/quest.json order) is cleared, every other map.</summary>
+	/// <summary>The maps the player may play, by QuestMapSelectMng's rule: a map once the map before it (map_no - 1, same stage
+	/// and difficulty) is cleared; a story chapter's first map once the last normal map of the chapter before it is cleared (the
+	/// first chapter's at once), and its hard one once the chapter's last normal map is; every other country's first map.</summary>
 	HashSet<ulong> OpenMaps(Player p)
 	{
-		var story = new HashSet<long>(m_master["quest"]["countries"].AsArray().Where(c => (int)c["country_type"] == COUNTRY_STORY).Select(c => (long)c["country_id"]));
+		JsonArray maps = m_master["quest"]["maps"].AsArray();
+		Func<long, int, int, JsonNode> find = (stage, no, difficulty) =>
+			maps.FirstOrDefault(m => (long)m["stage_id"] == stage && (int)m["map_no"] == no && (int)m["difficulty"] == difficulty);
 		var open = new HashSet<ulong>();
-		bool previousCleared = true;
-		foreach (JsonNode map in m_master["quest"]["maps"].AsArray())
+		foreach (JsonNode map in maps)
 		{
-			ulong id = (ulong)map["map_id"];
-			if (!story.Contains((long)map["country_id"]))
+			long stage = (long)map["stage_id"];
+			int no = (int)map["map_no"], difficulty = (int)map["difficulty"];
+			JsonNode previous = null;
+			if (no > 1)
 			{
-				open.Add(id);
-				continue;
+				previous = find(stage, no - 1, difficulty);
 			}
-			if (previousCleared) open.Add(id);
+			else if (CountryType(map) == COUNTRY_STORY && (stage != 1 || difficulty != 0))
+			{
+				long before = difficulty == 0 ? stage - 1 : stage;
+				int last = 1;
+				while (find(before, last + 1, 0) != null) last++;
+				previous = find(before, last, 0) ?? map;
+			}
 			Player.MapRecord record;
-			previousCleared = p.Maps.TryGetValue(id, out record) && record.ClearCount > 0;
+			if (previous == null || p.Maps.TryGetValue((ulong)previous["map_id"], out record) && record.ClearCount > 0) open.Add((ulong)map["map_id"]);
 		}
 		return open;
 	}
