@@ -42,7 +42,8 @@ public class QuestTests
 		object main = game.Find("QuestMain") ?? game.Find("ResultDlgMng");
 		Type engineObject = main.GetType();
 		while (engineObject.FullName != "UnityEngine.Object") engineObject = engineObject.BaseType;
-		var found = (Array)engineObject.GetMethod("FindObjectsOfType", new[] { typeof(Type) }).Invoke(null, new object[] { main.GetType().Assembly.GetType(type) });
+		Type t = main.GetType().Assembly.GetType(type) ?? engineObject.Assembly.GetType(type);
+		var found = (Array)engineObject.GetMethod("FindObjectsOfType", new[] { typeof(Type) }).Invoke(null, new object[] { t });
 		return found.Cast<object>().ToList();
 	}
 
@@ -55,6 +56,13 @@ public class QuestTests
 	static string Text(object component, string field) { return (string)Game.Member(Game.Member(component, field), "text"); }
 
 	static Func<object, bool> Named(string field, string label) { return slot => Text(slot, field) == label; }
+
+	/// <summary>Whether the Button beside a component (on its object) takes taps.</summary>
+	static bool Interactable(object component)
+	{
+		Type button = Game.Member(component, "gameObject").GetType().Assembly.GetType("UnityEngine.UI.Button");
+		return (bool)Game.Member(component.GetType().GetMethod("GetComponent", new[] { typeof(Type) }).Invoke(component, new object[] { button }), "interactable");
+	}
 
 	/// <summary>Country, stage and map picked, the map's detail open.</summary>
 	static void OpenMap(Game game, string stage, string map)
@@ -132,5 +140,53 @@ public class QuestTests
 		Assert.True(game.RunUntil(() => game.Shows("Quest(8)") && game.Shows("MapName: 1-3 敵旗艦撃破")), game.Screen() + game.Output);
 		System.IO.File.WriteAllText("/tmp/i9/result2.txt", game.Screen() + game.Output);
 		} finally { System.IO.File.WriteAllText("/tmp/i9/console.txt", sw.ToString()); }
+	}
+
+	[Fact]
+	public void TheListsShowOpenMapsTheTabsTheWeekdayAndEventMapsAndBackGoesHome()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = device.Start();
+		OpenQuest(game);
+		// the southern route (country 2) is closed to all
+		List<object> countries = Slots(game, "QuestCountrySlot");
+		Assert.Equal(new[] { true, false }, countries.OrderBy(c => (ushort)Game.Member(Game.Member(c, "m_countryData"), "country_id")).Select(Interactable));
+
+		// only the first chapter and its first map are open; no hard map yet
+		TapSlot(game, "QuestCountrySlot", slot => (ushort)Game.Member(Game.Member(slot, "m_countryData"), "country_id") == 1);
+		Assert.Contains("StageName: 第1章 防衛線", game.Screen());
+		Assert.DoesNotContain("第2章 反攻", game.Screen());
+		TapSlot(game, "QuestStageSlot", Named("m_stageName", "第1章 防衛線"));
+		Assert.Contains("MapName: 1-1 上陸阻止", game.Screen());
+		Assert.DoesNotContain("1-2 防衛線死守", game.Screen());
+		game.Tap("QuestMapDifficultyBtn.OnClick");
+		Assert.DoesNotContain("MapName: 1-", game.Screen());
+		game.Tap("QuestMapDifficultyBtn.OnClick");
+		Assert.Contains("MapName: 1-1 上陸阻止", game.Screen());
+
+		// back to the countries; the weekday tab: today's day and every day can be picked
+		game.Tap("QuestMain.ClickReturnBtn");
+		game.Tap("QuestMain.ClickReturnBtn");
+		game.Tap("QuestMain.SelectDayOfTheWeekTab");
+		game.Frames(2);
+		List<object> days = Slots(game, "UnityEngine.UI.Button").Where(b => ((string)Game.Member(Game.Member(b, "gameObject"), "name")).StartsWith("DayOfTheWeekBtn")).ToList();
+		Assert.Equal(Enumerable.Range(0, 8).Select(d => d == (int)DateTime.Today.DayOfWeek || d == 7),
+			days.OrderBy(b => (string)Game.Member(Game.Member(b, "gameObject"), "name")).Select(b => (bool)Game.Member(b, "interactable")));
+		Assert.Contains("RemainingLabel: 8", game.Screen());
+		game.Tap("QuestMapSelectMng.ClickDayOfTheWeekBtn", "7");
+		game.Frames(2);
+		Assert.Contains("MapName: 毎日演習 初級", game.Screen());
+		Assert.DoesNotContain("訓練教本の日", game.Screen());
+
+		// the event tab: its first map, the next once that is cleared
+		game.Tap("QuestMain.ClickReturnBtn");
+		game.Tap("QuestMain.SelectEventTab");
+		game.Frames(2);
+		Assert.Contains("MapName: 特別作戦 前哨戦", game.Screen());
+		Assert.DoesNotContain("特別作戦 決戦", game.Screen());
+		game.Tap("QuestMain.ClickReturnBtn");
+		game.Tap("QuestMain.ClickReturnBtn");
+		Assert.True(game.RunUntil(() => game.Shows("Home(4)")), game.Screen());
 	}
 }
