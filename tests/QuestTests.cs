@@ -189,4 +189,56 @@ public class QuestTests
 		game.Tap("QuestMain.ClickReturnBtn");
 		Assert.True(game.RunUntil(() => game.Shows("Home(4)")), game.Screen());
 	}
+
+	/// <summary>The every-day map's detail from the weekday tab.</summary>
+	static void OpenEveryDayMap(Game game)
+	{
+		game.Tap("QuestMain.SelectDayOfTheWeekTab");
+		game.Tap("QuestMapSelectMng.ClickDayOfTheWeekBtn", "7");
+		game.Frames(2);
+		TapSlot(game, "QuestMapSlot", Named("m_mapName", "毎日演習 初級"));
+		game.Frames(2);
+	}
+
+	[Fact]
+	public void TheMapDetailRefillsTheWeeklyAttemptsWithATicketOrCoinsAndOpensTheOilDialogWhenOilIsShort()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		// this week's weekday quests all played, one refill ticket, too little oil for the map (8)
+		Player player = null;
+		using var game = StartArranged(device, server, p =>
+		{
+			player = p;
+			p.DayOfTheWeekCount = 8;
+			p.DayOfTheWeekDay = DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek);
+			p.Items[37] = 1;
+			p.Oil = 3;
+		});
+		OpenEveryDayMap(game);
+		Assert.Contains("RemainingLabel: 0", game.Screen());
+		game.Tap("QuestMapDataDlg.ClickCheckBtn");
+		game.Frames(2);
+		Assert.Contains("曜日クエスト補充アイテムを使用しますか？", game.Screen());
+		game.Tap("ItemUseDlg.OnConfirm");
+		Assert.True(game.RunUntil(() => game.Shows("RemainingLabel: 8")), game.Screen());
+		Assert.Equal(0U, player.ItemCount(37));
+		Assert.Equal(0, (int)player.DayOfTheWeekCount);
+
+		// the attempts are back, but the oil is short: the oil dialog offers the cans
+		game.Tap("QuestMapDataDlg.ClickCheckBtn");
+		game.Frames(2);
+		Assert.True((bool)Game.Member(Game.Member(game.Find("QuestOilOverDlg"), "m_supplyDlgObj"), "activeSelf"));
+		Assert.DoesNotContain("SendQuestStart", server.CallLog);
+
+		// used up again and no ticket left: the refill is offered for coins (BuyDlg asks the shop for its price)
+		player.DayOfTheWeekCount = 8;
+		game.Tap("QuestMain.ClickReturnBtn");
+		game.Tap("QuestMain.ClickReturnBtn");
+		Assert.True(game.RunUntil(() => game.Shows("Home(4)")), game.Screen());
+		GoToQuest(game);
+		OpenEveryDayMap(game);
+		game.Tap("QuestMapDataDlg.ClickCheckBtn");
+		Assert.True(game.RunUntil(() => server.CallLog.Contains("GetShopData")), game.Screen());
+	}
 }
