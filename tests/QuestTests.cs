@@ -241,4 +241,35 @@ public class QuestTests
 		game.Tap("QuestMapDataDlg.ClickCheckBtn");
 		Assert.True(game.RunUntil(() => server.CallLog.Contains("GetShopData")), game.Screen());
 	}
+
+	[Fact]
+	public void OilIsRefilledWithACanGoldOrCoinsUntilItIsFull()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		Player player = null;
+		using var game = StartArranged(device, server, p => { player = p; p.Oil = 0; p.Items[38] = 1; p.Gold = 20000; });
+		uint coins = player.MoneyBonus;
+
+		// a can of 40, picked then used
+		game.Tap("QuestMain.ClickOil");
+		game.Tap("QuestOilOverDlg.ClickSupplyCanItemBtn", "0");
+		Assert.Contains("RecovValue: 40", game.Screen());
+		game.Tap("QuestOilOverDlg.ClickSupplyCan");
+		Assert.True(game.RunUntil(() => player.Oil == 40), game.Screen());
+		Assert.Equal(0U, player.ItemCount(38));
+		Assert.Contains("Oil: 40", game.Screen());
+
+		// 40 more for 10000 gold, then for 10 coins
+		game.Tap("QuestOilOverDlg.ClickGoldBtn");
+		Assert.True(game.RunUntil(() => player.Oil == 80), game.Screen());
+		Assert.Equal(10000U, player.Gold);
+		game.Tap("QuestOilOverDlg.ClickCoinBtn");
+		Assert.True(game.RunUntil(() => player.Oil == 120), game.Screen());
+		Assert.Equal(coins - 10, player.MoneyBonus);
+
+		// full: nothing more is offered
+		game.Tap("QuestMain.ClickOil");
+		Assert.True(game.RunUntil(() => game.Shows("オイルは満タンです")), game.Screen());
+	}
 }
