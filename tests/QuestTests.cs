@@ -17,6 +17,8 @@ public class QuestTests
 
 	static void GoToQuest(Game game)
 	{
+		// the home screen takes a tap once its calls are answered
+		Assert.True(game.RunUntil(() => !(bool)game.Static("ServerData.ServerAccess")), game.Screen());
 		game.Tap("HomeMain.ClickQuestBtn");
 		Assert.True(game.RunUntil(() => game.Shows("Quest(8)") && Slots(game, "QuestCountrySlot").Count > 0), game.Screen());
 	}
@@ -48,9 +50,10 @@ public class QuestTests
 	}
 
 	/// <summary>Taps the slot that the player picks out, as the tap on it calls its OnClick.</summary>
-	static void TapSlot(Game game, string type, Func<object, bool> pick)
+	static void TapSlot(Game game, string type, Func<object, bool> pick, string method = "OnClick")
 	{
-		Game.Call(Slots(game, type).First(pick), "OnClick");
+		Game.Call(Slots(game, type).First(pick), method);
+		game.Frames(2);
 	}
 
 	static string Text(object component, string field) { return (string)Game.Member(Game.Member(component, field), "text"); }
@@ -103,8 +106,6 @@ public class QuestTests
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		var sw = new System.IO.StringWriter(); Console.SetOut(sw); Console.SetError(sw);
-		try {
 		// maps 1-1 and 1-2 cleared, the chapter's last map 1-3 with its three EX goals done but not yet cleared; a ticket
 		Player player = null;
 		using var game = StartArranged(device, server, p =>
@@ -125,21 +126,18 @@ public class QuestTests
 		game.Frames(2);
 		Assert.Contains("UseStrategyTicketConfirmationPrevNum: 1", game.Screen());
 		game.Tap("QuestStartMng.QuestStart", "true");
-		Assert.True(game.RunUntil(() => game.Shows("Result(10)") && game.Shows("/Exp: 70")), game.Screen() + game.Output + string.Join(",", server.CallLog));
+		Assert.True(game.RunUntil(() => game.Shows("Result(10)") && game.Shows("/Exp: 70")), game.Screen());
 		Assert.Equal(0U, player.ItemCount(68));
 		Assert.Equal(oil - 8, player.Oil);
 		Assert.Equal(exp + 70, player.Exp);
 		Assert.True(player.Gold >= gold + 350);
 		Assert.Equal(1U, player.Maps[3].ClearCount);
-		System.IO.File.WriteAllText("/tmp/i9/result.txt", game.Screen());
 
 		// on to the popup that the next chapter is open, and back to the map list
-		Assert.True(game.RunUntil(() => (bool)Game.Member(game.Find("ResultDlg"), "m_isEnd")), game.Output);
+		Assert.True(game.RunUntil(() => (bool)Game.Member(game.Find("ResultDlg"), "m_isEnd")), game.Screen());
 		game.Tap("ResultDlg.GoNext");
 		Assert.True(game.RunUntil(() => (bool)game.Static("ChapterOpenDlg.IsShowing")), game.Screen());
-		Assert.True(game.RunUntil(() => game.Shows("Quest(8)") && game.Shows("MapName: 1-3 敵旗艦撃破")), game.Screen() + game.Output);
-		System.IO.File.WriteAllText("/tmp/i9/result2.txt", game.Screen() + game.Output);
-		} finally { System.IO.File.WriteAllText("/tmp/i9/console.txt", sw.ToString()); }
+		Assert.True(game.RunUntil(() => game.Shows("Quest(8)") && game.Shows("MapName: 1-3 敵旗艦撃破")), game.Screen());
 	}
 
 	[Fact]
@@ -271,5 +269,50 @@ public class QuestTests
 		// full: nothing more is offered
 		game.Tap("QuestMain.ClickOil");
 		Assert.True(game.RunUntil(() => game.Shows("オイルは満タンです")), game.Screen());
+	}
+
+	static string ObjectName(object component) { return (string)Game.Member(Game.Member(component, "gameObject"), "name"); }
+
+	/// <summary>Taps a slot of the first team (UnitSlot0-4 of Formation0).</summary>
+	static void TapUnitSlot(Game game, int slot)
+	{
+		object unitSlot = Slots(game, "UnitSlot").First(s => ObjectName(s) == "UnitSlot" + slot && ObjectName(Game.Member(Game.Member(s, "transform"), "parent")) == "Formation0");
+		Game.Call(unitSlot, "ClickSlot");
+		game.Frames(2);
+	}
+
+	[Fact]
+	public void ThePartyIsEditedFromTheUnitListAndAHelperJoinsTheQuest()
+	{
+		using var server = new GameServer();
+		ulong allyId;
+		using (var allyDevice = new Device(server))
+		using (var ally = allyDevice.Start())
+		{
+			allyId = StartUpTests.CreateAccountAndGoHome(ally, "Ally");
+		}
+		using var device = new Device(server);
+		using var game = device.Start();
+		Player player = server.FindPlayer(OpenQuest(game));
+		OpenMap(game, "第1章 防衛線", "1-1 上陸阻止");
+		game.Tap("QuestMapDataDlg.ClickCheckBtn");
+		game.Frames(2);
+
+		// the first slot's unit swapped with Reika from the unit list
+		TapUnitSlot(game, 0);
+		Assert.Contains("SortNum: レイカ", game.Screen());
+		TapSlot(game, "UnitIcon", unit => (string)Game.Member(Game.Member(unit, "m_unitData"), "name") == "レイカ", "IconClick");
+		Assert.True(game.RunUntil(() => game.Shows("Formation0/UnitSlot0/UnitStatusObj/Status/Name: レイカ")), game.Screen());
+		Assert.Contains("Formation0/UnitSlot1/UnitStatusObj/Status/Name: ミサキ", game.Screen());
+		Assert.True(game.RunUntil(() => player.FindUnit(player.Formations[0].PcardId[0]).CardId == 1), game.Screen());
+
+		// the ally's unit as the helper in the third slot
+		game.Tap("QuestStartMng.SelectFriendStart");
+		Assert.True(game.RunUntil(() => game.Shows("UserName: Ally")), game.Screen());
+		TapSlot(game, "QuestFriendSlot", Named("m_userName", "Ally"));
+		TapUnitSlot(game, 2);
+		game.Tap("QuestStartMng.QuestStart", "false");
+		Assert.True(game.RunUntil(() => game.Shows("Battle(7)")), game.Screen());
+		Assert.Equal(allyId, player.QuestFriendId);
 	}
 }
