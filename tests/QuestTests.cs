@@ -93,6 +93,10 @@ public class QuestTests
 		game.Frames(2);
 		Assert.Contains("Formation0/UnitSlot0/UnitStatusObj/Status/Name: ミサキ", game.Screen());
 
+		// the battle is skipped only on a map whose three EX goals are done
+		game.Tap("QuestStartMng.CheckStrategyTicket");
+		Assert.True(game.RunUntil(() => game.Shows("完全達成しているマップのみ")), game.Screen());
+
 		game.Tap("QuestStartMng.QuestStart", "false");
 		Assert.True(game.RunUntil(() => game.Shows("Battle(7)")), game.Screen());
 		Assert.Equal(oil - 5, player.Oil);
@@ -133,11 +137,33 @@ public class QuestTests
 		Assert.True(player.Gold >= gold + 350);
 		Assert.Equal(1U, player.Maps[3].ClearCount);
 
-		// on to the popup that the next chapter is open, and back to the map list
-		Assert.True(game.RunUntil(() => (bool)Game.Member(game.Find("ResultDlg"), "m_isEnd")), game.Screen());
+		// on to the popup that the next chapter is open, and back to the map list, where the chapter's hard map is open now
+		Assert.True(game.RunUntil(() => ResultDone(game)), game.Screen());
 		game.Tap("ResultDlg.GoNext");
 		Assert.True(game.RunUntil(() => (bool)game.Static("ChapterOpenDlg.IsShowing")), game.Screen());
+		game.Tap("ChapterOpenDlg.CloseWindow");
 		Assert.True(game.RunUntil(() => game.Shows("Quest(8)") && game.Shows("MapName: 1-3 敵旗艦撃破")), game.Screen());
+		game.Tap("QuestMapDifficultyBtn.OnClick");
+		Assert.Contains("MapName: 1-1 上陸阻止(難)", game.Screen());
+		game.Tap("QuestMapDifficultyBtn.OnClick");
+
+		// skipped again, with no ticket left, for 3 coins
+		TapSlot(game, "QuestMapSlot", Named("m_mapName", "1-3 敵旗艦撃破"));
+		game.Tap("QuestMapDataDlg.ClickCheckBtn");
+		game.Frames(2);
+		game.Tap("QuestStartMng.CheckStrategyTicket");
+		game.Frames(2);
+		Assert.Contains("StrategyCoinTotalNext: " + (player.MoneyBonus - 3), game.Screen());
+		uint coins = player.MoneyBonus;
+		game.Tap("QuestStartMng.QuestStartUseCoin");
+		Assert.True(game.RunUntil(() => ResultDone(game)), game.Screen());
+		Assert.Equal(coins - 3, player.MoneyBonus);
+		Assert.Equal(2U, player.Maps[3].ClearCount);
+		game.Tap("ResultDlg.GoNext");
+		Assert.True(game.RunUntil(() => game.Shows("Quest(8)") && game.Shows("MapName: 1-3 敵旗艦撃破")), game.Screen());
+		Assert.False((bool)game.Static("ChapterOpenDlg.IsShowing"));
+		game.Tap("QuestMain.ClickReturnBtn");
+		Assert.Contains("StageName: 第2章 反攻", game.Screen());
 	}
 
 	[Fact]
@@ -269,6 +295,13 @@ public class QuestTests
 		// full: nothing more is offered
 		game.Tap("QuestMain.ClickOil");
 		Assert.True(game.RunUntil(() => game.Shows("オイルは満タンです")), game.Screen());
+	}
+
+	/// <summary>The result dialog has shown all of the result.</summary>
+	static bool ResultDone(Game game)
+	{
+		object dlg = game.Find("ResultDlg");
+		return dlg != null && (bool)Game.Member(dlg, "m_isEnd");
 	}
 
 	static string ObjectName(object component) { return (string)Game.Member(Game.Member(component, "gameObject"), "name"); }

@@ -522,7 +522,7 @@ public class SceneManager : MonoBehaviour
 
 		if (ignorePreload) {
 			ignorePreload = false;
-		} else {
+		} else if (sceneCtlkind != SceneControlKind.DELETE) {	// 外すシーンのデータは先読みしない
 			switch (inScene) {
 			case GAME_SCENE.TITLE:
 				break;
