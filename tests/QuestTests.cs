@@ -348,4 +348,23 @@ public class QuestTests
 		Assert.True(game.RunUntil(() => game.Shows("Battle(7)")), game.Screen());
 		Assert.Equal(allyId, player.QuestFriendId);
 	}
+
+	[Fact]
+	public void BeforeItsFirstClearAMapHandsOverToItsOpeningScenario()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = StartArranged(device, server, p => p.Maps[1] = new Player.MapRecord { ClearCount = 1 });
+		OpenMap(game, "第1章 防衛線", "1-2 防衛線死守");
+		game.Tap("QuestMapDataDlg.ClickCheckBtn");
+		game.Frames(2);
+		game.Tap("QuestStartMng.QuestStart", "false");
+		game.Frames(60);
+		// the story player takes the map's opening scenario; the battle waits for it to end
+		object scripts = game.Static("ScriptManager.s_Instance");
+		Assert.Equal("quest_1_2", Game.Member(scripts, "m_labelName"));
+		Assert.Equal("PLAY_EV_ADV", Game.Member(scripts, "m_gameModeState").ToString());
+		Assert.DoesNotContain("SendQuestStart", server.CallLog);
+		Assert.False(game.Shows("Battle(7)"));
+	}
 }
