@@ -136,9 +136,14 @@ public class QuestTests
 		Assert.Equal(exp + 70, player.Exp);
 		Assert.True(player.Gold >= gold + 350);
 		Assert.Equal(1U, player.Maps[3].ClearCount);
+		// what the result added on the server is what the game shows and keeps: exp, gold, iron, drops and the units' exp
+		Assert.True(game.RunUntil(() => ResultDone(game)), game.Screen());
+		object user = ClientData(game, "GetUserData");
+		Assert.Equal((player.Exp, player.Gold, player.Iron), ((ulong)Game.Member(user, "exp"), (uint)Game.Member(user, "gold"), (uint)Game.Member(user, "iron")));
+		Assert.Equal(player.ItemCount(33), (uint)Game.Member(ClientData(game, "GetItemData", (ushort)33), "num"));
+		Assert.All(player.Units, u => Assert.Equal(u.Exp, (ulong)Game.Member(ClientData(game, "GetUnitData", u.PcardId), "exp")));
 
 		// on to the popup that the next chapter is open, and back to the map list, where the chapter's hard map is open now
-		Assert.True(game.RunUntil(() => ResultDone(game)), game.Screen());
 		game.Tap("ResultDlg.GoNext");
 		Assert.True(game.RunUntil(() => (bool)game.Static("ChapterOpenDlg.IsShowing")), game.Screen());
 		game.Tap("ChapterOpenDlg.CloseWindow");
@@ -295,6 +300,13 @@ public class QuestTests
 		// full: nothing more is offered
 		game.Tap("QuestMain.ClickOil");
 		Assert.True(game.RunUntil(() => game.Shows("オイルは満タンです")), game.Screen());
+	}
+
+	/// <summary>What the game keeps of the player (GlobalData's getters).</summary>
+	static object ClientData(Game game, string getter, params object[] args)
+	{
+		Type global = game.Find("ResultDlg").GetType().Assembly.GetType("GlobalData");
+		return global.GetMethod(getter, Array.ConvertAll(args, a => a.GetType())).Invoke(null, args);
 	}
 
 	/// <summary>The result dialog has shown all of the result.</summary>
