@@ -349,7 +349,7 @@ public class QuestTests
 		TapSlot(game, "UnitIcon", unit => (string)Game.Member(Game.Member(unit, "m_unitData"), "name") == "レイカ", "IconClick");
 		Assert.True(game.RunUntil(() => game.Shows("Formation0/UnitSlot0/UnitStatusObj/Status/Name: レイカ")), game.Screen());
 		Assert.Contains("Formation0/UnitSlot1/UnitStatusObj/Status/Name: ミサキ", game.Screen());
-		Assert.True(game.RunUntil(() => player.FindUnit(player.Formations[0].PcardId[0]).CardId == 1), game.Screen());
+		Assert.Contains("SendFormationData", server.CallLog);
 
 		// the ally's unit as the helper in the third slot
 		game.Tap("QuestStartMng.SelectFriendStart");

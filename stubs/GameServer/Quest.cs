@@ -1,8 +1,8 @@
 // Game-server stand-in: quests. GetQuestData answers the countries, stages and maps of data/quest.json with the player's
 // progress: the story maps open one after another as they are cleared, the weekday maps are open on their day (the client picks
 // them by week_day). A quest starts (SendQuestStart) by spending its oil, or skips its battle with a strategy ticket or coins;
-// its result (GetQuestResult) clears the map and adds exp, gold, iron and drops. The party (SendFormationData), the weekly
-// attempts of the weekday quests and the oil refills (SendOilRecov, UseItem) are kept here too.
+// its result (GetQuestResult) clears the map and adds exp, gold, iron and drops. The weekly attempts of the weekday quests
+// and the oil refills (SendOilRecov, UseItem) are kept here too.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,7 +31,6 @@ public sealed partial class GameServer
 		m_api["SendQuestStart"] = SendQuestStart;
 		m_api["GetBattleData"] = GetBattleData;
 		m_api["GetQuestResult"] = GetQuestResult;
-		m_api["SendFormationData"] = SendFormationData;
 		m_api["SendResetDayOfTheWeekCountTicket"] = req =>
 		{
 			bool reset = TakeItem(req.Player, ITEM_DAY_OF_THE_WEEK_TICKET, 1);
@@ -159,11 +158,13 @@ public sealed partial class GameServer
 		return m_master["quest"]["maps"].AsArray().FirstOrDefault(m => (ulong)m["map_id"] == mapId);
 	}
 
-	/// <summary>The country_type of a map's country.</summary>
-	int CountryType(JsonNode map)
+	/// <summary>The country of a map.</summary>
+	JsonNode Country(JsonNode map)
 	{
-		return (int)m_master["quest"]["countries"].AsArray().First(c => (int)c["country_id"] == (int)map["country_id"])["country_type"];
+		return m_master["quest"]["countries"].AsArray().First(c => (int)c["country_id"] == (int)map["country_id"]);
 	}
+
+	int CountryType(JsonNode map) { return (int)Country(map)["country_type"]; }
 
 	static bool TakeItem(Player p, int itemId, uint num)
 	{
@@ -182,9 +183,9 @@ public sealed partial class GameServer
 		return true;
 	}
 
-	/// <summary>A quest starts: the map must be open, its oil (and a weekday quest's weekly attempt) is spent, or its battle is
-	/// skipped with a strategy ticket or coins, which only a map with all three EX goals done allows. Refused, nothing is spent
-	/// and no result will count.</summary>
+	/// <summary>A quest starts: the map must be open (a weekday map on its day, week_day 7 every day), its oil (and a weekday
+	/// quest's weekly attempt) is spent, or its battle is skipped with a strategy ticket or coins, which only a map with all
+	/// three EX goals done allows. Refused, nothing is spent and no result will count.</summary>
 	JsonObject SendQuestStart(Request req)
 	{
 		Player p = req.Player;
@@ -197,7 +198,7 @@ public sealed partial class GameServer
 		bool ticket = req["useStrategyTicket"] == "1", coin = req["useCoin"] == "1";
 		bool complete = record != null && record.ExClear0 != 0 && record.ExClear1 != 0 && record.ExClear2 != 0;
 		bool ok = map != null && OpenMaps(p).Contains(mapId) && p.Oil >= (uint)map["necessity_oil"]
-			&& !(weekday && DayOfTheWeekCount(p) >= DAY_OF_THE_WEEK_COUNT_MAX)
+			&& !(weekday && (DayOfTheWeekCount(p) >= DAY_OF_THE_WEEK_COUNT_MAX || (int)Country(map)["week_day"] != (int)DateTime.Today.DayOfWeek && (int)Country(map)["week_day"] != 7))
 			&& (!(ticket || coin) || complete && (ticket ? TakeItem(p, ITEM_STRATEGY_TICKET, 1) : TakeCoins(p, STRATEGY_COIN)));
 		ulong friendId = req.ULong("friendId");
 		p.QuestMapId = ok ? mapId : 0;
@@ -275,7 +276,7 @@ public sealed partial class GameServer
 	/// <summary>The result of the quest started last (the exercises' and special exercises' results come with their areas). A
 	/// victory clears the map, marks its EX goals, and adds the map's exp, gold and iron, the gold found, the drops that its
 	/// battle offers (one a wave), exp to the party's units, and on the first completion of all three goals its complete rewards
-	/// and coins. A defeat, or a result for another map than the one started, adds nothing.</summary>
+	/// and coins. A defeat adds only the iron that every result brings; a result for another map than the one started, nothing.</summary>
 	JsonObject GetQuestResult(Request req)
 	{
 		Player p = req.Player;
@@ -365,21 +366,6 @@ public sealed partial class GameServer
 	int UnitLv(ulong exp)
 	{
 		return m_master["unit_exp"].AsArray().Where(r => (ulong)r["exp"] <= exp).Select(r => (int)r["lv"]).DefaultIfEmpty(1).Max();
-	}
-
-	/// <summary>A team (formation_index 0-5, or 6 the exercises' team): its units, each one the player's or none; a quest team
-	/// becomes the one in front.</summary>
-	JsonObject SendFormationData(Request req)
-	{
-		Player p = req.Player;
-		int index = (int)req.Long("formation_index");
-		List<ulong> ids = (req["formation_id"] ?? "").Split(',').Select(v => { ulong id; ulong.TryParse(v, out id); return id; }).ToList();
-		if (index >= 0 && index < p.Formations.Length && ids.All(id => id == 0 || p.FindUnit(id) != null))
-		{
-			for (int i = 0; i < p.Formations[index].PcardId.Length; i++) p.Formations[index].PcardId[i] = i < ids.Count ? ids[i] : 0;
-			if (index < 6) p.FormationIndex = (byte)index;
-		}
-		return new JsonObject { ["server_status"] = 0 };
 	}
 
 	/// <summary>Oil refilled with 10000 gold or 10 coins (free ones first): the client sends what it expects to be left
