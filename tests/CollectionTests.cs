@@ -41,11 +41,7 @@ public class CollectionTests
 	/// <summary>The slots of a list: the active copies of a script.</summary>
 	static object[] Slots(Game game, string type)
 	{
-		Type scriptType = game.Find("CollectionMain").GetType().Assembly.GetType(type);
-		Type engineObject = scriptType;
-		while (engineObject.FullName != "UnityEngine.Object") engineObject = engineObject.BaseType;
-		var all = (Array)engineObject.GetMethod("FindObjectsOfType", new[] { typeof(Type) }).Invoke(null, new object[] { scriptType });
-		return all.Cast<object>().Where(s => ((string)Game.Member(s, "name")).EndsWith("(Clone)")).ToArray();
+		return game.FindAll(type).Where(s => ((string)Game.Member(s, "name")).EndsWith("(Clone)")).ToArray();
 	}
 
 	/// <summary>The slot whose member ("field" or "field.field") has the value.</summary>

@@ -31,7 +31,7 @@ public class EventTests
 		}
 		else
 		{
-			Assert.True(game.RunUntil(() => !(bool)game.Static("ServerData.ServerAccess")), game.Screen());
+			Assert.True(game.RunUntil(() => game.Idle), game.Screen());
 			game.Tap("HomeMain.ClickEventBtn");
 		}
 		Assert.True(game.RunUntil(() => State(game) == SELECT), game.Screen());

@@ -19,10 +19,7 @@ public class FormationTests
 	/// <summary>The active components of a game type.</summary>
 	static IEnumerable<object> All(Game game, string typeName)
 	{
-		Type sceneManager = game.Find("SceneManager").GetType(), engineObject = sceneManager;
-		while (engineObject.FullName != "UnityEngine.Object") engineObject = engineObject.BaseType;
-		object found = engineObject.GetMethod("FindObjectsOfType", new[] { typeof(Type) }).Invoke(null, new object[] { sceneManager.Assembly.GetType(typeName) });
-		return (IEnumerable<object>)found;
+		return game.FindAll(typeName);
 	}
 
 	/// <summary>Taps the icon (its button) of the unit named so in the open unit list.</summary>

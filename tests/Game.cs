@@ -97,6 +97,22 @@ sealed class Game : IDisposable
 		return engineObject.GetMethod("FindObjectOfType", new[] { typeof(System.Type) }).Invoke(null, new object[] { type });
 	}
 
+	/// <summary>Every active component of a game or engine type by its name (FindObjectsOfType).</summary>
+	public List<object> FindAll(string typeName)
+	{
+		System.Type engineObject = null, type = null;
+		foreach (Assembly asm in m_context.Assemblies)
+		{
+			engineObject ??= asm.GetType("UnityEngine.Object");
+			type ??= asm.GetType(typeName);
+		}
+		var found = (Array)engineObject.GetMethod("FindObjectsOfType", new[] { typeof(System.Type) }).Invoke(null, new object[] { type });
+		return new List<object>((IEnumerable<object>)found);
+	}
+
+	/// <summary>No server call is in flight, so that the game's buttons answer a tap (ServerData.ServerAccess is off).</summary>
+	public bool Idle { get { return !(bool)Static("ServerData.ServerAccess"); } }
+
 	public static object Call(object target, string name, params object[] args)
 	{
 		try

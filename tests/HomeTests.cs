@@ -147,7 +147,7 @@ public class HomeTests
 			Assert.True(game.RunUntil(() => game.Shows(scene)), button + ": " + game.Screen());
 			game.Tap("MenuMain.MenuOpen");
 			game.Tap("HomeBtn/MenuSceneBtn.SceneChange");
-			Assert.True(game.RunUntil(() => game.Shows("Home(4)") && game.Find("HomeMain") != null && !(bool)game.Static("ServerData.ServerAccess")), game.Screen());
+			Assert.True(game.RunUntil(() => game.Shows("Home(4)") && game.Find("HomeMain") != null && game.Idle), game.Screen());
 			game.Frames(30);
 		}
 	}

@@ -18,7 +18,7 @@ public class QuestTests
 	static void GoToQuest(Game game)
 	{
 		// the home screen takes a tap once its calls are answered
-		Assert.True(game.RunUntil(() => !(bool)game.Static("ServerData.ServerAccess")), game.Screen());
+		Assert.True(game.RunUntil(() => game.Idle), game.Screen());
 		game.Tap("HomeMain.ClickQuestBtn");
 		Assert.True(game.RunUntil(() => game.Shows("Quest(8)") && Slots(game, "QuestCountrySlot").Count > 0), game.Screen());
 	}
@@ -41,12 +41,7 @@ public class QuestTests
 	/// <summary>The active components of a game type: the slots of a list on screen.</summary>
 	static List<object> Slots(Game game, string type)
 	{
-		object main = game.Find("QuestMain") ?? game.Find("ResultDlgMng");
-		Type engineObject = main.GetType();
-		while (engineObject.FullName != "UnityEngine.Object") engineObject = engineObject.BaseType;
-		Type t = main.GetType().Assembly.GetType(type) ?? engineObject.Assembly.GetType(type);
-		var found = (Array)engineObject.GetMethod("FindObjectsOfType", new[] { typeof(Type) }).Invoke(null, new object[] { t });
-		return found.Cast<object>().ToList();
+		return game.FindAll(type);
 	}
 
 	/// <summary>Taps the slot that the player picks out, as the tap on it calls its OnClick.</summary>

@@ -30,7 +30,7 @@ public class RemodelTests
 	static void OpenRemodel(Game game)
 	{
 		// the menu does nothing while the home screen still calls the server
-		Assert.True(game.RunUntil(() => (bool)Game.Call(game.Find("HomeData"), "IsFinish") && !(bool)game.Static("ServerData.ServerAccess")));
+		Assert.True(game.RunUntil(() => (bool)Game.Call(game.Find("HomeData"), "IsFinish") && game.Idle));
 		game.Tap("RemodelBtn/Button.onClick");
 		Assert.True(game.RunUntil(() => game.Shows("Remodel(9)") && game.Find("RemodelData") != null
 			&& Game.Call(game.Find("RemodelMain"), "GetRemodelState").ToString() == "MENU_SELECT"), game.Screen());
@@ -72,10 +72,7 @@ public class RemodelTests
 	/// <summary>The active components of a game type.</summary>
 	static IEnumerable<object> All(Game game, string typeName)
 	{
-		Type sceneManager = game.Find("SceneManager").GetType(), engineObject = sceneManager;
-		while (engineObject.FullName != "UnityEngine.Object") engineObject = engineObject.BaseType;
-		object found = engineObject.GetMethod("FindObjectsOfType", new[] { typeof(Type) }).Invoke(null, new object[] { sceneManager.Assembly.GetType(typeName) });
-		return (IEnumerable<object>)found;
+		return game.FindAll(typeName);
 	}
 
 	/// <summary>Taps a button of an open dialog and waits for the server's answer to be shown.</summary>

@@ -38,10 +38,7 @@ public class ShopTests
 	/// <summary>The active components of a game or engine type.</summary>
 	static List<object> All(Game game, string typeName)
 	{
-		Type type = Type(game, typeName);
-		Type engineObject = Type(game, "UnityEngine.Object");
-		var found = (Array)engineObject.GetMethod("FindObjectsOfType", new[] { typeof(Type) }).Invoke(null, new object[] { type });
-		return found.Cast<object>().ToList();
+		return game.FindAll(typeName);
 	}
 
 	/// <summary>A type of the game or of the engine stand-in, as this start loaded them.</summary>
@@ -223,7 +220,7 @@ public class ShopTests
 
 		// a purchase that the test completes goes to the server, which refuses the receipt: no coins, no completion
 		CallStatic(game, "UnityEngine.Purchasing.IAPButton", "CompletePurchaseForTest", button("coin_120"), "receipt-1", "transaction-1");
-		Assert.True(game.RunUntil(() => server.CallLog.Contains("PurchaseSuccess") && !(bool)game.Static("ServerData.ServerAccess")), game.Screen());
+		Assert.True(game.RunUntil(() => server.CallLog.Contains("PurchaseSuccess") && game.Idle), game.Screen());
 		game.Frames(30);
 		Assert.Equal(0u, player.Money);
 		Assert.Equal(0u, (uint)Game.Member(User(game), "money"));
