@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnitySceneManager = UnityEngine.SceneManagement.SceneManager;
 
@@ -99,7 +100,8 @@ public sealed class GameHost
 	// that returns IEnumerator is started as a coroutine of that component. "Button.onClick" taps the button itself. "Object/Type.Method" names the object too, where
 	// several carry the type (the menu's MenuSceneBtn). A public static method is called as it is: "Application.Quit" (the player
 	// closes the app), "GUILayout.Click LABEL" (a click on a button of the immediate-mode GUI), "SceneManager.SetScene MODEL_DEBUG"
-	// (the developer opens a scene, as from the editor). Returns the method's result.
+	// (the developer opens a scene, as from the editor). A pointer's handler, "ADVSelectBtn.OnPointerDown", gets the pointer's event
+	// as the event system hands it. Returns the method's result.
 	public object Tap(string typeAndMethod, string arg = null)
 	{
 		int dot = typeAndMethod.LastIndexOf('.');
@@ -128,7 +130,10 @@ public sealed class GameHost
 		}
 		ParameterInfo[] ps = method.GetParameters();
 		object[] args = new object[ps.Length];
-		for (int i = 0; i < ps.Length; i++) args[i] = i == 0 && arg != null ? Convert(arg, ps[0].ParameterType, target) : System.Type.Missing;
+		for (int i = 0; i < ps.Length; i++) {
+			args[i] = i == 0 && arg != null ? Convert(arg, ps[0].ParameterType, target)
+				: ps[i].ParameterType == typeof(PointerEventData) ? new PointerEventData(EventSystem.current) : System.Type.Missing;
+		}
 		object result;
 		try { result = method.Invoke(target, args); }
 		catch (TargetInvocationException e) {
@@ -183,7 +188,7 @@ public sealed class GameHost
 
 	static bool Optional(ParameterInfo[] ps, int from)
 	{
-		for (int i = from; i < ps.Length; i++) if (!ps[i].IsOptional) return false;
+		for (int i = from; i < ps.Length; i++) if (!ps[i].IsOptional && ps[i].ParameterType != typeof(PointerEventData)) return false;
 		return true;
 	}
 
