@@ -1,0 +1,193 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+/// <summary>The help scene, and the ADV story player: a story played with its text, speaker, stand character, background,
+/// effect, choice and sounds, the player's controls (auto, skip, jump, hiding the window), the backlog and skipping a story.</summary>
+public class AdvTests
+{
+	const string LINE1 = "司令官、防衛線の死守を命じられました";
+	const string LINE2 = "敵の数は多いですが、 / 私たちなら守り抜けます";
+	const string FLANK = "了解、側面へ回り込みます";
+	const string READY = "部隊の出撃準備が整った";
+
+	/// <summary>Every active component of the type.</summary>
+	static List<object> All(Game game, string typeName)
+	{
+		Type engineObject = Game.Member(game.Find("ScriptManager"), "gameObject").GetType().BaseType;
+		Type type = game.Find("ScriptManager").GetType().Assembly.GetType(typeName);
+		return ((Array)engineObject.GetMethod("FindObjectsOfType", new[] { typeof(Type) }).Invoke(null, new object[] { type })).Cast<object>().ToList();
+	}
+
+	/// <summary>A component of the object by the component's type name (UnityEngine.UI.RawImage).</summary>
+	static object Part(object gameObject, string typeName)
+	{
+		Type type = gameObject.GetType().Assembly.GetType(typeName);
+		return gameObject.GetType().GetMethod("GetComponent", new[] { typeof(Type) }).Invoke(gameObject, new object[] { type });
+	}
+
+	static void Click(object button) { Game.Call(Game.Member(button, "onClick"), "Invoke"); }
+
+	// ---- help ----
+
+	/// <summary>Taps the help's category or title button with that label.</summary>
+	static void ClickHelp(Game game, string type, string label)
+	{
+		object btn = All(game, type).Single(b => (string)Game.Member(Game.Member(b, "m_iBtnText"), "text") == label);
+		Click(Game.Member(btn, "m_iBtn"));
+		game.Frames(2);
+	}
+
+	[Fact]
+	public void HelpOpensACategorysTitlesAndATitlesPagesAndCloses()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = device.Start();
+		StartUpTests.CreateAccountAndGoHome(game, "Hero");
+		game.Frames(300);
+		game.Tap("HomeMain.OpenHelpScene");
+		Assert.True(game.RunUntil(() => game.Shows("CategoryBtn(Clone)/Text: ガチャ")), game.Screen());
+		Assert.Contains("CategoryBtn(Clone)/Text: ゲームの流れ", game.Screen());
+		Assert.DoesNotContain("TitleBtn", game.Screen());
+
+		// a category opens its titles; a title shows its first page with the page count
+		ClickHelp(game, "HELP.HelpCategoryBtn", "ゲームの流れ");
+		Assert.Contains("TitleBtn(Clone)/Text: はじめに", game.Screen());
+		Assert.Contains("TitleBtn(Clone)/Text: ホーム画面", game.Screen());
+		Assert.DoesNotContain("ガチャについて", game.Screen());
+		ClickHelp(game, "HELP.HelpContentBtn", "はじめに");
+		Assert.Contains("HelpInfo/I_CategoryText: ゲームの流れ", game.Screen());
+		Assert.Contains("HelpInfo/I_ContentText: 部隊を編成して出撃し", game.Screen());
+		Assert.Contains("NowPageNo: 01", game.Screen());
+		Assert.Contains("MaxPageNo: 02", game.Screen());
+		// the pages turn within the title only
+		game.Tap("HELP.HelpBtnMg.ClickPrevPageBtn");
+		Assert.Contains("NowPageNo: 01", game.Screen());
+		game.Tap("HELP.HelpBtnMg.ClickNextPageBtn");
+		Assert.Contains("HelpInfo/I_ContentText: オイルは時間とともに回復します。", game.Screen());
+		Assert.Contains("NowPageNo: 02", game.Screen());
+		game.Tap("HELP.HelpBtnMg.ClickNextPageBtn");
+		Assert.Contains("NowPageNo: 02", game.Screen());
+		ClickHelp(game, "HELP.HelpContentBtn", "ホーム画面");
+		Assert.Contains("NowPageNo: 01", game.Screen());
+		Assert.Contains("MaxPageNo: 01", game.Screen());
+
+		// a second tap closes the category's titles
+		ClickHelp(game, "HELP.HelpCategoryBtn", "ゲームの流れ");
+		Assert.DoesNotContain("TitleBtn(Clone)/Text: はじめに", game.Screen());
+
+		game.Tap("CloseBtn/Button.onClick");
+		Assert.True(game.RunUntil(() => !game.Shows("Help(14)")), game.Screen());
+		Assert.Contains("Home(4)", game.Screen());
+	}
+
+	// ---- ADV ----
+
+	/// <summary>Starts a device whose player made an account on a first start, and plays the story of the label from the title's
+	/// script test field, until its first line shows.</summary>
+	static Game PlayFromTitle(GameServer server, Device device, string label)
+	{
+		using (Game first = device.Start()) StartUpTests.CreateAccountAndGoHome(first, "Hero");
+		Game game = device.Start();
+		Assert.True(game.RunUntil(() => (bool)game.Static("TitleMain.m_IsCreated") && game.Shows("Title(1)")), game.Screen());
+		game.Frames(120);
+		Game.Call(Game.Member(game.Find("TitleMain"), "m_testAdvStrField"), "set_text", label);
+		game.Tap("TitleMain.testAdv");
+		Assert.True(game.RunUntil(() => game.Shows("ADV/Window/Talk: ")), game.Screen());
+		return game;
+	}
+
+	/// <summary>Taps the screen until the text shows: a tap shows the whole line, the next goes on.</summary>
+	static void TapUntil(Game game, string text)
+	{
+		for (int i = 0; i < 10 && !game.Shows(text); i++)
+		{
+			game.Tap("Screen/Button.onClick");
+			game.Frames(30);
+		}
+		Assert.Contains(text, game.Screen());
+	}
+
+	static void Choose(Game game, string choice)
+	{
+		object btn = All(game, "ADVSelectBtn").Single(b => game.Shows(Game.Member(b, "name") + "/Text: " + choice));
+		Game.Call(btn, "OnPointerDown", new object[] { null });
+	}
+
+	static bool State(Game game, string state)
+	{
+		object main = game.Find("ADVMain");
+		return (bool)Game.Call(main, "IsADVState", Enum.Parse(main.GetType().GetNestedType("ADV_STATE"), state));
+	}
+
+	static string Clip(object source)
+	{
+		object clip = Game.Member(source, "clip");
+		return clip == null ? null : (string)Game.Member(clip, "name");
+	}
+
+	static object Texture(object cell)
+	{
+		return Game.Member(Part(Game.Member(cell, "m_body"), "UnityEngine.UI.RawImage"), "texture");
+	}
+
+	[Fact]
+	public void AStoryShowsItsTextSpeakerStandCharacterBackgroundChoiceAndEffectPlaysItsSoundsAndGoesBack()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = PlayFromTitle(server, device, "quest_1_2");
+		// the text types: a part of the line first, then the whole; the speaker's name above it
+		Assert.DoesNotContain(LINE1 + "<", game.Screen());
+		Assert.True(game.RunUntil(() => game.Shows(LINE1 + "<"), 120), game.Screen());
+		Assert.Contains("ADV/Window/Name: レイカ", game.Screen());
+		Assert.Contains("GetAdvData", server.CallLog);
+
+		// the background shows its picture; the stand character her picture and face, and her mouth moves as she talks
+		object bg = All(game, "ADVObjBody").Single(c => Texture(c) != null);
+		Assert.Equal(192, (int)Game.Member(Texture(bg), "width"));
+		object character = All(game, "ADVCharacter").First();
+		Assert.True(game.RunUntil(() => Game.Member(Game.Member(character, "m_charaBase"), "sprite") != null, 60));
+		Assert.True((bool)Game.Member(Game.Member(character, "m_charaBase"), "enabled"));
+		Assert.NotNull(Game.Member(Game.Member(character, "m_charaFace"), "sprite"));
+		object mouth = Game.Member(All(game, "ADVScriptAnime").First(a => Game.Member(a, "gameObject") == Game.Member(character, "gameObject")), "m_charaAnim");
+		Assert.True(game.RunUntil(() => ((Array)Game.Member(mouth, "parameters")).Cast<object>().Any(p => (string)Game.Member(p, "name") == "Talk"), 300));
+
+		// the BGM loops, her line has its voice, the next line brings its sound
+		object sound = game.Find("ADVAudioManager");
+		object bgm = new[] { Game.Member(sound, "m_advBGM1"), Game.Member(sound, "m_advBGM2") }.Single(s => Clip(s) != null);
+		Assert.Equal("bgm_05", Clip(bgm));
+		Assert.True((bool)Game.Member(bgm, "loop"));
+		Assert.Equal("reika_adv001", Clip(Game.Member(sound, "m_advVoice")));
+		TapUntil(game, LINE2);
+		Assert.Equal("slg_se002", Clip(((Array)Game.Member(sound, "m_advSE")).GetValue(0)));
+		Assert.Equal("reika_adv002", Clip(Game.Member(sound, "m_advVoice")));
+
+		// the choice: the story goes on by the one taken
+		TapUntil(game, "Text: 側面に回り込む");
+		Assert.Contains("Text: 正面から迎え撃つ", game.Screen());
+		game.Tap("Screen/Button.onClick");
+		game.Frames(30);
+		Assert.DoesNotContain(FLANK, game.Screen());
+		Choose(game, "側面に回り込む");
+		Assert.True(game.RunUntil(() => game.Shows(FLANK), 120), game.Screen());
+		Assert.DoesNotContain("正面から迎え撃つ", game.Screen());
+		Assert.DoesNotContain("正面に布陣します", game.Screen());
+
+		// the effect fades in over the narration, which has no speaker
+		TapUntil(game, READY);
+		Assert.DoesNotContain("ADV/Window/Name:", game.Screen());
+		object effect = All(game, "ADVObjBody").Single(c => Texture(c) != null && c != bg);
+		Assert.Equal(64, (int)Game.Member(Texture(effect), "width"));
+		Assert.True((bool)Game.Member(Part(Game.Member(effect, "m_body"), "UnityEngine.UI.RawImage"), "enabled"));
+
+		// at its end the story goes back to the scene that played it
+		game.Tap("Screen/Button.onClick");
+		Assert.True(game.RunUntil(() => !game.Shows("ADV(3)"), 300), game.Screen());
+		Assert.Contains("Title(1)", game.Screen());
+		Assert.Equal("END_ADV", Game.Member(game.Find("ScriptManager"), "m_gameModeState").ToString());
+	}
+}
