@@ -190,4 +190,100 @@ public class AdvTests
 		Assert.Contains("Title(1)", game.Screen());
 		Assert.Equal("END_ADV", Game.Member(game.Find("ScriptManager"), "m_gameModeState").ToString());
 	}
+
+	/// <summary>The player presses a key and lets it go.</summary>
+	static void Press(Game game, string key)
+	{
+		Type input = Game.Member(game.Find("ADVMain"), "gameObject").GetType().Assembly.GetType("UnityEngine.Input");
+		input.GetMethod("SetKey").Invoke(null, new object[] { key, true });
+		game.Frames(2);
+		input.GetMethod("SetKey").Invoke(null, new object[] { key, false });
+		game.Frames(2);
+	}
+
+	[Fact]
+	public void TheControlsSkipToTheChoiceGoOnByThemselvesHideTheWindowAndJumpToTheEnd()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = PlayFromTitle(server, device, "quest_1_2");
+		// skip: the lines are shown whole and go on by themselves, until the choice, where the skip ends
+		game.Tap("ADVBtn.ClickSkipBtn");
+		Assert.True(State(game, "MSGRUN_STATE_SKIP"));
+		Assert.True(game.RunUntil(() => game.Shows("Text: 側面に回り込む"), 120), game.Screen());
+		Assert.False(State(game, "MSGRUN_STATE_SKIP"));
+		Choose(game, "側面に回り込む");
+		Assert.True(game.RunUntil(() => game.Shows(FLANK + "<"), 120), game.Screen());
+
+		// a line waits for the player; in auto it goes on by itself once shown, until auto is pressed again
+		game.Frames(300);
+		Assert.DoesNotContain(READY, game.Screen());
+		game.Tap("ADVBtn.ClickAutoBtn");
+		Assert.True(game.RunUntil(() => game.Shows(READY + "<"), 400), game.Screen());
+		game.Tap("ADVBtn.ClickAutoBtn");
+		Assert.False(State(game, "MSGRUN_STATE_AUTO"));
+
+		// hiding: the buttons' animation hides and shows the window; Space, with the pointer on the screen, hides the window
+		// itself, and a tap does not go on while it is hidden
+		object buttons = Part(Game.Member(game.Find("ADVBtn"), "gameObject"), "UnityEngine.Animator");
+		game.Tap("ADVBtn.HideBtn");
+		Assert.True(game.RunUntil(() => (string)Game.Member(buttons, "m_State") == "Hide", 10));
+		game.Tap("ADVBtn.HideBtn");
+		Assert.True(game.RunUntil(() => (string)Game.Member(buttons, "m_State") == "Appear", 10));
+		game.Tap("ADVInvisibleBtn.OnPointerEnter");
+		Press(game, "space");
+		Assert.DoesNotContain(READY, game.Screen());
+		game.Tap("Screen/Button.onClick");
+		game.Frames(30);
+		Press(game, "space");
+		Assert.Contains(READY, game.Screen());
+
+		// jump: asked first; no stays, yes runs the story to its end
+		game.Tap("ADVBtn.OpenJumpDlg");
+		Assert.Contains("JumpDlg/YesBtn/Text: はい", game.Screen());
+		game.Tap("NoBtn/Button.onClick");
+		game.Frames(30);
+		Assert.Contains(READY, game.Screen());
+		Assert.DoesNotContain("JumpDlg", game.Screen());
+		game.Tap("ADVBtn.OpenJumpDlg");
+		game.Tap("YesBtn/Button.onClick");
+		Assert.True(game.RunUntil(() => !game.Shows("ADV(3)"), 60), game.Screen());
+		Assert.Contains("Title(1)", game.Screen());
+	}
+
+	[Fact]
+	public void TheBacklogShowsTheLinesReadAndPlaysTheirVoiceAndSkippingTheStoryLeavesIt()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = PlayFromTitle(server, device, "quest_1_2");
+		TapUntil(game, LINE2);
+		TapUntil(game, "Text: 側面に回り込む");
+
+		// the backlog takes the window's place with the lines read, oldest first, each with its voice
+		game.Tap("LogBtn/Button.onClick");
+		game.Frames(2);
+		Assert.DoesNotContain("Window/Talk", game.Screen());
+		Assert.Contains("BackLog/Log0/Name: レイカ", game.Screen());
+		Assert.Contains("BackLog/Log0/Line: " + LINE1, game.Screen());
+		Assert.Contains("BackLog/Log1/Line: " + LINE2, game.Screen());
+		Assert.DoesNotContain("BackLog/Log2", game.Screen());
+		object sound = game.Find("ADVAudioManager");
+		game.Tap("ADVBackLog.PlayVoice", "0");
+		Assert.True(game.RunUntil(() => Clip(Game.Member(sound, "m_advVoice")) == "reika_adv001" && (bool)Game.Member(Game.Member(sound, "m_advVoice"), "isPlaying"), 30));
+		game.Tap("CloseBtn/Button.onClick");
+		game.Frames(2);
+		Assert.DoesNotContain("BackLog/Log0", game.Screen());
+		Assert.Contains("Window/Talk: " + LINE2, game.Screen());
+
+		// skipping the whole story goes back at once; the next story plays from its start
+		game.Tap("SkipAllBtn/Button.onClick");
+		Assert.True(game.RunUntil(() => !game.Shows("ADV(3)"), 60), game.Screen());
+		Assert.Contains("Title(1)", game.Screen());
+		var events = ((IList)game.Static("UnityEngine.Analytics.Analytics.Events")).Cast<object>();
+		Assert.Contains(events, e => (string)Game.Member(e, "name") == "SkipAdventureScene");
+		Game.Call(Game.Member(game.Find("TitleMain"), "m_testAdvStrField"), "set_text", "test");
+		game.Tap("TitleMain.testAdv");
+		Assert.True(game.RunUntil(() => game.Shows("司令官、シナリオの試験です")), game.Screen());
+	}
 }

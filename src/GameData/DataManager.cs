@@ -103,13 +103,13 @@ public class DataManager
 
 	/// <summary>
 	/// シーン切り替え後の処理
-	/// 一時的に変えた音量を戻し、残っているタイトル画面はタイトルシーンの時だけ表示する
+	/// 一時的に変えた音量を戻し、残っているタイトル画面はタイトルシーンがある間だけ表示する(重ねたADVが外れたら戻る)
 	/// </summary>
 	public void ProcessingSwitchAfter(SceneManager.GAME_SCENE prevScene, SceneManager.GAME_SCENE nowScene)
 	{
 		SetResetVolume();
 		if (m_title != null) {
-			m_title.SetActive(nowScene == SceneManager.GAME_SCENE.TITLE);
+			m_title.SetActive(UnityEngine.SceneManagement.SceneManager.GetSceneByBuildIndex((int)SceneManager.GAME_SCENE.TITLE).isLoaded);
 		}
 	}
 }
