@@ -88,7 +88,7 @@ public class AdvTests
 
 	/// <summary>Starts a device whose player made an account on a first start, and plays the story of the label from the title's
 	/// script test field, until its first line shows.</summary>
-	static Game PlayFromTitle(GameServer server, Device device, string label)
+	static Game PlayFromTitle(Device device, string label)
 	{
 		using (Game first = device.Start()) StartUpTests.CreateAccountAndGoHome(first, "Hero");
 		Game game = device.Start();
@@ -111,10 +111,12 @@ public class AdvTests
 		Assert.Contains(text, game.Screen());
 	}
 
+	/// <summary>Taps the choice's button.</summary>
 	static void Choose(Game game, string choice)
 	{
-		object btn = All(game, "ADVSelectBtn").Single(b => game.Shows(Game.Member(b, "name") + "/Text: " + choice));
-		Game.Call(btn, "OnPointerDown", new object[] { null });
+		string line = game.Screen().Split('\n').Single(l => l.TrimEnd().EndsWith("/Text: " + choice));
+		string[] path = line.Split('/');
+		game.Tap(path[path.Length - 2] + "/ADVSelectBtn.OnPointerDown");
 	}
 
 	static bool State(Game game, string state)
@@ -139,7 +141,7 @@ public class AdvTests
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		using var game = PlayFromTitle(server, device, "quest_1_2");
+		using var game = PlayFromTitle(device, "quest_1_2");
 		// the text types: a part of the line first, then the whole; the speaker's name above it
 		Assert.DoesNotContain(LINE1 + "<", game.Screen());
 		Assert.True(game.RunUntil(() => game.Shows(LINE1 + "<"), 120), game.Screen());
@@ -206,7 +208,7 @@ public class AdvTests
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		using var game = PlayFromTitle(server, device, "quest_1_2");
+		using var game = PlayFromTitle(device, "quest_1_2");
 		// skip: the lines are shown whole and go on by themselves, until the choice, where the skip ends
 		game.Tap("ADVBtn.ClickSkipBtn");
 		Assert.True(State(game, "MSGRUN_STATE_SKIP"));
@@ -256,7 +258,7 @@ public class AdvTests
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		using var game = PlayFromTitle(server, device, "quest_1_2");
+		using var game = PlayFromTitle(device, "quest_1_2");
 		TapUntil(game, LINE2);
 		TapUntil(game, "Text: 側面に回り込む");
 
