@@ -141,7 +141,7 @@ public class AdvTests
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		using var game = PlayFromTitle(device, "quest_1_2");
+		using var game = PlayFromTitle(device, "briefing");
 		// the text types: a part of the line first, then the whole; the speaker's name above it
 		Assert.DoesNotContain(LINE1 + "<", game.Screen());
 		Assert.True(game.RunUntil(() => game.Shows(LINE1 + "<"), 120), game.Screen());
@@ -208,7 +208,7 @@ public class AdvTests
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		using var game = PlayFromTitle(device, "quest_1_2");
+		using var game = PlayFromTitle(device, "briefing");
 		// skip: the lines are shown whole and go on by themselves, until the choice, where the skip ends
 		game.Tap("ADVBtn.ClickSkipBtn");
 		Assert.True(State(game, "MSGRUN_STATE_SKIP"));
@@ -258,7 +258,7 @@ public class AdvTests
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		using var game = PlayFromTitle(device, "quest_1_2");
+		using var game = PlayFromTitle(device, "briefing");
 		TapUntil(game, LINE2);
 		TapUntil(game, "Text: 側面に回り込む");
 
