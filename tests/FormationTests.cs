@@ -17,7 +17,7 @@ public class FormationTests
 	}
 
 	/// <summary>The active components of a game type.</summary>
-	static IEnumerable<object> All(Game game, string typeName)
+	internal static IEnumerable<object> All(Game game, string typeName)
 	{
 		Type sceneManager = game.Find("SceneManager").GetType(), engineObject = sceneManager;
 		while (engineObject.FullName != "UnityEngine.Object") engineObject = engineObject.BaseType;
@@ -26,7 +26,7 @@ public class FormationTests
 	}
 
 	/// <summary>Taps the icon (its button) of the unit named so in the open unit list.</summary>
-	static void TapUnit(Game game, string name)
+	internal static void TapUnit(Game game, string name)
 	{
 		object icon = All(game, "UnitIcon").FirstOrDefault(i => (string)Game.Member(Game.Member(i, "m_unitData"), "name") == name);
 		Assert.True(icon != null, name + " is not in the list: " + game.Screen());
@@ -35,7 +35,7 @@ public class FormationTests
 	}
 
 	/// <summary>The number a DisplayNumbers2D shows: its digits' sprites, the ones place first.</summary>
-	static long Number(object display)
+	internal static long Number(object display)
 	{
 		long number = 0, place = 1;
 		foreach (object image in (Array)Game.Member(display, "m_numberImage"))
@@ -58,7 +58,7 @@ public class FormationTests
 
 	/// <summary>Creates the account, lets the test arrange the player's state on the server, and starts the game again, which
 	/// reads that state at log-in; home.</summary>
-	static Game StartArranged(GameServer server, Device device, Action<Player> arrange)
+	internal static Game StartArranged(GameServer server, Device device, Action<Player> arrange)
 	{
 		using (var first = device.Start())
 		{

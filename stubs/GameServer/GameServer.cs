@@ -64,6 +64,7 @@ public sealed partial class GameServer : IDisposable
 		RegisterHelp();
 		RegisterMenu();
 		RegisterEvent();
+		RegisterEquip();
 		if (port == 0)
 		{
 			var probe = new TcpListener(IPAddress.Loopback, 0);

@@ -81,6 +81,10 @@ public sealed class Player
 	public readonly List<GachaDraw> GachaLog = new List<GachaDraw>();		// what each pull gave, oldest first
 	public readonly Dictionary<uint, GachaKeep> GachaKeeps = new Dictionary<uint, GachaKeep>();	// keep gacha_id: its pull, until reset
 
+	// equipment: the analysis slots under way by slot number, the disassembly gauges (R, SR, SSR) in percent
+	public readonly Dictionary<int, Analysis> Analyses = new Dictionary<int, Analysis>();
+	public readonly int[] DisassemblyGauges = new int[3];
+
 	public Player(ulong id, int seed, string name)
 	{
 		Id = id;
@@ -167,6 +171,13 @@ public sealed class Player
 	{
 		public readonly List<GachaDraw> Units = new List<GachaDraw>();
 		public bool Bought;
+	}
+
+	/// <summary>An element under analysis: done at End.</summary>
+	public sealed class Analysis
+	{
+		public int ItemId;
+		public DateTime End;
 	}
 
 	public sealed class MapRecord

@@ -50,6 +50,8 @@ public partial class ServerData : UnityEngine.MonoBehaviour
 					data.count_r = json["equip_disassembly_data"]["count_r"].AsUShort;
 					data.count_sr = json["equip_disassembly_data"]["count_sr"].AsUShort;
 					data.count_ssr = json["equip_disassembly_data"]["count_ssr"].AsUShort;
+					EquipDisassemblyMng.SetDisassemblyRates(json["equip_disassembly_data"]["rate_n"].AsInt, json["equip_disassembly_data"]["rate_hn"].AsInt,
+						json["equip_disassembly_data"]["rate_r"].AsInt, json["equip_disassembly_data"]["rate_sr"].AsInt, json["equip_disassembly_data"]["rate_ssr"].AsInt);
 				}
 			}
 		}
