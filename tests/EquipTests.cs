@@ -91,4 +91,85 @@ public class EquipTests
 		game.Tap("EquipMain.ClickReturnBtn");
 		Assert.True(game.RunUntil(() => game.Shows("Home(4)") && !game.Shows("EquipItem(16)")), game.Screen());
 	}
+
+	/// <summary>An analysis slot's countdown as its digit sprites show it: "hh:mm:ss".</summary>
+	static string Countdown(object slot)
+	{
+		string Digits(string field) => string.Concat(((Array)Game.Member(slot, field)).Cast<object>().Select(i => (string)Game.Member(Game.Member(i, "sprite"), "name")));
+		return Digits("m_hourImg") + ":" + Digits("m_minuteImg") + ":" + Digits("m_secondImg");
+	}
+
+	/// <summary>An analysis slot on screen (slots show once the server answered), or null.</summary>
+	static object Slot(Game game, int no) { return FormationTests.All(game, "EquipAnalyzeSlot").FirstOrDefault(s => (string)Game.Member(s, "name") == "AnalyzeSlot" + no); }
+
+	static string State(object slot) { return slot == null ? null : Game.Member(Game.Member(slot, "m_analyzeData"), "state").ToString(); }
+
+	[Fact]
+	public void AnAnalysisTakesAnElementCountsDownEndsWithAFastTicketAndGivesACoreWhileTheCoresAreUnderTheirLimit()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		Player player = null;
+		// two attack elements, a fast ticket, 199 cores, and slot 2's analysis (a guard element) done
+		using var game = FormationTests.StartArranged(server, device, p =>
+		{
+			player = p;
+			p.Items[11] = 2;
+			p.Items[7] = 1;
+			for (int i = p.Equips.Count; i < 199; i++) p.Equips.Add(new Player.Equip { PitemId = 2000000UL + (ulong)i, ItemId = 3 });
+			p.Analyses[1] = new Player.Analysis { ItemId = 12, End = DateTime.Now.AddMinutes(-1) };
+		});
+		OpenEquip(game);
+		game.Tap("EquipMain.ClickAnalyzeBtn");
+		Assert.True(game.RunUntil(() => State(Slot(game, 2)) == "ANALYZED"), game.Screen());
+		Assert.Equal("OPEN", State(Slot(game, 1)));
+
+		// slot 1: the element picked from the list, confirmed; an hour for its rarity, counting down
+		game.Tap("AnalyzeSlot1/EquipAnalyzeSlot.ClickActBtn");
+		game.Frames(10);
+		Assert.Contains("DlgObj/NumText: 2", game.Screen());
+		TapIcon(game, FormationTests.All(game, "EquipListIcon").First(i => (ushort)Game.Member(i, "m_itemId") == 11));
+		Assert.Contains("攻撃の鉱石を鑑定します。", game.Screen());
+		game.Tap("ConfirmationDlg.ClickCompleteBtn");
+		Assert.True(game.RunUntil(() => State(Slot(game, 1)) == "ANALYZE"), game.Screen());
+		Assert.Equal(1u, player.ItemCount(11));
+		Assert.Equal("01:00:00", Countdown(Slot(game, 1)));
+		game.Frames(120);
+		Assert.Equal("00:59:58", Countdown(Slot(game, 1)));
+
+		// the fast ticket ends it
+		game.Tap("AnalyzeSlot1/EquipAnalyzeSlot.ClickActBtn");
+		game.Frames(2);
+		Assert.Contains("PreFastTicketCountText: 1", game.Screen());
+		Assert.Contains("PostFastTicketCountText: 0", game.Screen());
+		game.Tap("EquipAnalyzeMng.ClickFastAnalyze");
+		Assert.True(game.RunUntil(() => State(Slot(game, 1)) == "ANALYZED"), game.Screen());
+		Assert.Equal(0u, player.ItemCount(7));
+		Assert.Contains("FastTicketText: 0", game.Screen());
+
+		// completed: the new core, the 200th
+		game.Tap("AnalyzeSlot1/EquipAnalyzeSlot.ClickActBtn");
+		Assert.True(game.RunUntil(() => game.Shows("CompleteInfoText: 試作電磁砲の鑑定が完了しました。")), game.Screen());
+		Assert.Contains("MainStatus/Value/Text: 80%", game.Screen());
+		Assert.Equal(200, player.Equips.Count);
+		Assert.Equal("OPEN", State(Slot(game, 1)));
+		game.Tap("CompleteCloseBtn/Button.onClick");
+
+		// slot 2's core waits while the cores are at their limit
+		game.Tap("AnalyzeSlot2/EquipAnalyzeSlot.ClickActBtn");
+		Assert.True(game.RunUntil(() => game.Shows("所持数が上限に達しています")), game.Screen());
+		Assert.Equal(200, player.Equips.Count);
+		Assert.True(player.Analyses.ContainsKey(1));
+
+		// without a fast ticket its button can't be pressed
+		game.Tap("AnalyzeSlot1/EquipAnalyzeSlot.ClickActBtn");
+		game.Frames(10);
+		TapIcon(game, FormationTests.All(game, "EquipListIcon").First(i => (ushort)Game.Member(i, "m_itemId") == 11));
+		game.Tap("ConfirmationDlg.ClickCompleteBtn");
+		Assert.True(game.RunUntil(() => State(Slot(game, 1)) == "ANALYZE"), game.Screen());
+		game.Tap("AnalyzeSlot1/EquipAnalyzeSlot.ClickActBtn");
+		game.Frames(2);
+		Assert.False((bool)Game.Member(Game.Member(game.Find("EquipAnalyzeMng"), "m_fastAnalyzeBtn"), "interactable"));
+		game.Tap("EquipAnalyzeMng.CanselFastAnalyze");
+	}
 }
