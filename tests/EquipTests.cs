@@ -172,4 +172,66 @@ public class EquipTests
 		Assert.False((bool)Game.Member(Game.Member(game.Find("EquipAnalyzeMng"), "m_fastAnalyzeBtn"), "interactable"));
 		game.Tap("EquipAnalyzeMng.CanselFastAnalyze");
 	}
+
+	[Fact]
+	public void ACoreIsInstalledWithItsStatsBeforeAndAfterAndTheSetBonusAndRemovedAgain()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = device.Start();
+		Player player = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Hero"));
+		Player.Unit misaki = player.Units.First(u => u.CardId == 2);
+		OpenEquip(game);
+		game.Tap("EquipMain.ClickEquipSetBtn");
+		game.Frames(10);
+		Assert.DoesNotContain("MenuUI/ListBtn", game.Screen());
+		Assert.Contains("EquipItemManager/CounterText: 3", game.Screen());
+		FormationTests.TapUnit(game, "ミサキ");
+		Assert.Contains("CharacterPanel/UnitNameText: ミサキ", game.Screen());
+		Assert.Contains("CharacterPanel/StatAtkEquip: 0", game.Screen());
+
+		// the attack slot lists the attack cores; the one tapped is shown beside the empty slot, the stats it gives in the
+		// colour of a rise; confirmed, the unit wears it
+		game.Tap("EquipItemCharacterPanel.OnAttackIconClicked");
+		game.Frames(5);
+		Assert.Single(Cores(game, 1));
+		TapIcon(game, Cores(game, 1)[0]);
+		object manager = game.Find("EquipItemManager"), atk = Game.Member(game.Find("EquipItemCharacterPanel"), "m_statAtkEquip");
+		Assert.Contains("NewSlot/Main/Name: 20mm機銃", game.Screen());
+		Assert.Contains("NewSlot/Main/MainTxt: 20%", game.Screen());
+		Assert.DoesNotContain("OldSlot/Main", game.Screen());
+		Assert.NotEqual("0", Game.Member(atk, "text"));
+		Assert.Equal(Game.Member(manager, "m_statColorPositive").ToString(), Game.Member(atk, "color").ToString());
+		string withCore = (string)Game.Member(atk, "text");
+		game.Tap("EquipItemConfirmation.OnConfirm");
+		Assert.True(game.RunUntil(() => misaki.PitemId[0] == Pitem(player, 1)));
+		game.Frames(10);
+		Assert.Contains("CharacterPanel/StatAtkEquip: " + withCore, game.Screen());
+
+		// two round cores make the set bonus
+		game.Tap("EquipItemCharacterPanel.OnLifeIconClicked");
+		game.Frames(5);
+		TapIcon(game, Cores(game, 5).Last());
+		game.Tap("EquipItemConfirmation.OnConfirm");
+		Assert.True(game.RunUntil(() => misaki.PitemId[3] == Pitem(player, 5)));
+		game.Frames(10);
+		Assert.Contains("BonusText1: 速度＋5", game.Screen());
+
+		// the worn core (the list's, beside the unit's own) tapped again: taken off, the stats in the colour of a fall
+		game.Tap("EquipItemCharacterPanel.OnAttackIconClicked");
+		game.Frames(5);
+		TapIcon(game, Cores(game, 1).Last());
+		Assert.Contains("OldSlot/Main/Name: 20mm機銃", game.Screen());
+		Assert.Equal(Game.Member(manager, "m_statColorNegative").ToString(), Game.Member(atk, "color").ToString());
+		game.Tap("EquipItemConfirmation.OnConfirm");
+		Assert.True(game.RunUntil(() => misaki.PitemId[0] == 0));
+		game.Frames(10);
+		Assert.DoesNotContain("BonusText1", game.Screen());
+		Assert.Equal(Pitem(player, 5), misaki.PitemId[3]);
+
+		game.Tap("EquipItemManager.OnBackButtonClicked");
+		game.Tap("EquipItemManager.OnBackButtonClicked");
+		game.Frames(5);
+		Assert.Contains("MenuUI/ListBtn", game.Screen());
+	}
 }
