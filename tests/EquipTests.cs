@@ -234,4 +234,78 @@ public class EquipTests
 		game.Frames(5);
 		Assert.Contains("MenuUI/ListBtn", game.Screen());
 	}
+
+	/// <summary>The core icon on screen that shows that core.</summary>
+	static object Core(Game game, ulong pitemId)
+	{
+		return FormationTests.All(game, "EquipListIcon").First(i => Game.Member(i, "m_equipItemData") != null
+			&& (ulong)Game.Member(Game.Member(i, "m_equipItemData"), "pitem_id") == pitemId);
+	}
+
+	[Fact]
+	public void ACoreIsEnhancedWithAnotherOfItsKindTakenOffItsUnitForGoldWhichMustSuffice()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		Player player = null;
+		const ulong worn = 3000001, spare = 3000002;
+		// two more machine guns: one worn by シズク, one spare; 1500 gold
+		using var game = FormationTests.StartArranged(server, device, p =>
+		{
+			player = p;
+			p.Equips.Add(new Player.Equip { PitemId = worn, ItemId = 1 });
+			p.Equips.Add(new Player.Equip { PitemId = spare, ItemId = 1 });
+			p.Units.First(u => u.CardId == 3).PitemId[0] = worn;
+			p.Gold = 1500;
+		});
+		ulong core = Pitem(player, 1);
+		OpenEquip(game);
+		game.Tap("EquipMain.ClickEquipDrillingBtn");
+		game.Frames(5);
+		Assert.Contains("EquipItemManager/GoldLabel/GoldText: 1500", game.Screen());
+		game.Tap("EquipItemContentPanel.OnUninstalledTabButtonClicked");
+		game.Frames(5);
+		Assert.Contains("EquipItemManager/CounterText: 4", game.Screen());
+
+		// the core: its main status now and after; the material from the list of its kind, the worn one
+		TapIcon(game, Core(game, core));
+		Assert.Contains("EnhancementPanel/GoldLabelText: 1000", game.Screen());
+		Assert.Contains("OldSlot/Main/MainTxt: 20%", game.Screen());
+		Assert.Contains("NewSlot/Main/MainTxt: 24%", game.Screen());
+		Assert.Contains("NewSlot/Main/Sub1Obj/Sub1Txt: ?%", game.Screen());
+		game.Tap("EnhancementPanel.OnMaterialSelect");
+		game.Frames(10);
+		Assert.Contains("DlgObj/NumText: 2", game.Screen());
+		TapIcon(game, Core(game, worn));
+		Assert.True((bool)Game.Member(Game.Member(game.Find("EnhancementPanel"), "m_confirmBtn"), "interactable"));
+
+		// confirmed: the material comes off シズク first, then the result
+		game.Tap("EnhancementPanel.OnConfirm");
+		game.Frames(2);
+		Assert.Contains("Text: シズクの装備コアを / 外しますがよろしいですか？", game.Screen());
+		game.Tap("EnhancementCharWarningDlg.OnConfirm");
+		Assert.True(game.RunUntil(() => game.Shows("EnhancementResultDlg/NewMainTxt: 24%")), game.Screen());
+		Assert.Contains("EnhancementResultDlg/OldMainTxt: 20%", game.Screen());
+		Assert.Contains("NewSub1Obj/NewSub1Txt: 5%", game.Screen());
+		Player.Equip enhanced = player.Equips.First(e => e.PitemId == core);
+		Assert.Equal(1, enhanced.LimitBreakLv);
+		Assert.Equal(1, enhanced.Bonus0);
+		Assert.DoesNotContain(player.Equips, e => e.PitemId == worn);
+		Assert.Equal(0UL, player.Units.First(u => u.CardId == 3).PitemId[0]);
+		Assert.Equal(500u, player.Gold);
+		game.Tap("EnhancementResultDlg.Close");
+		game.Frames(5);
+		Assert.Contains("GoldLabel/GoldText: 500", game.Screen());
+
+		// the next level costs 2000: with the spare as material, it can't be confirmed
+		TapIcon(game, Core(game, core));
+		Assert.Contains("EnhancementPanel/GoldLabelText: 2000", game.Screen());
+		game.Tap("EnhancementPanel.OnMaterialSelect");
+		game.Frames(10);
+		TapIcon(game, Core(game, spare));
+		Assert.False((bool)Game.Member(Game.Member(game.Find("EnhancementPanel"), "m_confirmBtn"), "interactable"));
+		game.Tap("EnhancementPanel.OnCancel");
+		Assert.Equal(1, enhanced.LimitBreakLv);
+		Assert.Contains(player.Equips, e => e.PitemId == spare);
+	}
 }
