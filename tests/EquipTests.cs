@@ -308,4 +308,66 @@ public class EquipTests
 		Assert.Equal(1, enhanced.LimitBreakLv);
 		Assert.Contains(player.Equips, e => e.PitemId == spare);
 	}
+
+	/// <summary>The element icon on screen that shows that element (items.json item_id).</summary>
+	static object Element(Game game, ushort itemId)
+	{
+		return FormationTests.All(game, "EquipListIcon").First(i => (ushort)Game.Member(i, "m_itemId") == itemId);
+	}
+
+	[Fact]
+	public void CoresAreSoldButNotLockedOrInstalledOnesAndElementsAreSoldByTheCount()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		Player player = null;
+		// the guard core locked, the life core worn by レイカ; three attack elements and an accel one
+		using var game = FormationTests.StartArranged(server, device, p =>
+		{
+			player = p;
+			p.Equips.First(e => e.ItemId == 3).LockFlg = 1;
+			p.Units.First(u => u.CardId == 1).PitemId[3] = Pitem(p, 5);
+			p.Items[11] = 3;
+			p.Items[13] = 1;
+		});
+		uint gold = player.Gold;
+		OpenEquip(game);
+		game.Tap("EquipMain.ClickEquipSaleBtn");
+		game.Frames(5);
+		Assert.Single(Cores(game, 1));
+		Assert.Empty(Cores(game, 3));
+		Assert.Empty(Cores(game, 5));
+
+		// every N core selected by the toggle, sold
+		game.Tap("ToggleN/Toggle.set_isOn", "true");
+		game.Frames(5);
+		Assert.Contains("CountLabelText: 1個を選択中", game.Screen());
+		game.Tap("SellItemManager.OnSellButtonClicked");
+		Assert.Contains("装備コアを売却します。", game.Screen());
+		game.Tap("ConfirmationDlg.ClickCompleteBtn");
+		Assert.True(game.RunUntil(() => game.Shows("SoldConfirmationMessageText: ゴールド100を獲得しました。")), game.Screen());
+		Assert.Equal(gold + 100, player.Gold);
+		Assert.Equal(new ushort[] { 3, 5 }, player.Equips.Select(e => e.ItemId).OrderBy(i => i).ToArray());
+		game.Tap("SoldCloseBtn/Button.onClick");
+
+		// two of the three attack elements: the count can't pass what the player has
+		game.Tap("SellItemContentPanel.OnElementTabClicked");
+		game.Frames(5);
+		TapIcon(game, Element(game, 11));
+		Assert.Contains("「攻撃の鉱石」を売却する", game.Screen());
+		for (int i = 0; i < 3; i++) game.Tap("EquipElementSaleDlg.ClickPlusBtn");
+		Assert.False((bool)Game.Member(Game.Member(game.Find("EquipElementSaleDlg"), "m_plusBtn"), "interactable"));
+		game.Tap("EquipElementSaleDlg.ClickMinBtn");
+		Assert.Contains("SelectCountText: 2", game.Screen());
+		game.Tap("EquipElementSaleDlg.ClickSaleBtn");
+		game.Frames(5);
+		Assert.Contains("CountLabelText: 2個を選択中", game.Screen());
+		game.Tap("SellItemManager.OnSellButtonClicked");
+		Assert.Contains("エレメントを売却します。", game.Screen());
+		game.Tap("ConfirmationDlg.ClickCompleteBtn");
+		Assert.True(game.RunUntil(() => game.Shows("SoldConfirmationMessageText: ゴールド1000を獲得しました。")), game.Screen());
+		Assert.Equal(gold + 1100, player.Gold);
+		Assert.Equal(1u, player.ItemCount(11));
+		Assert.Equal(1u, player.ItemCount(13));
+	}
 }
