@@ -370,4 +370,38 @@ public class EquipTests
 		Assert.Equal(1u, player.ItemCount(11));
 		Assert.Equal(1u, player.ItemCount(13));
 	}
+
+	[Fact]
+	public void DisassembledCoresFillTheirGaugeWhichGivesARewardWhenFull()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		Player player = null;
+		using var game = FormationTests.StartArranged(server, device, p => { player = p; p.DisassemblyGauges[0] = 95; });
+		OpenEquip(game);
+		game.Tap("EquipMain.ClickEquipDisassemblyBtn");
+		object mng = game.Find("EquipDisassemblyMng");
+		Assert.True(game.RunUntil(() => (float)Game.Member(Game.Member(mng, "m_rSlider"), "value") == 95f), game.Screen());
+		Assert.Contains("MessageWindow/Text: 分解する装備コアを最大１０個まで選んでください。", game.Screen());
+
+		// the three N cores, each 5% of the R gauge: past 100, a reward, and 10 left
+		foreach (ushort kind in new ushort[] { 1, 3, 5 }) TapIcon(game, Cores(game, kind)[0]);
+		game.Tap("EquipDisassemblyMng.ClickDisassemblyBtn");
+		Assert.Contains("Confirmation/MainWindow/SubText: 上昇値：15％", game.Screen());
+		game.Tap("EquipDisassemblyConfirmation.OnConfirm");
+		Assert.True(game.RunUntil(() => game.Shows("DesassemblyResultNameText: 攻撃の鉱石")), game.Screen());
+		Assert.Equal(100f, (float)Game.Member(Game.Member(mng, "m_rSlider"), "value"));
+		Assert.Empty(player.Equips);
+		Assert.Equal(10, player.DisassemblyGauges[0]);
+		Assert.Contains(player.Presents, present => present.Id == 11 && !present.Received);
+		game.Tap("RewardCloseBtn/Button.onClick");
+		Assert.True(game.RunUntil(() => (float)Game.Member(Game.Member(mng, "m_rSlider"), "value") == 10f), game.Screen());
+		Assert.Contains("NoItemsWarning/Text: 分解できる装備コアがありません", game.Screen());
+
+		// no core left to install
+		game.Tap("EquipMain.ClickReturnBtn");
+		game.Frames(5);
+		game.Tap("EquipMain.ClickEquipSetBtn");
+		Assert.True(game.RunUntil(() => game.Shows("Message: 装着できるコアを所持していません")), game.Screen());
+	}
 }
