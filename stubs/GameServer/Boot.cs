@@ -72,6 +72,9 @@ public sealed partial class GameServer
 
 	static JsonObject Ok() { return new JsonObject { ["result"] = "ok" }; }
 
+	/// <summary>A refused call: the client takes a connection_error as no result.</summary>
+	static JsonObject Refuse(string why) { return new JsonObject { ["connection_error"] = why }; }
+
 	JsonObject GetData(Request req)
 	{
 		var answer = new JsonObject();

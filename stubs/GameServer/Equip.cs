@@ -41,8 +41,6 @@ public sealed partial class GameServer
 		m_api["EquipDisassembly"] = EquipDisassembly;
 	}
 
-	static JsonObject Refuse(string why) { return new JsonObject { ["connection_error"] = why }; }
-
 	// ---- analysis ----
 
 	/// <summary>The analysis slots (AN): each open, analysing (seconds left) or done, with the rarity and kind of its element.</summary>

@@ -61,8 +61,6 @@ public sealed partial class GameServer
 		return true;
 	}
 
-	static JsonObject Refuse(string why) { return new JsonObject { ["connection_error"] = why }; }
-
 	/// <summary>Exp books (itemIdArray, itemNumArray) fed to a unit up to its level cap, for a gold every 10 exp the books give.</summary>
 	JsonObject UnitTraining(Request req)
 	{
