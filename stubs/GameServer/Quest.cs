@@ -342,7 +342,7 @@ public sealed partial class GameServer
 	{
 		ulong[] party = p.Formations[p.FormationIndex].PcardId;
 		var units = party.Select((id, i) => i == friendSlot ? null : p.FindUnit(id))
-			.Where(u => u != null && UnitLv(u.Exp) < 40 + (int)u.LimitBreakLv * 5).ToList();
+			.Where(u => u != null && u.Exp < ExpMax(u)).ToList();
 		foreach (Player.Unit u in units)
 		{
 			int weight = u.Rare <= 1 ? 380 : u.Rare == 2 ? 180 : u.Rare == 3 ? 100 : u.Rare == 4 ? 60 : 30;

@@ -16,8 +16,8 @@ public sealed partial class GameServer
 	const int LV_CAP = 40, LV_CAP_STEP = 5, LIMIT_BREAK_MAX = 4;
 	// skill levels count from 0 (Lv.1): the active skill up to 9, the SP skill up to 4 (RemodelUnitListMng)
 	const int SKILL_LV_MAX = 9, SKILL_SP_LV_MAX = 4;
-	// SSR, the rarity from which SP skills are fed and evolution is the hyper one, and the level that needs (GlobalData.HYPER_EVO_LV)
-	const int SSR_RARE = 5, HYPER_EVO_LV = 60;
+	// the level a hyper evolution (from SSR, RARE_SSR) needs (GlobalData.HYPER_EVO_LV)
+	const int HYPER_EVO_LV = 60;
 	// NoticeMng: type 2 is an evolution to SSR or beyond
 	const int NOTICE_EVOLUTION = 2;
 
@@ -114,7 +114,7 @@ public sealed partial class GameServer
 		JsonObject next = u == null ? null : CardRow(u.CardId, u.Rare + 1);
 		JsonObject evo = card == null ? null : Row("evolution", "evo_id", (long)card["evo_id"]);
 		if (evo == null || next == null) return Refuse("the unit can't evolve");
-		if (u.Rare == SSR_RARE && (u.Exp < LvExp(HYPER_EVO_LV) || u.SkillLv0 < SKILL_LV_MAX || u.SkillLvSp < SKILL_SP_LV_MAX)) return Refuse("not ready for hyper evolution");
+		if (u.Rare == RARE_SSR && (u.Exp < LvExp(HYPER_EVO_LV) || u.SkillLv0 < SKILL_LV_MAX || u.SkillLvSp < SKILL_SP_LV_MAX)) return Refuse("not ready for hyper evolution");
 		if (p.Gold < (uint)evo["gold"]) return Refuse("not enough gold");
 		if (!TakeItems(p, evo)) return Refuse("not enough items");
 		p.Gold -= (uint)evo["gold"];
@@ -127,7 +127,7 @@ public sealed partial class GameServer
 			p.Costumes.Add(owned);
 			costume = CostumeJson(owned);
 		}
-		if (u.Rare >= SSR_RARE)
+		if (u.Rare >= RARE_SSR)
 		{
 			m_notices.Add(new JsonObject { ["Type"] = NOTICE_EVOLUTION, ["PlayerName"] = p.Name, ["UnitName"] = next["name"].DeepClone(), ["Rare"] = u.Rare, ["Ins"] = DateTime.Now.ToString(DATE_FORMAT) });
 		}
@@ -173,7 +173,7 @@ public sealed partial class GameServer
 		Player p = req.Player;
 		Player.Unit u = p.FindUnit(req.ULong("pcardId"));
 		Player.Unit material = p.FindUnit(req.ULong("materialId"));
-		if (u == null || material == null || u == material || u.CardId != material.CardId || u.Rare < SSR_RARE || material.Rare < SSR_RARE
+		if (u == null || material == null || u == material || u.CardId != material.CardId || u.Rare < RARE_SSR || material.Rare < RARE_SSR
 			|| u.SkillLvSp >= SKILL_SP_LV_MAX || material.LockFlg != 0 || p.Formations.Any(f => f.PcardId.Contains(material.PcardId)))
 		{
 			return new JsonObject { ["success"] = false };
