@@ -86,7 +86,7 @@ public class QuestTests
 		Assert.Contains("Goal0: 初回達成", game.Screen());
 		game.Tap("QuestMapDataDlg.ClickCheckBtn");
 		game.Frames(2);
-		Assert.Contains("Formation0/UnitSlot0/UnitStatusObj/Status/Name: ミサキ", game.Screen());
+		Assert.Contains("Team1/Slot1-1/UnitStatusObj/Status/Name: ミサキ", game.Screen());
 
 		// the battle is skipped only on a map whose three EX goals are done
 		game.Tap("QuestStartMng.CheckStrategyTicket");
@@ -313,10 +313,10 @@ public class QuestTests
 
 	static string ObjectName(object component) { return (string)Game.Member(Game.Member(component, "gameObject"), "name"); }
 
-	/// <summary>Taps a slot of the first team (UnitSlot0-4 of Formation0).</summary>
+	/// <summary>Taps a slot (0-4) of the first team.</summary>
 	static void TapUnitSlot(Game game, int slot)
 	{
-		object unitSlot = Slots(game, "UnitSlot").First(s => ObjectName(s) == "UnitSlot" + slot && ObjectName(Game.Member(Game.Member(s, "transform"), "parent")) == "Formation0");
+		object unitSlot = Slots(game, "UnitSlot").First(s => ObjectName(s) == "Slot1-" + (slot + 1));
 		Game.Call(unitSlot, "ClickSlot");
 		game.Frames(2);
 	}
@@ -342,8 +342,8 @@ public class QuestTests
 		TapUnitSlot(game, 0);
 		Assert.Contains("SortNum: レイカ", game.Screen());
 		TapSlot(game, "UnitIcon", unit => (string)Game.Member(Game.Member(unit, "m_unitData"), "name") == "レイカ", "IconClick");
-		Assert.True(game.RunUntil(() => game.Shows("Formation0/UnitSlot0/UnitStatusObj/Status/Name: レイカ")), game.Screen());
-		Assert.Contains("Formation0/UnitSlot1/UnitStatusObj/Status/Name: ミサキ", game.Screen());
+		Assert.True(game.RunUntil(() => game.Shows("Team1/Slot1-1/UnitStatusObj/Status/Name: レイカ")), game.Screen());
+		Assert.Contains("Team1/Slot1-2/UnitStatusObj/Status/Name: ミサキ", game.Screen());
 		Assert.Contains("SendFormationData", server.CallLog);
 
 		// the ally's unit as the helper in the third slot
