@@ -199,6 +199,7 @@ public sealed partial class GameServer
 				answer["update_time_oil"] = p.OilTime.ToString(DATE_FORMAT);
 				break;
 			case ITEM_TYPE_INTERPERSONAL:
+				RecoverStamina(p);
 				if (p.Stamina >= EXERCISES_STAMINA_MAX) return answer;
 				p.Stamina = EXERCISES_STAMINA_MAX;
 				break;

@@ -53,6 +53,8 @@ public sealed partial class GameServer
 		{
 			return new JsonObject { ["connection_error"] = "no formation " + index };
 		}
+		// the exercises team is not changed while the season is closed
+		if (index == EXERCISES_TEAM && ExercisesStatus != EXERCISES_AVAILABLE) return new JsonObject { ["server_status"] = ExercisesStatus };
 		Player.Formation team = p.Formations[index];
 		string name = (req["formation_name"] ?? "").Trim();
 		if (name.Length > 0) team.Name = name;

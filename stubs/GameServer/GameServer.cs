@@ -67,6 +67,7 @@ public sealed partial class GameServer : IDisposable
 		RegisterMenu();
 		RegisterEvent();
 		RegisterEquip();
+		RegisterExercises();
 		if (port == 0)
 		{
 			var probe = new TcpListener(IPAddress.Loopback, 0);

@@ -46,12 +46,12 @@ public sealed partial class GameServer
 		m_api["GetNoitce"] = GetNotice;
 		m_api["GetUserDegree"] = req => DegreesJson(req.Player.Degrees);
 		m_api["GetAllDegree"] = req => DegreesJson(m_master["degrees"].AsArray().Select(d => (int)d["degree_id"]));
-		// the commander's exercises record (the home screen's record panel); the rank counts the players with more points
+		// the commander's exercises record (the home screen's record panel); the rank counts the commanders with more points
 		m_api["GetVsUserData"] = req => new JsonObject
 		{
 			["exercises_data"] = new JsonObject
 			{
-				["bp"] = req.Player.Bp, ["rank"] = 1 + m_players.Values.Count(o => o.Bp > req.Player.Bp),
+				["bp"] = req.Player.Bp, ["rank"] = ExercisesOrder(req.Player),
 				["win_count"] = req.Player.WinCount, ["lose_count"] = req.Player.LoseCount, ["cv_count"] = req.Player.WinStreak,
 			},
 		};

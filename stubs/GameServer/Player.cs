@@ -69,6 +69,12 @@ public sealed class Player
 	public uint Bp;						// battle points
 	public uint WinCount, LoseCount, WinStreak;
 	public uint Stamina = GameServer.EXERCISES_STAMINA_MAX;	// sorties left
+	public DateTime StaminaTime = DateTime.Now;		// when the sorties last recovered (or began to), while short
+	public uint BpMax;						// the most points ever held
+	public readonly List<ulong> Opponents = new List<ulong>();	// the opponents offered (player ids)
+	public DateTime OpponentsTime;			// when they were drawn
+	public bool OpponentsPaid;				// a change of opponents bought and not yet drawn
+	public bool ExercisesStarted;			// a sortie spent, until its result
 
 	// collection
 	public int TicketInUse;				// the exp ticket (item id) in use until TicketEnd
