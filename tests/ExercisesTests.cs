@@ -191,4 +191,142 @@ public class ExercisesTests
 		Assert.True((bool)Game.Member(battle, "is_exercises"));
 		Assert.Equal("リーゼ", Game.Member(Game.Call(game.Find("GlobalData"), "GetExercisesEnemyData"), "name"));
 	}
+
+	[Fact]
+	public void OpponentsChangeForACoinOrFreeOnceThePeriodTurnsAndWithoutCoinsThePurchaseDialogOpens()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		Player p = null;
+		using var game = FormationTests.StartArranged(server, device, player => { p = player; p.MoneyBonus = 1; });
+		OpenExercises(game);
+		game.Tap("ExercisesMainMng.ClickReadyBtn");
+		Assert.True(game.RunUntil(() => Opponents(game).Length == 3 && game.Idle), game.Screen());
+		// the commanders nearest in points
+		Assert.Equal(new[] { "リーゼ", "ハンナ", "ソフィア" }, Opponents(game));
+		Assert.Contains("EnemyUpdateBtn/PaidLabel/Text: 萌えコイン1個で更新", game.Screen());
+
+		// before the period turns, a change costs a coin: those not offered yet come first
+		game.Tap("ExercisesMainMng.ClickEnemUpdate");
+		Assert.Contains("EnemyUpdateDlg/PreTotalMoneyText: 1", game.Screen());
+		Assert.Contains("EnemyUpdateDlg/PostTotalMoneyText: 0", game.Screen());
+		// the period (counted from the account's start) turns two seconds on
+		p.Created = DateTime.Now.AddMinutes(-60).AddSeconds(2);
+		game.Tap("ExercisesMainMng.ClickMoneyUseBtn");
+		Assert.True(game.RunUntil(() => Opponents(game).SequenceEqual(new[] { "エリカ", "ヴァルター", "リーゼ" }) && game.Idle), game.Screen());
+		Assert.Equal(0u, p.MoneyBonus);
+		Assert.True(game.RunUntil(() => game.Shows("Message: 対戦相手一覧を更新しました。")), game.Screen());
+
+		// without coins: the shortage, and yes opens the purchase dialog
+		game.Tap("ExercisesMainMng.ClickEnemUpdate");
+		Assert.Contains("萌えコインが不足しています。", game.Screen());
+		game.Tap("ConfirmationDlg.ClickCompleteBtn");
+		Assert.True(game.RunUntil(() => game.Shows("ご購入の前に年齢を選択してください")), game.Screen());
+		Assert.Single(server.CallLog, "SendExercisesEnemyUpdateMoney");
+
+		// once it turns, the change is free
+		Assert.True(game.RunUntil(() => game.Shows("EnemyUpdateBtn/FreeLabel/Text: 無料更新")), game.Screen());
+		p.OpponentsTime = DateTime.Now.AddHours(-2);
+		game.Tap("ExercisesMainMng.ClickEnemUpdate");
+		Assert.True(game.RunUntil(() => Opponents(game).SequenceEqual(new[] { "ハンナ", "ソフィア", "リーゼ" }) && game.Idle), game.Screen());
+		Assert.Single(server.CallLog, "SendExercisesEnemyUpdateMoney");
+		Assert.Equal(0u, p.MoneyBonus);
+	}
+
+	[Fact]
+	public void WithoutSortiesTheDialogRefillsThemWithATicketOrTenCoinsAndTooFewCoinsOfferThePurchase()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		Player p = null;
+		using var game = FormationTests.StartArranged(server, device, player =>
+		{
+			p = player;
+			p.Formations[6].PcardId[0] = p.Units[0].PcardId;
+			p.Stamina = 0;
+			p.StaminaTime = DateTime.Now.AddHours(-1);
+			p.Items[42] = 1;
+			p.MoneyBonus = 15;
+		});
+		OpenExercises(game);
+		Assert.True(game.RunUntil(() => game.Shows("StaminaText: あと59:")), game.Screen());
+		Assert.Equal(0, Images(game, "StaminaOnSprite"));
+		game.Tap("ExercisesMainMng.ClickReadyBtn");
+		Assert.True(game.RunUntil(() => Opponents(game).Length == 3 && game.Idle), game.Screen());
+
+		// a sortie without any opens the dialog: the ticket first
+		TapOpponent(game, "ClickBattleBtn");
+		Assert.Contains("TicketDlg/PreTicketText: 1", game.Screen());
+		Assert.Contains("TicketDlg/PostTicketText: 0", game.Screen());
+		game.Tap("ExercisesStaminaDlg.ClickTicketUseBtn");
+		Assert.True(game.RunUntil(() => game.Shows("Message: 対戦ポイントが回復しました。")), game.Screen());
+		Assert.True(game.RunUntil(() => !game.Shows("ExercisesStaminaDlg/")), game.Screen());
+		Assert.Equal(5u, p.Stamina);
+		Assert.Equal(0u, p.ItemCount(42));
+		Assert.Equal(5, Images(game, "StaminaOnSprite"));
+		Assert.DoesNotContain("SendExercisesStart", server.CallLog);
+
+		// spent again, without a ticket: ten coins
+		p.Stamina = 0;
+		game.Tap("ExercisesMain.OpenStaminaDlg");
+		Assert.Contains("MoneyDlg/PreTotalMoneyText: 15", game.Screen());
+		Assert.Contains("MoneyDlg/PostTotalMoneyText: 5", game.Screen());
+		game.Tap("ExercisesStaminaDlg.ClickMoneyUseBtn");
+		Assert.True(game.RunUntil(() => !game.Shows("ExercisesStaminaDlg/") && game.Idle), game.Screen());
+		Assert.Equal(5u, p.Stamina);
+		Assert.Equal(5u, p.MoneyBonus);
+		Assert.Equal(5u, (uint)Game.Member(Game.Call(game.Find("GlobalData"), "GetUserData"), "money_bonus"));
+
+		// and with too few coins, the purchase is offered; no is no
+		game.Tap("ExercisesMain.OpenStaminaDlg");
+		game.Frames(2);
+		Assert.Contains("萌えコインを購入しますか？", game.Screen());
+		game.Tap("ConfirmationDlg.ClickCancelBtn");
+		game.Frames(2);
+		Assert.DoesNotContain("萌えコインを購入しますか？", game.Screen());
+		Assert.Single(server.CallLog, "SendExercisesStaminaHealMoney");
+	}
+
+	[Fact]
+	public void TheSpecialExercisesShowTheirTwoTeamsAndSendThemToTheDaysMap()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = FormationTests.StartArranged(server, device, p =>
+		{
+			p.Formations[1].PcardId[0] = p.Units.First(u => u.CardId == 3).PcardId;
+			p.Formations[1].PcardId[2] = p.Units.First(u => u.CardId == 1).PcardId;
+		});
+		Func<string, string[]> team = parent => game.FindAll("UnitIcon")
+			.Where(i => (string)Game.Member(Game.Member(Game.Member(i, "transform"), "parent"), "name") == parent)
+			.Select(i => (string)Game.Member(Game.Member(i, "m_unitData"), "name")).ToArray();
+		Assert.True(game.RunUntil(() => game.Idle), game.Screen());
+		game.Tap("HomeMain.ClickSPExercisesBtn");
+		Assert.True(game.RunUntil(() => State(game, "SpecialExercisesMain") == 3), game.Screen());
+		Assert.Contains("SpecialExercises/UserName: Hero", game.Screen());
+		Assert.Equal(new[] { "ミサキ", "レイカ", "シズク" }, team("FirstFormParent"));
+		Assert.Equal(new[] { "シズク", "レイカ" }, team("SecondFormParent"));
+
+		// the formation panel opens and closes
+		object panel = game.FindAll("UnityEngine.Animator").Single(a => (string)Game.Member(Game.Member(a, "gameObject"), "name") == "FormationObj");
+		Func<string, bool> shows = state => (bool)Game.Call(Game.Call(panel, "GetCurrentAnimatorStateInfo", 0), "IsName", state);
+		game.Tap("SpecialExercisesMain.ClickFormBtn");
+		Assert.True(game.RunUntil(() => shows("Open") && (bool)Game.Member(game.Find("SpecialExercisesMain"), "m_isFormOpen")), game.Screen());
+		game.Tap("SpecialExercisesMain.ClickFormBtn");
+		Assert.True(game.RunUntil(() => shows("Close") && !(bool)Game.Member(game.Find("SpecialExercisesMain"), "m_isFormOpen")), game.Screen());
+
+		game.Tap("SpecialExercisesMain.ClickReturnBtn");
+		GoHome(game);
+		Assert.True(game.RunUntil(() => game.Idle), game.Screen());
+		game.Tap("HomeMain.ClickSPExercisesBtn");
+		Assert.True(game.RunUntil(() => State(game, "SpecialExercisesMain") == 3), game.Screen());
+		game.Tap("SpecialExercisesMain.StartSpecialExercises");
+		Assert.True(game.RunUntil(() => game.Shows("Battle(7)")), game.Screen());
+		object battle = game.Static("GlobalData.m_PreBattleData");
+		Assert.True((bool)Game.Member(battle, "is_special"));
+		// the day's map: data/exercises.json's special rows by the weekday, with the first two teams
+		Assert.Equal((int)DateTime.Today.DayOfWeek % 2 == 0 ? 901UL : 902UL, (ulong)Game.Member(battle, "map_id"));
+		Assert.Equal(0, Convert.ToInt32(Game.Member(battle, "special_formation_index0")));
+		Assert.Equal(1, Convert.ToInt32(Game.Member(battle, "special_formation_index1")));
+	}
 }
