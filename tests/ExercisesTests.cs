@@ -1,0 +1,332 @@
+using System;
+using System.Linq;
+using Xunit;
+
+/// <summary>The PvP exercises (lobby, opponents, sorties, rankings and rewards, team edit, a sortie's start) and the special
+/// exercises' lobby, against the server's exercises (data/exercises.json with its rivals) and the player's state.</summary>
+public class ExercisesTests
+{
+	// ExercisesMain.STATE: the lobby, the team edit
+	const byte MAIN_WAIT = 4, FORMATION_WAIT = 6;
+	const string LOCKED = "階級報酬のために勝利ポイントは計算中ですので、対人戦は現在利用できません。";
+
+	static byte State(Game game, string main)
+	{
+		object found = game.Find(main);
+		return found == null ? (byte)0xFF : (byte)Game.Member(Game.Member(found, "m_State"), "state");
+	}
+
+	/// <summary>From home to the exercises' lobby, its data loaded.</summary>
+	static void OpenExercises(Game game)
+	{
+		Assert.True(game.RunUntil(() => game.Idle), game.Screen());
+		game.Tap("HomeMain.ClickExercisesBtn");
+		Assert.True(game.RunUntil(() => State(game, "ExercisesMain") == MAIN_WAIT && game.Idle), game.Screen());
+	}
+
+	static void GoHome(Game game)
+	{
+		Assert.True(game.RunUntil(() => game.Shows("Home(4)") && !game.Shows("Exercises(15)") && !game.Shows("SpecialExercises(17)")), game.Screen());
+	}
+
+	/// <summary>The texts on screen at paths ending so, in order.</summary>
+	static string[] Texts(Game game, string path)
+	{
+		return game.Screen().Split('\n').Where(l => l.Contains(path + ": ")).Select(l => l.Substring(l.IndexOf(path + ": ") + path.Length + 2).TrimEnd('\r')).ToArray();
+	}
+
+	static string[] Opponents(Game game) { return Texts(game, "ExercisesEnemySlot(Clone)/PlayerName"); }
+
+	/// <summary>The active images showing the sprite of that name (the sorties' marks).</summary>
+	static int Images(Game game, string sprite)
+	{
+		return game.FindAll("UnityEngine.UI.Image").Count(i => Game.Member(i, "sprite") is object s && (string)Game.Member(s, "name") == sprite);
+	}
+
+	static void TapOpponent(Game game, string method)
+	{
+		Game.Call(game.FindAll("ExercisesEnemySlot")[0], method);
+		game.Frames(2);
+	}
+
+	[Fact]
+	public void TheLobbyShowsTheRecordSortiesAndRankersTheRankingsAndRewardsAndALockedSeasonSendsTheCommanderHome()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = device.Start();
+		Player p = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Hero"));
+		p.Bp = p.BpMax = 1200;
+		p.WinCount = 3;
+		p.LoseCount = 1;
+		p.WinStreak = 2;
+		p.Stamina = 3;
+		p.StaminaTime = DateTime.Now.AddMinutes(-30);
+		OpenExercises(game);
+		foreach (string shown in new[] { "TopObj/BpText: 1200", "TopObj/ClassText: 一等兵", "TopObj/RankText: 1位", "TopObj/WpText: 75%", "TopObj/CvText: 2回" })
+		{
+			Assert.Contains(shown, game.Screen());
+		}
+		Assert.Equal("Emblem2", Game.Member(Game.Member(Game.Member(game.Find("ExercisesMainMng"), "m_emblem"), "sprite"), "name"));
+		Assert.Equal(new[] { "Hero", "ヴァルター", "エリカ" }, new[] { 1, 2, 3 }.Select(i => Texts(game, "TopRankerSlot" + i + "/UserName").Single()));
+		// three sorties left, the next back in an hour and a half
+		Assert.True(game.RunUntil(() => game.Shows("StaminaText: あと89:")), game.Screen());
+		Assert.Equal(3, Images(game, "StaminaOnSprite"));
+
+		// the rankings: the top list (a page of the commanders with points), the player's place, and the reward lists
+		game.Tap("ExercisesMain.OpenTotalRewardDlg");
+		Assert.True(game.RunUntil(() => game.Shows("RankIndexText: 1-6")), game.Screen());
+		Assert.Equal(new[] { "Hero", "ヴァルター", "エリカ", "ソフィア", "ハンナ", "リーゼ" }, Texts(game, "RankerSlotParent/ExercisesRankerSlot(Clone)/UserName"));
+		game.Tap("ExercisesRewardMng.ClickUserRankBtn");
+		Assert.True(game.RunUntil(() => game.Shows("UserCurrentRankLabel: 現在：1位")), game.Screen());
+		game.Tap("ExercisesRewardMng.ClickRankRewardBtn");
+		game.Frames(1);
+		Assert.Equal(new[] { "SSRガチャチケット", "SRガチャチケット", "ガチャチケット" }, Texts(game, "ItemObj0/Name"));
+		Game.Call(game.FindAll("ExecisesRewardSlot")[1], "ClickRewardItem2");
+		Assert.Contains("ExercisesItemDetail/ItemNumText: 3", game.Screen());
+		game.Tap("ExercisesItemDetail.ConfirmDlgCloseClick");
+		Assert.DoesNotContain("ExercisesItemDetail/", game.Screen());
+		game.Tap("ExercisesRewardMng.ClickBPRewardBtn");
+		game.Frames(1);
+		string[] classes = Texts(game, "ExecisesRewardSlot(Clone)/BpText");
+		Assert.Equal(15, classes.Length);
+		Assert.Equal(new[] { "500", "1000", "1500" }, classes.Take(3));
+		Assert.Equal("コアキューブ", Texts(game, "ItemObj1/Name")[0]);
+		game.Tap("ExercisesRewardMng.ClickWeeklyBPRewardBtn");
+		game.Frames(1);
+		Assert.Equal(16, Texts(game, "ExecisesRewardSlot(Clone)/BpText").Length);
+		game.Tap("ExercisesMain.CloseTotalRewardDlg");
+		Assert.DoesNotContain("ExercisesRewardMng/", game.Screen());
+
+		game.Tap("ExercisesMain.ClickReturnBtn");
+		GoHome(game);
+		// while the week's rewards are reckoned, the lobby says so and goes back home
+		server.ExercisesStatus = 2;
+		Assert.True(game.RunUntil(() => game.Idle), game.Screen());
+		game.Tap("HomeMain.ClickExercisesBtn");
+		Assert.True(game.RunUntil(() => game.Shows("ConfirmationCheckText: " + LOCKED)), game.Screen());
+		game.Tap("ConfirmationDlg.ClickCancelBtn");
+		GoHome(game);
+	}
+
+	[Fact]
+	public void TheTeamIsEditedAndKeptASortieNeedsATeamAndSpendsOneAndALockedSeasonUndoesAnEdit()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = device.Start();
+		Player p = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Hero"));
+		ulong misaki = p.Units.First(u => u.CardId == 2).PcardId, shizuku = p.Units.First(u => u.CardId == 3).PcardId;
+		OpenExercises(game);
+		Assert.Contains("TopObj/RankText: ランク外", game.Screen());
+		// a commander without points has no place yet
+		game.Tap("ExercisesMain.OpenTotalRewardDlg");
+		game.Tap("ExercisesRewardMng.ClickUserRankBtn");
+		Assert.True(game.RunUntil(() => game.Shows("UserNoScoreLabel/Text: まだ順位がありません")), game.Screen());
+		game.Tap("ExercisesMain.CloseTotalRewardDlg");
+		game.Tap("ExercisesMainMng.ClickReadyBtn");
+		Assert.True(game.RunUntil(() => Opponents(game).Length == 3 && game.Idle), game.Screen());
+		TapOpponent(game, "ClickBattleBtn");
+		Assert.Contains("Message: 編成を行ってください。", game.Screen());
+		Assert.True(game.RunUntil(() => !game.Shows("MessageDlg/Message")), game.Screen());
+
+		// the team edit: a member set, another beside it, then taken out again; the last one stays
+		game.Tap("ExercisesPlayerSlot.ClickPlayerSlot");
+		Assert.Equal(FORMATION_WAIT, State(game, "ExercisesMain"));
+		game.Tap("Slot1-1/UnitSlot.ClickSlot");
+		game.Frames(10);
+		FormationTests.TapUnit(game, "シズク");
+		Assert.True(game.RunUntil(() => game.Shows("ExercisesTeam/Slot1-1/UnitStatusObj/Status/Name: シズク") && game.Idle), game.Screen());
+		game.Tap("Slot1-2/UnitSlot.ClickSlot");
+		game.Frames(10);
+		FormationTests.TapUnit(game, "ミサキ");
+		Assert.True(game.RunUntil(() => p.Formations[6].PcardId[1] == misaki && game.Idle), game.Screen());
+		Assert.Equal(new[] { shizuku, misaki, 0UL, 0UL, 0UL }, p.Formations[6].PcardId);
+		game.Tap("Slot1-2/UnitSlot.ClickSlot");
+		game.Frames(10);
+		FormationTests.TapUnit(game, "ミサキ");
+		Assert.True(game.RunUntil(() => p.Formations[6].PcardId[1] == 0 && game.Idle), game.Screen());
+		game.Tap("Slot1-1/UnitSlot.ClickSlot");
+		game.Frames(10);
+		FormationTests.TapUnit(game, "シズク");
+		Assert.True(game.RunUntil(() => game.Shows("Message: ユニットを１体以上配置してください。")), game.Screen());
+		game.Tap("ExercisesFormationMng.ClickListDlgClose");
+		Assert.Equal(shizuku, p.Formations[6].PcardId[0]);
+		game.Tap("ExercisesMain.ClickReturnBtn");
+		Assert.Equal(MAIN_WAIT, State(game, "ExercisesMain"));
+		Assert.DoesNotContain("UserSlot/FormScoreText: 0", game.Screen());
+
+		// a sortie is confirmed with the sorties before and after; declined, none is spent
+		TapOpponent(game, "ClickBattleBtn");
+		Assert.Contains("PreStaminaText: 5", game.Screen());
+		Assert.Contains("PostStaminaText: 4", game.Screen());
+		game.Tap("ExercisesBattleStartDlgNo/Button.onClick");
+		game.Frames(10);
+		Assert.DoesNotContain("SendExercisesStart", server.CallLog);
+
+		// the season locked during an edit: the change is undone and the lobby closes
+		game.Tap("ExercisesPlayerSlot.ClickPlayerSlot");
+		server.ExercisesStatus = 2;
+		game.Tap("Slot1-2/UnitSlot.ClickSlot");
+		game.Frames(10);
+		FormationTests.TapUnit(game, "レイカ");
+		Assert.True(game.RunUntil(() => game.Shows("ConfirmationCheckText: " + LOCKED)), game.Screen());
+		Assert.Equal(0UL, ((ulong[])Game.Member(Game.Call(game.Find("GlobalData"), "GetUserFormationExercisesData"), "pcard_id"))[1]);
+		Assert.Equal(0UL, p.Formations[6].PcardId[1]);
+		game.Tap("ConfirmationDlg.ClickCancelBtn");
+		GoHome(game);
+
+		// open again: the sortie spends one and goes to the battle against the opponent
+		server.ExercisesStatus = 0;
+		OpenExercises(game);
+		game.Tap("ExercisesMainMng.ClickReadyBtn");
+		Assert.True(game.RunUntil(() => Opponents(game).Length == 3 && game.Idle), game.Screen());
+		Assert.Equal(new[] { "リーゼ", "ハンナ", "ソフィア" }, Opponents(game));
+		TapOpponent(game, "ClickBattleBtn");
+		game.Tap("ExercisesBattleStartDlgYes/Button.onClick");
+		Assert.True(game.RunUntil(() => game.Shows("Battle(7)")), game.Screen());
+		Assert.Equal(4u, p.Stamina);
+		Assert.True(p.ExercisesStarted);
+		object battle = game.Static("GlobalData.m_PreBattleData");
+		Assert.True((bool)Game.Member(battle, "is_exercises"));
+		Assert.Equal("リーゼ", Game.Member(Game.Call(game.Find("GlobalData"), "GetExercisesEnemyData"), "name"));
+	}
+
+	[Fact]
+	public void OpponentsChangeForACoinOrFreeOnceThePeriodTurnsAndWithoutCoinsThePurchaseDialogOpens()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		Player p = null;
+		using var game = FormationTests.StartArranged(server, device, player => { p = player; p.MoneyBonus = 1; });
+		OpenExercises(game);
+		game.Tap("ExercisesMainMng.ClickReadyBtn");
+		Assert.True(game.RunUntil(() => Opponents(game).Length == 3 && game.Idle), game.Screen());
+		// the commanders nearest in points
+		Assert.Equal(new[] { "リーゼ", "ハンナ", "ソフィア" }, Opponents(game));
+		Assert.Contains("EnemyUpdateBtn/PaidLabel/Text: 萌えコイン1個で更新", game.Screen());
+
+		// before the period turns, a change costs a coin: those not offered yet come first
+		game.Tap("ExercisesMainMng.ClickEnemUpdate");
+		Assert.Contains("EnemyUpdateDlg/PreTotalMoneyText: 1", game.Screen());
+		Assert.Contains("EnemyUpdateDlg/PostTotalMoneyText: 0", game.Screen());
+		// the period (counted from the account's start) turns two seconds on
+		p.Created = DateTime.Now.AddMinutes(-60).AddSeconds(2);
+		game.Tap("ExercisesMainMng.ClickMoneyUseBtn");
+		Assert.True(game.RunUntil(() => Opponents(game).SequenceEqual(new[] { "エリカ", "ヴァルター", "リーゼ" }) && game.Idle), game.Screen());
+		Assert.Equal(0u, p.MoneyBonus);
+		Assert.True(game.RunUntil(() => game.Shows("Message: 対戦相手一覧を更新しました。")), game.Screen());
+
+		// without coins: the shortage, and yes opens the purchase dialog
+		game.Tap("ExercisesMainMng.ClickEnemUpdate");
+		Assert.Contains("萌えコインが不足しています。", game.Screen());
+		game.Tap("ConfirmationDlg.ClickCompleteBtn");
+		Assert.True(game.RunUntil(() => game.Shows("ご購入の前に年齢を選択してください")), game.Screen());
+		Assert.Single(server.CallLog, "SendExercisesEnemyUpdateMoney");
+
+		// once it turns, the change is free
+		Assert.True(game.RunUntil(() => game.Shows("EnemyUpdateBtn/FreeLabel/Text: 無料更新")), game.Screen());
+		p.OpponentsTime = DateTime.Now.AddHours(-2);
+		game.Tap("ExercisesMainMng.ClickEnemUpdate");
+		Assert.True(game.RunUntil(() => Opponents(game).SequenceEqual(new[] { "ハンナ", "ソフィア", "リーゼ" }) && game.Idle), game.Screen());
+		Assert.Single(server.CallLog, "SendExercisesEnemyUpdateMoney");
+		Assert.Equal(0u, p.MoneyBonus);
+	}
+
+	[Fact]
+	public void WithoutSortiesTheDialogRefillsThemWithATicketOrTenCoinsAndTooFewCoinsOfferThePurchase()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		Player p = null;
+		using var game = FormationTests.StartArranged(server, device, player =>
+		{
+			p = player;
+			p.Formations[6].PcardId[0] = p.Units[0].PcardId;
+			p.Stamina = 0;
+			p.StaminaTime = DateTime.Now.AddHours(-1);
+			p.Items[42] = 1;
+			p.MoneyBonus = 15;
+		});
+		OpenExercises(game);
+		Assert.True(game.RunUntil(() => game.Shows("StaminaText: あと59:")), game.Screen());
+		Assert.Equal(0, Images(game, "StaminaOnSprite"));
+		game.Tap("ExercisesMainMng.ClickReadyBtn");
+		Assert.True(game.RunUntil(() => Opponents(game).Length == 3 && game.Idle), game.Screen());
+
+		// a sortie without any opens the dialog: the ticket first
+		TapOpponent(game, "ClickBattleBtn");
+		Assert.Contains("TicketDlg/PreTicketText: 1", game.Screen());
+		Assert.Contains("TicketDlg/PostTicketText: 0", game.Screen());
+		game.Tap("ExercisesStaminaDlg.ClickTicketUseBtn");
+		Assert.True(game.RunUntil(() => game.Shows("Message: 対戦ポイントが回復しました。")), game.Screen());
+		Assert.True(game.RunUntil(() => !game.Shows("ExercisesStaminaDlg/")), game.Screen());
+		Assert.Equal(5u, p.Stamina);
+		Assert.Equal(0u, p.ItemCount(42));
+		Assert.Equal(5, Images(game, "StaminaOnSprite"));
+		Assert.DoesNotContain("SendExercisesStart", server.CallLog);
+
+		// spent again, without a ticket: ten coins
+		p.Stamina = 0;
+		game.Tap("ExercisesMain.OpenStaminaDlg");
+		Assert.Contains("MoneyDlg/PreTotalMoneyText: 15", game.Screen());
+		Assert.Contains("MoneyDlg/PostTotalMoneyText: 5", game.Screen());
+		game.Tap("ExercisesStaminaDlg.ClickMoneyUseBtn");
+		Assert.True(game.RunUntil(() => !game.Shows("ExercisesStaminaDlg/") && game.Idle), game.Screen());
+		Assert.Equal(5u, p.Stamina);
+		Assert.Equal(5u, p.MoneyBonus);
+		Assert.Equal(5u, (uint)Game.Member(Game.Call(game.Find("GlobalData"), "GetUserData"), "money_bonus"));
+
+		// and with too few coins, the purchase is offered; no is no
+		game.Tap("ExercisesMain.OpenStaminaDlg");
+		game.Frames(2);
+		Assert.Contains("萌えコインを購入しますか？", game.Screen());
+		game.Tap("ConfirmationDlg.ClickCancelBtn");
+		game.Frames(2);
+		Assert.DoesNotContain("萌えコインを購入しますか？", game.Screen());
+		Assert.Single(server.CallLog, "SendExercisesStaminaHealMoney");
+	}
+
+	[Fact]
+	public void TheSpecialExercisesShowTheirTwoTeamsAndSendThemToTheDaysMap()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = FormationTests.StartArranged(server, device, p =>
+		{
+			p.Formations[1].PcardId[0] = p.Units.First(u => u.CardId == 3).PcardId;
+			p.Formations[1].PcardId[2] = p.Units.First(u => u.CardId == 1).PcardId;
+		});
+		Func<string, string[]> team = parent => game.FindAll("UnitIcon")
+			.Where(i => (string)Game.Member(Game.Member(Game.Member(i, "transform"), "parent"), "name") == parent)
+			.Select(i => (string)Game.Member(Game.Member(i, "m_unitData"), "name")).ToArray();
+		Assert.True(game.RunUntil(() => game.Idle), game.Screen());
+		game.Tap("HomeMain.ClickSPExercisesBtn");
+		Assert.True(game.RunUntil(() => State(game, "SpecialExercisesMain") == 3), game.Screen());
+		Assert.Contains("SpecialExercises/UserName: Hero", game.Screen());
+		Assert.Equal(new[] { "ミサキ", "レイカ", "シズク" }, team("FirstFormParent"));
+		Assert.Equal(new[] { "シズク", "レイカ" }, team("SecondFormParent"));
+
+		// the formation panel opens and closes
+		object panel = game.FindAll("UnityEngine.Animator").Single(a => (string)Game.Member(Game.Member(a, "gameObject"), "name") == "FormationObj");
+		Func<string, bool> shows = state => (bool)Game.Call(Game.Call(panel, "GetCurrentAnimatorStateInfo", 0), "IsName", state);
+		game.Tap("SpecialExercisesMain.ClickFormBtn");
+		Assert.True(game.RunUntil(() => shows("Open") && (bool)Game.Member(game.Find("SpecialExercisesMain"), "m_isFormOpen")), game.Screen());
+		game.Tap("SpecialExercisesMain.ClickFormBtn");
+		Assert.True(game.RunUntil(() => shows("Close") && !(bool)Game.Member(game.Find("SpecialExercisesMain"), "m_isFormOpen")), game.Screen());
+
+		game.Tap("SpecialExercisesMain.ClickReturnBtn");
+		GoHome(game);
+		Assert.True(game.RunUntil(() => game.Idle), game.Screen());
+		game.Tap("HomeMain.ClickSPExercisesBtn");
+		Assert.True(game.RunUntil(() => State(game, "SpecialExercisesMain") == 3), game.Screen());
+		game.Tap("SpecialExercisesMain.StartSpecialExercises");
+		Assert.True(game.RunUntil(() => game.Shows("Battle(7)")), game.Screen());
+		object battle = game.Static("GlobalData.m_PreBattleData");
+		Assert.True((bool)Game.Member(battle, "is_special"));
+		// the day's map: data/exercises.json's special rows by the weekday, with the first two teams
+		Assert.Equal((int)DateTime.Today.DayOfWeek % 2 == 0 ? 901UL : 902UL, (ulong)Game.Member(battle, "map_id"));
+		Assert.Equal(0, Convert.ToInt32(Game.Member(battle, "special_formation_index0")));
+		Assert.Equal(1, Convert.ToInt32(Game.Member(battle, "special_formation_index1")));
+	}
+}
