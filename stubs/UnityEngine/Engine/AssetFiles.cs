@@ -1,7 +1,10 @@
 // Shared by the Resources and AssetBundle stand-ins: finds an asset, which is a file of a folder, by its name, and makes
 // the engine object of the asked type from it. Text and binary data come from the file's bytes and images get the file's
-// size; other art and media are blank placeholders, as nothing is drawn or played here.
+// size; other art and media are blank placeholders, as nothing is drawn or played here. A model's file, where there is one,
+// lists the parts the code looks for in it: one a line, the part's path under the model and its local position
+// ("HEX/ally/0 40 0 -30"); '#' starts a comment.
 using System;
+using System.Globalization;
 using System.IO;
 
 namespace UnityEngine
@@ -56,21 +59,42 @@ namespace UnityEngine
 			}
 			else if (type == typeof(GameObject))
 			{
-				if (file != null || placeholders) asset = Prefab(Path.GetFileNameWithoutExtension(name));
+				if (file != null || placeholders) asset = Prefab(Path.GetFileNameWithoutExtension(name), file);
 			}
 			if (asset != null) asset.name = Path.GetFileNameWithoutExtension(name);
 			return asset;
 		}
 
 		// A model (prefab) as an asset: in no scene until it is instantiated, with the renderer a model has (its material a
-		// placeholder), and answering GetComponent<T>() with a new T.
-		static GameObject Prefab(string name)
+		// placeholder), and answering GetComponent<T>() with a new T; its parts as the file lists them.
+		static GameObject Prefab(string name, string file)
 		{
 			GameObject go = new GameObject(name);
 			go.AddComponent<SkinnedMeshRenderer>();
 			SceneManagement.SceneData.RemoveRoot(go);
 			go.m_scene = null;
 			go.m_sceneMade = true;
+			if (file == null) return go;
+			foreach (string line in File.ReadAllLines(file))
+			{
+				string[] words = line.Split('#')[0].Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+				if (words.Length == 0) continue;
+				Transform part = go.transform;
+				foreach (string partName in words[0].Split('/'))
+				{
+					Transform next = part.Find(partName);
+					if (next == null)
+					{
+						GameObject child = new GameObject(partName);
+						child.m_sceneMade = true;
+						child.transform.SetParent(part, false);
+						next = child.transform;
+					}
+					part = next;
+				}
+				if (words.Length >= 4) part.localPosition = new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture),
+					float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture));
+			}
 			return go;
 		}
 

@@ -150,7 +150,7 @@ namespace Battle.Script.Effects
 			for(int i=0; i<MoveParticles.Length; ++i)
 			{
 				ResourceManager res = new ResourceManager();
-				if (res.LoadResourceAsync("move_type", move_type[i]))
+				if (res.LoadResourceAsync("move_type", move_type[i], null, true, true))
 				{
 					//読み込み完了まで待つ
             		while(res.IsLoading())
@@ -382,7 +382,7 @@ namespace Battle.Script.Effects
 		public IEnumerator CreateShadow()
 		{
 			ResourceManager res = new ResourceManager();
-			if (res.LoadResourceAsync("model_public", "c_Shadow"))
+			if (res.LoadResourceAsync("model_public", "c_Shadow", null, true, true))
 			{
 				//読み込み完了まで待つ
             	while(res.IsLoading())
@@ -409,7 +409,7 @@ namespace Battle.Script.Effects
 				for (int i = 0; i < SpecialEffect.GetLength(1); ++i)
 				{
 					ResourceManager res = new ResourceManager();
-					if (res.LoadResourceAsync("special_land_effect", (i+1).ToString()))
+					if (res.LoadResourceAsync("special_land_effect", (i+1).ToString(), null, true, true))
 					{
 						//読み込み完了まで待つ
 						while (res.IsLoading())
@@ -429,7 +429,7 @@ namespace Battle.Script.Effects
 				for (int i = 0; i < SpecialEffect.GetLength(1); ++i)
 				{
 					ResourceManager res = new ResourceManager();
-					if (res.LoadResourceAsync("special_ocean_effect", (i+1).ToString()))
+					if (res.LoadResourceAsync("special_ocean_effect", (i+1).ToString(), null, true, true))
 					{
 						//読み込み完了まで待つ
 						while (res.IsLoading())
@@ -449,7 +449,7 @@ namespace Battle.Script.Effects
 				for (int i = 0; i < SpecialEffect.GetLength(1); ++i)
 				{
 					ResourceManager res = new ResourceManager();
-					if (res.LoadResourceAsync("special_sky_effect", (i+1).ToString()))
+					if (res.LoadResourceAsync("special_sky_effect", (i+1).ToString(), null, true, true))
 					{
 						//読み込み完了まで待つ
 						while (res.IsLoading())

@@ -771,7 +771,7 @@ public class AudioManager : MonoBehaviour
             }
         default:
             {
-                break;
+                yield break;
             }
         }
 

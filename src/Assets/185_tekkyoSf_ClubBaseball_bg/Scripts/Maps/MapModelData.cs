@@ -72,7 +72,7 @@ namespace Battle.Script.Maps
 			int i = 0;
 
 				ResourceManager res = new ResourceManager();
-				if (res.LoadResourceAsync("fieldmodel", ((int)m_Firlds[i]).ToString(), (uint)m_Firlds[i])) {
+				if (res.LoadResourceAsync("fieldmodel", ((int)m_Firlds[i]).ToString(), (uint)m_Firlds[i], true)) {
 					while (res.IsLoading()) { yield return null; }
 					map = res.UpdateAssetResource();
 				}
@@ -114,7 +114,7 @@ namespace Battle.Script.Maps
 			for (int i = 1; i < m_Firlds.Length; i++)
 			{
 				ResourceManager res = new ResourceManager();
-				if (res.LoadResourceAsync("fieldmodel", ((int)m_Firlds[i]).ToString(), (uint)m_Firlds[i]))
+				if (res.LoadResourceAsync("fieldmodel", ((int)m_Firlds[i]).ToString(), (uint)m_Firlds[i], true))
 				{
 					while (res.IsLoading()) { yield return null; }
 					map = res.UpdateAssetResource();

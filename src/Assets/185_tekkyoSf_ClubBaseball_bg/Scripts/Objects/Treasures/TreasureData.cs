@@ -27,7 +27,7 @@ namespace Battle.Script.Objects.Treasures
 
             ResourceManager res = new ResourceManager();
 
-            if (res.LoadResourceAllAsync("treature", 0, bust))
+            if (res.LoadResourceAllAsync("treature", 0, bust, true, true))
             {
                 while (res.IsLoading()) { yield return null; }
                 var Hash = res.UpdateGameAryResource();
