@@ -1,5 +1,5 @@
 // The host's player: registers the scene table, points the player's folders, loads scene 0 and runs frames, and carries
-// out the player's commands (frames, tap, type, screen, quit). Program.Main and the tests use it.
+// out the player's commands (frames, tap, touch, type, screen, quit). Program.Main and the tests use it.
 using System;
 using System.Collections;
 using System.Globalization;
@@ -76,6 +76,15 @@ public sealed class GameHost
 			}
 			catch (HostException e) { m_out.WriteLine("tap: " + e.Message); }
 			break;
+		case "touch":
+			string[] xy = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			float x, y;
+			if (xy.Length != 2 || !float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x) || !float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y)) {
+				m_out.WriteLine("touch: a point X Y (pixels from the bottom left) is needed");
+				return true;
+			}
+			Touch(x, y);
+			break;
 		case "type":
 			try { Type(rest); }
 			catch (HostException e) { m_out.WriteLine("type: " + e.Message); }
@@ -87,7 +96,7 @@ public sealed class GameHost
 			PlayerLoop.Quit();
 			return false;
 		default:
-			m_out.WriteLine("unknown command: " + command + " (frames N, tap Type.Method [arg], type TEXT, screen, quit)");
+			m_out.WriteLine("unknown command: " + command + " (frames N, tap Type.Method [arg], touch X Y, type TEXT, screen, quit)");
 			break;
 		}
 		return !PlayerLoop.HasQuit;
@@ -96,8 +105,8 @@ public sealed class GameHost
 	// ---- tap ----
 
 	// Calls the public method on the active component of the type, as a button wired to it in the editor would: a method
-	// that returns IEnumerator is started as a coroutine of that component. "Button.onClick" taps the button itself. "Object/Type.Method" names the object too, where
-	// several carry the type (the menu's MenuSceneBtn). A public static method is called as it is: "Application.Quit" (the player
+	// that returns IEnumerator is started as a coroutine of that component. "Button.onClick" taps the button itself
+	// ("ButtonExtention.onLongPress" presses it long). "Object/Type.Method" names the object too, where several carry the type (the menu's MenuSceneBtn). A public static method is called as it is: "Application.Quit" (the player
 	// closes the app), "GUILayout.Click LABEL" (a click on a button of the immediate-mode GUI), "SceneManager.SetScene MODEL_DEBUG"
 	// (the developer opens a scene, as from the editor). Returns the method's result.
 	public object Tap(string typeAndMethod, string arg = null)
@@ -109,9 +118,9 @@ public sealed class GameHost
 		if (slash >= 0) { objectName = typeName.Substring(0, slash); typeName = typeName.Substring(slash + 1); }
 		System.Type type = FindType(typeName);
 		string methodName = typeAndMethod.Substring(dot + 1);
-		// a button's (or toggle's) event itself, "Button.onClick": what the player's tap on it sets off
-		PropertyInfo evt = type.GetProperty(methodName);
-		bool isEvent = evt != null && typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(evt.PropertyType);
+		// a button's (or toggle's) event itself, "Button.onClick": what the player's tap (or long press) on it sets off
+		MemberInfo evt = (MemberInfo)type.GetProperty(methodName) ?? type.GetField(methodName);
+		bool isEvent = evt != null && typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(evt is PropertyInfo ? ((PropertyInfo)evt).PropertyType : ((FieldInfo)evt).FieldType);
 		MethodInfo method = isEvent ? null : FindMethod(type, methodName, arg != null);
 		Component target = null;
 		if (isEvent || !method.IsStatic) {
@@ -121,7 +130,7 @@ public sealed class GameHost
 		if (isEvent) {
 			Selectable selectable = target as Selectable;
 			if (selectable != null && !selectable.IsInteractable()) throw new HostException(Path(target.transform) + " is not interactable");
-			object e = evt.GetValue(target);
+			object e = evt is PropertyInfo ? ((PropertyInfo)evt).GetValue(target) : ((FieldInfo)evt).GetValue(target);
 			MethodInfo invoke = e.GetType().GetMethod("Invoke");
 			ParameterInfo[] eps = invoke.GetParameters();
 			return invoke.Invoke(e, eps.Length == 0 ? null : new[] { Convert(arg, eps[0].ParameterType) });
@@ -204,6 +213,18 @@ public sealed class GameHost
 		catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException || e is ArgumentException) {
 			throw new HostException("'" + arg + "' is no " + type.Name);
 		}
+	}
+
+	// ---- touch ----
+
+	// A tap on the screen at a point (pixels from the bottom left), where the game looks for it itself (Input): the mouse
+	// button goes down there for a frame, then up.
+	public void Touch(float x, float y)
+	{
+		UnityEngine.Input.mousePosition = new Vector3(x, y, 0f);
+		UnityEngine.Input.SetMouseButton(0, true);
+		RunFrames(1);
+		UnityEngine.Input.SetMouseButton(0, false);
 	}
 
 	// ---- type ----

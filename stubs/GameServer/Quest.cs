@@ -212,11 +212,12 @@ public sealed partial class GameServer
 		};
 	}
 
-	/// <summary>The battle of a map: a field a wave (its wave_bg), the enemies two a wave, and one drop chance a wave, drawn in
-	/// turn from the map's drops (drop_item_No: the map's drop slots by wave).</summary>
+	/// <summary>The battle of a map: its enemies two a wave (as many waves as they fill), a field a wave (its wave_bg), and one
+	/// drop chance a wave, drawn in turn from the map's drops (drop_item_No: the map's drop slots by wave).</summary>
 	JsonObject GetBattleData(Request req)
 	{
 		JsonNode map = QuestMap(req.ULong("mapId"));
+		int waves = map == null ? 0 : Enumerable.Range(0, 6).Where(i => (long)map["enemy_id" + i] != 0).Select(i => i / 2 + 1).DefaultIfEmpty(0).Max();
 		var fields = new JsonArray();
 		var weather = new JsonArray();
 		var sheet = new JsonArray();
@@ -227,7 +228,7 @@ public sealed partial class GameServer
 		if (map != null)
 		{
 			List<int> slots = Enumerable.Range(0, 4).Where(i => (int)map["item_id" + i] > 0).ToList();
-			for (int w = 0; w < WAVES; w++)
+			for (int w = 0; w < waves; w++)
 			{
 				fields.Add((int)map["wave_bg" + w]);
 				weather.Add(0);
@@ -254,7 +255,7 @@ public sealed partial class GameServer
 		{
 			["battle_map"] = new JsonObject
 			{
-				["map_id"] = req.ULong("mapId"), ["field"] = fields, ["weather"] = weather, ["wave"] = WAVES, ["drop_sheet"] = sheet,
+				["map_id"] = req.ULong("mapId"), ["field"] = fields, ["weather"] = weather, ["wave"] = waves, ["drop_sheet"] = sheet,
 				["drop_wave_num"] = dropNum, ["drop_item_No"] = dropNo, ["drop_item_rare"] = dropRare,
 			},
 			["enem_unit"] = enemies,

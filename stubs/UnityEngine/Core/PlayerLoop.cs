@@ -223,6 +223,7 @@ namespace UnityEngine
 		{
 			foreach (Component c in go.m_components.ToArray()) {
 				if (c is Animator) ((Animator)c).ResetState();	// as Unity, which keeps no animator state on disable
+				if (c is ParticleSystem) ((ParticleSystem)c).ResetState();	// played again when enabled again
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb == null || mb.m_destroyed) continue;
 				Coroutines.Stop(mb, co => true);

@@ -2,7 +2,8 @@
 // creates gets each unset serialized reference (a public or [SerializeField] field of an engine object type, arrays and
 // lists included) filled with a fresh object: a GameObject field a new child named like the field, a component field a new
 // child with that component (wired the same way, down to MaxDepth); a game script the scene table made already (a manager)
-// is referenced instead, as the editor's scene would reference it. An asset field (Sprite, Material, AudioClip, ...) a
+// is referenced instead, as the editor's scene would reference it; a reference the scene table leaves empty
+// (SceneManager.LeaveEmpty) stays null. An asset field (Sprite, Material, AudioClip, ...) a
 // blank placeholder. Null strings, arrays, lists and [Serializable] classes come out empty, as Unity's serializer gives them.
 // The GameObjects made so are "scene-made": their GetComponent<T>() adds a T when they have none.
 using System;
@@ -22,6 +23,17 @@ namespace UnityEngine
 		static readonly Dictionary<Type, Type> s_concrete = new Dictionary<Type, Type>();
 		static List<GameObject> s_candidates;	// the objects searched by FindExisting during one wiring
 
+		// the references of the scene being built that it leaves empty (None in the editor): the code sets them itself
+		static readonly List<KeyValuePair<object, string>> s_leftEmpty = new List<KeyValuePair<object, string>>();
+
+		internal static void LeaveEmpty(object owner, string field) { s_leftEmpty.Add(new KeyValuePair<object, string>(owner, field)); }
+
+		static bool LeftEmpty(object owner, string field)
+		{
+			foreach (var e in s_leftEmpty) if (ReferenceEquals(e.Key, owner) && e.Value == field) return true;
+			return false;
+		}
+
 		internal static void WireScene(List<GameObject> built)
 		{
 			s_candidates = null;
@@ -33,7 +45,7 @@ namespace UnityEngine
 					}
 				}
 			}
-			finally { s_candidates = null; }
+			finally { s_candidates = null; s_leftEmpty.Clear(); }
 		}
 
 		internal static void WireComponent(Component c, int depth)
@@ -57,7 +69,7 @@ namespace UnityEngine
 				object v = f.GetValue(target);
 				Type ft = f.FieldType;
 				if (typeof(Object).IsAssignableFrom(ft)) {
-					if (v == null && depth < MaxDepth) f.SetValue(target, Make(ft, Name(f.Name), owner, depth + 1));
+					if (v == null && depth < MaxDepth && !LeftEmpty(target, f.Name)) f.SetValue(target, Make(ft, Name(f.Name), owner, depth + 1));
 				}
 				else if (ft.IsArray || Serialization.IsList(ft)) {
 					Type et = ft.IsArray ? ft.GetElementType() : ft.GetGenericArguments()[0];

@@ -1,8 +1,8 @@
 // Shared by the Resources and AssetBundle stand-ins: finds an asset, which is a file of a folder, by its name, and makes
 // the engine object of the asked type from it. Text and binary data come from the file's bytes and images get the file's
 // size; other art and media are blank placeholders, as nothing is drawn or played here. A model's file, where there is one,
-// lists the parts the code looks for in it: one a line, the part's path under the model and its local position
-// ("HEX/ally/0 40 0 -30"); '#' starts a comment.
+// lists the parts the code looks for in it: one a line, the part's path under the model, its local position and the engine
+// components it carries ("HEX/ally/0 40 0 -30", "Hit ParticleSystem"); '#' starts a comment.
 using System;
 using System.Globalization;
 using System.IO;
@@ -92,8 +92,16 @@ namespace UnityEngine
 					}
 					part = next;
 				}
-				if (words.Length >= 4) part.localPosition = new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture),
-					float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture));
+				float x, y, z;
+				int at = 1;
+				if (words.Length >= 4 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+					&& float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y)
+					&& float.TryParse(words[3], NumberStyles.Float, CultureInfo.InvariantCulture, out z))
+				{
+					part.localPosition = new Vector3(x, y, z);
+					at = 4;
+				}
+				for (; at < words.Length; at++) part.gameObject.AddComponent(typeof(GameObject).Assembly.GetType("UnityEngine." + words[at], true));
 			}
 			return go;
 		}

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.ParticleSystem: no particles are made; a system plays from when it is first seen on an active
-// object (as "play on awake" does), and is alive for its duration plus the lifetime of the last particles, in game time.
+// object (as "play on awake" does, again each time its object is enabled again), and is alive for its duration plus the
+// lifetime of the last particles, in game time.
 namespace UnityEngine
 {
 	public class ParticleSystem : Component
@@ -10,6 +11,9 @@ namespace UnityEngine
 
 		float m_StartTime;
 		bool m_Started;
+
+		// its object was disabled: it plays again from its next enable
+		internal void ResetState() { m_Started = false; }
 
 		// True while the system or any of its particles is still playing.
 		public bool IsAlive()

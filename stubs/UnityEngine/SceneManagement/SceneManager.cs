@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.SceneManagement.SceneManager. Scenes are not files here: the host registers a scene table
 // (RegisterScene: build index, name, and a function that creates the scene's root objects). A load or unload is done
 // at the start of the next frame; the objects made by the build function belong to the scene, get their unset
-// serialized references wired (SceneWiring.cs), and receive Awake / OnEnable once the whole scene is there.
+// serialized references wired (SceneWiring.cs; LeaveEmpty keeps one empty), and receive Awake / OnEnable once the whole scene is there.
 using System;
 using System.Collections.Generic;
 
@@ -20,6 +20,12 @@ namespace UnityEngine.SceneManagement
 		public static void RegisterScene(int buildIndex, string name, Action build)
 		{
 			s_table[buildIndex] = new Entry { buildIndex = buildIndex, name = name, build = build };
+		}
+
+		// a serialized reference of an object of the scene being built that its wiring leaves empty (None in the editor)
+		public static void LeaveEmpty(Object owner, string field)
+		{
+			SceneWiring.LeaveEmpty(owner, field);
 		}
 
 		static Entry FindEntry(string name)
