@@ -92,6 +92,9 @@ public sealed class GameHost
 		case "screen":
 			m_out.Write(Screen());
 			break;
+		case "dump": // DEBUG
+			for (int si = 0; si < UnitySceneManager.sceneCount; si++) foreach (GameObject r in UnitySceneManager.GetSceneAt(si).GetRootGameObjects()) foreach (Transform tr in r.GetComponentsInChildren<Transform>(true)) { GameObject go = tr.gameObject; if (rest.Length == 0 || Path(go.transform).Contains(rest)) m_out.WriteLine((go.activeInHierarchy ? "+ " : "- ") + Path(go.transform) + " [" + string.Join(",", Array.ConvertAll(go.GetComponents<Component>(), c => c.GetType().Name)) + "] " + go.transform.position); }
+			break;
 		case "quit":
 			PlayerLoop.Quit();
 			return false;
@@ -105,11 +108,10 @@ public sealed class GameHost
 	// ---- tap ----
 
 	// Calls the public method on the active component of the type, as a button wired to it in the editor would: a method
-	// that returns IEnumerator is started as a coroutine of that component. "Button.onClick" taps the button itself
-	// ("ButtonExtention.onLongPress" presses it long). "Object/Type.Method" names the object too, where several carry the type
-	// (the menu's MenuSceneBtn). A public static method is called as it is: "Application.Quit" (the player closes the app),
-	// "GUILayout.Click LABEL" (a click on a button of the immediate-mode GUI), "SceneManager.SetScene MODEL_DEBUG" (the developer
-	// opens a scene, as from the editor). Returns the method's result.
+	// that returns IEnumerator is started as a coroutine of that component. "Button.onClick" taps the button itself ("ButtonExtention.onLongPress" presses it long). "Object/Type.Method" names the object too, where
+	// several carry the type (the menu's MenuSceneBtn). A public static method is called as it is: "Application.Quit" (the player
+	// closes the app), "GUILayout.Click LABEL" (a click on a button of the immediate-mode GUI), "SceneManager.SetScene MODEL_DEBUG"
+	// (the developer opens a scene, as from the editor). Returns the method's result.
 	public object Tap(string typeAndMethod, string arg = null)
 	{
 		int dot = typeAndMethod.LastIndexOf('.');

@@ -10,6 +10,7 @@ public class BattleTests
 {
 	// where the field camera shows the hexes (pixels): the enemies' front hexes 0 and 1
 	static readonly (float, float)[] EnemyHexes = { (744f, 378f), (744f, 540f) };
+	static readonly (float, float) AllyHex = (1176f, 540f);
 
 	/// <summary>Home, then the quest scene's map list.</summary>
 	static void GoToQuest(Game game)
@@ -39,10 +40,10 @@ public class BattleTests
 		Assert.True(game.RunUntil(() => game.Shows("Battle(7)")), game.Screen());
 	}
 
-	/// <summary>Waits for the player's turn: the command panel is open.</summary>
-	static void WaitForCommand(Game game)
+	/// <summary>Waits for the player's turn (of that unit): the command panel is open.</summary>
+	static void WaitForCommand(Game game, string unit = "")
 	{
-		Assert.True(game.RunUntil(() => game.Find("Battle.Script.UIs.ActiveUnit.ActiveUnitPresenter") != null), game.Screen());
+		Assert.True(game.RunUntil(() => game.Find("Battle.Script.UIs.ActiveUnit.ActiveUnitPresenter") != null && game.Shows("NamePlateText: " + unit)), game.Screen());
 	}
 
 	/// <summary>A tap on the screen where the game looks for it (a target on the field).</summary>
@@ -65,6 +66,39 @@ public class BattleTests
 
 	static string Name(object unit) { return (string)Param(unit, "fix", "name"); }
 
+	/// <summary>The sum of a unit's buffs (and debuffs) of a status ("ATK", "DEF"...), in percent.</summary>
+	static float Buff(Game game, object unit, string status)
+	{
+		object skills = game.Static("Battle.Script.Skills.SkillActivateManager.s_Instance");
+		Type statusType = skills.GetType().Assembly.GetType("Battle.Script.Skills.BUFF_STATUS");
+		return (float)skills.GetType().GetMethod("GetTotalCurrent", new[] { unit.GetType(), statusType }).Invoke(skills, new[] { unit, Enum.Parse(statusType, status) });
+	}
+
+	/// <summary>A new account whose chapter 1 is cleared (its hard maps open), logged in again, at its hard first map's battle.</summary>
+	static Game StartHardMap(GameServer server, Device device, out Player player)
+	{
+		using (Game first = device.Start())
+		{
+			player = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(first, "Hero"));
+		}
+		for (ulong map = 1; map <= 3; map++) player.Maps[map] = new Player.MapRecord { ClearCount = 1 };
+		Game game = device.Start();
+		StartUpTests.StartFromTitle(game);
+		StartUpTests.GoHome(game, "Hero");
+		GoToQuest(game);
+		game.Tap("QuestCountrySlot.OnClick");
+		object stage = game.Find("QuestStageSlot");
+		Type engineObject = stage.GetType();
+		while (engineObject.FullName != "UnityEngine.Object") engineObject = engineObject.BaseType;
+		var stages = (Array)engineObject.GetMethod("FindObjectsOfType", new[] { typeof(Type) }).Invoke(null, new object[] { stage.GetType() });
+		Game.Call(stages.Cast<object>().First(slot => (string)Game.Member(Game.Member(slot, "m_stageName"), "text") == "第1章 防衛線"), "OnClick");
+		game.Tap("QuestMapDifficultyBtn.OnClick");
+		Assert.True(game.Shows("MapName: 1-1 上陸阻止(難)"), game.Screen());
+		game.Tap("QuestMapSlot.OnClick");
+		StartMap(game);
+		return game;
+	}
+
 	[Fact]
 	public void ABattleLoadsItsWaveAndThePlayerAttacksTheEnemyTheyTap()
 	{
@@ -75,27 +109,70 @@ public class BattleTests
 		StartFirstMap(game);
 		Assert.Contains("GetBattleData", server.CallLog);
 
-		// the wave is shown with the map's goals, the units stand on their hexes, the lane gives the first turn
+		// the wave is shown with the map's goals, the units stand on their hexes, the lane gives the first turn to the fastest
 		WaitForCommand(game);
 		Assert.Contains("NumText: 1", game.Screen());
 		Assert.Contains("MaxText: 1", game.Screen());
 		Assert.Contains("QuestInfo/Quest2: 一人も倒れない", game.Screen());
-		Assert.Equal(new[] { "アオイ", "アオイ" }, Units(game, "enem").Select(Name));
+		List<object> enemies = Units(game, "enem");
+		Assert.Equal(new[] { "アオイ", "アオイ" }, enemies.Select(Name));
 		Assert.Equal(3, Units(game, "ally").Count);
 		string first = Name(Units(game, "ally").OrderByDescending(u => Convert.ToInt32(Param(u, "fluct", "atk_speed"))).First());
 		Assert.Contains("NamePlateText: " + first, game.Screen());
 
+		// a long press on the attack tells its kind; the attack, then a tap on the second enemy: it takes the hit, the other
+		// does not, and the turn passes
+		game.Tap("CmdBtnAttack/ButtonExtention.onLongPress");
+		Assert.Contains("SkillName: 刺突", game.Screen());
+		game.Tap("CmdBtnAttack/ButtonExtention.onClick");
+		int[] hp = enemies.Select(Hp).ToArray();
+		Touch(game, EnemyHexes[1]);
+		Assert.True(game.RunUntil(() => !game.Shows("NamePlateText: " + first)), game.Screen());
+		Assert.Equal(hp[0], Hp(enemies[0]));
+		Assert.True(Hp(enemies[1]) < hp[1]);
+	}
+
+	[Fact]
+	public void SkillsAndTheirBuffsActOnTheirTargetsAndAChargingSkillOrAnEmptySpecialCannotBeChosen()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = StartHardMap(server, device, out Player player);
+
 		// a long press on the skill shows what it does; the special's gauge is empty, so it cannot be chosen
+		WaitForCommand(game, "ミサキ");
 		game.Tap("CmdBtnSkill0/ButtonExtention.onLongPress");
 		Assert.Contains("SkillInfo: 敵単体に攻撃力130%のダメージを2回", game.Screen());
 		Assert.ThrowsAny<Exception>(() => game.Tap("CmdBtnSpecial/ButtonExtention.onClick"));
 
-		// the attack, then a tap on the second enemy: it takes the hit, the other does not, and the turn passes
-		game.Tap("CmdBtnAttack/ButtonExtention.onClick");
-		int[] hp = Units(game, "enem").Select(Hp).ToArray();
+		// the skill on the second enemy: its two hits, the other enemy untouched
+		game.Tap("CmdBtnSkill0/ButtonExtention.onClick");
+		List<object> enemies = Units(game, "enem");
+		int[] hp = enemies.Select(Hp).ToArray();
 		Touch(game, EnemyHexes[1]);
-		Assert.True(game.RunUntil(() => !game.Shows("NamePlateText: " + first)), game.Screen());
-		Assert.Equal(hp[0], Hp(Units(game, "enem")[0]));
-		Assert.True(Hp(Units(game, "enem")[1]) < hp[1]);
+		Assert.True(game.RunUntil(() => game.Shows("NamePlateText: シズク")), game.Screen());
+		Assert.Equal(hp[0], Hp(enemies[0]));
+		Assert.True(Hp(enemies[1]) < hp[1]);
+
+		// the commander's passive has raised the party's attack since the battle began; her skill now raises its defence for
+		// two turns, which she confirms with a tap on one of her own
+		List<object> allies = Units(game, "ally");
+		Assert.All(allies, u => Assert.Equal(10f, Buff(game, u, "ATK")));
+		WaitForCommand(game, "シズク");
+		game.Tap("CmdBtnAttack/ButtonExtention.onClick");
+		Touch(game, EnemyHexes[0]);
+		WaitForCommand(game, "レイカ");
+		game.Tap("CmdBtnSkill0/ButtonExtention.onClick");
+		Touch(game, AllyHex);
+		Assert.True(game.RunUntil(() => Buff(game, allies[0], "DEF") > 0), game.Screen());
+		Assert.All(allies, u => Assert.Equal(20f, Buff(game, u, "DEF")));
+
+		// the enemies' turns, then the first unit's again: her skill is charging (3 turns more, its icon shows) and cannot be
+		// chosen; the buff holds for its second turn
+		WaitForCommand(game, "ミサキ");
+		Assert.ThrowsAny<Exception>(() => game.Tap("CmdBtnSkill0/ButtonExtention.onClick"));
+		object skillTurn = Game.Member(game.Find("Battle.Script.UIs.SkillTurn.UnitSkillTurn"), "_SkillTurn");
+		Assert.Equal("Numbers3", Game.Member(Game.Member(skillTurn, "sprite"), "name"));
+		Assert.Equal(20f, Buff(game, allies[0], "DEF"));
 	}
 }

@@ -138,7 +138,7 @@ namespace Battle.Script.Process {
                     this.m_SkillDmgCalc.seCounter %= 4;
                 }
             }
-
+            this.StartCoroutine(this.ReceiveSkillAtkProcess());
         }
 
         /// <summary>
