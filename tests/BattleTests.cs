@@ -74,27 +74,33 @@ public class BattleTests
 		return (float)skills.GetType().GetMethod("GetTotalCurrent", new[] { unit.GetType(), statusType }).Invoke(skills, new[] { unit, Enum.Parse(statusType, status) });
 	}
 
-	/// <summary>A new account whose chapter 1 is cleared (its hard maps open), logged in again, at its hard first map's battle.</summary>
-	static Game StartHardMap(GameServer server, Device device, out Player player)
+	/// <summary>Taps the slot of a list whose label (a Text field of the slot) reads so.</summary>
+	static void TapSlot(Game game, string type, string field, string label)
+	{
+		object any = game.Find(type);
+		var slots = (Array)EngineType(any, "UnityEngine.Object").GetMethod("FindObjectsOfType", new[] { typeof(Type) }).Invoke(null, new object[] { any.GetType() });
+		Game.Call(slots.Cast<object>().First(slot => (string)Game.Member(Game.Member(slot, field), "text") == label), "OnClick");
+		game.Frames(2);
+	}
+
+	/// <summary>A new account whose maps given are cleared and whose state is then arranged, logged in again, at the battle of
+	/// a map of the first chapter (its hard maps after the difficulty's tap).</summary>
+	static Game StartMap(GameServer server, Device device, out Player player, string map, bool hard, ulong[] cleared, Action<Player> arrange = null)
 	{
 		using (Game first = device.Start())
 		{
 			player = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(first, "Hero"));
 		}
-		for (ulong map = 1; map <= 3; map++) player.Maps[map] = new Player.MapRecord { ClearCount = 1 };
+		foreach (ulong id in cleared) player.Maps[id] = new Player.MapRecord { ClearCount = 1 };
+		arrange?.Invoke(player);
 		Game game = device.Start();
 		StartUpTests.StartFromTitle(game);
 		StartUpTests.GoHome(game, "Hero");
 		GoToQuest(game);
 		game.Tap("QuestCountrySlot.OnClick");
-		object stage = game.Find("QuestStageSlot");
-		Type engineObject = stage.GetType();
-		while (engineObject.FullName != "UnityEngine.Object") engineObject = engineObject.BaseType;
-		var stages = (Array)engineObject.GetMethod("FindObjectsOfType", new[] { typeof(Type) }).Invoke(null, new object[] { stage.GetType() });
-		Game.Call(stages.Cast<object>().First(slot => (string)Game.Member(Game.Member(slot, "m_stageName"), "text") == "第1章 防衛線"), "OnClick");
-		game.Tap("QuestMapDifficultyBtn.OnClick");
-		Assert.True(game.Shows("MapName: 1-1 上陸阻止(難)"), game.Screen());
-		game.Tap("QuestMapSlot.OnClick");
+		TapSlot(game, "QuestStageSlot", "m_stageName", "第1章 防衛線");
+		if (hard) game.Tap("QuestMapDifficultyBtn.OnClick");
+		TapSlot(game, "QuestMapSlot", "m_mapName", map);
 		StartMap(game);
 		return game;
 	}
@@ -137,7 +143,7 @@ public class BattleTests
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		using var game = StartHardMap(server, device, out Player player);
+		using var game = StartMap(server, device, out Player player, "1-1 上陸阻止(難)", true, new ulong[] { 1, 2, 3 });
 
 		// a long press on the skill shows what it does; the special's gauge is empty, so it cannot be chosen
 		WaitForCommand(game, "ミサキ");
@@ -174,5 +180,43 @@ public class BattleTests
 		object skillTurn = Game.Member(game.Find("Battle.Script.UIs.SkillTurn.UnitSkillTurn"), "_SkillTurn");
 		Assert.Equal("Numbers3", Game.Member(Game.Member(skillTurn, "sprite"), "name"));
 		Assert.Equal(20f, Buff(game, allies[0], "DEF"));
+	}
+
+	/// <summary>A type of the engine stand-in, found from one of the game's objects.</summary>
+	static Type EngineType(object any, string name)
+	{
+		Type t = any.GetType();
+		while (t.FullName != "UnityEngine.Object") t = t.BaseType;
+		return t.Assembly.GetType(name);
+	}
+
+	/// <summary>A setting the game keeps (PlayerPrefs).</summary>
+	static int Pref(Game game, string key)
+	{
+		return (int)EngineType(game.Find("BATTLEMAIN.BattleMain"), "UnityEngine.PlayerPrefs").GetMethod("GetInt").Invoke(null, new object[] { key, 0 });
+	}
+
+	[Fact]
+	public void TheMenusAutoModePlaysTheWavesToVictoryAndTheResult()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		// a party of level 10
+		using var game = StartMap(server, device, out Player player, "1-3 敵旗艦撃破", false, new ulong[] { 1, 2 }, p => p.Units.ForEach(u => u.Exp = 2250));
+		WaitForCommand(game);
+		Assert.Contains("MaxText: 2", game.Screen());
+
+		// the menu: time stands still while it is open; auto with its skills and specials, the next speed, no cut-ins
+		game.Tap("MenuBtn/Button.onClick");
+		Assert.Equal(0f, (float)game.Static("UnityEngine.Time.timeScale"));
+		foreach (string option in new[] { "AutoBtn", "AutoSkillBtn", "AutoSpSkillBtn", "SpeedBtn", "CutinBtn" }) game.Tap(option + "/Button.onClick");
+		game.Tap("MenuCloseBtn/Button.onClick");
+		Assert.Equal(1.8f, (float)game.Static("UnityEngine.Time.timeScale"), 3);
+		Assert.Equal((1, 1, 1, 2, 0), (Pref(game, "AutoFlg"), Pref(game, "AutoSkillFlg"), Pref(game, "AutoSpSkillFlg"), Pref(game, "SpeedFlg"), Pref(game, "CutFlg")));
+
+		// the first wave cleared, the second comes; then victory, and the result
+		Assert.True(game.RunUntil(() => game.Shows("NumText: 2"), 20000), game.Screen());
+		Assert.True(game.RunUntil(() => game.Shows("Result(10)"), 20000), game.Screen());
+		Assert.Equal("", game.Screen());
 	}
 }
