@@ -219,4 +219,64 @@ public class BattleTests
 		Assert.True(game.RunUntil(() => game.Shows("Result(10)"), 20000), game.Screen());
 		Assert.Equal("", game.Screen());
 	}
+
+	/// <summary>The result dialog has shown all of the result.</summary>
+	static bool ResultDone(Game game)
+	{
+		object dlg = game.Find("ResultDlg");
+		return dlg != null && (bool)Game.Member(dlg, "m_isEnd");
+	}
+
+	/// <summary>Turns auto mode on from the menu.</summary>
+	static void Auto(Game game)
+	{
+		game.Tap("MenuBtn/Button.onClick");
+		game.Tap("AutoBtn/Button.onClick");
+		game.Tap("MenuCloseBtn/Button.onClick");
+	}
+
+	[Fact]
+	public void ADefeatedPartyRevivesWithATicketOrOneBoughtWithCoinsUntilTooFewAreLeftAndSurrenders()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		// a revival ticket and 15 coins, against the hard map's stronger enemies
+		using var game = StartMap(server, device, out Player player, "1-1 上陸阻止(難)", true, new ulong[] { 1, 2, 3 }, p =>
+		{
+			p.Items[63] = 1;
+			p.Money = 0;
+			p.MoneyBonus = 15;
+		});
+		WaitForCommand(game);
+		Auto(game);
+		Func<bool> partyDown = () => Units(game, "ally").Count == 0;
+
+		// the party falls: the ticket revives it
+		Assert.True(game.RunUntil(() => game.Find("Battle.Script.UIs.Dialogs.BattleDefeatDlg") != null, 30000), game.Screen());
+		Assert.Contains("PreNum: 1", game.Screen());
+		game.Tap("BattleDefeatDlg.OnRevival");
+		game.Tap("BattleDefeatItemDlg.OnAgree");
+		Assert.True(game.RunUntil(() => Units(game, "ally").Count == 3), game.Screen());
+		Assert.Equal(0U, player.ItemCount(63));
+
+		// it falls again: a ticket bought with 10 of the coins revives it
+		Assert.True(game.RunUntil(() => game.Find("Battle.Script.UIs.Dialogs.BattleDefeatCoinDialog") != null, 30000), game.Screen());
+		Assert.Contains("TotalCoinNext: 5", game.Screen());
+		game.Tap("BattleDefeatCoinDialog.ClickCoinBtn");
+		Assert.True(game.RunUntil(() => game.Find("Battle.Script.UIs.Dialogs.BattleDefeatDlg") != null), game.Screen());
+		Assert.Equal((1U, 5U), (player.ItemCount(63), player.MoneyBonus));
+		game.Tap("BattleDefeatDlg.OnRevival");
+		game.Tap("BattleDefeatItemDlg.OnAgree");
+		Assert.True(game.RunUntil(() => Units(game, "ally").Count == 3), game.Screen());
+
+		// and again: 5 coins are too few, the dialog says so and offers only to surrender; the defeat's result
+		Assert.True(game.RunUntil(() => game.Find("Battle.Script.UIs.Dialogs.BattleDefeatCoinInfoDialog") != null, 30000), game.Screen());
+		Assert.Null(game.Find("Battle.Script.UIs.Dialogs.BattleDefeatCoinDialog"));
+		game.Tap("BattleDefeatCoinInfoDialog.OnSurrender");
+		Assert.True(game.RunUntil(() => game.Shows("Result(10)")), game.Screen());
+		Assert.True(game.RunUntil(() => ResultDone(game)), game.Screen());
+		Assert.Contains("ResultDlg(Clone)/Exp: 0", game.Screen());
+		Assert.DoesNotContain("ResultDlg(Clone)/Gold:", game.Screen());
+		Assert.False(player.Maps.ContainsKey(21));
+	}
 }

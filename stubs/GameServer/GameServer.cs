@@ -66,6 +66,7 @@ public sealed partial class GameServer : IDisposable
 		RegisterHelp();
 		RegisterMenu();
 		RegisterEvent();
+		RegisterBattle();
 		if (port == 0)
 		{
 			var probe = new TcpListener(IPAddress.Loopback, 0);
