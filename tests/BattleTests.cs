@@ -83,26 +83,44 @@ public class BattleTests
 		game.Frames(2);
 	}
 
-	/// <summary>A new account whose maps given are cleared and whose state is then arranged, logged in again, at the battle of
-	/// a map of the first chapter (its hard maps after the difficulty's tap).</summary>
-	static Game StartMap(GameServer server, Device device, out Player player, string map, bool hard, ulong[] cleared, Action<Player> arrange = null)
+	/// <summary>A new account whose state is arranged, logged in again, at the battle of the map that open picks from the
+	/// quest scene's lists.</summary>
+	static Game StartMap(GameServer server, Device device, out Player player, Action<Player> arrange, Action<Game> open)
 	{
 		using (Game first = device.Start())
 		{
 			player = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(first, "Hero"));
 		}
-		foreach (ulong id in cleared) player.Maps[id] = new Player.MapRecord { ClearCount = 1 };
-		arrange?.Invoke(player);
+		arrange(player);
 		Game game = device.Start();
 		StartUpTests.StartFromTitle(game);
 		StartUpTests.GoHome(game, "Hero");
 		GoToQuest(game);
-		game.Tap("QuestCountrySlot.OnClick");
-		TapSlot(game, "QuestStageSlot", "m_stageName", "第1章 防衛線");
-		if (hard) game.Tap("QuestMapDifficultyBtn.OnClick");
-		TapSlot(game, "QuestMapSlot", "m_mapName", map);
+		open(game);
 		StartMap(game);
 		return game;
+	}
+
+	/// <summary>Picks a map of the first chapter (a hard one after the difficulty's tap).</summary>
+	static Action<Game> Chapter1(string map, bool hard = false)
+	{
+		return game =>
+		{
+			game.Tap("QuestCountrySlot.OnClick");
+			TapSlot(game, "QuestStageSlot", "m_stageName", "第1章 防衛線");
+			if (hard) game.Tap("QuestMapDifficultyBtn.OnClick");
+			TapSlot(game, "QuestMapSlot", "m_mapName", map);
+		};
+	}
+
+	/// <summary>The maps cleared and the party's level (its units' exp).</summary>
+	static Action<Player> Cleared(ulong[] maps, ulong exp = 0)
+	{
+		return p =>
+		{
+			foreach (ulong id in maps) p.Maps[id] = new Player.MapRecord { ClearCount = 1 };
+			if (exp > 0) p.Units.ForEach(u => u.Exp = exp);
+		};
 	}
 
 	[Fact]
@@ -143,7 +161,7 @@ public class BattleTests
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		using var game = StartMap(server, device, out Player player, "1-1 上陸阻止(難)", true, new ulong[] { 1, 2, 3 });
+		using var game = StartMap(server, device, out Player player, Cleared(new ulong[] { 1, 2, 3 }), Chapter1("1-1 上陸阻止(難)", true));
 
 		// a long press on the skill shows what it does; the special's gauge is empty, so it cannot be chosen
 		WaitForCommand(game, "ミサキ");
@@ -201,8 +219,12 @@ public class BattleTests
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		// a party of level 10
-		using var game = StartMap(server, device, out Player player, "1-3 敵旗艦撃破", false, new ulong[] { 1, 2 }, p => p.Units.ForEach(u => u.Exp = 2250));
+		// the event's second map, of two waves, with a party 10 exp short of level 10
+		using var game = StartMap(server, device, out Player player, Cleared(new ulong[] { 31 }, 2240), game =>
+		{
+			game.Tap("QuestMain.SelectEventTab");
+			TapSlot(game, "QuestMapSlot", "m_mapName", "特別作戦 決戦");
+		});
 		WaitForCommand(game);
 		Assert.Contains("MaxText: 2", game.Screen());
 
@@ -217,7 +239,19 @@ public class BattleTests
 		// the first wave cleared, the second comes; then victory, and the result
 		Assert.True(game.RunUntil(() => game.Shows("NumText: 2"), 20000), game.Screen());
 		Assert.True(game.RunUntil(() => game.Shows("Result(10)"), 20000), game.Screen());
-		Assert.Equal("", game.Screen());
+		Assert.True(game.RunUntil(() => ResultDone(game)), game.Screen());
+		// the result: the map's exp, its gold with the gold found, its iron with the 20 of every result, a level up; kept on the
+		// server with the two waves' drops and the event's points
+		Assert.Contains("ResultDlg(Clone)/Exp: 30", game.Screen());
+		Assert.Contains("ResultDlg(Clone)/Gold: 200", game.Screen());
+		Assert.Contains("ResultDlg(Clone)/Iron: 70", game.Screen());
+		Assert.NotNull(game.Find("ResultLevelUpSpine"));
+		Assert.Equal((30UL, 10200U, 1070U, 7U), (player.Exp, player.Gold, player.Iron, player.ItemCount(32)));
+		Assert.Equal(1U, player.Maps[32].ClearCount);
+		Assert.Equal(100UL, player.EventPoints[2]);
+		Assert.All(player.Units, u => Assert.True(u.Exp > 2240));
+		game.Tap("ResultDlg.GoNext");
+		Assert.True(game.RunUntil(() => game.Shows("Quest(8)")), game.Screen());
 	}
 
 	/// <summary>The result dialog has shown all of the result.</summary>
@@ -241,12 +275,13 @@ public class BattleTests
 		using var server = new GameServer();
 		using var device = new Device(server);
 		// a revival ticket and 15 coins, against the hard map's stronger enemies
-		using var game = StartMap(server, device, out Player player, "1-1 上陸阻止(難)", true, new ulong[] { 1, 2, 3 }, p =>
+		using var game = StartMap(server, device, out Player player, p =>
 		{
+			Cleared(new ulong[] { 1, 2, 3 })(p);
 			p.Items[63] = 1;
 			p.Money = 0;
 			p.MoneyBonus = 15;
-		});
+		}, Chapter1("1-1 上陸阻止(難)", true));
 		WaitForCommand(game);
 		Auto(game);
 		Func<bool> partyDown = () => Units(game, "ally").Count == 0;

@@ -267,7 +267,8 @@ public sealed partial class GameServer
 	/// <summary>The result of the quest started last (the exercises' and special exercises' results come with their areas). A
 	/// victory clears the map, marks its EX goals, and adds the map's exp, gold and iron, the gold found, the drops that its
 	/// battle offers (one a wave), exp to the party's units, and on the first completion of all three goals its complete rewards
-	/// and coins. A defeat adds only the iron that every result brings; a result for another map than the one started, nothing.</summary>
+	/// and coins; event points and the CG pieces of its first clear. A defeat adds only the iron that every result brings; a result
+	/// for another map than the one started, nothing.</summary>
 	JsonObject GetQuestResult(Request req)
 	{
 		Player p = req.Player;
@@ -278,6 +279,7 @@ public sealed partial class GameServer
 		var drops = new JsonArray();
 		var perfect = new JsonArray();
 		var reply = new JsonObject { ["event_flg"] = 0 };
+		JsonNode album = null;
 		uint exp = 0, gold = 0, iron = 0, unitExp = 0;
 		if (map != null && p.QuestMapId == mapId)
 		{
@@ -327,14 +329,37 @@ public sealed partial class GameServer
 			reply["ex_clear0"] = record.ExClear0;
 			reply["ex_clear1"] = record.ExClear1;
 			reply["ex_clear2"] = record.ExClear2;
+			EventPoints(p, map, reply);
+			if (record.ClearCount == 1) album = Collection("albums").FirstOrDefault(a => a["maps"].AsArray().Any(m => (ulong)m == mapId));
 		}
 		p.QuestMapId = 0;
 		return new JsonObject
 		{
 			["server_status"] = 0, ["exp_result"] = exp, ["gold"] = gold, ["iron"] = iron,
 			["money_bonus"] = p.MoneyBonus, ["unit_exp"] = unitExp, ["drop_item"] = drops, ["quest_reply"] = reply,
-			["oil"] = p.Oil, ["update_time_oil"] = p.OilTime.ToString(DATE_FORMAT), ["perfect_item"] = perfect, ["cg_complete"] = 0,
+			["oil"] = p.Oil, ["update_time_oil"] = p.OilTime.ToString(DATE_FORMAT), ["perfect_item"] = perfect,
+			// a map's first clear opens its piece of its album's CG (1), or completes the album (2, with the CG's name)
+			["cg_complete"] = album == null ? 0 : AlbumCleared(p, album) ? 2 : 1, ["cg_complete_name"] = album == null ? "" : (string)album["cg_name"],
 		};
+	}
+
+	/// <summary>A victory on a map with event points (an event map's) adds them to the event in session: the points got, the
+	/// player's total and the event's total rewards with those it reached.</summary>
+	void EventPoints(Player p, JsonNode map, JsonObject reply)
+	{
+		JsonNode ev = EventInSession();
+		if (ev == null || map["event_point"] == null) return;
+		int id = (int)ev["event_id"];
+		p.EventPoints[id] = EventPoint(p, id) + (ulong)map["event_point"];
+		var rewards = ev["total_reward"].DeepClone().AsArray();
+		foreach (JsonNode reward in rewards) reward["achieve"] = p.EventPoints[id] >= (ulong)reward["event_point"] ? 1 : 0;
+		reply["event_flg"] = 1;
+		reply["event_item_id"] = 0;
+		reply["event_item_num"] = 0;
+		reply["get_event_item_num"] = 0;
+		reply["get_event_point"] = map["event_point"].DeepClone();
+		reply["event_point"] = p.EventPoints[id];
+		reply["event_reward"] = rewards;
 	}
 
 	/// <summary>Exp to the party's units below their level limit, the helper's slot aside, shared out and weighted by rarity as
