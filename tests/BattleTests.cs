@@ -30,12 +30,22 @@ public class BattleTests
 		StartMap(game);
 	}
 
-	/// <summary>The map's detail open: the party, then the battle.</summary>
-	static void StartMap(Game game)
+	/// <summary>The map's detail open: the party (with a helper), then the battle.</summary>
+	static void StartMap(Game game, string helper = null)
 	{
 		game.Frames(2);
 		game.Tap("QuestMapDataDlg.ClickCheckBtn");
 		game.Frames(2);
+		if (helper != null)
+		{
+			// the helper's unit in the third slot
+			game.Tap("QuestStartMng.SelectFriendStart");
+			Assert.True(game.RunUntil(() => game.Shows("UserName: " + helper)), game.Screen());
+			TapSlot(game, "QuestFriendSlot", "m_userName", helper);
+			static string Named(object o) { return (string)Game.Member(Game.Member(o, "gameObject"), "name"); }
+			Game.Call(Slots(game, "UnitSlot").First(u => Named(u) == "UnitSlot2" && Named(Game.Member(Game.Member(u, "transform"), "parent")) == "Formation0"), "ClickSlot");
+			game.Frames(2);
+		}
 		game.Tap("QuestStartMng.QuestStart", "false");
 		Assert.True(game.RunUntil(() => game.Shows("Battle(7)")), game.Screen());
 	}
@@ -74,18 +84,23 @@ public class BattleTests
 		return (float)skills.GetType().GetMethod("GetTotalCurrent", new[] { unit.GetType(), statusType }).Invoke(skills, new[] { unit, Enum.Parse(statusType, status) });
 	}
 
+	/// <summary>The active components of a game type: the slots of a list on screen.</summary>
+	static IEnumerable<object> Slots(Game game, string type)
+	{
+		object any = game.Find(type);
+		return ((Array)EngineType(any, "UnityEngine.Object").GetMethod("FindObjectsOfType", new[] { typeof(Type) }).Invoke(null, new object[] { any.GetType() })).Cast<object>();
+	}
+
 	/// <summary>Taps the slot of a list whose label (a Text field of the slot) reads so.</summary>
 	static void TapSlot(Game game, string type, string field, string label)
 	{
-		object any = game.Find(type);
-		var slots = (Array)EngineType(any, "UnityEngine.Object").GetMethod("FindObjectsOfType", new[] { typeof(Type) }).Invoke(null, new object[] { any.GetType() });
-		Game.Call(slots.Cast<object>().First(slot => (string)Game.Member(Game.Member(slot, field), "text") == label), "OnClick");
+		Game.Call(Slots(game, type).First(slot => (string)Game.Member(Game.Member(slot, field), "text") == label), "OnClick");
 		game.Frames(2);
 	}
 
 	/// <summary>A new account whose state is arranged, logged in again, at the battle of the map that open picks from the
 	/// quest scene's lists.</summary>
-	static Game StartMap(GameServer server, Device device, out Player player, Action<Player> arrange, Action<Game> open)
+	static Game StartMap(GameServer server, Device device, out Player player, Action<Player> arrange, Action<Game> open, string helper = null)
 	{
 		using (Game first = device.Start())
 		{
@@ -97,7 +112,7 @@ public class BattleTests
 		StartUpTests.GoHome(game, "Hero");
 		GoToQuest(game);
 		open(game);
-		StartMap(game);
+		StartMap(game, helper);
 		return game;
 	}
 
@@ -215,16 +230,22 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void TheMenusAutoModePlaysTheWavesToVictoryAndTheResult()
+	public void TheMenusAutoModePlaysTheWavesToVictoryTheResultAndLeavingItAsksToBefriendTheHelperThenPlaysTheScenario()
 	{
 		using var server = new GameServer();
+		ulong allyId;
+		using (var allyDevice = new Device(server))
+		using (var ally = allyDevice.Start())
+		{
+			allyId = StartUpTests.CreateAccountAndGoHome(ally, "Ally");
+		}
+		// the event's second map, of two waves, with a helper and a party 10 exp short of level 10
 		using var device = new Device(server);
-		// the event's second map, of two waves, with a party 10 exp short of level 10
 		using var game = StartMap(server, device, out Player player, Cleared(new ulong[] { 31 }, 2240), game =>
 		{
 			game.Tap("QuestMain.SelectEventTab");
 			TapSlot(game, "QuestMapSlot", "m_mapName", "特別作戦 決戦");
-		});
+		}, "Ally");
 		WaitForCommand(game);
 		Assert.Contains("MaxText: 2", game.Screen());
 
@@ -238,20 +259,30 @@ public class BattleTests
 
 		// the first wave cleared, the second comes; then victory, and the result
 		Assert.True(game.RunUntil(() => game.Shows("NumText: 2"), 20000), game.Screen());
-		Assert.True(game.RunUntil(() => game.Shows("Result(10)"), 20000), game.Screen());
-		Assert.True(game.RunUntil(() => ResultDone(game)), game.Screen());
-		// the result: the map's exp, its gold with the gold found, its iron with the 20 of every result, a level up; kept on the
-		// server with the two waves' drops and the event's points
+		Assert.True(game.RunUntil(() => ResultDone(game), 20000), game.Screen());
+
+		// the result: the map's exp, its gold (with any found), its iron with the 20 of every result, level ups; kept on the
+		// server with the waves' drops, as the game keeps them, the exp of the units that fought (the helper took the third's
+		// place) and the event's points
 		Assert.Contains("ResultDlg(Clone)/Exp: 30", game.Screen());
-		Assert.Contains("ResultDlg(Clone)/Gold: 200", game.Screen());
+		Assert.Contains("ResultDlg(Clone)/Gold: " + (player.Gold - 10000), game.Screen());
 		Assert.Contains("ResultDlg(Clone)/Iron: 70", game.Screen());
 		Assert.NotNull(game.Find("ResultLevelUpSpine"));
-		Assert.Equal((30UL, 10200U, 1070U, 7U), (player.Exp, player.Gold, player.Iron, player.ItemCount(32)));
+		Assert.Equal((30UL, 1070U), (player.Exp, player.Iron));
+		Assert.True(player.Gold >= 10150);
+		object items = game.Find("ResultDlg").GetType().Assembly.GetType("GlobalData").GetMethod("GetItemData", new[] { typeof(ushort) }).Invoke(null, new object[] { (ushort)32 });
+		Assert.Equal(player.ItemCount(32), (uint)Game.Member(items, "num"));
 		Assert.Equal(1U, player.Maps[32].ClearCount);
 		Assert.Equal(100UL, player.EventPoints[2]);
-		Assert.All(player.Units, u => Assert.True(u.Exp > 2240));
+		Assert.Equal(new[] { (1U, true), (2U, true), (3U, false) }, player.Units.Select(u => (u.CardId, u.Exp > 2240)));
+
+		// leaving: the request to befriend the helper, sent; then the map's scenario after its first clear, which the story
+		// player takes
 		game.Tap("ResultDlg.GoNext");
-		Assert.True(game.RunUntil(() => game.Shows("Quest(8)")), game.Screen());
+		Assert.True(game.RunUntil(() => game.Shows("FriendText: 【ユーザー名:Ally】さんに戦友申請を行いますか？")), game.Screen());
+		game.Tap("ResultDlg.SendFriend");
+		Assert.True(game.RunUntil(() => server.FindPlayer(allyId).Friends.ContainsKey(player.Id) && game.Shows("ADV(3)")), game.Screen());
+		Assert.Equal("event_2_end", Game.Member(game.Static("ScriptManager.s_Instance"), "m_labelName"));
 	}
 
 	/// <summary>The result dialog has shown all of the result.</summary>
@@ -284,7 +315,6 @@ public class BattleTests
 		}, Chapter1("1-1 上陸阻止(難)", true));
 		WaitForCommand(game);
 		Auto(game);
-		Func<bool> partyDown = () => Units(game, "ally").Count == 0;
 
 		// the party falls: the ticket revives it
 		Assert.True(game.RunUntil(() => game.Find("Battle.Script.UIs.Dialogs.BattleDefeatDlg") != null, 30000), game.Screen());
@@ -313,5 +343,27 @@ public class BattleTests
 		Assert.Contains("ResultDlg(Clone)/Exp: 0", game.Screen());
 		Assert.DoesNotContain("ResultDlg(Clone)/Gold:", game.Screen());
 		Assert.False(player.Maps.ContainsKey(21));
+	}
+
+	[Fact]
+	public void WithdrawingFromTheMenuLosesTheBattleAndItsResultLeadsBackToTheQuests()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = device.Start();
+		Player player = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Hero"));
+		StartFirstMap(game);
+		WaitForCommand(game);
+		uint iron = player.Iron;
+
+		game.Tap("MenuBtn/Button.onClick");
+		game.Tap("BattleMenuDialog.OnWithdrawal");
+		Assert.True(game.RunUntil(() => ResultDone(game)), game.Screen());
+		Assert.DoesNotContain("ResultDlg(Clone)/Gold:", game.Screen());
+		Assert.Equal(iron + 20, player.Iron);
+		Assert.False(player.Maps.ContainsKey(1));
+		game.Tap("ResultDlg.GoNext");
+		Assert.True(game.RunUntil(() => game.Shows("Quest(8)") && game.Shows("MapName: 1-1 上陸阻止")), game.Screen());
+		Assert.DoesNotContain("1-2 防衛線死守", game.Screen());
 	}
 }

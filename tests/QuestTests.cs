@@ -143,8 +143,11 @@ public class QuestTests
 		Assert.Equal(player.ItemCount(33), (uint)Game.Member(ClientData(game, "GetItemData", (ushort)33), "num"));
 		Assert.All(player.Units, u => Assert.Equal(u.Exp, (ulong)Game.Member(ClientData(game, "GetUnitData", u.PcardId), "exp")));
 
-		// on to the popup that the next chapter is open, and back to the map list, where the chapter's hard map is open now
+		// on to the dialog of the chapter's CG completed, the popup that the next chapter is open, and back to the map list, where
+		// the chapter's hard map is open now
 		game.Tap("ResultDlg.GoNext");
+		Assert.True(game.RunUntil(() => game.Shows("CgCompleteDlg/CharaName: レイカ")), game.Screen());
+		game.Tap("ResultDlg.CloseCGCompleteDlg", "false");
 		Assert.True(game.RunUntil(() => (bool)game.Static("ChapterOpenDlg.IsShowing")), game.Screen());
 		game.Tap("ChapterOpenDlg.CloseWindow");
 		Assert.True(game.RunUntil(() => game.Shows("Quest(8)") && game.Shows("MapName: 1-3 敵旗艦撃破")), game.Screen());
