@@ -92,9 +92,6 @@ public sealed class GameHost
 		case "screen":
 			m_out.Write(Screen());
 			break;
-		case "dump": // DEBUG
-			for (int si = 0; si < UnitySceneManager.sceneCount; si++) foreach (GameObject r in UnitySceneManager.GetSceneAt(si).GetRootGameObjects()) foreach (Transform tr in r.GetComponentsInChildren<Transform>(true)) { GameObject go = tr.gameObject; if (rest.Length == 0 || Path(go.transform).Contains(rest)) m_out.WriteLine((go.activeInHierarchy ? "+ " : "- ") + Path(go.transform) + " [" + string.Join(",", Array.ConvertAll(go.GetComponents<Component>(), c => c.GetType().Name)) + "] " + go.transform.position); }
-			break;
 		case "quit":
 			PlayerLoop.Quit();
 			return false;

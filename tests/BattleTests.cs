@@ -50,10 +50,20 @@ public class BattleTests
 		Assert.True(game.RunUntil(() => game.Shows("Battle(7)")), game.Screen());
 	}
 
-	/// <summary>Waits for the player's turn (of that unit): the command panel is open.</summary>
+	/// <summary>Waits for the player's turn (of that unit): the command panel's buttons are on screen.</summary>
 	static void WaitForCommand(Game game, string unit = "")
 	{
-		Assert.True(game.RunUntil(() => game.Find("Battle.Script.UIs.ActiveUnit.ActiveUnitPresenter") != null && game.Shows("NamePlateText: " + unit)), game.Screen());
+		Func<bool> open = () => game.Find("ButtonExtention") != null && Slots(game, "ButtonExtention").Any(b => (string)Game.Member(Game.Member(b, "gameObject"), "name") == "CmdBtnAttack");
+		Assert.True(game.RunUntil(() => open() && game.Shows("NamePlateText: " + unit)), game.Screen());
+	}
+
+	/// <summary>Waits for the turn of one of the party: its name.</summary>
+	static string NextTurn(Game game)
+	{
+		string[] party = { "ミサキ", "レイカ", "シズク" };
+		WaitForCommand(game);
+		Assert.True(game.RunUntil(() => party.Any(unit => game.Shows("NamePlateText: " + unit))), game.Screen());
+		return party.First(unit => game.Shows("NamePlateText: " + unit));
 	}
 
 	/// <summary>A tap on the screen where the game looks for it (a target on the field).</summary>
@@ -323,6 +333,26 @@ public class BattleTests
 		game.Tap("BattleDefeatItemDlg.OnAgree");
 		Assert.True(game.RunUntil(() => Units(game, "ally").Count == 3), game.Screen());
 		Assert.Equal(0U, player.ItemCount(63));
+
+		// revived, the party's special gauges are full: with auto off, the player chooses Reika's special, on all the enemies
+		// (the others attack as their turns come first)
+		Auto(game);
+		for (string turn = NextTurn(game); turn != "レイカ"; turn = NextTurn(game))
+		{
+			game.Tap("CmdBtnAttack/ButtonExtention.onClick");
+			Touch(game, EnemyHexes[0]);
+			Assert.True(game.RunUntil(() => !game.Shows("NamePlateText: " + turn)), game.Screen());
+		}
+		object reika = Units(game, "ally").First(u => Name(u) == "レイカ");
+		List<object> enemies = Units(game, "enem");
+		int[] hp = enemies.Select(Hp).ToArray();
+		Assert.Equal(100, Convert.ToInt32(Game.Member(Game.Member(reika, "SpecialChargeValue"), "Value")));
+		game.Tap("CmdBtnSpecial/ButtonExtention.onClick");
+		Touch(game, EnemyHexes[0]);
+		Assert.True(game.RunUntil(() => Hp(enemies[0]) < hp[0] && Hp(enemies[1]) < hp[1]), game.Screen());
+		Assert.Equal(0, Convert.ToInt32(Game.Member(Game.Member(reika, "SpecialChargeValue"), "Value")));
+		Assert.True(game.RunUntil(() => !game.Shows("NamePlateText: レイカ")), game.Screen());
+		Auto(game);
 
 		// it falls again: a ticket bought with 10 of the coins revives it
 		Assert.True(game.RunUntil(() => game.Find("Battle.Script.UIs.Dialogs.BattleDefeatCoinDialog") != null, 30000), game.Screen());
