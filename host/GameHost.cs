@@ -105,10 +105,11 @@ public sealed class GameHost
 	// ---- tap ----
 
 	// Calls the public method on the active component of the type, as a button wired to it in the editor would: a method
-	// that returns IEnumerator is started as a coroutine of that component. "Button.onClick" taps the button itself ("ButtonExtention.onLongPress" presses it long). "Object/Type.Method" names the object too, where
-	// several carry the type (the menu's MenuSceneBtn). A public static method is called as it is: "Application.Quit" (the player
-	// closes the app), "GUILayout.Click LABEL" (a click on a button of the immediate-mode GUI), "SceneManager.SetScene MODEL_DEBUG"
-	// (the developer opens a scene, as from the editor). Returns the method's result.
+	// that returns IEnumerator is started as a coroutine of that component. "Button.onClick" taps the button itself
+	// ("ButtonExtention.onLongPress" presses it long). "Object/Type.Method" names the object too, where several carry the type
+	// (the menu's MenuSceneBtn). A public static method is called as it is: "Application.Quit" (the player closes the app),
+	// "GUILayout.Click LABEL" (a click on a button of the immediate-mode GUI), "SceneManager.SetScene MODEL_DEBUG" (the developer
+	// opens a scene, as from the editor). Returns the method's result.
 	public object Tap(string typeAndMethod, string arg = null)
 	{
 		int dot = typeAndMethod.LastIndexOf('.');
