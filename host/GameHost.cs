@@ -105,11 +105,10 @@ public sealed class GameHost
 	// ---- tap ----
 
 	// Calls the public method on the active component of the type, as a button wired to it in the editor would: a method
-	// that returns IEnumerator is started as a coroutine of that component. "Button.onClick" taps the button itself
-	// ("ButtonExtention.onLongPress" presses it long). "Object/Type.Method" names the object too, where several carry the type
-	// (the menu's MenuSceneBtn). A public static method is called as it is: "Application.Quit" (the player closes the app),
-	// "GUILayout.Click LABEL" (a click on a button of the immediate-mode GUI), "SceneManager.SetScene MODEL_DEBUG" (the developer
-	// opens a scene, as from the editor). Returns the method's result.
+	// that returns IEnumerator is started as a coroutine of that component. "Button.onClick" taps the button itself. "Object/Type.Method" names the object too, where
+	// several carry the type (the menu's MenuSceneBtn). A public static method is called as it is: "Application.Quit" (the player
+	// closes the app), "GUILayout.Click LABEL" (a click on a button of the immediate-mode GUI), "SceneManager.SetScene MODEL_DEBUG"
+	// (the developer opens a scene, as from the editor). Returns the method's result.
 	public object Tap(string typeAndMethod, string arg = null)
 	{
 		int dot = typeAndMethod.LastIndexOf('.');
@@ -119,7 +118,8 @@ public sealed class GameHost
 		if (slash >= 0) { objectName = typeName.Substring(0, slash); typeName = typeName.Substring(slash + 1); }
 		System.Type type = FindType(typeName);
 		string methodName = typeAndMethod.Substring(dot + 1);
-		// a button's (or toggle's) event itself, "Button.onClick": what the player's tap (or long press) on it sets off
+		// a button's (or toggle's) event itself, "Button.onClick": what the player's tap on it sets off (a field too, as
+		// "ButtonExtention.onLongPress", what a long press sets off)
 		MemberInfo evt = (MemberInfo)type.GetProperty(methodName) ?? type.GetField(methodName);
 		bool isEvent = evt != null && typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(evt is PropertyInfo ? ((PropertyInfo)evt).PropertyType : ((FieldInfo)evt).FieldType);
 		MethodInfo method = isEvent ? null : FindMethod(type, methodName, arg != null);
