@@ -42,8 +42,7 @@ public class BattleTests
 			game.Tap("QuestStartMng.SelectFriendStart");
 			Assert.True(game.RunUntil(() => game.Shows("UserName: " + helper)), game.Screen());
 			TapSlot(game, "QuestFriendSlot", "m_userName", helper);
-			static string Named(object o) { return (string)Game.Member(Game.Member(o, "gameObject"), "name"); }
-			Game.Call(Slots(game, "UnitSlot").First(u => Named(u) == "UnitSlot2" && Named(Game.Member(Game.Member(u, "transform"), "parent")) == "Formation0"), "ClickSlot");
+			Game.Call(Slots(game, "UnitSlot").ElementAt(2), "ClickSlot");
 			game.Frames(2);
 		}
 		game.Tap("QuestStartMng.QuestStart", "false");
@@ -395,5 +394,36 @@ public class BattleTests
 		game.Tap("ResultDlg.GoNext");
 		Assert.True(game.RunUntil(() => game.Shows("Quest(8)") && game.Shows("MapName: 1-1 上陸阻止")), game.Screen());
 		Assert.DoesNotContain("1-2 防衛線死守", game.Screen());
+	}
+
+	[Fact]
+	public void TheDebugPanelsShowTheUnitsDataTheirNamesAndTheSwitches()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = device.Start();
+		StartUpTests.CreateAccountAndGoHome(game, "Hero");
+		StartFirstMap(game);
+		WaitForCommand(game);
+
+		// the info window: the enemies' data
+		game.Tap("BattleDebugMenu.OpenDebugMenu");
+		game.Frames(2);
+		game.Tap("BattleDebug_Info.DisplayEnemData");
+		Assert.Contains("CharaData0/Data/Data0: アオイ", game.Screen());
+		Assert.Contains("CharaData0/Data/Data1: 300/300", game.Screen());
+		Assert.Contains("CharaData2/Data/Data0: なし", game.Screen());
+
+		// the value window: the names of both sides; the config window: a switch turned on
+		game.Tap("BattleDebugMenu.OpenValueWindow");
+		game.Tap("BattleDebug_Value.OnDebugValue");
+		Assert.Contains("ValueWindow/Names5: アオイ", game.Screen());
+		Assert.DoesNotContain("CharaData0/Data/Data0", game.Screen());
+		game.Tap("BattleDebugMenu.OpenConfigWindow");
+		game.Tap("Switch0/Button.onClick");
+		object config = game.Find("Battle.Script.DebugGame.BattleDebug_Config");
+		Assert.True((bool)Game.Member(Game.Member(config, "Is_AllyTurn"), "Value"));
+		game.Tap("BattleDebugMenu.CloseDebugMenu");
+		Assert.Null(game.Find("Battle.Script.DebugGame.BattleDebug_Config"));
 	}
 }
