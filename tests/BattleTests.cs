@@ -241,13 +241,12 @@ public class BattleTests
 	[Fact]
 	public void TheMenusAutoModePlaysTheWavesToVictoryTheResultAndLeavingItAsksToBefriendTheHelperThenPlaysTheScenario()
 	{
+		// another player, the helper
 		using var server = new GameServer();
+		using var allyDevice = new Device(server);
 		ulong allyId;
-		using (var allyDevice = new Device(server))
-		using (var ally = allyDevice.Start())
-		{
-			allyId = StartUpTests.CreateAccountAndGoHome(ally, "Ally");
-		}
+		using (Game ally = allyDevice.Start()) allyId = StartUpTests.CreateAccountAndGoHome(ally, "Ally");
+
 		// the event's second map, of two waves, with a helper and a party 10 exp short of level 10
 		using var device = new Device(server);
 		using var game = StartMap(server, device, out Player player, Cleared(new ulong[] { 31 }, 2240), game =>
