@@ -168,13 +168,14 @@ public class BattleTests
 		string first = Name(Units(game, "ally").OrderByDescending(u => Convert.ToInt32(Param(u, "fluct", "atk_speed"))).First());
 		Assert.Contains("NamePlateText: " + first, game.Screen());
 
-		// a long press on the attack tells its kind; the attack, then a tap on the second enemy: it takes the hit, the other
-		// does not, and the turn passes
+		// a long press on the attack tells its kind; the attack, then a tap on the second enemy: it takes the hit (its number
+		// pops up), the other does not, and the turn passes
 		game.Tap("CmdBtnAttack/ButtonExtention.onLongPress");
 		Assert.Contains("SkillName: 刺突", game.Screen());
 		game.Tap("CmdBtnAttack/ButtonExtention.onClick");
 		int[] hp = enemies.Select(Hp).ToArray();
 		Touch(game, EnemyHexes[1]);
+		Assert.True(game.RunUntil(() => game.Find("Battle.Script.UIs.Numbers.NumberSpine") != null), game.Screen());
 		Assert.True(game.RunUntil(() => !game.Shows("NamePlateText: " + first)), game.Screen());
 		Assert.Equal(hp[0], Hp(enemies[0]));
 		Assert.True(Hp(enemies[1]) < hp[1]);
@@ -203,7 +204,7 @@ public class BattleTests
 		Assert.True(Hp(enemies[1]) < hp[1]);
 
 		// the commander's passive has raised the party's attack since the battle began; her skill now raises its defence for
-		// two turns, which she confirms with a tap on one of her own
+		// two turns, which she confirms with a tap on one of her own, and a popup shows over them
 		List<object> allies = Units(game, "ally");
 		Assert.All(allies, u => Assert.Equal(10f, Buff(game, u, "ATK")));
 		WaitForCommand(game, "シズク");
@@ -212,6 +213,7 @@ public class BattleTests
 		WaitForCommand(game, "レイカ");
 		game.Tap("CmdBtnSkill0/ButtonExtention.onClick");
 		Touch(game, AllyHex);
+		Assert.True(game.RunUntil(() => game.Find("Battle.Script.UIs.SkillBuffInfo.BattleSkillBuffInfo") != null), game.Screen());
 		Assert.True(game.RunUntil(() => Buff(game, allies[0], "DEF") > 0), game.Screen());
 		Assert.All(allies, u => Assert.Equal(20f, Buff(game, u, "DEF")));
 
