@@ -8,7 +8,7 @@ using Xunit;
 /// mode, victory, withdrawal and defeat with its revivals, and the result.</summary>
 public class BattleTests
 {
-	// where the field camera shows the hexes (pixels): the enemies' front hexes 0 and 1
+	// where the field camera shows the hexes (pixels): the enemies' front hexes 0 and 1, the allies' middle one
 	static readonly (float, float)[] EnemyHexes = { (744f, 378f), (744f, 540f) };
 	static readonly (float, float) AllyHex = (1176f, 540f);
 
@@ -20,7 +20,7 @@ public class BattleTests
 		Assert.True(game.RunUntil(() => game.Shows("Quest(8)") && game.Find("QuestCountrySlot") != null), game.Screen());
 	}
 
-	/// <summary>The first map of the first chapter (1-1) started: the battle, its first command panel open.</summary>
+	/// <summary>The first map of the first chapter (1-1) started: the battle.</summary>
 	static void StartFirstMap(Game game)
 	{
 		GoToQuest(game);
