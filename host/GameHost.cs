@@ -1,5 +1,5 @@
 // The host's player: registers the scene table, points the player's folders, loads scene 0 and runs frames, and carries
-// out the player's commands (frames, tap, type, screen, quit). Program.Main and the tests use it.
+// out the player's commands (frames, tap, touch, type, screen, quit). Program.Main and the tests use it.
 using System;
 using System.Collections;
 using System.Globalization;
@@ -77,6 +77,15 @@ public sealed class GameHost
 			}
 			catch (HostException e) { m_out.WriteLine("tap: " + e.Message); }
 			break;
+		case "touch":
+			string[] xy = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			float x, y;
+			if (xy.Length != 2 || !float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x) || !float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y)) {
+				m_out.WriteLine("touch: a point X Y (pixels from the bottom left) is needed");
+				return true;
+			}
+			Touch(x, y);
+			break;
 		case "type":
 			try { Type(rest); }
 			catch (HostException e) { m_out.WriteLine("type: " + e.Message); }
@@ -88,7 +97,7 @@ public sealed class GameHost
 			PlayerLoop.Quit();
 			return false;
 		default:
-			m_out.WriteLine("unknown command: " + command + " (frames N, tap Type.Method [arg], type TEXT, screen, quit)");
+			m_out.WriteLine("unknown command: " + command + " (frames N, tap Type.Method [arg], touch X Y, type TEXT, screen, quit)");
 			break;
 		}
 		return !PlayerLoop.HasQuit;
@@ -111,9 +120,10 @@ public sealed class GameHost
 		if (slash >= 0) { objectName = typeName.Substring(0, slash); typeName = typeName.Substring(slash + 1); }
 		System.Type type = FindType(typeName);
 		string methodName = typeAndMethod.Substring(dot + 1);
-		// a button's (or toggle's) event itself, "Button.onClick": what the player's tap on it sets off
-		PropertyInfo evt = type.GetProperty(methodName);
-		bool isEvent = evt != null && typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(evt.PropertyType);
+		// a button's (or toggle's) event itself, "Button.onClick": what the player's tap on it sets off (a field too, as
+		// "ButtonExtention.onLongPress", what a long press sets off)
+		MemberInfo evt = (MemberInfo)type.GetProperty(methodName) ?? type.GetField(methodName);
+		bool isEvent = evt != null && typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(evt is PropertyInfo ? ((PropertyInfo)evt).PropertyType : ((FieldInfo)evt).FieldType);
 		MethodInfo method = isEvent ? null : FindMethod(type, methodName, arg != null);
 		Component target = null;
 		if (isEvent || !method.IsStatic) {
@@ -123,7 +133,7 @@ public sealed class GameHost
 		if (isEvent) {
 			Selectable selectable = target as Selectable;
 			if (selectable != null && !selectable.IsInteractable()) throw new HostException(Path(target.transform) + " is not interactable");
-			object e = evt.GetValue(target);
+			object e = evt is PropertyInfo ? ((PropertyInfo)evt).GetValue(target) : ((FieldInfo)evt).GetValue(target);
 			MethodInfo invoke = e.GetType().GetMethod("Invoke");
 			ParameterInfo[] eps = invoke.GetParameters();
 			return invoke.Invoke(e, eps.Length == 0 ? null : new[] { Convert(arg, eps[0].ParameterType) });
@@ -209,6 +219,18 @@ public sealed class GameHost
 		catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException || e is ArgumentException) {
 			throw new HostException("'" + arg + "' is no " + type.Name);
 		}
+	}
+
+	// ---- touch ----
+
+	// A tap on the screen at a point (pixels from the bottom left), where the game looks for it itself (Input): the mouse
+	// button goes down there for a frame, then up.
+	public void Touch(float x, float y)
+	{
+		UnityEngine.Input.mousePosition = new Vector3(x, y, 0f);
+		UnityEngine.Input.SetMouseButton(0, true);
+		RunFrames(1);
+		UnityEngine.Input.SetMouseButton(0, false);
 	}
 
 	// ---- type ----

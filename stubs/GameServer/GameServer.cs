@@ -68,6 +68,7 @@ public sealed partial class GameServer : IDisposable
 		RegisterEvent();
 		RegisterEquip();
 		RegisterExercises();
+		RegisterBattle();
 		if (port == 0)
 		{
 			var probe = new TcpListener(IPAddress.Loopback, 0);
