@@ -293,6 +293,10 @@ public class BattleTests
 		game.Tap("ResultDlg.SendFriend");
 		Assert.True(game.RunUntil(() => server.FindPlayer(allyId).Friends.ContainsKey(player.Id) && game.Shows("ADV(3)")), game.Screen());
 		Assert.Equal("event_2_end", Game.Member(game.Static("ScriptManager.s_Instance"), "m_labelName"));
+		// the story skipped whole, the way back leads to the quests
+		Assert.True(game.RunUntil(() => game.FindAll("UnityEngine.UI.Button").Any(b => (string)Game.Member(b, "name") == "SkipAllBtn")), game.Screen());
+		game.Tap("SkipAllBtn/Button.onClick");
+		Assert.True(game.RunUntil(() => !game.Shows("ADV(3)") && game.Shows("Quest(8)")), game.Screen());
 	}
 
 	/// <summary>The result dialog has shown all of the result.</summary>

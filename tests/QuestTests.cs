@@ -376,5 +376,12 @@ public class QuestTests
 		Assert.Equal("PLAY_EV_ADV", Game.Member(scripts, "m_gameModeState").ToString());
 		Assert.DoesNotContain("SendQuestStart", server.CallLog);
 		Assert.False(game.Shows("Battle(7)"));
+		// the story played to its end, the quest starts
+		Assert.True(game.RunUntil(() =>
+		{
+			if (game.Shows("ADV(3)")) game.Tap("Screen/Button.onClick");
+			return game.Shows("Battle(7)");
+		}), game.Screen());
+		Assert.Contains("SendQuestStart", server.CallLog);
 	}
 }
