@@ -329,4 +329,73 @@ public class ExercisesTests
 		Assert.Equal(0, Convert.ToInt32(Game.Member(battle, "special_formation_index0")));
 		Assert.Equal(1, Convert.ToInt32(Game.Member(battle, "special_formation_index1")));
 	}
+
+	/// <summary>From the lobby, a sortie against the opponent of that name: the battle, played in auto mode.</summary>
+	static void Sortie(Game game, string opponent)
+	{
+		game.Tap("ExercisesMainMng.ClickReadyBtn");
+		Assert.True(game.RunUntil(() => Opponents(game).Length == 3 && game.Idle), game.Screen());
+		Game.Call(game.FindAll("ExercisesEnemySlot")[Array.IndexOf(Opponents(game), opponent)], "ClickBattleBtn");
+		game.Frames(2);
+		game.Tap("ExercisesBattleStartDlgYes/Button.onClick");
+		Assert.True(game.RunUntil(() => game.Shows("NamePlateText")), game.Screen());
+		game.Tap("MenuBtn/Button.onClick");
+		game.Tap("AutoBtn/Button.onClick");
+		game.Tap("MenuCloseBtn/Button.onClick");
+	}
+
+	/// <summary>A player whose exercises team is the first three units, at that level (exp) and with those points.</summary>
+	static Game StartWithTeam(GameServer server, Device device, ulong exp, uint bp, out Player player)
+	{
+		Player p = null;
+		Game game = FormationTests.StartArranged(server, device, arranged =>
+		{
+			p = arranged;
+			for (int i = 0; i < 3; i++)
+			{
+				p.Formations[6].PcardId[i] = p.Units[i].PcardId;
+				p.Units[i].Exp = exp;
+			}
+			p.Bp = p.BpMax = bp;
+		});
+		player = p;
+		return game;
+	}
+
+	[Fact]
+	public void AVictoryAddsPointsAndTheClassReachedGivesItsDegreeCoinsAndCubes()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = StartWithTeam(server, device, 20000, 950, out Player p);
+		uint coins = p.MoneyBonus, cubes = p.ItemCount(6);
+		OpenExercises(game);
+		Sortie(game, "エリカ");
+
+		// won against a commander with fewer points: 100 more, the class 一等兵 reached, and its degree
+		Assert.True(game.RunUntil(() => game.Shows("DegreeDlg/DlgObj/DegreeName: 一等兵"), 30000), game.Screen());
+		object result = game.Find("ResultDlg");
+		Assert.Equal(1050, FormationTests.Number(Game.Member(result, "m_victoryPoint")));
+		Assert.Equal(100, FormationTests.Number(Game.Member(result, "m_victoryPointPlus")));
+		Assert.Contains("ResultDlg(Clone)/RenkText: 一等兵", game.Screen());
+		Assert.True((bool)Game.Member(Game.Member(result, "m_renkSpine"), "activeSelf"));
+		Assert.Equal((1050u, 1u, 1u), (p.Bp, p.WinCount, p.WinStreak));
+		Assert.Contains(2, p.Degrees);
+
+		// the class's rewards: its coins the first time, and its cubes
+		game.Tap("DegreeDlg.CloseDlg");
+		Assert.True(game.RunUntil(() => game.Shows("ItemDialog/MainSingleWindow/ItemName: 萌えコイン")), game.Screen());
+		Assert.Contains("ItemAmount: 20", game.Screen());
+		game.Tap("ItemDialog.OnOk");
+		Assert.True(game.RunUntil(() => game.Shows("ItemName: コアキューブ")), game.Screen());
+		Assert.Contains("ItemAmount: 100", game.Screen());
+		game.Tap("ItemDialog.OnOk");
+		Assert.True(game.RunUntil(() => (bool)Game.Member(result, "m_isEnd")), game.Screen());
+		Assert.Equal((coins + 20, cubes + 100), (p.MoneyBonus, p.ItemCount(6)));
+		Assert.Equal(p.MoneyBonus, (uint)Game.Member(Game.Call(game.Find("GlobalData"), "GetUserData"), "money_bonus"));
+
+		// back to the opponents, with the new points
+		game.Tap("ResultDlg.GoNext");
+		Assert.True(game.RunUntil(() => game.Shows("ReadyObj/UserSlot/Bp: 1050") && game.Idle), game.Screen());
+	}
 }

@@ -271,6 +271,7 @@ public sealed partial class GameServer
 	/// for another map than the one started, nothing.</summary>
 	JsonObject GetQuestResult(Request req)
 	{
+		if (req["exercises"] == "1") return ExercisesResult(req);
 		Player p = req.Player;
 		RecoverOil(p);
 		ulong mapId = req.ULong("map_id");
