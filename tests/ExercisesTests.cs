@@ -2,8 +2,9 @@ using System;
 using System.Linq;
 using Xunit;
 
-/// <summary>The PvP exercises (lobby, opponents, sorties, rankings and rewards, team edit, a sortie's start) and the special
-/// exercises' lobby, against the server's exercises (data/exercises.json with its rivals) and the player's state.</summary>
+/// <summary>The PvP exercises (lobby, opponents, sorties, rankings and rewards, team edit, the battle and its result) and the
+/// special exercises (lobby, battle and result), against the server's exercises (data/exercises.json with its rivals) and the
+/// player's state.</summary>
 public class ExercisesTests
 {
 	// ExercisesMain.STATE: the lobby, the team edit
@@ -27,6 +28,14 @@ public class ExercisesTests
 	static void GoHome(Game game)
 	{
 		Assert.True(game.RunUntil(() => game.Shows("Home(4)") && !game.Shows("Exercises(15)") && !game.Shows("SpecialExercises(17)")), game.Screen());
+	}
+
+	/// <summary>The season's lock told (with a note on a battle's result), and its confirmation's way home.</summary>
+	static void SentHome(Game game, string note)
+	{
+		Assert.True(game.RunUntil(() => game.Shows("ConfirmationCheckText: " + LOCKED + note), 30000), game.Screen());
+		game.Tap("ConfirmationDlg.ClickCancelBtn");
+		GoHome(game);
 	}
 
 	/// <summary>The texts on screen at paths ending so, in order.</summary>
@@ -104,9 +113,7 @@ public class ExercisesTests
 		server.ExercisesStatus = 2;
 		Assert.True(game.RunUntil(() => game.Idle), game.Screen());
 		game.Tap("HomeMain.ClickExercisesBtn");
-		Assert.True(game.RunUntil(() => game.Shows("ConfirmationCheckText: " + LOCKED)), game.Screen());
-		game.Tap("ConfirmationDlg.ClickCancelBtn");
-		GoHome(game);
+		SentHome(game, "");
 	}
 
 	[Fact]
@@ -170,11 +177,9 @@ public class ExercisesTests
 		game.Tap("Slot1-2/UnitSlot.ClickSlot");
 		game.Frames(10);
 		FormationTests.TapUnit(game, "レイカ");
-		Assert.True(game.RunUntil(() => game.Shows("ConfirmationCheckText: " + LOCKED)), game.Screen());
+		SentHome(game, "");
 		Assert.Equal(0UL, ((ulong[])Game.Member(Game.Call(game.Find("GlobalData"), "GetUserFormationExercisesData"), "pcard_id"))[1]);
 		Assert.Equal(0UL, p.Formations[6].PcardId[1]);
-		game.Tap("ConfirmationDlg.ClickCancelBtn");
-		GoHome(game);
 
 		// open again: the sortie spends one and goes to the battle against the opponent
 		server.ExercisesStatus = 0;
@@ -330,7 +335,7 @@ public class ExercisesTests
 		Assert.Equal(1, Convert.ToInt32(Game.Member(battle, "special_formation_index1")));
 	}
 
-	/// <summary>From the lobby, a sortie against the opponent of that name: the battle, played in auto mode.</summary>
+	/// <summary>From the lobby, a sortie against the opponent of that name: its battle shows its first turn.</summary>
 	static void Sortie(Game game, string opponent)
 	{
 		game.Tap("ExercisesMainMng.ClickReadyBtn");
@@ -339,9 +344,22 @@ public class ExercisesTests
 		game.Frames(2);
 		game.Tap("ExercisesBattleStartDlgYes/Button.onClick");
 		Assert.True(game.RunUntil(() => game.Shows("NamePlateText")), game.Screen());
+	}
+
+	/// <summary>Auto mode on from the battle's menu, closed with its closer (an exercise's, or a quest's).</summary>
+	static void Auto(Game game, string close)
+	{
+		Assert.True(game.RunUntil(() => game.Shows("NamePlateText")), game.Screen());
 		game.Tap("MenuBtn/Button.onClick");
 		game.Tap("AutoBtn/Button.onClick");
-		game.Tap("MenuCloseBtn/Button.onClick");
+		game.Tap(close + "/Button.onClick");
+	}
+
+	/// <summary>The result has shown all it shows.</summary>
+	static bool ResultDone(Game game)
+	{
+		object result = game.Find("ResultDlg");
+		return result != null && (bool)Game.Member(result, "m_isEnd");
 	}
 
 	/// <summary>A player whose exercises team is the first three units, at that level (exp) and with those points.</summary>
@@ -371,6 +389,7 @@ public class ExercisesTests
 		uint coins = p.MoneyBonus, cubes = p.ItemCount(6);
 		OpenExercises(game);
 		Sortie(game, "エリカ");
+		Auto(game, "MenuCloseBtnEx");
 
 		// won against a commander with fewer points: 100 more, the class 一等兵 reached, and its degree
 		Assert.True(game.RunUntil(() => game.Shows("DegreeDlg/DlgObj/DegreeName: 一等兵"), 30000), game.Screen());
@@ -390,12 +409,92 @@ public class ExercisesTests
 		Assert.True(game.RunUntil(() => game.Shows("ItemName: コアキューブ")), game.Screen());
 		Assert.Contains("ItemAmount: 100", game.Screen());
 		game.Tap("ItemDialog.OnOk");
-		Assert.True(game.RunUntil(() => (bool)Game.Member(result, "m_isEnd")), game.Screen());
+		Assert.True(game.RunUntil(() => ResultDone(game)), game.Screen());
 		Assert.Equal((coins + 20, cubes + 100), (p.MoneyBonus, p.ItemCount(6)));
 		Assert.Equal(p.MoneyBonus, (uint)Game.Member(Game.Call(game.Find("GlobalData"), "GetUserData"), "money_bonus"));
 
 		// back to the opponents, with the new points
 		game.Tap("ResultDlg.GoNext");
 		Assert.True(game.RunUntil(() => game.Shows("ReadyObj/UserSlot/Bp: 1050") && game.Idle), game.Screen());
+	}
+
+	[Fact]
+	public void ADefeatEndsTheStreakWithoutPointsAResultOfTheClosingSeasonIsSavedAndOneOfTheLockedSeasonIsNot()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = StartWithTeam(server, device, 0, 950, out Player p);
+		p.WinStreak = 2;
+		OpenExercises(game);
+
+		// the season closes during a battle against a stronger team, which is lost: no points, the streak ended, the defeat
+		// saved, and the lobby closes
+		Sortie(game, "ヴァルター");
+		server.ExercisesStatus = 1;
+		Auto(game, "MenuCloseBtnEx");
+		Assert.True(game.RunUntil(() => ResultDone(game), 30000), game.Screen());
+		object result = game.Find("ResultDlg");
+		Assert.Equal(950, FormationTests.Number(Game.Member(result, "m_victoryPoint")));
+		Assert.Equal(0, FormationTests.Number(Game.Member(result, "m_victoryPointPlus")));
+		Assert.Equal((950u, 1u, 0u), (p.Bp, p.LoseCount, p.WinStreak));
+		game.Tap("ResultDlg.GoNext");
+		SentHome(game, " /  / 戦闘結果は保存されました。");
+
+		// open again, and locked during the next battle (in auto mode, as left): its result is not saved
+		server.ExercisesStatus = 0;
+		OpenExercises(game);
+		Sortie(game, "ヴァルター");
+		server.ExercisesStatus = 2;
+		SentHome(game, " /  / 戦闘結果は保存されませんでした。");
+		Assert.Equal((950u, 1u), (p.Bp, p.LoseCount));
+	}
+
+	[Fact]
+	public void TheSpecialBattleGivesBothTeamsExpAndTheDaysRewardsAndADefeatOnlyCountsTheChallenge()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		Player p = null;
+		using var game = FormationTests.StartArranged(server, device, player =>
+		{
+			p = player;
+			p.Units.ForEach(u => u.Exp = 20000);
+			// the second team: Shizuku, who is in the first too
+			p.Formations[1].PcardId[0] = p.Units.First(u => u.CardId == 3).PcardId;
+		});
+		// the day's map (data/exercises.json's special rows by the weekday): its exp and its units' exp
+		(uint exp, uint unitExp) = (int)DateTime.Today.DayOfWeek % 2 == 0 ? (40u, 300u) : (50u, 400u);
+		Assert.True(game.RunUntil(() => game.Idle), game.Screen());
+		game.Tap("HomeMain.ClickSPExercisesBtn");
+		Assert.True(game.RunUntil(() => State(game, "SpecialExercisesMain") == 3), game.Screen());
+		game.Tap("SpecialExercisesMain.StartSpecialExercises");
+		Auto(game, "MenuCloseBtn");
+
+		// won: the exp, the day's rewards, and the units' exp to each of both teams (twice to Shizuku), kept as the game keeps them
+		Assert.True(game.RunUntil(() => ResultDone(game), 30000), game.Screen());
+		Assert.Contains("ResultDlg(Clone)/Exp2: " + exp, game.Screen());
+		Assert.Equal(exp, p.Exp);
+		Assert.Equal(new[] { 20000 + unitExp, 20000 + unitExp, 20000 + 2 * unitExp }, p.Units.Select(u => (uint)u.Exp));
+		object global = game.Find("GlobalData");
+		Assert.Equal(p.Units[2].Exp, (ulong)Game.Member(Game.Call(global, "GetUnitData", p.Units[2].PcardId), "exp"));
+		Assert.Equal(1u, p.ItemCount(42));
+		object ticket = global.GetType().GetMethod("GetItemData", new[] { typeof(ushort) }).Invoke(null, new object[] { (ushort)42 });
+		Assert.Equal(1u, (uint)Game.Member(ticket, "num"));
+
+		// back in the lobby, the challenge counted; a defeat (withdrawn, in auto mode as left) counts another, and gives nothing
+		game.Tap("ResultDlg.GoNext");
+		Assert.True(game.RunUntil(() => State(game, "SpecialExercisesMain") == 3), game.Screen());
+		Func<ulong> challenges = () => (ulong)Game.Member(Game.Member(game.Find("SpecialExercisesData"), "m_specialExercisesDataGroup"), "challenge_count");
+		Assert.Equal(1UL, challenges());
+		game.Tap("SpecialExercisesMain.StartSpecialExercises");
+		Assert.True(game.RunUntil(() => game.Shows("NamePlateText")), game.Screen());
+		game.Tap("MenuBtn/Button.onClick");
+		game.Tap("BattleMenuDialog.OnWithdrawal");
+		Assert.True(game.RunUntil(() => ResultDone(game)), game.Screen());
+		Assert.Contains("ResultDlg(Clone)/Exp2: 0", game.Screen());
+		Assert.Equal((exp, 1u), (p.Exp, p.ItemCount(42)));
+		game.Tap("ResultDlg.GoNext");
+		Assert.True(game.RunUntil(() => State(game, "SpecialExercisesMain") == 3), game.Screen());
+		Assert.Equal(2UL, challenges());
 	}
 }

@@ -622,7 +622,7 @@ public partial class GlobalData : MonoBehaviour {
         public FriendConnectionStatus friend_status;                            //< サブチーム申請時の制限状態
         public BATTLEFIELD exercises_battle_type;                               //< 演習時は戦場情報がもらえないのでここに設定する
         public ServerData.MAP_DIFFICULTY difficulty;                            //< 難易度
-        public ExercisesData.ExercisesPlayerData exercises_player_data;         //< 演習時にプレイヤー側が挑戦できる情報
+        public ExercisesData.ExercisesPlayerData exercises_player_data = new ExercisesData.ExercisesPlayerData(); //< 演習時にプレイヤー側が挑戦できる情報
         public ushort[] item_id;                                                //< ドロップアイテムID
         public uint[] item_num;                                                 //< ドロップアイテム数
         public ushort[] item_rare;                                              //< ドロップアイテムレア度
@@ -643,7 +643,7 @@ public partial class GlobalData : MonoBehaviour {
         public byte photo_no;                                                   //< 導入会話シナリオ(p13_02.cgみたいになる)
         public uint drop_gold;
         public byte drop_gold_per;
-        public ExercisesData.ExercisesRankData[] rank_data;
+        public ExercisesData.ExercisesRankData[] rank_data = new ExercisesData.ExercisesRankData[0];
         public int day_of_the_week_no = -1;
         public ulong boss_exp;
         public int degree_id; // 称号

@@ -322,16 +322,81 @@ public sealed partial class GameServer
 		return answer;
 	}
 
-	/// <summary>The special exercises of the day (a row of data/exercises.json's special by the weekday): its map, the two teams
-	/// of the player's that fight it, the weapons of its enemies and its rewards.</summary>
+	/// <summary>The special exercises of the day: its map, the two teams of the player's that fight it, the weapons of its enemies,
+	/// its rewards and the player's challenges.</summary>
 	JsonObject GetSpecialExercisesData(Request req)
 	{
-		JsonArray rows = m_master["exercises"]["special"].AsArray();
-		JsonNode row = rows[(int)DateTime.Today.DayOfWeek % rows.Count];
+		JsonNode row = SpecialToday();
 		JsonObject group = Pick(row, "map_id", "map_name", "country_id", "battle_type", "form_index0", "form_index1");
+		group["challenge_count"] = req.Player.SpecialChallenges;
 		JsonArray enemies = row["enemies"].AsArray();
 		for (int i = 0; i < enemies.Count; i++) group["enemy" + i] = Row("units", "card_id", (long)enemies[i])["weapon"].DeepClone();
 		group["item_data"] = new JsonArray(row["items"].AsArray().Select(it => (JsonNode)ItemJson((int)it["item_id"], (uint)it["num"])).ToArray());
 		return new JsonObject { ["special_exercises_data_group"] = group };
+	}
+
+	/// <summary>The special exercises of the day: a row of data/exercises.json's special by the weekday.</summary>
+	JsonNode SpecialToday()
+	{
+		JsonArray rows = m_master["exercises"]["special"].AsArray();
+		return rows[(int)DateTime.Today.DayOfWeek % rows.Count];
+	}
+
+	/// <summary>A special exercises' map in the form of a quest map, for its battle: the row's enemies (of its enemy_rare and
+	/// enemy_exp) on its field (battle_type), without drops; null for another id.</summary>
+	JsonNode SpecialMap(ulong mapId)
+	{
+		JsonNode row = m_master["exercises"]["special"].AsArray().FirstOrDefault(r => (ulong)r["map_id"] == mapId);
+		if (row == null) return null;
+		JsonArray enemies = row["enemies"].AsArray();
+		var map = new JsonObject();
+		for (int i = 0; i < 6; i++)
+		{
+			map["enemy_id" + i] = i < enemies.Count ? (long)enemies[i] : 0;
+			map["enemy_rare" + i] = row["enemy_rare"].DeepClone();
+			map["enemy_exp" + i] = row["enemy_exp"].DeepClone();
+			map["wave_bg" + i / 2] = row["battle_type"].DeepClone();
+		}
+		for (int i = 0; i < 4; i++) map["item_id" + i] = 0;
+		return map;
+	}
+
+	/// <summary>The answer to GetQuestResult for the special exercises (special=1): a result on the day's map counts a challenge
+	/// and brings the iron of every result; a victory adds the row's exp, and its unit_exp to each member of its two teams (to one
+	/// in both twice, as the client adds it), and gives the row's rewards.</summary>
+	JsonObject SpecialExercisesResult(Request req)
+	{
+		Player p = req.Player;
+		RecoverOil(p);
+		JsonNode row = SpecialToday();
+		bool today = (ulong)row["map_id"] == req.ULong("map_id");
+		uint exp = 0, unitExp = 0;
+		var drops = new JsonArray();
+		if (today)
+		{
+			p.SpecialChallenges++;
+			p.Iron += RESULT_IRON;
+		}
+		if (today && req["result"] == "1")
+		{
+			exp = (uint)row["exp"];
+			unitExp = (uint)row["unit_exp"];
+			p.Exp += exp;
+			foreach (string form in new[] { "form_index0", "form_index1" })
+			{
+				foreach (Player.Unit u in p.Formations[(int)row[form]].PcardId.Select(p.FindUnit).Where(u => u != null)) u.Exp = Math.Min(u.Exp + unitExp, ExpMax(u));
+			}
+			foreach (JsonNode item in row["items"].AsArray())
+			{
+				int id = (int)item["item_id"];
+				p.Items[id] = p.ItemCount(id) + (uint)item["num"];
+				drops.Add(ItemJson(id, p.ItemCount(id)));
+			}
+		}
+		return new JsonObject
+		{
+			["server_status"] = EXERCISES_AVAILABLE, ["exp_result"] = exp, ["gold"] = 0, ["iron"] = 0, ["money_bonus"] = p.MoneyBonus,
+			["unit_exp"] = unitExp, ["drop_item"] = drops, ["oil"] = p.Oil, ["update_time_oil"] = p.OilTime.ToString(DATE_FORMAT),
+		};
 	}
 }

@@ -75,6 +75,7 @@ public sealed class Player
 	public DateTime OpponentsTime;			// when they were drawn
 	public bool OpponentsPaid;				// a change of opponents bought and not yet drawn
 	public bool ExercisesStarted;			// a sortie spent, until its result
+	public uint SpecialChallenges;			// the special exercises' results
 
 	// collection
 	public int TicketInUse;				// the exp ticket (item id) in use until TicketEnd

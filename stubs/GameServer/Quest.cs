@@ -212,11 +212,11 @@ public sealed partial class GameServer
 		};
 	}
 
-	/// <summary>The battle of a map: its enemies two a wave (as many waves as they fill), a field a wave (its wave_bg), and one
+	/// <summary>The battle of a map (or of a special exercises' map): its enemies two a wave (as many waves as they fill), a field a wave (its wave_bg), and one
 	/// drop chance a wave, drawn in turn from the map's drops (drop_item_No: the map's drop slots by wave).</summary>
 	JsonObject GetBattleData(Request req)
 	{
-		JsonNode map = QuestMap(req.ULong("mapId"));
+		JsonNode map = req["specialExercises"] == "1" ? SpecialMap(req.ULong("mapId")) : QuestMap(req.ULong("mapId"));
 		int waves = map == null ? 0 : Enumerable.Range(0, 6).Where(i => (long)map["enemy_id" + i] != 0).Select(i => i / 2 + 1).DefaultIfEmpty(0).Max();
 		var fields = new JsonArray();
 		var weather = new JsonArray();
@@ -272,6 +272,7 @@ public sealed partial class GameServer
 	JsonObject GetQuestResult(Request req)
 	{
 		if (req["exercises"] == "1") return ExercisesResult(req);
+		if (req["special"] == "1") return SpecialExercisesResult(req);
 		Player p = req.Player;
 		RecoverOil(p);
 		ulong mapId = req.ULong("map_id");

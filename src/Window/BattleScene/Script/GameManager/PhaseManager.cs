@@ -86,7 +86,7 @@ namespace Battle.Script.GameManager.Phase
         /// <summary>
         /// ドロップアイテム
         /// </summary>
-        public GlobalData.ItemData[] itemData = null;
+        public GlobalData.ItemData[] itemData = new GlobalData.ItemData[0];
 
         /// <summary>
         /// シングルトン

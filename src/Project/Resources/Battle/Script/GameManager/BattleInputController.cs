@@ -42,9 +42,9 @@ namespace Battle.Script.GameManager
 			ObjDisplayClear();
 			_TargetMg.Clear();
 			Dictionary<int, BoxCollider> pDic = UnitDataManager.Instance().UnitCollider;
-			for (int i = 0; i < pDic.Count; i++)
+			foreach (BoxCollider collider in pDic.Values)
 			{
-				pDic[i].enabled = false;
+				collider.enabled = false;
 			}
 		}
 	
