@@ -127,6 +127,11 @@ public sealed partial class GameServer
 			{
 				WriteIfChanged(Path.Combine(folder, Path.GetFileName(file)), Code(File.ReadAllBytes(file)));
 			}
+			// a bundle made like another ("like": its model file): the same model under the bundle's own number (the battlefields)
+			if (bundle["like"] != null)
+			{
+				WriteIfChanged(Path.Combine(folder, fileNo + ".txt"), File.ReadAllBytes(Path.Combine(root, (string)bundle["like"])));
+			}
 			var assets = new SortedSet<string>(StringComparer.Ordinal);
 			uint crc = 2166136261;
 			foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
