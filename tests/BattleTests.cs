@@ -111,14 +111,9 @@ public class BattleTests
 	/// quest scene's lists.</summary>
 	static Game StartMap(GameServer server, Device device, out Player player, Action<Player> arrange, Action<Game> open, string helper = null)
 	{
-		using (Game first = device.Start())
-		{
-			player = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(first, "Hero"));
-		}
-		arrange(player);
-		Game game = device.Start();
-		StartUpTests.StartFromTitle(game);
-		StartUpTests.GoHome(game, "Hero");
+		Player arranged = null;
+		Game game = StartUpTests.StartArranged(server, device, p => { arranged = p; arrange(p); });
+		player = arranged;
 		GoToQuest(game);
 		open(game);
 		StartMap(game, helper);

@@ -30,11 +30,13 @@ public class CollectionTests
 	/// the items given, and the collection opened on the next start.</summary>
 	static Game StartWithItems(GameServer server, Device device, out Player player, params (int, uint)[] items)
 	{
-		using (Game first = device.Start()) player = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(first, "Hero"));
-		foreach (var (id, num) in items) player.Items[id] = num;
-		Game game = device.Start();
-		StartUpTests.StartFromTitle(game);
-		StartUpTests.GoHome(game, "Hero");
+		Player arranged = null;
+		Game game = StartUpTests.StartArranged(server, device, p =>
+		{
+			arranged = p;
+			foreach (var (id, num) in items) p.Items[id] = num;
+		});
+		player = arranged;
 		return game;
 	}
 

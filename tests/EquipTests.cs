@@ -111,7 +111,7 @@ public class EquipTests
 		using var device = new Device(server);
 		Player player = null;
 		// two attack elements, a fast ticket, 199 cores, and slot 2's analysis (a guard element) done
-		using var game = FormationTests.StartArranged(server, device, p =>
+		using var game = StartUpTests.StartArranged(server, device, p =>
 		{
 			player = p;
 			p.Items[11] = 2;
@@ -250,7 +250,7 @@ public class EquipTests
 		Player player = null;
 		const ulong worn = 3000001, spare = 3000002;
 		// two more machine guns: one worn by シズク, one spare; 1500 gold
-		using var game = FormationTests.StartArranged(server, device, p =>
+		using var game = StartUpTests.StartArranged(server, device, p =>
 		{
 			player = p;
 			p.Equips.Add(new Player.Equip { PitemId = worn, ItemId = 1 });
@@ -322,7 +322,7 @@ public class EquipTests
 		using var device = new Device(server);
 		Player player = null;
 		// the guard core locked, the life core worn by レイカ; three attack elements and an accel one
-		using var game = FormationTests.StartArranged(server, device, p =>
+		using var game = StartUpTests.StartArranged(server, device, p =>
 		{
 			player = p;
 			p.Equips.First(e => e.ItemId == 3).LockFlg = 1;
@@ -377,7 +377,7 @@ public class EquipTests
 		using var server = new GameServer();
 		using var device = new Device(server);
 		Player player = null;
-		using var game = FormationTests.StartArranged(server, device, p => { player = p; p.DisassemblyGauges[0] = 95; });
+		using var game = StartUpTests.StartArranged(server, device, p => { player = p; p.DisassemblyGauges[0] = 95; });
 		OpenEquip(game);
 		game.Tap("EquipMain.ClickEquipDisassemblyBtn");
 		object mng = game.Find("EquipDisassemblyMng");

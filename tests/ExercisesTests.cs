@@ -203,7 +203,7 @@ public class ExercisesTests
 		using var server = new GameServer();
 		using var device = new Device(server);
 		Player p = null;
-		using var game = FormationTests.StartArranged(server, device, player => { p = player; p.MoneyBonus = 1; });
+		using var game = StartUpTests.StartArranged(server, device, player => { p = player; p.MoneyBonus = 1; });
 		OpenExercises(game);
 		game.Tap("ExercisesMainMng.ClickReadyBtn");
 		Assert.True(game.RunUntil(() => Opponents(game).Length == 3 && game.Idle), game.Screen());
@@ -244,7 +244,7 @@ public class ExercisesTests
 		using var server = new GameServer();
 		using var device = new Device(server);
 		Player p = null;
-		using var game = FormationTests.StartArranged(server, device, player =>
+		using var game = StartUpTests.StartArranged(server, device, player =>
 		{
 			p = player;
 			p.Formations[6].PcardId[0] = p.Units[0].PcardId;
@@ -297,7 +297,7 @@ public class ExercisesTests
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		using var game = FormationTests.StartArranged(server, device, p =>
+		using var game = StartUpTests.StartArranged(server, device, p =>
 		{
 			p.Formations[1].PcardId[0] = p.Units.First(u => u.CardId == 3).PcardId;
 			p.Formations[1].PcardId[2] = p.Units.First(u => u.CardId == 1).PcardId;
@@ -366,7 +366,7 @@ public class ExercisesTests
 	static Game StartWithTeam(GameServer server, Device device, ulong exp, uint bp, out Player player)
 	{
 		Player p = null;
-		Game game = FormationTests.StartArranged(server, device, arranged =>
+		Game game = StartUpTests.StartArranged(server, device, arranged =>
 		{
 			p = arranged;
 			for (int i = 0; i < 3; i++)
@@ -455,7 +455,7 @@ public class ExercisesTests
 		using var server = new GameServer();
 		using var device = new Device(server);
 		Player p = null;
-		using var game = FormationTests.StartArranged(server, device, player =>
+		using var game = StartUpTests.StartArranged(server, device, player =>
 		{
 			p = player;
 			p.Units.ForEach(u => u.Exp = 20000);

@@ -53,20 +53,6 @@ public class FormationTests
 
 	static ulong Card(Player p, uint cardId) { return p.Units.First(u => u.CardId == cardId).PcardId; }
 
-	/// <summary>Creates the account, lets the test arrange the player's state on the server, and starts the game again, which
-	/// reads that state at log-in; home.</summary>
-	internal static Game StartArranged(GameServer server, Device device, Action<Player> arrange)
-	{
-		using (var first = device.Start())
-		{
-			arrange(server.FindPlayer(StartUpTests.CreateAccountAndGoHome(first, "Hero")));
-		}
-		Game game = device.Start();
-		StartUpTests.StartFromTitle(game);
-		StartUpTests.GoHome(game, "Hero");
-		return game;
-	}
-
 	static Player.Unit AddUnit(Player p, ulong pcardId, uint cardId, byte rare, byte lockFlg = 0)
 	{
 		var unit = new Player.Unit { PcardId = pcardId, CardId = cardId, Rare = rare, LockFlg = lockFlg };
@@ -173,7 +159,7 @@ public class FormationTests
 		using var server = new GameServer();
 		using var device = new Device(server);
 		Player p = null;
-		using var game = StartArranged(server, device, player =>
+		using var game = StartUpTests.StartArranged(server, device, player =>
 		{
 			p = player;
 			AddUnit(p, 9000001, 4, 1);
@@ -304,7 +290,7 @@ public class FormationTests
 		using var server = new GameServer();
 		using var device = new Device(server);
 		Player p = null;
-		using var game = StartArranged(server, device, player =>
+		using var game = StartUpTests.StartArranged(server, device, player =>
 		{
 			p = player;
 			Player.Unit reika = p.FindUnit(Card(p, 1));

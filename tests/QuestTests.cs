@@ -27,13 +27,7 @@ public class QuestTests
 	/// opens the quests.</summary>
 	static Game StartArranged(Device device, GameServer server, Action<Player> arrange)
 	{
-		using (Game first = device.Start())
-		{
-			arrange(server.FindPlayer(StartUpTests.CreateAccountAndGoHome(first, "Hero")));
-		}
-		Game game = device.Start();
-		StartUpTests.StartFromTitle(game);
-		StartUpTests.GoHome(game, "Hero");
+		Game game = StartUpTests.StartArranged(server, device, arrange);
 		GoToQuest(game);
 		return game;
 	}

@@ -10,20 +10,6 @@ public class RemodelTests
 	const string ITEMS_SHORT = "ShortnessItemDlg/Message: 素材が足りません。";
 	const string COINS_SHORT = "ShortnessCoinDlg/Message: 萌えコインが足りません。";
 
-	/// <summary>Creates the account, lets the test arrange the player's state on the server, and starts the game again, which
-	/// reads that state at log-in; home.</summary>
-	static Game StartArranged(GameServer server, Device device, Action<Player> arrange)
-	{
-		using (var first = device.Start())
-		{
-			arrange(server.FindPlayer(StartUpTests.CreateAccountAndGoHome(first, "Hero")));
-		}
-		Game game = device.Start();
-		StartUpTests.StartFromTitle(game);
-		StartUpTests.GoHome(game, "Hero");
-		return game;
-	}
-
 	static Player.Unit Unit(Player p, uint cardId) { return p.Units.First(u => u.CardId == cardId); }
 
 	/// <summary>From home to the remodel scene's menu, its data loaded.</summary>
@@ -129,7 +115,7 @@ public class RemodelTests
 		using var server = new GameServer();
 		using var device = new Device(server);
 		Player p = null;
-		using var game = StartArranged(server, device, player => { p = player; p.Items[35] = 3; p.Items[36] = 1; });
+		using var game = StartUpTests.StartArranged(server, device, player => { p = player; p.Items[35] = 3; p.Items[36] = 1; });
 		ulong reika = Unit(p, 1).PcardId;
 		OpenRemodel(game);
 		Pick(game, "UNIT_EVOLUTION", reika);
@@ -163,7 +149,7 @@ public class RemodelTests
 		using var server = new GameServer();
 		using var device = new Device(server);
 		Player p = null;
-		using var game = StartArranged(server, device, player =>
+		using var game = StartUpTests.StartArranged(server, device, player =>
 		{
 			p = player;
 			p.Gold = 60000;
@@ -201,7 +187,7 @@ public class RemodelTests
 		using var device = new Device(server);
 		Player p = null;
 		Player.Unit nagisa = null, material = null;
-		using var game = StartArranged(server, device, player =>
+		using var game = StartUpTests.StartArranged(server, device, player =>
 		{
 			p = player;
 			p.Gold = 20;

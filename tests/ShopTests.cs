@@ -22,19 +22,6 @@ public class ShopTests
 			&& (bool)Game.Call(game.Find("ShopData"), "IsFinish")), game.Screen());
 	}
 
-	/// <summary>A player set up on the server (arrange), then logged in afresh on the same device.</summary>
-	static Game ArrangedPlayer(GameServer server, Device device, Action<Player> arrange)
-	{
-		using (Game first = device.Start())
-		{
-			arrange(server.FindPlayer(StartUpTests.CreateAccountAndGoHome(first, "Hero")));
-		}
-		Game game = device.Start();
-		StartUpTests.StartFromTitle(game);
-		StartUpTests.GoHome(game, "Hero");
-		return game;
-	}
-
 	/// <summary>The active components of a game or engine type.</summary>
 	static List<object> All(Game game, string typeName)
 	{
@@ -253,7 +240,7 @@ public class ShopTests
 		using var server = new GameServer();
 		using var device = new Device(server);
 		Player player = null;
-		using var game = ArrangedPlayer(server, device, p => { player = p; p.Platinum = 25; p.Gold = 12345678; });
+		using var game = StartUpTests.StartArranged(server, device, p => { player = p; p.Platinum = 25; p.Gold = 12345678; });
 		OpenShop(game);
 		Assert.Contains("GoldText: 9999999+", game.Screen());
 		game.Tap("ShopMain.ClickPurachinaBtn");
@@ -285,7 +272,7 @@ public class ShopTests
 		using var server = new GameServer();
 		using var device = new Device(server);
 		Player player = null;
-		using var game = ArrangedPlayer(server, device, p => { player = p; p.Items[66] = 1; p.MoneyBonus = 100; });
+		using var game = StartUpTests.StartArranged(server, device, p => { player = p; p.Items[66] = 1; p.MoneyBonus = 100; });
 		game.Frames(300);
 
 		// a ticket first

@@ -47,6 +47,20 @@ public class StartUpTests
 		return (ulong)game.Static("GlobalData.playerId");
 	}
 
+	/// <summary>A player set up on the server (arrange) once the account is made on a first start, then logged in afresh on the
+	/// same device, as the game reads the player's state at the log-in.</summary>
+	internal static Game StartArranged(GameServer server, Device device, System.Action<Player> arrange)
+	{
+		using (Game first = device.Start())
+		{
+			arrange(server.FindPlayer(CreateAccountAndGoHome(first, "Hero")));
+		}
+		Game game = device.Start();
+		StartFromTitle(game);
+		GoHome(game, "Hero");
+		return game;
+	}
+
 	/// <summary>The transfer code the reminder showed last.</summary>
 	static string TransferCode;
 
