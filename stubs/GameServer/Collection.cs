@@ -224,11 +224,10 @@ public sealed partial class GameServer
 		Player p = req.Player;
 		int id = (int)req.Long("soulSteelItemId");
 		JsonObject item = Row("items", "item_id", id);
-		if (item == null || (int)item["item_type"] != type || (long)item["item_value"] != target || p.ItemCount(id) < SOUL_STEEL_NEEDED)
+		if (item == null || (int)item["item_type"] != type || (long)item["item_value"] != target || !TakeItem(p, id, SOUL_STEEL_NEEDED))
 		{
-			return new JsonObject { ["connection_error"] = "not enough soul steel " + id };
+			return Refuse("not enough soul steel " + id);
 		}
-		p.Items[id] -= SOUL_STEEL_NEEDED;
 		var answer = new JsonObject { ["soul_steel_item"] = new JsonArray(ItemJson(id, p.ItemCount(id))) };
 		if (type == ITEM_TYPE_UNIT_PARTS)
 		{

@@ -73,8 +73,7 @@ public sealed partial class GameServer
 		int slot = (int)req.Long("slotNo"), itemId = (int)req.Long("itemId");
 		JsonObject element = Row("items", "item_id", itemId);
 		if (slot < 0 || slot >= Config("analyze_slots") || p.Analyses.ContainsKey(slot)) return Refuse("slot " + slot + " is not open");
-		if (element == null || (int)element["item_type"] != ITEM_TYPE_ELEMENT || p.ItemCount(itemId) == 0) return Refuse("no element " + itemId);
-		p.Items[itemId]--;
+		if (element == null || (int)element["item_type"] != ITEM_TYPE_ELEMENT || !TakeItem(p, itemId, 1)) return Refuse("no element " + itemId);
 		int seconds = (int)m_master["config"]["analyze_seconds"][(int)element["rare"] - 1];
 		p.Analyses[slot] = new Player.Analysis { ItemId = itemId, End = DateTime.Now.AddSeconds(seconds) };
 		return AnalyzeJson(p);
@@ -86,8 +85,7 @@ public sealed partial class GameServer
 		Player p = req.Player;
 		Player.Analysis a;
 		if (!p.Analyses.TryGetValue((int)req.Long("slotNo"), out a) || a.End <= DateTime.Now) return Refuse("no analysis under way");
-		if (p.ItemCount(ITEM_FAST_ANALYZE_TICKET) == 0) return Refuse("no fast ticket");
-		p.Items[ITEM_FAST_ANALYZE_TICKET]--;
+		if (!TakeItem(p, ITEM_FAST_ANALYZE_TICKET, 1)) return Refuse("no fast ticket");
 		a.End = DateTime.Now;
 		return AnalyzeJson(p);
 	}

@@ -51,7 +51,7 @@ public sealed partial class GameServer
 		long index = req.Long("formation_index");
 		if (index < 0 || index >= p.Formations.Length)
 		{
-			return new JsonObject { ["connection_error"] = "no formation " + index };
+			return Refuse("no formation " + index);
 		}
 		// the exercises team is not changed while the season is closed
 		if (index == EXERCISES_TEAM && ExercisesStatus != EXERCISES_AVAILABLE) return new JsonObject { ["server_status"] = ExercisesStatus };

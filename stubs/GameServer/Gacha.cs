@@ -141,8 +141,7 @@ public sealed partial class GameServer
 		{
 			// GlobalData.Item_ID: GACHA_TICKET(_SR/_SSR) 1-3, EQUIP_GACHA_TICKET(_SR/_SSR) 39-41
 			int ticket = (type >= 300 ? 39 : 1) + (box ? 0 : daily ? 2 : 1);
-			if (p.ItemCount(ticket) == 0) return false;
-			p.Items[ticket]--;
+			if (!TakeItem(p, ticket, 1)) return false;
 		}
 		else if (type >= 20 && type < 30)
 		{
@@ -151,18 +150,8 @@ public sealed partial class GameServer
 		}
 		else if (type < 100)
 		{
-			return PayCoins(p, cost, daily || type == 40);
+			return SpendCoins(p, cost, daily || type == 40, out _, out _);
 		}
-		return true;
-	}
-
-	/// <summary>Takes coins, the free ones first unless only bought ones may pay.</summary>
-	static bool PayCoins(Player p, uint cost, bool paidOnly)
-	{
-		uint free = paidOnly ? 0 : Math.Min(p.MoneyBonus, cost);
-		if (p.Money < cost - free) return false;
-		p.MoneyBonus -= free;
-		p.Money -= cost - free;
 		return true;
 	}
 
@@ -226,7 +215,7 @@ public sealed partial class GameServer
 		Player p = req.Player;
 		JsonObject gacha;
 		Player.GachaKeep keep = RequestedKeep(req, out gacha);
-		if (keep == null || keep.Bought || p.Units.Count + keep.Units.Count > UnitBoxMax(p) || !PayCoins(p, (uint)gacha["normal_cost"], true))
+		if (keep == null || keep.Bought || p.Units.Count + keep.Units.Count > UnitBoxMax(p) || !SpendCoins(p, (uint)gacha["normal_cost"], true, out _, out _))
 		{
 			return new JsonObject { ["sucess"] = 0 };
 		}
@@ -253,7 +242,7 @@ public sealed partial class GameServer
 			DateTime t = keep.Units[0].Time;
 			DateTime end = t.Day < 16 ? new DateTime(t.Year, t.Month, 15) : new DateTime(t.Year, t.Month, 1).AddMonths(1);
 			bool over = DateTime.Now >= end || DateTime.Now >= DateTime.Parse((string)gacha["close"]);
-			done = req.Long("cost") == 0 ? over : req.Long("cost") == (long)gacha["reset_cost"] && PayCoins(p, (uint)gacha["reset_cost"], false);
+			done = req.Long("cost") == 0 ? over : req.Long("cost") == (long)gacha["reset_cost"] && SpendCoins(p, (uint)gacha["reset_cost"], false, out _, out _);
 			if (done) p.GachaKeeps.Remove((uint)gacha["gacha_id"]);
 		}
 		return new JsonObject { ["success"] = done ? 1 : 0, ["money"] = p.Money, ["money_bonus"] = p.MoneyBonus };

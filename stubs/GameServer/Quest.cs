@@ -166,6 +166,7 @@ public sealed partial class GameServer
 
 	int CountryType(JsonNode map) { return (int)Country(map)["country_type"]; }
 
+	/// <summary>Takes num of the player's items when there are that many; false (nothing taken) when not.</summary>
 	static bool TakeItem(Player p, int itemId, uint num)
 	{
 		if (p.ItemCount(itemId) < num) return false;

@@ -192,9 +192,7 @@ public sealed partial class GameServer
 		uint price = (uint)buy["price"];
 		long spent = (long)p.Money + p.MoneyBonus - req.Long("nextMoney") - req.Long("nextMoneyBonus");
 		if (spent <= 0 || spent % price != 0 || spent > p.Money + p.MoneyBonus) return Refuse("no whole pack of gold paid for");
-		uint fromBonus = Math.Min(p.MoneyBonus, (uint)spent);
-		p.MoneyBonus -= fromBonus;
-		p.Money -= (uint)spent - fromBonus;
+		SpendCoins(p, (uint)spent, false, out _, out _);
 		p.Gold += (uint)(spent / price) * (uint)buy["gold"];
 		return new JsonObject { ["gold"] = p.Gold, ["money"] = p.Money, ["money_bonus"] = p.MoneyBonus };
 	}
