@@ -168,19 +168,31 @@ public sealed class GameHost
 		throw new HostException("no type " + name);
 	}
 
-	// the component of that type on an active object (of that name) of the loaded scenes, the enabled one first
+	// the component of that type on an active object (of that name) of the loaded scenes, the enabled one first; "Name[N]"
+	// names the Nth of several objects of one name (a list's slots), counted from 1 in the order `screen` lists them
 	static Component FindActive(System.Type type, string objectName)
 	{
 		if (!typeof(Component).IsAssignableFrom(type)) throw new HostException(type.Name + " is not a component");
+		int place = Place(ref objectName), seen = 0;
 		Component found = null;
 		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(type)) {
 			Component c = (Component)o;
-			if (objectName != null && c.gameObject.name != objectName) continue;
+			if (objectName != null && c.gameObject.name != objectName || place > 0 && ++seen != place) continue;
 			Behaviour b = c as Behaviour;
 			if (b == null || b.enabled) return c;
 			if (found == null) found = c;
 		}
 		return found;
+	}
+
+	// the place N of "Name[N]" (the name keeps the rest), or 0 without one
+	static int Place(ref string name)
+	{
+		int open = name == null || !name.EndsWith("]") ? -1 : name.LastIndexOf('[');
+		int place;
+		if (open < 0 || !int.TryParse(name.Substring(open + 1, name.Length - open - 2), out place) || place < 1) return 0;
+		name = name.Substring(0, open);
+		return place;
 	}
 
 	static MethodInfo FindMethod(System.Type type, string name, bool withArg)
@@ -207,7 +219,9 @@ public sealed class GameHost
 	static object Convert(string arg, System.Type type, Component target = null)
 	{
 		if (target != null && typeof(Component).IsAssignableFrom(type)) {
-			foreach (Component c in target.GetComponentsInChildren(type, true)) if (c.name == arg) return c;
+			string name = arg;
+			int place = Place(ref name), seen = 0;
+			foreach (Component c in target.GetComponentsInChildren(type, true)) if (c.name == name && (place == 0 || c.gameObject.activeInHierarchy && ++seen == place)) return c;
 			throw new HostException("no " + type.Name + " " + arg + " under " + Path(target.transform));
 		}
 		try {
