@@ -164,6 +164,36 @@ public class QuestTests
 	}
 
 	[Fact]
+	public void AOneWaveMapsSkipShowsItsDropsInTheResult()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		// 1-1, one wave, with its three EX goals done: skipped for 3 coins, twice, so that a drop roll hits
+		Player player = null;
+		using var game = StartArranged(device, server, p =>
+		{
+			player = p;
+			p.Maps[1] = new Player.MapRecord { ClearCount = 1, ExClear0 = 1, ExClear1 = 1, ExClear2 = 1 };
+		});
+		game.Tap("QuestCountrySlot.OnClick");
+		game.Tap("QuestStageSlot.OnClick");
+		for (int i = 0; i < 2; i++)
+		{
+			game.Tap("QuestMapSlot.OnClick");
+			game.Tap("QuestMapDataDlg.ClickCheckBtn");
+			game.Frames(2);
+			game.Tap("QuestStartMng.CheckStrategyTicket");
+			game.Frames(2);
+			game.Tap("QuestStartMng.QuestStartUseCoin");
+			Assert.True(game.RunUntil(() => ResultDone(game)), game.Screen());
+			game.Tap("ResultDlg.GoNext");
+			Assert.True(game.RunUntil(() => game.Shows("Quest(8)") && game.Idle), game.Screen());
+		}
+		Assert.Equal(3U, player.Maps[1].ClearCount);
+		Assert.True(player.ItemCount(32) > 0);
+	}
+
+	[Fact]
 	public void TheListsShowOpenMapsTheTabsTheWeekdayAndEventMapsAndBackGoesHome()
 	{
 		using var server = new GameServer();

@@ -214,7 +214,8 @@ public sealed partial class GameServer
 	}
 
 	/// <summary>The battle of a map (or of a special exercises' map): its enemies two a wave (as many waves as they fill), a field a wave (its wave_bg), and one
-	/// drop chance a wave, drawn in turn from the map's drops (drop_item_No: the map's drop slots by wave).</summary>
+	/// drop chance a wave, drawn in turn from the map's drops (drop_item_No: the map's drop slots by wave), and an empty last
+	/// entry.</summary>
 	JsonObject GetBattleData(Request req)
 	{
 		JsonNode map = req["specialExercises"] == "1" ? SpecialMap(req.ULong("mapId")) : QuestMap(req.ULong("mapId"));
@@ -239,6 +240,10 @@ public sealed partial class GameServer
 				dropNo.Add(new JsonArray(slot, 0, 0));
 				dropRare.Add(0);
 			}
+			// the skip's result counts the last entry to the wave before it, the battle to a wave of its own
+			dropNum.Add(0);
+			dropNo.Add(new JsonArray(0, 0, 0));
+			dropRare.Add(0);
 			for (int i = 0; i < 6; i++)
 			{
 				JsonObject enemy = Row("units", "card_id", (long)map["enemy_id" + i]);
