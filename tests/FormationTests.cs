@@ -354,6 +354,31 @@ public class FormationTests
 	}
 
 	[Fact]
+	public void TheCostumePageOfEachStartingCardListsHerCostumes()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		using var game = device.Start();
+		StartUpTests.CreateAccountAndGoHome(game, "Hero");
+		OpenFormation(game);
+		game.Tap("FormationMain.ClickListBtn");
+		game.Frames(2);
+		for (int i = 1; i <= 3; i++)
+		{
+			game.Tap("UnitIcon(Clone)[" + i + "]/UnitIcon.IconClick");
+			game.Frames(10);
+			object dlg = game.Find("CharInformationDlg");
+			Assert.True(game.RunUntil(() => (bool)Game.Member(Game.Member(dlg, "m_cardNameImg"), "enabled")), game.Screen());
+			game.Tap("CharInformationDlg.ChangeCostume");
+			game.Frames(10);
+			Assert.Single((Array)Game.Member(game.Find("CharInfoCostume"), "m_costumeData"));
+			game.Tap("CharInformationDlg.CloseInfoDlg");
+			game.Frames(10);
+		}
+		Assert.DoesNotContain("Exception", game.Output);
+	}
+
+	[Fact]
 	public void TheProfileChangesTheHomeCharacterThroughTheUnitListAndHomeShowsHer()
 	{
 		using var server = new GameServer();

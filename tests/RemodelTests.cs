@@ -136,7 +136,7 @@ public class RemodelTests
 		Assert.Equal((0u, 0u, 0u), (p.Gold, p.ItemCount(35), p.ItemCount(36)));
 		Assert.Equal(1u, p.Costumes.Single().CostumeId);
 		// the result shows the stats before and after; the unit now has the next rarity's card, which evolves no further
-		Assert.Contains("ResultDlg/DurableValuePlusTextResult: ", game.Screen());
+		Assert.Contains("ResultDlg/DurableValuePlusTextResult: 500", game.Screen());
 		Assert.Equal((byte)4, Game.Member(Game.Member(game.Find("RemodelUnitMng"), "m_selectUnit"), "rare"));
 		game.Tap("CloseBtn/Button.onClick");
 		game.Tap("CharSelectBtn/Button.onClick");
