@@ -70,8 +70,6 @@ public static class GameObjectEx
 		for (int i = trans.childCount - 1; i >= 0; i--) {
 			Object.Destroy(trans.GetChild(i).gameObject);
 		}
-		// Destroyはフレームの終わりなので、すぐに子の数が減るように切り離す
-		trans.DetachChildren();
 	}
 
 	/// <summary>
