@@ -195,7 +195,7 @@ public class QuestTests
 		Assert.Equal(Enumerable.Range(0, 8).Select(d => d == (int)DateTime.Today.DayOfWeek || d == 7),
 			days.OrderBy(b => (string)Game.Member(Game.Member(b, "gameObject"), "name")).Select(b => (bool)Game.Member(b, "interactable")));
 		Assert.Contains("RemainingLabel: 8", game.Screen());
-		game.Tap("QuestMapSelectMng.ClickDayOfTheWeekBtn", "7");
+		game.Tap("DayOfTheWeekBtn7/Button.onClick");
 		game.Frames(2);
 		Assert.Contains("MapName: 毎日演習 初級", game.Screen());
 		Assert.DoesNotContain("訓練教本の日", game.Screen());
@@ -211,14 +211,38 @@ public class QuestTests
 		Assert.True(game.RunUntil(() => game.Shows("Home(4)")), game.Screen());
 	}
 
-	/// <summary>The every-day map's detail from the weekday tab.</summary>
+	/// <summary>The every-day map's detail from the weekday tab, through its day's button.</summary>
 	static void OpenEveryDayMap(Game game)
 	{
 		game.Tap("QuestMain.SelectDayOfTheWeekTab");
-		game.Tap("QuestMapSelectMng.ClickDayOfTheWeekBtn", "7");
+		game.Tap("DayOfTheWeekBtn7/Button.onClick");
 		game.Frames(2);
 		TapSlot(game, "QuestMapSlot", Named("m_mapName", "毎日演習 初級"));
 		game.Frames(2);
+	}
+
+	[Fact]
+	public void AWeekdayQuestStartedFromItsDayButtonIsWonAndCountsAnAttempt()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		// a party strong enough for the every-day map
+		Player player = null;
+		using var game = StartArranged(device, server, p => { player = p; p.Units.ForEach(u => u.Exp = 20000); });
+		OpenEveryDayMap(game);
+		game.Tap("QuestMapDataDlg.ClickCheckBtn");
+		game.Frames(2);
+		game.Tap("QuestStartMng.QuestStart", "false");
+		WinInAuto(game);
+		Assert.Equal(1U, player.Maps[13].ClearCount);
+		Assert.Equal(1, (int)player.DayOfTheWeekCount);
+		// the level reached and the map's "chapter" closed, back to the day's maps, one attempt fewer
+		game.Tap("LevelUpDlg.CloseWindow");
+		game.Tap("ResultDlg.GoNext");
+		Assert.True(game.RunUntil(() => (bool)game.Static("ChapterOpenDlg.IsShowing")), game.Screen());
+		game.Tap("ChapterOpenDlg.CloseWindow");
+		Assert.True(game.RunUntil(() => game.Shows("Quest(8)") && game.Shows("RemainingLabel: 7")), game.Screen());
+		Assert.Contains("MapName: 毎日演習 初級", game.Screen());
 	}
 
 	[Fact]
@@ -308,18 +332,18 @@ public class QuestTests
 		return dlg != null && (bool)Game.Member(dlg, "m_isEnd");
 	}
 
-	static string ObjectName(object component) { return (string)Game.Member(Game.Member(component, "gameObject"), "name"); }
-
-	/// <summary>Taps a slot (0-4) of the first team.</summary>
-	static void TapUnitSlot(Game game, int slot)
+	/// <summary>The battle played in auto mode (from its menu) to the end of its result.</summary>
+	static void WinInAuto(Game game)
 	{
-		object unitSlot = Slots(game, "UnitSlot").First(s => ObjectName(s) == "Slot1-" + (slot + 1));
-		Game.Call(unitSlot, "ClickSlot");
-		game.Frames(2);
+		Assert.True(game.RunUntil(() => game.Shows("Battle(7)") && game.Find("ButtonExtention") != null), game.Screen());
+		game.Tap("MenuBtn/Button.onClick");
+		game.Tap("AutoBtn/Button.onClick");
+		game.Tap("MenuCloseBtn/Button.onClick");
+		Assert.True(game.RunUntil(() => ResultDone(game), 30000), game.Screen());
 	}
 
 	[Fact]
-	public void ThePartyIsEditedFromTheUnitListAndAHelperJoinsTheQuest()
+	public void ThePartyIsEditedFromTheUnitListAHelperJoinsTheQuestAndThePartyIsEditedAgainAfterTheBattle()
 	{
 		using var server = new GameServer();
 		ulong allyId;
@@ -336,9 +360,10 @@ public class QuestTests
 		game.Frames(2);
 
 		// the first slot's unit swapped with Reika from the unit list
-		TapUnitSlot(game, 0);
+		game.Tap("Slot1-1/UnitSlot.ClickSlot");
+		game.Frames(2);
 		Assert.Contains("SortNum: レイカ", game.Screen());
-		TapSlot(game, "UnitIcon", unit => (string)Game.Member(Game.Member(unit, "m_unitData"), "name") == "レイカ", "IconClick");
+		FormationTests.TapUnit(game, "レイカ");
 		Assert.True(game.RunUntil(() => game.Shows("Team1/Slot1-1/UnitStatusObj/Status/Name: レイカ")), game.Screen());
 		Assert.Contains("Team1/Slot1-2/UnitStatusObj/Status/Name: ミサキ", game.Screen());
 		Assert.Contains("SendFormationData", server.CallLog);
@@ -346,11 +371,32 @@ public class QuestTests
 		// the ally's unit as the helper in the third slot
 		game.Tap("QuestStartMng.SelectFriendStart");
 		Assert.True(game.RunUntil(() => game.Shows("UserName: Ally")), game.Screen());
-		TapSlot(game, "QuestFriendSlot", Named("m_userName", "Ally"));
-		TapUnitSlot(game, 2);
+		game.Tap("FriendSlot(Clone)/QuestFriendSlot.OnClick");
+		game.Frames(2);
+		game.Tap("Slot1-3/UnitSlot.ClickSlot");
+		game.Frames(2);
 		game.Tap("QuestStartMng.QuestStart", "false");
 		Assert.True(game.RunUntil(() => game.Shows("Battle(7)")), game.Screen());
 		Assert.Equal(allyId, player.QuestFriendId);
+
+		// the battle won, the helper befriended, the map's party opened again: no unit picked before is taken for a slot, and
+		// the next edit swaps Misaki back
+		WinInAuto(game);
+		game.Tap("ResultDlg.CloseCGOpenDlg", "false");
+		game.Tap("ResultDlg.GoNext");
+		Assert.True(game.RunUntil(() => game.Shows("FriendText: ")), game.Screen());
+		game.Tap("ResultDlg.SendFriend");
+		Assert.True(game.RunUntil(() => game.Shows("Quest(8)") && game.Shows("MapName: 1-1 上陸阻止")), game.Screen());
+		TapSlot(game, "QuestMapSlot", Named("m_mapName", "1-1 上陸阻止"));
+		game.Tap("QuestMapDataDlg.ClickCheckBtn");
+		game.Frames(2);
+		Assert.Contains("Team1/Slot1-1/UnitStatusObj/Status/Name: レイカ", game.Screen());
+		Assert.False((bool)game.Static("UnitIconGroupManager.IconSelected"));
+		Assert.False((bool)Game.Member(Game.Member(game.Find("QuestStartMng"), "m_unitSelectMng"), "activeSelf"));
+		game.Tap("Slot1-1/UnitSlot.ClickSlot");
+		game.Frames(2);
+		FormationTests.TapUnit(game, "ミサキ");
+		Assert.True(game.RunUntil(() => game.Shows("Team1/Slot1-1/UnitStatusObj/Status/Name: ミサキ")), game.Screen());
 	}
 
 	[Fact]
