@@ -206,6 +206,9 @@ public class CollectionTests
 		Assert.Contains("HardBtn/text: 0", game.Screen());
 		game.Tap("CollectionAlbumListSlot.OnClickThumbnail");
 		Assert.True(game.RunUntil(() => game.Shows("AlbumView/Detail: 獲得経験値+5%")), game.Screen());
+		// a tap on the large view closes it
+		game.Tap("AlbumView/Button.onClick");
+		Assert.DoesNotContain("AlbumView/", game.Screen());
 
 		// the photos of a company
 		game.Tap("CollectionPhotoCompanyBtn.OnClick");

@@ -181,9 +181,11 @@ public class ExercisesTests
 		Assert.Equal(0UL, ((ulong[])Game.Member(Game.Call(game.Find("GlobalData"), "GetUserFormationExercisesData"), "pcard_id"))[1]);
 		Assert.Equal(0UL, p.Formations[6].PcardId[1]);
 
-		// open again: the sortie spends one and goes to the battle against the opponent
+		// open again: no unit picked in the edit is left selected for the list; the sortie spends one and goes to the battle
+		// against the opponent
 		server.ExercisesStatus = 0;
 		OpenExercises(game);
+		Assert.False((bool)game.Static("UnitIconGroupManager.IconSelected"));
 		game.Tap("ExercisesMainMng.ClickReadyBtn");
 		Assert.True(game.RunUntil(() => Opponents(game).Length == 3 && game.Idle), game.Screen());
 		Assert.Equal(new[] { "リーゼ", "ハンナ", "ソフィア" }, Opponents(game));

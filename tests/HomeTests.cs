@@ -106,13 +106,15 @@ public class HomeTests
 		Assert.Contains("NewsDetailText(Clone): 本日よりサービスを開始しました。", game.Screen());
 		game.Tap("NewsDlgManager.DlgClose");
 
-		// the VIP dialog: the level from the coins ever bought, and a page of benefits a level
+		// the VIP dialog: the level from the coins ever bought, and a page of benefits a level; its return closes it
 		game.Tap("HomeVip.OnVipTrg");
 		Assert.True(game.RunUntil(() => game.Shows("First: 初回特典: 萌えコイン150枚")), game.Screen());
 		Assert.Contains("VipLvText: 00", game.Screen());
 		Assert.Contains("VIPPlayerMoney: 0/100", game.Screen());
 		game.Tap("VipDlg.ClickRightBtn");
 		Assert.Contains("VIPLvRewardTitle: Lv.2特典", game.Screen());
+		game.Tap("VipDlg.ClickReturnBtn");
+		Assert.DoesNotContain("VIPLvRewardTitle", game.Screen());
 
 		// the config panel shows the version; its inquiry dialog issues the transfer code again, mails and copies it
 		game.Tap("HomeMain.OpenConfigDlg");
