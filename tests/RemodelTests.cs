@@ -110,37 +110,65 @@ public class RemodelTests
 	}
 
 	[Fact]
-	public void EvolutionTakesItsGoldAndItemsAndGoldShortIsBoughtWithCoins()
+	public void EvolutionTakesTheMedalsBoughtInTheShopAndItsGoldAndGoldShortIsBoughtWithCoins()
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		Player p = null;
-		using var game = StartUpTests.StartArranged(server, device, player => { p = player; p.Items[35] = 3; p.Items[36] = 1; });
-		ulong reika = Unit(p, 1).PcardId;
+		using var game = device.Start();
+		Player p = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Hero"));
+		// three silver medals, the gold tab's fourth row, for 3000 gold each
+		Assert.True(game.RunUntil(() => game.Idle), game.Screen());
+		game.Tap("HomeMain.ClickGold");
+		Assert.True(game.RunUntil(() => game.Shows("Shop(12)") && game.Idle), game.Screen());
+		game.Tap("ShopMain.ClickShopBtn");
+		game.Tap("IAPButtonManager.ClickNormalGold");
+		for (int i = 0; i < 3; i++)
+		{
+			game.Tap("ShopSlot(Clone)[4]/ShopSlot.ClickPurchaseBtn");
+			game.Frames(5);
+			game.Tap("IAPButtonManager.ClickPurchaseBtn");
+			Assert.True(game.RunUntil(() => game.Shows("ShopCompleteDlg/ItemName: 限界突破の銀勲章")), game.Screen());
+			game.Tap("PurchaseSubDlgShopComplete.ClickCloseBtn");
+		}
+		Assert.Equal((3u, 1000u), (p.ItemCount(35), p.Gold));
+		game.Tap("ShopMain.ClickReturnBtn");
+		Assert.True(game.RunUntil(() => game.Shows("Home(4)") && !game.Shows("Shop(12)")), game.Screen());
+
+		// ミサキ, the list's second
+		ulong misaki = Unit(p, 2).PcardId;
 		OpenRemodel(game);
-		Pick(game, "UNIT_EVOLUTION", reika);
-		// 30000 gold needed, 10000 owned: two packs of 10000 for 10 coins each
+		game.Tap("UNIT_EVOLUTIONBtn/Button.onClick");
+		game.Tap("CharSelectBtn/Button.onClick");
+		Assert.True(game.RunUntil(() => game.Shows("UnitCountText: 3/")), game.Screen());
+		game.Tap("UnitIcon(Clone)[2]/UnitIcon.IconClick");
+		Assert.True(game.RunUntil(() => game.Find("RemodelUnitMng") is object unit && Game.Member(unit, "m_selectUnit") is object picked
+			&& (ulong)Game.Member(picked, "pcard_id") == misaki && (bool)Game.Member(unit, "IsEndCharaChange"), 600), game.Screen());
+		game.Frames(10);
+		// 20000 gold needed, 1000 left: two packs of 10000 for 10 coins each
 		game.Tap("RemodelEvolutionMng.ClickEvoBtn");
 		game.Frames(2);
 		Assert.Contains("GoldBuyDlg/GoldBuyText: 萌えコイン<color=#e4007f>20個</color>を使用してゴールドを<color=#e4007f>20000</color>購入しますか？", game.Screen());
 		Assert.Contains("GoldBuyDlg/GoaldBuyNextTotalCoinText: 30", game.Screen());
 		game.Tap("YesBtn/Button.onClick");
-		Assert.True(game.RunUntil(() => game.Shows("GoldText: 30000") && !game.Shows("GoldBuyText")), game.Screen());
-		Assert.Equal((30000u, 30u), (p.Gold, p.MoneyBonus));
+		Assert.True(game.RunUntil(() => game.Shows("GoldText: 21000") && !game.Shows("GoldBuyText")), game.Screen());
+		Assert.Equal((21000u, 30u), (p.Gold, p.MoneyBonus));
 
+		// the medals held and what is left of them after
 		game.Tap("RemodelEvolutionMng.ClickEvoBtn");
 		game.Frames(2);
 		Assert.Contains("ConfirmationDlg/CautionText: 必要なアイテム・ゴールドを消費してユニットを進化させます。", game.Screen());
+		Assert.Contains("BlueBackParent/Slot0/Have: 3", game.Screen());
+		Assert.Contains("BlueBackParent/Slot0/After: 0", game.Screen());
 		TapAndWait(game, "YesBtn");
-		Assert.Equal((byte)4, Unit(p, 1).Rare);
-		Assert.Equal((0u, 0u, 0u), (p.Gold, p.ItemCount(35), p.ItemCount(36)));
-		Assert.Equal(1u, p.Costumes.Single().CostumeId);
+		Assert.Equal((byte)3, Unit(p, 2).Rare);
+		Assert.Equal((1000u, 0u), (p.Gold, p.ItemCount(35)));
+		Assert.Equal(2u, p.Costumes.Single().CostumeId);
 		// the result shows the stats before and after; the unit now has the next rarity's card, which evolves no further
 		Assert.Contains("ResultDlg/DurableValuePlusTextResult: ", game.Screen());
-		Assert.Equal((byte)4, Game.Member(Game.Member(game.Find("RemodelUnitMng"), "m_selectUnit"), "rare"));
+		Assert.Equal((byte)3, Game.Member(Game.Member(game.Find("RemodelUnitMng"), "m_selectUnit"), "rare"));
 		game.Tap("CloseBtn/Button.onClick");
 		game.Tap("CharSelectBtn/Button.onClick");
-		Assert.DoesNotContain(reika, Listed(game));
+		Assert.DoesNotContain(misaki, Listed(game));
 	}
 
 	[Fact]
