@@ -249,7 +249,9 @@ public class BattleTests
 		using var game = StartMap(server, device, out Player player, Cleared(new ulong[] { 31 }, 2240), game =>
 		{
 			game.Tap("QuestMain.SelectEventTab");
-			TapSlot(game, "QuestMapSlot", "m_mapName", "特別作戦 決戦");
+			// the list's newest map, above the first one
+			game.Tap("MapSlot(Clone)[1]/QuestMapSlot.OnClick");
+			Assert.Contains("QuestMapDataDlg/StageName: 特別作戦 決戦", game.Screen());
 		}, "Ally");
 		WaitForCommand(game);
 		Assert.Contains("MaxText: 2", game.Screen());

@@ -56,13 +56,15 @@ public class QuestTests
 		return (bool)Game.Member(component.GetType().GetMethod("GetComponent", new[] { typeof(Type) }).Invoke(component, new object[] { button }), "interactable");
 	}
 
-	/// <summary>Country, stage and map picked, the map's detail open.</summary>
-	static void OpenMap(Game game, string stage, string map)
+	/// <summary>The first country and chapter, then the map at that place in the list as the screen lists it: its detail, which
+	/// names it.</summary>
+	static void OpenMap(Game game, int place, string map)
 	{
-		TapSlot(game, "QuestCountrySlot", slot => (ushort)Game.Member(Game.Member(slot, "m_countryData"), "country_id") == 1);
-		TapSlot(game, "QuestStageSlot", Named("m_stageName", stage));
-		TapSlot(game, "QuestMapSlot", Named("m_mapName", map));
+		game.Tap("QuestCountrySlot.OnClick");
+		game.Tap("QuestStageSlot.OnClick");
+		game.Tap("MapSlot(Clone)[" + place + "]/QuestMapSlot.OnClick");
 		game.Frames(2);
+		Assert.Contains("QuestMapDataDlg/StageName: " + map, game.Screen());
 	}
 
 	[Fact]
@@ -74,7 +76,7 @@ public class QuestTests
 		Player player = server.FindPlayer(OpenQuest(game));
 		uint oil = player.Oil;
 
-		OpenMap(game, "第1章 防衛線", "1-1 上陸阻止");
+		OpenMap(game, 1, "1-1 上陸阻止");
 		Assert.Contains("ExpText: 30", game.Screen());
 		Assert.Contains("GoldText: 150", game.Screen());
 		Assert.Contains("Goal0: 初回達成", game.Screen());
@@ -112,7 +114,7 @@ public class QuestTests
 		uint oil = player.Oil, gold = player.Gold;
 		ulong exp = player.Exp;
 
-		OpenMap(game, "第1章 防衛線", "1-3 敵旗艦撃破");
+		OpenMap(game, 1, "1-3 敵旗艦撃破");
 		game.Tap("QuestMapDataDlg.ClickCheckBtn");
 		game.Frames(2);
 		game.Tap("QuestStartMng.CheckStrategyTicket");
@@ -145,7 +147,7 @@ public class QuestTests
 		game.Tap("QuestMapDifficultyBtn.OnClick");
 
 		// skipped again, with no ticket left, for 3 coins
-		TapSlot(game, "QuestMapSlot", Named("m_mapName", "1-3 敵旗艦撃破"));
+		game.Tap("MapSlot(Clone)[1]/QuestMapSlot.OnClick");
 		game.Tap("QuestMapDataDlg.ClickCheckBtn");
 		game.Frames(2);
 		game.Tap("QuestStartMng.CheckStrategyTicket");
@@ -222,20 +224,33 @@ public class QuestTests
 	}
 
 	[Fact]
-	public void TheMapDetailRefillsTheWeeklyAttemptsWithATicketOrCoinsAndOpensTheOilDialogWhenOilIsShort()
+	public void TheMapDetailRefillsTheWeeklyAttemptsWithATicketFromTheShopOrCoinsAndOpensTheOilDialogWhenOilIsShort()
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		// this week's weekday quests all played, one refill ticket, too little oil for the map (8)
+		// this week's weekday quests all played, too little oil for the map (8)
 		Player player = null;
-		using var game = StartArranged(device, server, p =>
+		using var game = StartUpTests.StartArranged(server, device, p =>
 		{
 			player = p;
 			p.DayOfTheWeekCount = 8;
 			p.DayOfTheWeekDay = DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek);
-			p.Items[37] = 1;
 			p.Oil = 3;
 		});
+		// the refill ticket, the coin tab's fourth row, for 20 coins
+		Assert.True(game.RunUntil(() => game.Idle), game.Screen());
+		game.Tap("HomeMain.ClickGold");
+		Assert.True(game.RunUntil(() => game.Shows("Shop(12)") && game.Idle), game.Screen());
+		game.Tap("ShopMain.ClickShopBtn");
+		game.Tap("ShopSlot(Clone)[4]/ShopSlot.ClickPurchaseBtn");
+		game.Frames(5);
+		game.Tap("IAPButtonManager.ClickPurchaseBtn");
+		Assert.True(game.RunUntil(() => game.Shows("ShopCompleteDlg/ItemName: 曜日クエスト補充券")), game.Screen());
+		Assert.Equal(1U, player.ItemCount(37));
+		game.Tap("PurchaseSubDlgShopComplete.ClickCloseBtn");
+		game.Tap("ShopMain.ClickReturnBtn");
+		Assert.True(game.RunUntil(() => game.Shows("Home(4)") && !game.Shows("Shop(12)")), game.Screen());
+		GoToQuest(game);
 		OpenEveryDayMap(game);
 		Assert.Contains("RemainingLabel: 0", game.Screen());
 		game.Tap("QuestMapDataDlg.ClickCheckBtn");
@@ -260,7 +275,7 @@ public class QuestTests
 		GoToQuest(game);
 		OpenEveryDayMap(game);
 		game.Tap("QuestMapDataDlg.ClickCheckBtn");
-		Assert.True(game.RunUntil(() => server.CallLog.Contains("GetShopData")), game.Screen());
+		Assert.True(game.RunUntil(() => game.Shows("萌えコイン<color=#e4007f>20個</color>を使用して")), game.Screen());
 	}
 
 	[Fact]
@@ -331,7 +346,7 @@ public class QuestTests
 		using var device = new Device(server);
 		using var game = device.Start();
 		Player player = server.FindPlayer(OpenQuest(game));
-		OpenMap(game, "第1章 防衛線", "1-1 上陸阻止");
+		OpenMap(game, 1, "1-1 上陸阻止");
 		game.Tap("QuestMapDataDlg.ClickCheckBtn");
 		game.Frames(2);
 
@@ -359,7 +374,7 @@ public class QuestTests
 		using var server = new GameServer();
 		using var device = new Device(server);
 		using var game = StartArranged(device, server, p => p.Maps[1] = new Player.MapRecord { ClearCount = 1 });
-		OpenMap(game, "第1章 防衛線", "1-2 防衛線死守");
+		OpenMap(game, 2, "1-2 防衛線死守");
 		game.Tap("QuestMapDataDlg.ClickCheckBtn");
 		game.Frames(2);
 		game.Tap("QuestStartMng.QuestStart", "false");
