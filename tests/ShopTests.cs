@@ -57,10 +57,10 @@ public class ShopTests
 		return All(game, "ShopSlot").Select(s => (ulong)Game.Member(Game.Member(s, "m_itemData"), "shop_id")).OrderBy(id => id).ToArray();
 	}
 
-	/// <summary>The player's tap on the slot of that shop row.</summary>
-	static void TapSlot(Game game, ulong shopId)
+	/// <summary>The player's tap on the tab's row at that place (counted from 1).</summary>
+	static void TapSlot(Game game, int place)
 	{
-		Game.Call(All(game, "ShopSlot").First(s => (ulong)Game.Member(Game.Member(s, "m_itemData"), "shop_id") == shopId), "ClickPurchaseBtn");
+		game.Tap("ShopSlot(Clone)[" + place + "]/ShopSlot.ClickPurchaseBtn");
 		game.Frames(5);
 	}
 
@@ -137,7 +137,7 @@ public class ShopTests
 		Assert.Equal(start, x());
 
 		// gold: the price is taken and the item given
-		TapSlot(game, 10);
+		TapSlot(game, 1);
 		Assert.Contains("PreGold: 10,000", game.Screen());
 		Assert.Contains("PostGold: 4,000", game.Screen());
 		game.Tap("IAPButtonManager.ClickPurchaseBtn");
@@ -148,7 +148,7 @@ public class ShopTests
 		game.Tap("PurchaseSubDlgShopComplete.ClickCloseBtn");
 
 		// too little gold: the shortage dialog, and no purchase
-		TapSlot(game, 10);
+		TapSlot(game, 1);
 		Assert.Contains("ゴールドが不足しています。", game.Screen());
 		game.Tap("ConfirmationDlg.ClickCancelBtn");
 		game.Frames(5);
@@ -166,7 +166,7 @@ public class ShopTests
 		Assert.Equal(20u, (uint)Game.Member(User(game), "money_bonus"));
 		game.Tap("PurchaseSubDlgShopComplete.ClickCloseBtn");
 
-		// a row sold for bought coins only: free ones do not count
+		// the second row is sold for bought coins only: free ones do not count
 		TapSlot(game, 2);
 		Assert.Contains("萌えコイン（有償）が不足しています。", game.Screen());
 		game.Tap("ConfirmationDlg.ClickCancelBtn");
