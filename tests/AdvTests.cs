@@ -28,15 +28,12 @@ public class AdvTests
 		return gameObject.GetType().GetMethod("GetComponent", new[] { typeof(Type) }).Invoke(gameObject, new object[] { type });
 	}
 
-	static void Click(object button) { Game.Call(Game.Member(button, "onClick"), "Invoke"); }
-
 	// ---- help ----
 
-	/// <summary>Taps the help's category or title button with that label.</summary>
-	static void ClickHelp(Game game, string type, string label)
+	/// <summary>Taps the help's category or title button ("CategoryBtn", "TitleBtn") at that place in the list (counted from 1).</summary>
+	static void ClickHelp(Game game, string button, int place)
 	{
-		object btn = All(game, type).Single(b => (string)Game.Member(Game.Member(b, "m_iBtnText"), "text") == label);
-		Click(Game.Member(btn, "m_iBtn"));
+		game.Tap(button + "(Clone)[" + place + "]/Button.onClick");
 		game.Frames(2);
 	}
 
@@ -54,11 +51,11 @@ public class AdvTests
 		Assert.DoesNotContain("TitleBtn", game.Screen());
 
 		// a category opens its titles; a title shows its first page with the page count
-		ClickHelp(game, "HELP.HelpCategoryBtn", "ゲームの流れ");
+		ClickHelp(game, "CategoryBtn", 1);
 		Assert.Contains("TitleBtn(Clone)/Text: はじめに", game.Screen());
 		Assert.Contains("TitleBtn(Clone)/Text: ホーム画面", game.Screen());
 		Assert.DoesNotContain("ガチャについて", game.Screen());
-		ClickHelp(game, "HELP.HelpContentBtn", "はじめに");
+		ClickHelp(game, "TitleBtn", 1);
 		Assert.Contains("HelpInfo/I_CategoryText: ゲームの流れ", game.Screen());
 		Assert.Contains("HelpInfo/I_ContentText: 部隊を編成して出撃し", game.Screen());
 		Assert.Contains("NowPageNo: 01", game.Screen());
@@ -71,13 +68,18 @@ public class AdvTests
 		Assert.Contains("NowPageNo: 02", game.Screen());
 		game.Tap("HELP.HelpBtnMg.ClickNextPageBtn");
 		Assert.Contains("NowPageNo: 02", game.Screen());
-		ClickHelp(game, "HELP.HelpContentBtn", "ホーム画面");
+		ClickHelp(game, "TitleBtn", 2);
+		Assert.Contains("HelpInfo/I_TitleText: ホーム画面", game.Screen());
 		Assert.Contains("NowPageNo: 01", game.Screen());
 		Assert.Contains("MaxPageNo: 01", game.Screen());
 
-		// a second tap closes the category's titles
-		ClickHelp(game, "HELP.HelpCategoryBtn", "ゲームの流れ");
+		// a second tap closes the category's titles; the third category's title
+		ClickHelp(game, "CategoryBtn", 1);
 		Assert.DoesNotContain("TitleBtn(Clone)/Text: はじめに", game.Screen());
+		ClickHelp(game, "CategoryBtn", 3);
+		ClickHelp(game, "TitleBtn", 1);
+		Assert.Contains("HelpInfo/I_CategoryText: ガチャ", game.Screen());
+		Assert.Contains("HelpInfo/I_ContentText: 萌えコインやチケットでユニットを入手できます。", game.Screen());
 
 		game.Tap("CloseBtn/Button.onClick");
 		Assert.True(game.RunUntil(() => !game.Shows("Help(14)")), game.Screen());

@@ -60,12 +60,19 @@ public class CollectionTests
 		return (bool)Game.Member(component, "interactable");
 	}
 
-	/// <summary>Taps the detail button of the item box's slot of the item, then the use button of the dialog it opens.</summary>
-	static void UseItem(Game game, ushort itemId)
+	/// <summary>Opens the item box's row at that place (counted from 1), then taps the use button of the dialog it opens.</summary>
+	static void UseItem(Game game, int place, string item)
 	{
-		Game.Call(Slot(game, "CollectionItemSlot", "m_item_id", itemId), "ClickItemDetailBtn");
-		game.Frames(2);
+		OpenItem(game, place, item);
 		game.Tap("ItemDetailCanUse/CollectionItemSlot.UseConfirmUseClick");
+	}
+
+	/// <summary>Taps the detail button of the item box's row at that place: its dialog names the item.</summary>
+	static void OpenItem(Game game, int place, string item)
+	{
+		game.Tap("ItemSlot(Clone)[" + place + "]/CollectionItemSlot.ClickItemDetailBtn");
+		game.Frames(2);
+		Assert.True(game.Shows(DETAIL + "Name: " + item), game.Screen());
 	}
 
 	[Fact]
@@ -85,28 +92,27 @@ public class CollectionTests
 		Assert.DoesNotContain("Name: コアキューブの魂鋼", game.Screen());
 
 		// the exp ticket runs; the other one is refused while it does
-		UseItem(game, 64);
+		UseItem(game, 4, "経験値2倍チケット");
 		Assert.True(game.RunUntil(() => game.Shows(ITEM_USED)), game.Screen());
 		Assert.Equal(64, player.TicketInUse);
-		Game.Call(Slot(game, "CollectionItemSlot", "m_item_id", (ushort)65), "ClickItemDetailBtn");
-		game.Frames(2);
+		OpenItem(game, 4, "経験値3倍チケット");
 		Assert.Contains("「経験値２倍チケット」使用中。", game.Screen());
 		Assert.ThrowsAny<Exception>(() => game.Tap("YesBtn/Button.onClick"));
 		game.Tap("ItemDetailCanUse/CollectionItemSlot.UseConfirmDlgCloseClick");
 
 		// one more unit-box level; the exercises ticket fills the sorties once, then the full sorties refuse it
-		UseItem(game, 66);
+		UseItem(game, 5, "格納庫拡張チケット");
 		Assert.True(game.RunUntil(() => player.UnitBoxLv == 1 && !game.Shows(DETAIL)), game.Screen());
 		Assert.Equal(0u, player.ItemCount(66));
-		UseItem(game, 42);
+		UseItem(game, 3, "演習チケット");
 		Assert.True(game.RunUntil(() => player.Stamina == GameServer.EXERCISES_STAMINA_MAX && !game.Shows(DETAIL)), game.Screen());
-		UseItem(game, 42);
+		UseItem(game, 3, "演習チケット");
 		Assert.True(game.RunUntil(() => game.Shows("対人戦回数が最大のため使用できません")), game.Screen());
 		Assert.Equal(1u, player.ItemCount(42));
 
 		// the tank is full from the start
 		game.Tap("ItemDetailCanUse/CollectionItemSlot.UseConfirmDlgCloseClick");
-		UseItem(game, 67);
+		UseItem(game, 5, "補給缶(小)");
 		Assert.True(game.RunUntil(() => game.Shows("オイルは満タンです")), game.Screen());
 		Assert.Equal(3u, player.ItemCount(67));
 
@@ -117,7 +123,7 @@ public class CollectionTests
 		// a gacha ticket leads to the gacha
 		game.Tap("CollectionItemListMng.ClickExpendableBtn");
 		game.Frames(2);
-		UseItem(game, 1);
+		UseItem(game, 1, "ガチャチケット");
 		Assert.True(game.RunUntil(() => game.Shows("Gacha(5)")), game.Screen());
 		Assert.Equal(4, (int)game.Static("GlobalData.m_GachePageIndex"));
 		Assert.Equal(1u, player.ItemCount(1));
@@ -171,7 +177,7 @@ public class CollectionTests
 		EnterCollection(game);
 		game.Tap("CollectionMain.ClickItemBtn");
 		game.Frames(10);
-		UseItem(game, 7);
+		UseItem(game, 3, "高速解析チケット");
 		Assert.True(game.RunUntil(() => game.Shows("EquipItem(16)")), game.Screen());
 	}
 
@@ -228,11 +234,11 @@ public class CollectionTests
 		Assert.DoesNotContain("東部戦線", game.Screen());
 
 		// カエデ is not owned: her memory stays closed; レイカ's memories open and read
-		Game.Call(Slot(game, "CollectionReminiscenceGroupSlot", "m_dataGroup.card_id", 5u), "OnClick");
+		game.Tap("ReminiscenceGroupSlot(Clone)[2]/CollectionReminiscenceGroupSlot.OnClick");
 		game.Frames(2);
 		Assert.False(Interactable(Slots(game, "CollectionReminiscenceScenarioSlot").Single()));
 		game.Tap("CollectionMain.ClickReturnBtn");
-		Game.Call(Slot(game, "CollectionReminiscenceGroupSlot", "m_dataGroup.card_id", 1u), "OnClick");
+		game.Tap("ReminiscenceGroupSlot(Clone)[1]/CollectionReminiscenceGroupSlot.OnClick");
 		game.Frames(2);
 		Assert.Contains("ScenarioName: レイカの決意", game.Screen());
 		game.Tap("CollectionReminiscenceScenarioSlot.OnClick");
@@ -311,7 +317,16 @@ public class CollectionTests
 		using var server = new GameServer();
 		using var device = new Device(server);
 		using var game = device.Start();
-		Player player = OpenCollection(server, game, p => p.Degrees.Insert(0, 4));
+		Player player = OpenCollection(server, game);
+		// the first group set's reward, a degree; the collection opened again reads the degrees
+		game.Tap("CollectionMain.ClickGroupBtn");
+		game.Frames(10);
+		game.Tap("CollectionGroupSlot.ClickRewardBtn");
+		Assert.True(game.RunUntil(() => player.Degrees.Contains(4) && game.Idle), game.Screen());
+		game.Tap("CollectionMain.ClickReturnBtn");
+		game.Tap("CollectionMain.ClickReturnBtn");
+		Assert.True(game.RunUntil(() => game.Shows("Home(4)") && !game.Shows("Collection(11)") && game.Idle), game.Screen());
+		EnterCollection(game);
 		game.Tap("CollectionMain.ClickConfigBtn");
 		game.Frames(2);
 		Assert.Contains("UserId: " + player.Id, game.Screen());
@@ -328,12 +343,12 @@ public class CollectionTests
 		Assert.Equal(player.Id.ToString(), game.Static("UniClipboard.s_Text"));
 		Assert.True(game.RunUntil(() => game.Shows("IDコピー完了")), game.Screen());
 
-		// the degrees owned (2 of 4); the first is taken
+		// the degrees owned (2 of 4), the one held first; the second is taken
 		game.Tap("MilitaryHistory.OnDegreePush", "true");
 		game.Frames(2);
 		Assert.Contains("DegreeWindow/TextNm: 2", game.Screen());
 		Assert.Contains("DegreeWindow/TextMax: 4", game.Screen());
-		game.Tap("CollectionDegreeBtn.OnPush");
+		game.Tap("BtnPrefab(Clone)[2]/CollectionDegreeBtn.OnPush");
 		Assert.True(game.RunUntil(() => player.Degree == 4 && !game.Shows("DegreeWindow/TextNm")), game.Screen());
 
 		game.Tap("MilitaryHistory.CompetitionRecordBtnClick");

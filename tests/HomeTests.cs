@@ -482,25 +482,29 @@ public class HomeTests
 			Assert.True(game.RunUntil(() => game.Shows("WinPoint: 1200pt")), game.Screen());
 			foreach (string shown in new[] { "Emblem: 一等兵", "Rank: 1位", "WinRate: 4戦 3勝 (75%)", "WinConsecutive: 2連勝中" }) Assert.Contains(shown, game.Screen());
 			Assert.DoesNotContain("MilitaryHistoryUI/UserName", game.Screen());
-		}
 
-		// with a second degree, the degree window offers both and the one chosen is kept
-		player.Degrees.Add(3);
-		using (var game = device.Start())
-		{
-			StartUpTests.StartFromTitle(game);
-			StartUpTests.GoHome(game, "Hero");
-			Assert.True(game.RunUntil(() => (bool)Game.Member(game.Find("HomeData"), "m_isLoadedDegree")), game.Screen());
+			// the collection's first group set is the new player's own units: its reward is a second degree
+			game.Tap("CollectionBtn/MenuSceneBtn.SceneChange");
+			Assert.True(game.RunUntil(() => game.Shows("Collection(11)") && !game.Shows("Home(4)")), game.Screen());
+			game.Frames(120);
+			game.Tap("CollectionMain.ClickGroupBtn");
+			game.Frames(10);
+			game.Tap("CollectionGroupSlot.ClickRewardBtn");
+			Assert.True(game.RunUntil(() => player.Degrees.Contains(4) && game.Idle), game.Screen());
+			game.Tap("CollectionMain.ClickReturnBtn");
+			game.Tap("MenuMain.MenuOpen");
+			game.Tap("HomeBtn/MenuSceneBtn.SceneChange");
+			Assert.True(game.RunUntil(() => game.Shows("Home(4)") && game.Find("HomeData") is object home && (bool)Game.Member(home, "m_isLoadedDegree")), game.Screen());
+
+			// the degree window offers both, the one held first; the second, chosen, is kept
 			game.Tap("HomeMain.ClickUserLv");
 			game.Tap("HomeMilitaryHistory.OnDegreePush", "true");
 			Assert.Contains("TextNm: 2", game.Screen());
 			Assert.Contains("TextMax: 4", game.Screen());
 			object window = game.Find("HomeDegreeWindow");
-			var buttons = (System.Collections.IList)Game.Member(window, "m_BtnList");
-			Assert.Equal(2, buttons.Count);
-			Game.Call(buttons[1], "OnPush");
-			Assert.True(game.RunUntil(() => player.Degree == 3), game.Screen());
-			Assert.Equal(3UL, Game.Member(Game.Member(game.Static("GlobalData.s_instance"), "m_userData"), "degree"));
+			game.Tap("BtnPrefab(Clone)[2]/HomeDegreeBtn.OnPush");
+			Assert.True(game.RunUntil(() => player.Degree == 4), game.Screen());
+			Assert.Equal(4UL, Game.Member(Game.Member(game.Static("GlobalData.s_instance"), "m_userData"), "degree"));
 			Assert.False(Open(window, "gameObject"));
 		}
 	}
