@@ -74,9 +74,10 @@ public class CollectionTests
 		using var server = new GameServer();
 		using var device = new Device(server);
 		Player player;
-		using var game = StartWithItems(server, device, out player, (1, 1), (42, 2), (64, 1), (65, 1), (66, 1));
+		using var game = StartWithItems(server, device, out player, (42, 2), (66, 1));
 		player.Stamina = 2;
-		player.Costumes.Add(new Player.Costume { PcostumeId = 1, CostumeId = 1 });
+		// the new player's gifts: the exp tickets and a costume among them
+		StartUpTests.ReceivePresents(game);
 		EnterCollection(game);
 		Assert.Contains("GetCollectionData", server.CallLog);
 		game.Tap("CollectionMain.ClickItemBtn");
@@ -120,7 +121,7 @@ public class CollectionTests
 		UseItem(game, 1);
 		Assert.True(game.RunUntil(() => game.Shows("Gacha(5)")), game.Screen());
 		Assert.Equal(4, (int)game.Static("GlobalData.m_GachePageIndex"));
-		Assert.Equal(1u, player.ItemCount(1));
+		Assert.Equal(4u, player.ItemCount(1));
 	}
 
 	[Fact]
@@ -128,19 +129,21 @@ public class CollectionTests
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		Player player;
-		using var game = StartWithItems(server, device, out player, (101, 5), (102, 10), (111, 12));
+		using var game = device.Start();
+		Player player = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Hero"));
+		// the new player's gifts: five fragments of カエデ, ten of ナギサ and ten of the core cube among them
+		StartUpTests.ReceivePresents(game);
 		EnterCollection(game);
 		game.Tap("CollectionMain.ClickSoulSteelBtn");
 		game.Frames(10);
 
-		// the material fragments (12) make a core cube
+		// the material fragments make a core cube
 		game.Tap("CollectionSoulSteelSlot.IconClick");
 		game.Frames(2);
 		Assert.Contains("ItemNameText: コアキューブの魂鋼", game.Screen());
 		game.Tap("SoulSteelSynthesis.Synthesize");
 		Assert.True(game.RunUntil(() => game.Shows("ItemObject/ItemNameText: コアキューブ")), game.Screen());
-		Assert.Equal(2u, player.ItemCount(111));
+		Assert.Equal(0u, player.ItemCount(111));
 		Assert.Equal(1u, player.ItemCount(6));
 		game.Tap("SoulSteelSynthesizedDlg.Close");
 

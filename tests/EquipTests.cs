@@ -31,6 +31,28 @@ public class EquipTests
 
 	static ulong Pitem(Player p, ushort itemId) { return p.Equips.First(e => e.ItemId == itemId).PitemId; }
 
+	/// <summary>The new player's gifts taken from the present box, and its equipment tickets pulled at the equipment gacha (by its
+	/// buttons: Normal, Box), each an ore for the elements; then the menu opened.</summary>
+	static void PullOres(Game game, params string[] buttons)
+	{
+		StartUpTests.ReceivePresents(game);
+		game.Tap("GachaBtn/MenuSceneBtn.SceneChange");
+		Assert.True(game.RunUntil(() => game.Shows("GachaSSRParText: ") && !(bool)Game.Member(game.Find("GachaMng"), "m_isLoading")), game.Screen());
+		game.Tap("GachaMng.ClickLeftAllow");
+		foreach (string button in buttons)
+		{
+			game.Tap("GachaMng.Click" + button + "Btn");
+			Assert.True(game.RunUntil(() => game.Shows("【装備ガチャ】を1回まわします。")), game.Screen());
+			game.Tap("GachaDlg.ClickGachaBtn");
+			Assert.True(game.RunUntil(() => (bool)Game.Member(Game.Member(game.Find("GachaMng"), "m_equipGachaAnimPanel"), "activeSelf")), game.Screen());
+			game.Tap("GachaMng.ClickSkipBtn");
+			Assert.True(game.RunUntil(() => game.Shows("ElementNameText: ")), game.Screen());
+			game.Tap("GachaMng.CloseElementGachaResultDlg");
+			Assert.True(game.RunUntil(() => !(bool)Game.Member(Game.Member(game.Find("GachaMng"), "m_equipGachaAnimPanel"), "activeSelf")), game.Screen());
+		}
+		game.Tap("MenuMain.MenuOpen");
+	}
+
 	[Fact]
 	public void TheMenuShowsTheHomeUnitListsSortsAndFiltersTheCoresShowsAndLocksOneAndReturnGoesHome()
 	{
@@ -110,15 +132,16 @@ public class EquipTests
 		using var server = new GameServer();
 		using var device = new Device(server);
 		Player player = null;
-		// two attack elements, a fast ticket, 199 cores, and slot 2's analysis (a guard element) done
+		// a fast ticket, 199 cores, and slot 2's analysis (a guard element) done; two ores from the gacha: a guard and an attack one
 		using var game = StartUpTests.StartArranged(server, device, p =>
 		{
 			player = p;
-			p.Items[11] = 2;
 			p.Items[7] = 1;
 			for (int i = p.Equips.Count; i < 199; i++) p.Equips.Add(new Player.Equip { PitemId = 2000000UL + (ulong)i, ItemId = 3 });
 			p.Analyses[1] = new Player.Analysis { ItemId = 12, End = DateTime.Now.AddMinutes(-1) };
 		});
+		PullOres(game, "Normal", "Normal");
+		Assert.Equal((1u, 1u), (player.ItemCount(11), player.ItemCount(12)));
 		OpenEquip(game);
 		game.Tap("EquipMain.ClickAnalyzeBtn");
 		Assert.True(game.RunUntil(() => State(Slot(game, 2)) == "ANALYZED"), game.Screen());
@@ -132,7 +155,7 @@ public class EquipTests
 		Assert.Contains("攻撃の鉱石を鑑定します。", game.Screen());
 		game.Tap("ConfirmationDlg.ClickCompleteBtn");
 		Assert.True(game.RunUntil(() => State(Slot(game, 1)) == "ANALYZE"), game.Screen());
-		Assert.Equal(1u, player.ItemCount(11));
+		Assert.Equal(0u, player.ItemCount(11));
 		Assert.Equal("01:00:00", Countdown(Slot(game, 1)));
 		game.Frames(120);
 		Assert.Equal("00:59:58", Countdown(Slot(game, 1)));
@@ -164,7 +187,7 @@ public class EquipTests
 		// without a fast ticket its button can't be pressed
 		game.Tap("AnalyzeSlot1/EquipAnalyzeSlot.ClickActBtn");
 		game.Frames(10);
-		TapIcon(game, FormationTests.All(game, "EquipListIcon").First(i => (ushort)Game.Member(i, "m_itemId") == 11));
+		TapIcon(game, FormationTests.All(game, "EquipListIcon").First(i => (ushort)Game.Member(i, "m_itemId") == 12));
 		game.Tap("ConfirmationDlg.ClickCompleteBtn");
 		Assert.True(game.RunUntil(() => State(Slot(game, 1)) == "ANALYZE"), game.Screen());
 		game.Tap("AnalyzeSlot1/EquipAnalyzeSlot.ClickActBtn");
@@ -248,30 +271,28 @@ public class EquipTests
 		using var server = new GameServer();
 		using var device = new Device(server);
 		Player player = null;
-		const ulong worn = 3000001, spare = 3000002;
-		// two more machine guns: one worn by シズク, one spare; 1500 gold
+		const ulong core = 3000001, worn = 3000002, spare = 3000003;
+		// three rail guns, as analysing the gacha's attack ores gives them: one worn by シズク; 5000 gold
 		using var game = StartUpTests.StartArranged(server, device, p =>
 		{
 			player = p;
-			p.Equips.Add(new Player.Equip { PitemId = worn, ItemId = 1 });
-			p.Equips.Add(new Player.Equip { PitemId = spare, ItemId = 1 });
+			foreach (ulong id in new[] { core, worn, spare }) p.Equips.Add(new Player.Equip { PitemId = id, ItemId = 6 });
 			p.Units.First(u => u.CardId == 3).PitemId[0] = worn;
-			p.Gold = 1500;
+			p.Gold = 5000;
 		});
-		ulong core = Pitem(player, 1);
 		OpenEquip(game);
 		game.Tap("EquipMain.ClickEquipDrillingBtn");
 		game.Frames(5);
-		Assert.Contains("EquipItemManager/GoldLabel/GoldText: 1500", game.Screen());
+		Assert.Contains("EquipItemManager/GoldLabel/GoldText: 5000", game.Screen());
 		game.Tap("EquipItemContentPanel.OnUninstalledTabButtonClicked");
 		game.Frames(5);
-		Assert.Contains("EquipItemManager/CounterText: 4", game.Screen());
+		Assert.Contains("EquipItemManager/CounterText: 5", game.Screen());
 
 		// the core: its main status now and after; the material from the list of its kind, the worn one
 		TapIcon(game, Core(game, core));
-		Assert.Contains("EnhancementPanel/GoldLabelText: 1000", game.Screen());
-		Assert.Contains("OldSlot/Main/MainTxt: 20%", game.Screen());
-		Assert.Contains("NewSlot/Main/MainTxt: 24%", game.Screen());
+		Assert.Contains("EnhancementPanel/GoldLabelText: 4000", game.Screen());
+		Assert.Contains("OldSlot/Main/MainTxt: 80%", game.Screen());
+		Assert.Contains("NewSlot/Main/MainTxt: 84%", game.Screen());
 		Assert.Contains("NewSlot/Main/Sub1Obj/Sub1Txt: ?%", game.Screen());
 		game.Tap("EnhancementPanel.OnMaterialSelect");
 		game.Frames(10);
@@ -284,22 +305,22 @@ public class EquipTests
 		game.Frames(2);
 		Assert.Contains("Text: シズクの装備コアを / 外しますがよろしいですか？", game.Screen());
 		game.Tap("EnhancementCharWarningDlg.OnConfirm");
-		Assert.True(game.RunUntil(() => game.Shows("EnhancementResultDlg/NewMainTxt: 24%")), game.Screen());
-		Assert.Contains("EnhancementResultDlg/OldMainTxt: 20%", game.Screen());
-		Assert.Contains("NewSub1Obj/NewSub1Txt: 5%", game.Screen());
+		Assert.True(game.RunUntil(() => game.Shows("EnhancementResultDlg/NewMainTxt: 84%")), game.Screen());
+		Assert.Contains("EnhancementResultDlg/OldMainTxt: 80%", game.Screen());
+		Assert.Contains("NewSub1Obj/NewSub1Txt: 10%", game.Screen());
 		Player.Equip enhanced = player.Equips.First(e => e.PitemId == core);
 		Assert.Equal(1, enhanced.LimitBreakLv);
 		Assert.Equal(1, enhanced.Bonus0);
 		Assert.DoesNotContain(player.Equips, e => e.PitemId == worn);
 		Assert.Equal(0UL, player.Units.First(u => u.CardId == 3).PitemId[0]);
-		Assert.Equal(500u, player.Gold);
+		Assert.Equal(1000u, player.Gold);
 		game.Tap("EnhancementResultDlg.Close");
 		game.Frames(5);
-		Assert.Contains("GoldLabel/GoldText: 500", game.Screen());
+		Assert.Contains("GoldLabel/GoldText: 1000", game.Screen());
 
-		// the next level costs 2000: with the spare as material, it can't be confirmed
+		// the next level costs 8000: with the spare as material, it can't be confirmed
 		TapIcon(game, Core(game, core));
-		Assert.Contains("EnhancementPanel/GoldLabelText: 2000", game.Screen());
+		Assert.Contains("EnhancementPanel/GoldLabelText: 8000", game.Screen());
 		game.Tap("EnhancementPanel.OnMaterialSelect");
 		game.Frames(10);
 		TapIcon(game, Core(game, spare));
@@ -321,15 +342,15 @@ public class EquipTests
 		using var server = new GameServer();
 		using var device = new Device(server);
 		Player player = null;
-		// the guard core locked, the life core worn by レイカ; three attack elements and an accel one
+		// the guard core locked, the life core worn by レイカ; three ores from the gacha: a guard one and two attack ones
 		using var game = StartUpTests.StartArranged(server, device, p =>
 		{
 			player = p;
 			p.Equips.First(e => e.ItemId == 3).LockFlg = 1;
 			p.Units.First(u => u.CardId == 1).PitemId[3] = Pitem(p, 5);
-			p.Items[11] = 3;
-			p.Items[13] = 1;
 		});
+		PullOres(game, "Normal", "Normal", "Box");
+		Assert.Equal((2u, 1u), (player.ItemCount(11), player.ItemCount(12)));
 		uint gold = player.Gold;
 		OpenEquip(game);
 		game.Tap("EquipMain.ClickEquipSaleBtn");
@@ -350,25 +371,24 @@ public class EquipTests
 		Assert.Equal(new ushort[] { 3, 5 }, player.Equips.Select(e => e.ItemId).OrderBy(i => i).ToArray());
 		game.Tap("SoldCloseBtn/Button.onClick");
 
-		// two of the three attack elements: the count can't pass what the player has
+		// one of the two attack elements: the count can't pass what the player has
 		game.Tap("SellItemContentPanel.OnElementTabClicked");
 		game.Frames(5);
 		TapIcon(game, Element(game, 11));
 		Assert.Contains("「攻撃の鉱石」を売却する", game.Screen());
-		for (int i = 0; i < 3; i++) game.Tap("EquipElementSaleDlg.ClickPlusBtn");
+		for (int i = 0; i < 2; i++) game.Tap("EquipElementSaleDlg.ClickPlusBtn");
 		Assert.False((bool)Game.Member(Game.Member(game.Find("EquipElementSaleDlg"), "m_plusBtn"), "interactable"));
 		game.Tap("EquipElementSaleDlg.ClickMinBtn");
-		Assert.Contains("SelectCountText: 2", game.Screen());
+		Assert.Contains("SelectCountText: 1", game.Screen());
 		game.Tap("EquipElementSaleDlg.ClickSaleBtn");
 		game.Frames(5);
-		Assert.Contains("CountLabelText: 2個を選択中", game.Screen());
+		Assert.Contains("CountLabelText: 1個を選択中", game.Screen());
 		game.Tap("SellItemManager.OnSellButtonClicked");
 		Assert.Contains("エレメントを売却します。", game.Screen());
 		game.Tap("ConfirmationDlg.ClickCompleteBtn");
-		Assert.True(game.RunUntil(() => game.Shows("SoldConfirmationMessageText: ゴールド1000を獲得しました。")), game.Screen());
-		Assert.Equal(gold + 1100, player.Gold);
-		Assert.Equal(1u, player.ItemCount(11));
-		Assert.Equal(1u, player.ItemCount(13));
+		Assert.True(game.RunUntil(() => game.Shows("SoldConfirmationMessageText: ゴールド500を獲得しました。")), game.Screen());
+		Assert.Equal(gold + 600, player.Gold);
+		Assert.Equal((1u, 1u), (player.ItemCount(11), player.ItemCount(12)));
 	}
 
 	[Fact]

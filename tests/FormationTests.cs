@@ -296,9 +296,11 @@ public class FormationTests
 			Player.Unit reika = p.FindUnit(Card(p, 1));
 			reika.NewFlg = 1;
 			reika.PitemId[0] = p.Equips.First(e => e.ItemId == 1).PitemId;
-			p.Costumes.Add(new Player.Costume { PcostumeId = 9100001, CostumeId = 1 });
 		});
 		Player.Unit unit = p.FindUnit(Card(p, 1));
+		// the new player's gifts: her costume among them
+		StartUpTests.ReceivePresents(game);
+		ulong costume = p.Costumes.Single().PcostumeId;
 		OpenFormation(game);
 		object dlg = OpenCharInfo(game, "レイカ");
 		Assert.Equal(0, unit.NewFlg);
@@ -330,12 +332,12 @@ public class FormationTests
 		// a costume of hers put on
 		game.Tap("CharInformationDlg.ChangeCostume");
 		game.Frames(10);
-		game.Tap("CharInfoCostume.ClickSlot", "9100001");
+		game.Tap("CharInfoCostume.ClickSlot", costume.ToString());
 		game.Frames(10);
 		Assert.Contains("CostumeEffectText: EXP獲得量+10%増加", game.Screen());
 		game.Tap("CharInfoCostume.ClickEquipBtn");
 		Assert.True(game.RunUntil(() => game.Shows("コスチュームを変更しました")), game.Screen());
-		Assert.Equal(9100001UL, unit.EquipPcostumeId);
+		Assert.Equal(costume, unit.EquipPcostumeId);
 		game.Frames(300);
 		CloseCharInfo(game);
 

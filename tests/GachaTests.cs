@@ -142,9 +142,10 @@ public class GachaTests
 		using (var game = device.Start())
 		{
 			player = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Hero"));
+			// the new player's gifts: two SR equipment tickets among them
+			StartUpTests.ReceivePresents(game);
 		}
-		// two SR equipment tickets, 200 bought coins, a unit-box ticket and 490 units, read at the next start
-		player.Items[40] = 2;
+		// 200 bought coins, a unit-box ticket and 490 units, read at the next start
 		player.Items[66] = 1;
 		player.Money = 200;
 		while (player.Units.Count < 490) player.Units.Add(new Player.Unit { PcardId = 9000000 + (ulong)player.Units.Count, CardId = 4, Rare = 1 });
@@ -189,10 +190,10 @@ public class GachaTests
 
 		// reset for 30 coins, the free ones first; pulled again, the countdown runs and the kept result can be viewed
 		again.Tap("GachaMng.ClickKeepResetBtn");
-		Assert.True(again.RunUntil(() => again.Shows("TotalCoinNext: 70")), again.Screen());
+		Assert.True(again.RunUntil(() => again.Shows("TotalCoinNext: 170")), again.Screen());
 		again.Tap("KeepResetMoecoinDlg.ClickCoinBtn");
 		Assert.True(again.RunUntil(() => !player.GachaKeeps.ContainsKey(4) && again.Find("KeepResetMoecoinDlg") == null), again.Screen());
-		Assert.Equal(20u, player.MoneyBonus);
+		Assert.Equal(120u, player.MoneyBonus);
 		again.Tap("GachaMng.ClickKeepBtn");
 		SkipToResult(again);
 		again.Tap("GachaResultMng.ClickKeepBtn");

@@ -244,18 +244,18 @@ public class HomeTests
 
 		// the new gifts, filtered by kind
 		game.Tap("HomeMain.OpenPresentDlg");
-		Assert.True(game.RunUntil(() => game.Shows("AmountText: 6／100件")), game.Screen());
+		Assert.True(game.RunUntil(() => game.Shows("AmountText: 19／100件")), game.Screen());
 		game.Tap("HomePresentDlgMng.ClickFilterMoneyGoldIron");
 		Assert.Contains("AmountText: 4／100件", game.Screen());
 		Assert.DoesNotContain("NameText: アオイ", game.Screen());
 		game.Tap("HomePresentDlgMng.ClickFilterUnit");
-		Assert.Contains("AmountText: 1／100件", game.Screen());
+		Assert.Contains("AmountText: 2／100件", game.Screen());
 
-		// one present: the unit joins the player
+		// one present: the units (three SSR ナギサ) join the player
 		game.Tap("HomePresentSlot.ClickReceiveBtn");
-		Assert.True(game.RunUntil(() => game.Shows("AmountText: 5／100件")), game.Screen());
-		Assert.Equal(4, player.Units.Count);
-		Assert.Equal(4, (int)Game.Member(Game.Member(game.Static("GlobalData.s_instance"), "m_unitData"), "Count"));
+		Assert.True(game.RunUntil(() => game.Shows("AmountText: 18／100件")), game.Screen());
+		Assert.Equal(3, player.Units.Count(u => u.CardId == 6 && u.Rare == 5));
+		Assert.Equal(6, (int)Game.Member(Game.Member(game.Static("GlobalData.s_instance"), "m_unitData"), "Count"));
 
 		// all the shown ones (the currencies): the coins and gold reach the player and the status bar; the history lists them
 		game.Tap("HomePresentDlgMng.ClickFilterMoneyGoldIron");
@@ -263,7 +263,7 @@ public class HomeTests
 		game.Frames(2);
 		Assert.Equal(4, (int)Game.Member(Game.Member(Game.Member(game.Find("HomePresentDlgMng"), "m_PresentAllReceiveSlotParent"), "transform"), "childCount"));
 		game.Tap("HomeReceiveDlgMng.ClickReceiveBtn");
-		Assert.True(game.RunUntil(() => game.Shows("AmountText: 1／100件")), game.Screen());
+		Assert.True(game.RunUntil(() => game.Shows("AmountText: 14／100件")), game.Screen());
 		Assert.Equal(22000u, player.Gold);
 		Assert.Equal(150u, player.MoneyBonus);
 		game.Tap("HomePresentDlgMng.SetReceivedList");
@@ -272,19 +272,19 @@ public class HomeTests
 		Assert.Contains("Gold: 22000", game.Screen());
 
 		// a unit present that the full unit box cannot take is refused
-		player.Presents.Add(new Player.Present { PresentId = 900001, Type = 5, Id = 5, Num = 496, Rare = 1, Name = "カエデ" });
+		player.Presents.Add(new Player.Present { PresentId = 900001, Type = 5, Id = 5, Num = 494, Rare = 1, Name = "カエデ" });
 		player.Presents.Add(new Player.Present { PresentId = 900002, Type = 5, Id = 6, Num = 1, Rare = 1, Name = "ナギサ", Upd = DateTime.Now.AddMinutes(-1) });
 		game.Tap("HomeMain.OpenPresentDlg");
-		Assert.True(game.RunUntil(() => game.Shows("NameText: ナギサ")), game.Screen());
+		Assert.True(game.RunUntil(() => game.Shows("AmountText: 16／100件")), game.Screen());
 		game.Tap("HomePresentDlgMng.ClickFilterUnit");
 		game.Tap("HomePresentSlot.ClickReceiveBtn");
-		Assert.True(game.RunUntil(() => player.Units.Count == 500 && !game.Shows("NameText: カエデ")), game.Screen());
+		Assert.True(game.RunUntil(() => player.Units.Count == 500 && game.Shows("AmountText: 15／100件")), game.Screen());
 		game.Tap("HomePresentDlgMng.ClickFilterUnit");
 		game.Tap("HomePresentSlot.ClickReceiveBtn");
 		Assert.True(game.RunUntil(() => game.Shows("ConfirmationCheckText: 所持枠がいっぱいのため / 受け取ることができません。"), 60), game.Screen());
 		game.Frames(30);
 		Assert.Equal(500, player.Units.Count);
-		Assert.Contains("NameText: ナギサ", game.Screen());
+		Assert.Contains("NameText: ナギサ\n", game.Screen());
 	}
 
 	[Fact]

@@ -99,16 +99,18 @@ public class QuestTests
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		// maps 1-1 and 1-2 cleared, the chapter's last map 1-3 with its three EX goals done but not yet cleared; a ticket
+		// maps 1-1 and 1-2 cleared, the chapter's last map 1-3 with its three EX goals done but not yet cleared; the new player's
+		// gifts taken, a ticket among them
 		Player player = null;
-		using var game = StartArranged(device, server, p =>
+		using var game = StartUpTests.StartArranged(server, device, p =>
 		{
 			player = p;
 			p.Maps[1] = new Player.MapRecord { ClearCount = 1 };
 			p.Maps[2] = new Player.MapRecord { ClearCount = 1 };
 			p.Maps[3] = new Player.MapRecord { ExClear0 = 1, ExClear1 = 1, ExClear2 = 1 };
-			p.Items[68] = 1;
 		});
+		StartUpTests.ReceivePresents(game);
+		GoToQuest(game);
 		uint oil = player.Oil, gold = player.Gold;
 		ulong exp = player.Exp;
 

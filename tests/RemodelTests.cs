@@ -143,21 +143,37 @@ public class RemodelTests
 		Assert.DoesNotContain(reika, Listed(game));
 	}
 
+	/// <summary>Trains the unit with the big exp books, the most it takes up to its level cap.</summary>
+	static void TrainToTheCap(Game game, ulong pcardId)
+	{
+		Pick(game, "UNIT_TRAINING", pcardId);
+		game.Tap("RemodelTrainingMng.ClickExpItemBtn", "0");
+		game.Tap("ExpItem0/RemodelExpItemObj.ClickMaxBtn");
+		game.Tap("RemodelTrainingMng.ClickTrainingBtn");
+		TapAndWait(game, "YesBtn");
+		game.Tap("CloseBtn/Button.onClick");
+		game.Tap("RemodelMain.ClickReturnBtn");
+	}
+
 	[Fact]
 	public void ALimitBreakRaisesTheCapOfAUnitAtItAndCoinsShortForTheGoldGiveTheirDialog()
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
 		Player p = null;
+		// the new player's gifts taken, forty big exp books among them; the gold of many quests, no coins, two medals
 		using var game = StartUpTests.StartArranged(server, device, player =>
 		{
 			p = player;
-			p.Gold = 60000;
+			p.Gold = 68000;
 			p.MoneyBonus = 0;
 			p.Items[35] = 2;
-			Unit(p, 1).Exp = Unit(p, 2).Exp = 39000;	// Lv.40, the cap
-		});
+		}, presents: true);
 		OpenRemodel(game);
+		// twenty books (and 4000 gold) each bring two units to Lv.40, the cap
+		TrainToTheCap(game, Unit(p, 1).PcardId);
+		TrainToTheCap(game, Unit(p, 2).PcardId);
+		Assert.Equal((39000UL, 39000UL, 0u, 60000u), (Unit(p, 1).Exp, Unit(p, 2).Exp, p.ItemCount(34), p.Gold));
 		game.Tap("UNIT_LIMIT_BREAKBtn/Button.onClick");
 		game.Tap("CharSelectBtn/Button.onClick");
 		Assert.Equal(new[] { Unit(p, 1).PcardId, Unit(p, 2).PcardId }, Listed(game).OrderBy(id => id));
@@ -186,16 +202,14 @@ public class RemodelTests
 		using var server = new GameServer();
 		using var device = new Device(server);
 		Player p = null;
-		Player.Unit nagisa = null, material = null;
+		// the new player's gifts taken, three SSR ナギサ among them; 20 gold, a middle book
 		using var game = StartUpTests.StartArranged(server, device, player =>
 		{
 			p = player;
 			p.Gold = 20;
 			p.Items[33] = 1;
-			nagisa = new Player.Unit { PcardId = 9001, CardId = 6, Rare = 5 };
-			material = new Player.Unit { PcardId = 9002, CardId = 6, Rare = 5, SkillLvSp = 1 };
-			p.Units.AddRange(new[] { nagisa, material });
-		});
+		}, presents: true);
+		Player.Unit[] nagisa = p.Units.Where(u => u.CardId == 6 && u.Rare == 5).ToArray();
 		OpenRemodel(game);
 		// training with the five small books costs 50 gold, 30 more than the player has: a pack of gold is offered
 		Pick(game, "UNIT_TRAINING", Unit(p, 1).PcardId);
@@ -217,19 +231,28 @@ public class RemodelTests
 		Assert.Contains(ITEMS_SHORT, game.Screen());
 		Assert.Equal(1, (int)Unit(p, 1).SkillLv0);
 
-		// the SP skill: fed a unit of the same card whose own SP level is 1, which the game warns of
+		// the SP skill: fed a unit of the same card, then fed to another, whose own SP level the game warns of
 		game.Tap("NoBtn/Button.onClick");
 		game.Tap("RemodelMain.ClickReturnBtn");
-		Pick(game, "UNIT_SKILL_SP", nagisa.PcardId);
+		Pick(game, "UNIT_SKILL_SP", nagisa[0].PcardId);
 		game.Tap("MaterialBtn/Button.onClick");
-		TapIcon(game, material.PcardId);
+		TapIcon(game, nagisa[1].PcardId);
+		game.Tap("RemodelSkillSPMng.OpenConfirmationDlg");
+		TapAndWait(game, "YesBtn");
+		Assert.Equal(1, (int)nagisa[0].SkillLvSp);
+		Assert.Contains("Dlg/DlgText: 必殺技がLv.1からLV.2に覚醒しました。", game.Screen());
+		game.Tap("CloseBtn/Button.onClick");
+		game.Tap("RemodelMain.ClickReturnBtn");
+		Pick(game, "UNIT_SKILL_SP", nagisa[2].PcardId);
+		game.Tap("MaterialBtn/Button.onClick");
+		TapIcon(game, nagisa[0].PcardId);
 		game.Tap("RemodelSkillSPMng.OpenConfirmationDlg");
 		game.Tap("YesBtn/Button.onClick");
 		game.Frames(2);
 		Assert.True((bool)Game.Member(Game.Member(game.Find("RemodelSkillSPMng"), "m_materialLvConfirmationDlg"), "activeSelf"));
 		TapAndWait(game, "YesBtn");
-		Assert.Equal(2, (int)nagisa.SkillLvSp);
-		Assert.DoesNotContain(material, p.Units);
+		Assert.Equal(2, (int)nagisa[2].SkillLvSp);
+		Assert.DoesNotContain(nagisa[0], p.Units);
 		Assert.Contains("Dlg/DlgText: 必殺技がLv.1からLV.3に覚醒しました。", game.Screen());
 	}
 }

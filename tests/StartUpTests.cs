@@ -47,18 +47,32 @@ public class StartUpTests
 		return (ulong)game.Static("GlobalData.playerId");
 	}
 
-	/// <summary>A player set up on the server (arrange) once the account is made on a first start, then logged in afresh on the
-	/// same device, as the game reads the player's state at the log-in.</summary>
-	internal static Game StartArranged(GameServer server, Device device, System.Action<Player> arrange)
+	/// <summary>A player set up on the server (arrange) once the account is made on a first start (and, with presents, the new
+	/// player's gifts taken), then logged in afresh on the same device, as the game reads the player's state at the log-in.</summary>
+	internal static Game StartArranged(GameServer server, Device device, System.Action<Player> arrange, bool presents = false)
 	{
 		using (Game first = device.Start())
 		{
-			arrange(server.FindPlayer(CreateAccountAndGoHome(first, "Hero")));
+			ulong id = CreateAccountAndGoHome(first, "Hero");
+			if (presents) ReceivePresents(first);
+			arrange(server.FindPlayer(id));
 		}
 		Game game = device.Start();
 		StartFromTitle(game);
 		GoHome(game, "Hero");
 		return game;
+	}
+
+	/// <summary>Takes everything out of the present box at home: a new player's gifts (data/new_player.json) among them.</summary>
+	internal static void ReceivePresents(Game game)
+	{
+		Assert.True(game.RunUntil(() => game.Idle), game.Screen());
+		game.Tap("HomeMain.OpenPresentDlg");
+		Assert.True(game.RunUntil(() => game.Shows("AmountText: ")), game.Screen());
+		game.Tap("HomePresentDlgMng.ClickAllReceiveBtn");
+		game.Tap("HomeReceiveDlgMng.ClickReceiveBtn");
+		Assert.True(game.RunUntil(() => game.Shows("AmountText: 0／")), game.Screen());
+		game.Tap("HomeMain.ClosePresentDlg");
 	}
 
 	/// <summary>The transfer code the reminder showed last.</summary>

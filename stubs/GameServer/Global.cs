@@ -10,7 +10,8 @@ public sealed partial class GameServer
 	const string DATE_FORMAT = "yyyy-MM-dd HH:mm:ss";
 
 	// GlobalData.PRESENT_TYPE
-	const byte PRESENT_MONEY = 1, PRESENT_GOLD = 2, PRESENT_IRON = 3, PRESENT_ITEM = 4, PRESENT_UNIT = 5, PRESENT_COSTUME = 6, PRESENT_DEGREE = 7;
+	const byte PRESENT_MONEY = 1, PRESENT_GOLD = 2, PRESENT_IRON = 3, PRESENT_ITEM = 4, PRESENT_UNIT = 5, PRESENT_COSTUME = 6, PRESENT_DEGREE = 7,
+		PRESENT_RANK_TOP = 8, PRESENT_RANK_MONEY = 9, PRESENT_RANK_ITEM = 10;
 	// GlobalData.ITEM_TYPE.OIL: supply cans, whose item_value is the oil they give
 	const int ITEM_TYPE_OIL = 1;
 
@@ -158,10 +159,12 @@ public sealed partial class GameServer
 		return unit;
 	}
 
-	/// <summary>A present of the master data: {type, id, num}.</summary>
+	/// <summary>A present of the master data: {type, id, num}, and a unit's rarity (rare) where it is not its card's.</summary>
 	Player.Present AddPresent(Player p, JsonNode gift, string info)
 	{
-		return AddPresent(p, (byte)gift["type"], (uint)gift["id"], (ulong)gift["num"], info);
+		Player.Present present = AddPresent(p, (byte)gift["type"], (uint)gift["id"], (ulong)gift["num"], info);
+		if (gift["rare"] != null) present.Rare = (byte)gift["rare"];
+		return present;
 	}
 
 	/// <summary>Puts a present (GlobalData.PRESENT_TYPE) in the player's present box, named from the master data.</summary>
@@ -171,13 +174,14 @@ public sealed partial class GameServer
 		JsonObject row = null;
 		switch (type)
 		{
-			case PRESENT_MONEY: present.Name = "萌えコイン"; break;
+			case PRESENT_MONEY: case PRESENT_RANK_MONEY: present.Name = "萌えコイン"; break;
 			case PRESENT_GOLD: present.Name = "ゴールド"; break;
 			case PRESENT_IRON: present.Name = "萌えポイント"; break;
 			case PRESENT_ITEM: row = Row("items", "item_id", id); present.Name = (string)row["item_name"]; break;
 			case PRESENT_UNIT: row = Row("units", "card_id", id); present.Name = (string)row["name"]; break;
 			case PRESENT_COSTUME: present.Name = (string)Row("costumes", "costume_id", id)["costume_name"]; break;
 			case PRESENT_DEGREE: present.Name = (string)Row("degrees", "degree_id", id)["degree_name"]; break;
+			case PRESENT_RANK_TOP: case PRESENT_RANK_ITEM: present.Name = (string)Row("items", "item_id", id)["item_name"]; break;
 		}
 		if (row != null && row["rare"] != null) present.Rare = (byte)row["rare"];
 		p.Presents.Add(present);

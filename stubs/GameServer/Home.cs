@@ -177,7 +177,8 @@ public sealed partial class GameServer
 		return new JsonObject { ["set_present_id"] = set };
 	}
 
-	/// <summary>Takes presents out of the box: coins, gold, points, items, units, costumes and degrees.</summary>
+	/// <summary>Takes presents out of the box: coins, gold, points, items, units (at the present's rarity), costumes, degrees and
+	/// the exercises' weekly rewards.</summary>
 	JsonObject SendPresentReceive(Request req)
 	{
 		Player p = req.Player;
@@ -192,15 +193,20 @@ public sealed partial class GameServer
 			if (present == null) continue;
 			switch (present.Type)
 			{
-				case PRESENT_MONEY: p.MoneyBonus += (uint)present.Num; break;
+				case PRESENT_MONEY: case PRESENT_RANK_MONEY: p.MoneyBonus += (uint)present.Num; break;
 				case PRESENT_GOLD: p.Gold += (uint)present.Num; break;
 				case PRESENT_IRON: p.Iron += (uint)present.Num; break;
-				case PRESENT_ITEM:
+				case PRESENT_ITEM: case PRESENT_RANK_TOP: case PRESENT_RANK_ITEM:
 					p.Items[(int)present.Id] = p.ItemCount((int)present.Id) + (uint)present.Num;
 					items.Add((int)present.Id);
 					break;
 				case PRESENT_UNIT:
-					for (ulong n = 0; n < present.Num; n++) units.Add(UnitJson(GiveUnit(p, present.Id)));
+					for (ulong n = 0; n < present.Num; n++)
+					{
+						Player.Unit unit = GiveUnit(p, present.Id);
+						unit.Rare = present.Rare;
+						units.Add(UnitJson(unit));
+					}
 					break;
 				case PRESENT_COSTUME:
 					var costume = new Player.Costume { PcostumeId = m_nextId++, CostumeId = present.Id };
