@@ -86,16 +86,16 @@ public class AdvTests
 
 	// ---- ADV ----
 
-	/// <summary>Starts a device whose player made an account on a first start, and plays the story of the label from the title's
-	/// script test field, until its first line shows.</summary>
-	static Game PlayFromTitle(Device device, string label)
+	/// <summary>A new player's replay of the east front's opening (the collection's first story), until its first line shows.</summary>
+	static Game PlayFromCollection(Device device)
 	{
-		using (Game first = device.Start()) StartUpTests.CreateAccountAndGoHome(first, "Hero");
 		Game game = device.Start();
-		Assert.True(game.RunUntil(() => (bool)game.Static("TitleMain.m_IsCreated") && game.Shows("Title(1)")), game.Screen());
-		game.Frames(120);
-		Game.Call(Game.Member(game.Find("TitleMain"), "m_testAdvStrField"), "set_text", label);
-		game.Tap("TitleMain.testAdv");
+		StartUpTests.CreateAccountAndGoHome(game, "Hero");
+		game.Tap("CollectionBtn/MenuSceneBtn.SceneChange");
+		Assert.True(game.RunUntil(() => game.Shows("Collection(11)") && !game.Shows("Home(4)")), game.Screen());
+		game.Tap("CollectionMain.ClickScenarioViewBtn");
+		Assert.True(game.RunUntil(() => game.Shows("ScenarioName: 東部戦線 序章")), game.Screen());
+		game.Tap("CollectionScenarioChapterListSlot.OnClick");
 		Assert.True(game.RunUntil(() => game.Shows("ADV/Window/Talk: ")), game.Screen());
 		return game;
 	}
@@ -141,7 +141,7 @@ public class AdvTests
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		using var game = PlayFromTitle(device, "briefing");
+		using var game = PlayFromCollection(device);
 		// the text types: a part of the line first, then the whole; the speaker's name above it
 		Assert.DoesNotContain(LINE1 + "<", game.Screen());
 		Assert.True(game.RunUntil(() => game.Shows(LINE1 + "<"), 120), game.Screen());
@@ -189,7 +189,7 @@ public class AdvTests
 		// at its end the story goes back to the scene that played it
 		game.Tap("Screen/Button.onClick");
 		Assert.True(game.RunUntil(() => !game.Shows("ADV(3)"), 300), game.Screen());
-		Assert.Contains("Title(1)", game.Screen());
+		Assert.Contains("Collection(11)", game.Screen());
 		Assert.Equal("END_ADV", Game.Member(game.Find("ScriptManager"), "m_gameModeState").ToString());
 	}
 
@@ -208,7 +208,7 @@ public class AdvTests
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		using var game = PlayFromTitle(device, "briefing");
+		using var game = PlayFromCollection(device);
 		// skip: the lines are shown whole and go on by themselves, until the choice, where the skip ends
 		game.Tap("ADVBtn.ClickSkipBtn");
 		Assert.True(State(game, "MSGRUN_STATE_SKIP"));
@@ -250,7 +250,7 @@ public class AdvTests
 		game.Tap("ADVBtn.OpenJumpDlg");
 		game.Tap("YesBtn/Button.onClick");
 		Assert.True(game.RunUntil(() => !game.Shows("ADV(3)"), 60), game.Screen());
-		Assert.Contains("Title(1)", game.Screen());
+		Assert.Contains("Collection(11)", game.Screen());
 	}
 
 	[Fact]
@@ -258,7 +258,7 @@ public class AdvTests
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		using var game = PlayFromTitle(device, "briefing");
+		using var game = PlayFromCollection(device);
 		TapUntil(game, LINE2);
 		TapUntil(game, "Text: 側面に回り込む");
 
@@ -281,11 +281,10 @@ public class AdvTests
 		// skipping the whole story goes back at once; the next story plays from its start
 		game.Tap("SkipAllBtn/Button.onClick");
 		Assert.True(game.RunUntil(() => !game.Shows("ADV(3)"), 60), game.Screen());
-		Assert.Contains("Title(1)", game.Screen());
+		Assert.Contains("Collection(11)", game.Screen());
 		var events = ((IList)game.Static("UnityEngine.Analytics.Analytics.Events")).Cast<object>();
 		Assert.Contains(events, e => (string)Game.Member(e, "name") == "SkipAdventureScene");
-		Game.Call(Game.Member(game.Find("TitleMain"), "m_testAdvStrField"), "set_text", "test");
-		game.Tap("TitleMain.testAdv");
-		Assert.True(game.RunUntil(() => game.Shows("司令官、シナリオの試験です")), game.Screen());
+		game.Tap("CollectionScenarioChapterListSlot.OnClick");
+		Assert.True(game.RunUntil(() => game.Shows("Window/Talk: " + LINE1)), game.Screen());
 	}
 }

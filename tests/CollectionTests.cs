@@ -254,13 +254,7 @@ public class CollectionTests
 		game.Tap("CollectionScenarioChapterListSlot.OnClick");
 		Assert.True(game.RunUntil(() => game.Shows("ADV(3)")), game.Screen());
 		Assert.Equal("company_01", Game.Member(game.Find("ScriptManager"), "m_labelName"));
-		// the story played to its end goes back to the collection
-		Assert.True(game.RunUntil(() => game.Shows("Talk: 東部戦線")), game.Screen());
-		Assert.True(game.RunUntil(() =>
-		{
-			if (game.Shows("ADV(3)")) game.Tap("Screen/Button.onClick");
-			return !game.Shows("ADV(3)") && game.Shows("Collection(11)");
-		}), game.Screen());
+		Assert.True(game.RunUntil(() => game.Shows("Talk: 司令官、防衛線の死守を命じられました")), game.Screen());
 	}
 
 	/// <summary>Opens the picture book's sort or filter dialog, taps the button, and closes it.</summary>
