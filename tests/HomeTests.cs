@@ -153,14 +153,21 @@ public class HomeTests
 	}
 
 	[Fact]
-	public void ANewDayGivesThePreRegistrationRewardTheDailyPackageOnceAndAStampAndAnExtraStampCostsACoin()
+	public void APreRegisteredNameGetsItsRewardAndANewDayTheWeeksExercisesRewardsTheDailyPackageOnceAStampAndOneForACoin()
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
 		Player player;
 		using (var game = device.Start())
 		{
-			player = server.FindPlayer(Home(game));
+			// a name pre-registered (data/config.json): the reward is given first, then the login bonus stamps the day
+			player = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Nanami"));
+			Assert.True(game.RunUntil(() => player.PreRegistered == null), game.Screen());
+			Assert.Contains(player.Presents, p => p.Info == "事前登録報酬");
+			Assert.True(Open(game.Find("PreRegistrationDlgMng"), "m_PreRegistrationDlg"));
+			Assert.False(game.Shows("GetLoginBonusGetNum"));
+			game.Tap("PreRegistrationDlgMng.PreRegistWindowEnd");
+			Assert.True(game.RunUntil(() => game.Shows("GetLoginBonusGetNum: ")), game.Screen());
 			// without a bought coin the card offers no extra stamp
 			game.Tap("LoginBonusMng.ClickAddLoginBonusBtn");
 			Assert.False(Open(game.Find("LoginBonusMng"), "m_loginAddDlg"));
@@ -171,31 +178,33 @@ public class HomeTests
 			game.Tap("BGMSlider/UnityEngine.UI.Slider.set_value", "0.25");
 		}
 
-		// the next day: a pre-registered player with a daily package, three bought coins, oil spent, and last week's ranking rewards
+		// the next day, the exercises' week over (its points, 1200, are the battles' of that week): a daily package, three bought
+		// coins, oil spent
 		player.LoginDay = DateTime.Today.AddDays(-1);
-		player.PreRegistered = DateTime.Now;
+		player.ExercisesWeekEnd = DateTime.Now.AddDays(-1);
+		player.Bp = player.BpMax = 1200;
 		player.PackageDaysLeft = 2;
 		player.Money = 3;
 		player.Oil = 10;
-		var ranking = new Player.Present { PresentId = 900001, Type = 8, Id = 3, Num = 2, Rare = 4, Name = "SSRガチャチケット" };
-		player.Presents.Add(ranking);
 		int stamps = player.LoginDay.Month == DateTime.Today.Month ? 2 : 1;
 		server.CallLog.Clear();
 		using (var game = device.Start())
 		{
 			StartUpTests.StartFromTitle(game);
-			StartUpTests.GoHome(game, "Hero");
-			// the ranking reward shows once
-			Assert.True(game.RunUntil(() => ranking.Shown), game.Screen());
-			Assert.Contains("ItemName: SSRガチャチケット", game.Screen());
-			Assert.Contains("ItemAmount: 2", game.Screen());
+			StartUpTests.GoHome(game, "Nanami");
+			// the week's rewards, put in the present box at its turn, show once: the first place's, then the class's
+			Assert.True(game.RunUntil(() => game.Shows("MainDoubleWindow/Test2Double: 1 位")), game.Screen());
+			Assert.Contains("ItemName1: SSRガチャチケット", game.Screen());
+			Assert.Contains("ItemAmount1: 2", game.Screen());
+			game.Tap("ItemDialog.OnOk");
+			Assert.True(game.RunUntil(() => game.Shows("MainDoubleWindow/Test2Double: 一等兵")), game.Screen());
+			Assert.Contains("ItemAmount1: 15", game.Screen());
+			game.Tap("ItemDialog.OnOk");
+			Assert.True(game.RunUntil(() => player.Presents.Where(p => p.Type >= 8).All(p => p.Shown)), game.Screen());
+			Assert.Equal(4, player.Presents.Count(p => p.Type >= 8));
+			Assert.Equal(1200u, player.BpPrevWeek);
 
-			// the pre-registration reward is given, then the login bonus stamps the day and the daily package is handed out
-			Assert.True(game.RunUntil(() => player.PreRegistered == null), game.Screen());
-			Assert.Contains(player.Presents, p => p.Info == "事前登録報酬");
-			Assert.True(Open(game.Find("PreRegistrationDlgMng"), "m_PreRegistrationDlg"));
-			Assert.False(game.Shows("GetLoginBonusGetNum"));
-			game.Tap("PreRegistrationDlgMng.PreRegistWindowEnd");
+			// the login bonus stamps the day and the daily package is handed out
 			Assert.True(game.RunUntil(() => game.Shows("GetLoginBonusGetNum: ")), game.Screen());
 			Assert.Equal(stamps, player.LoginCount);
 			Assert.True(game.RunUntil(() => player.PackageDaysLeft == 1));

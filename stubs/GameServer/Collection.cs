@@ -11,7 +11,7 @@ public sealed partial class GameServer
 	// GlobalData.ITEM_TYPE
 	const int ITEM_TYPE_EXP_TICKET = 4, ITEM_TYPE_INTERPERSONAL = 14, ITEM_TYPE_UNIT_PARTS = 18, ITEM_TYPE_ITEM_PARTS = 19, ITEM_TYPE_UNIT_FRAME = 20;
 	// ExercisesData.ServerStatuses
-	const int EXERCISES_AVAILABLE = 0, EXERCISES_LOCKED = 2;
+	const int EXERCISES_AVAILABLE = 0, EXERCISES_CLOSING = 1, EXERCISES_LOCKED = 2;
 	// soul steel fragments that make one unit or item (CollectionSoulSteelSlot)
 	const int SOUL_STEEL_NEEDED = 10;
 	// the unit box: GlobalData.DEFAULT_CARD_MAX + unit_box_lv * CARD_BOX_LV_BONUS, up to CARD_NUMBER_LIMIT

@@ -3,7 +3,9 @@
 // has opponents and rankers). A sortie spends one of five, which come back one every two hours, or all at once for an
 // exercises ticket or 10 coins. The opponents offered are the commanders nearest in points, drawn anew once a period for free
 // or at once for a coin. A result adds points for a victory, with the rewards and degree of each class reached. The special
-// exercises offer the day's map of the data to two of the player's teams.
+// exercises offer the day's map of the data to two of the player's teams. The week ends by the server's clock (data/config.json):
+// the season closes before its end and is locked after it while its rewards are reckoned, and at its turn a ranked player's class
+// and place rewards go to the present box.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,9 +23,16 @@ public sealed partial class GameServer
 	// ExercisesData.RankUpReward.RankUpRewardType
 	const int REWARD_MONEY = 1, REWARD_ITEM = 4;
 
-	/// <summary>The season's state (ExercisesData.ServerStatuses) as the operator sets it: 0 open; 1 closing, when the battles
-	/// under way still count; 2 locked while the week's class rewards are reckoned.</summary>
-	public int ExercisesStatus { get; set; }
+	/// <summary>The season's state (ExercisesData.ServerStatuses) by the server's clock: 0 open; 1 closing, the week's last
+	/// exercises_closing_minutes (data/config.json), when the battles under way still count; 2 locked, the next week's first
+	/// exercises_locked_minutes, while the week's class rewards are reckoned. A test may set it instead.</summary>
+	public int ExercisesStatus
+	{
+		get { return m_exercisesStatus ?? SeasonStatus(DateTime.Now); }
+		set { m_exercisesStatus = value; }
+	}
+
+	int? m_exercisesStatus;
 
 	readonly List<Player> m_rivals = new List<Player>();
 
@@ -67,6 +76,49 @@ public sealed partial class GameServer
 			return RankersJson(at < 0 ? ranked.Take(0) : ranked.Skip(from).Take(at - from + EXERCISES_AROUND + 1), new JsonObject());
 		});
 		m_api["GetSpecialExercisesData"] = GetSpecialExercisesData;
+	}
+
+	/// <summary>The end of the exercises week under way at a time: the next midnight that begins the weekday of data/config.json
+	/// exercises_week_end_day (1: the week ends with Sunday, as the lobby counts its days).</summary>
+	DateTime WeekEnd(DateTime time)
+	{
+		int days = (Config("exercises_week_end_day") - (int)time.DayOfWeek + 7) % 7;
+		return time.Date.AddDays(days == 0 ? 7 : days);
+	}
+
+	int SeasonStatus(DateTime now)
+	{
+		DateTime end = WeekEnd(now);
+		if (now >= end.AddMinutes(-Config("exercises_closing_minutes"))) return EXERCISES_CLOSING;
+		return now < end.AddDays(-7).AddMinutes(Config("exercises_locked_minutes")) ? EXERCISES_LOCKED : EXERCISES_AVAILABLE;
+	}
+
+	/// <summary>The week's turn for a player, once its week and the reckoning after it are over: a ranked commander's class reward
+	/// (the weekly_money and weekly_core of the class of the points) and a ranker's reward by the place (ranker_rewards, with its
+	/// degree) go to the present box as the kinds the home screen shows (PRESENT_TYPE.RANK_REWARD_*, rare the class or the place),
+	/// the week's points are kept (bp_max_prev_week), and the player's next week begins.</summary>
+	void TurnExercisesWeek(Player p)
+	{
+		DateTime now = DateTime.Now;
+		if (now < p.ExercisesWeekEnd.AddMinutes(Config("exercises_locked_minutes"))) return;
+		JsonNode data = m_master["exercises"];
+		if (p.Bp > 0)
+		{
+			const string info = "演習 週間報酬";
+			JsonNode rank = data["ranks"].AsArray().Last(r => (uint)r["bp"] <= p.Bp);
+			AddPresent(p, PRESENT_RANK_MONEY, 0, (ulong)rank["weekly_money"], info).Rare = (byte)rank["rank_id"];
+			AddPresent(p, PRESENT_RANK_ITEM, ITEM_CORE_CUBE, (ulong)rank["weekly_core"], info).Rare = (byte)rank["rank_id"];
+			int order = ExercisesOrder(p);
+			JsonNode top = data["ranker_rewards"].AsArray().FirstOrDefault(r => (int)r["rank"] <= order && order <= (int)r["rank_border"]);
+			if (top != null)
+			{
+				for (int i = 0; i < 2; i++) AddPresent(p, PRESENT_RANK_TOP, (uint)top["item_id" + i], (ulong)top["item_num" + i], info).Rare = (byte)order;
+				int degree = (int)top["degree_id"];
+				if (degree != 0 && !p.Degrees.Contains(degree)) p.Degrees.Add(degree);
+			}
+		}
+		p.BpPrevWeek = p.Bp;
+		p.ExercisesWeekEnd = WeekEnd(now);
 	}
 
 	/// <summary>An exercises call: answered while the season is open (its stamina brought up to date), else only the state.</summary>
@@ -147,6 +199,7 @@ public sealed partial class GameServer
 	/// the top rankers. A player without points is not ranked yet (order -1).</summary>
 	JsonObject GetExercisesData(Request req)
 	{
+		TurnExercisesWeek(req.Player);
 		return Exercises(req, p =>
 		{
 			JsonNode data = m_master["exercises"];
@@ -154,8 +207,7 @@ public sealed partial class GameServer
 			return RankersJson(Ranked().Take(TOP_RANKERS), new JsonObject
 			{
 				["server_status"] = EXERCISES_AVAILABLE, ["bp"] = p.Bp, ["bp_max"] = p.BpMax,
-				// no week is kept behind this one
-				["bp_max_prev_week"] = 0, ["bp_max_after_reset"] = p.BpMax,
+				["bp_max_prev_week"] = p.BpPrevWeek, ["bp_max_after_reset"] = p.BpMax,
 				["win_count"] = p.WinCount, ["lose_count"] = p.LoseCount, ["cv_count"] = p.WinStreak,
 				["stamina"] = p.Stamina, ["stamina_time"] = p.StaminaTime.ToString(DATE_FORMAT),
 				["battle_type"] = data["battle_type"].DeepClone(), ["order"] = p.Bp > 0 ? ExercisesOrder(p) : -1,

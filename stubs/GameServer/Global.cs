@@ -65,12 +65,16 @@ public sealed partial class GameServer
 		foreach (JsonNode item in start["items"].AsArray()) p.Items[(int)item["item_id"]] = (uint)item["num"];
 		foreach (JsonNode equip in start["equips"].AsArray()) p.Equips.Add(new Player.Equip { PitemId = m_nextId++, ItemId = (ushort)equip });
 		foreach (JsonNode present in start["presents"].AsArray()) AddPresent(p, present, (string)present["info"]);
+		p.ExercisesWeekEnd = WeekEnd(p.Created);
+		// the names that were pre-registered before the service began (data/config.json) have its reward to collect
+		if (m_master["config"]["pre_registered_names"].AsArray().Any(n => (string)n == p.Name)) p.PreRegistered = p.Created;
 	}
 
 	JsonObject GetGlobalData(Request req)
 	{
 		Player p = req.Player;
 		RecoverOil(p);
+		TurnExercisesWeek(p);
 		var units = new JsonArray();
 		foreach (Player.Unit u in p.Units) units.Add(UnitJson(u));
 		var items = new JsonArray();

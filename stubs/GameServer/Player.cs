@@ -71,6 +71,8 @@ public sealed class Player
 	public uint Stamina = GameServer.EXERCISES_STAMINA_MAX;	// sorties left
 	public DateTime StaminaTime = DateTime.Now;		// when the sorties last recovered (or began to), while short
 	public uint BpMax;						// the most points ever held
+	public DateTime ExercisesWeekEnd;		// the end of the exercises week the player is in
+	public uint BpPrevWeek;					// the points at the end of the last week
 	public readonly List<ulong> Opponents = new List<ulong>();	// the opponents offered (player ids)
 	public DateTime OpponentsTime;			// when they were drawn
 	public bool OpponentsPaid;				// a change of opponents bought and not yet drawn
