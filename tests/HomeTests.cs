@@ -192,7 +192,7 @@ public class HomeTests
 		{
 			StartUpTests.StartFromTitle(game);
 			StartUpTests.GoHome(game, "Nanami");
-			// the week's rewards, put in the present box at its turn, show once: the first place's, then the class's
+			// the week's rewards, given at its turn, show once: the first place's, then the class's
 			Assert.True(game.RunUntil(() => game.Shows("MainDoubleWindow/Test2Double: 1 位")), game.Screen());
 			Assert.Contains("ItemName1: SSRガチャチケット", game.Screen());
 			Assert.Contains("ItemAmount1: 2", game.Screen());
@@ -202,7 +202,7 @@ public class HomeTests
 			game.Tap("ItemDialog.OnOk");
 			Assert.True(game.RunUntil(() => player.Presents.Where(p => p.Type >= 8).All(p => p.Shown)), game.Screen());
 			Assert.Equal(4, player.Presents.Count(p => p.Type >= 8));
-			Assert.Equal(1200u, player.BpPrevWeek);
+			Assert.Equal((2u, 5u, 30u, 1200u), (player.ItemCount(3), player.ItemCount(42), player.ItemCount(6), player.BpPrevWeek));
 
 			// the login bonus stamps the day and the daily package is handed out
 			Assert.True(game.RunUntil(() => game.Shows("GetLoginBonusGetNum: ")), game.Screen());

@@ -93,10 +93,11 @@ public sealed partial class GameServer
 		return now < end.AddDays(-7).AddMinutes(Config("exercises_locked_minutes")) ? EXERCISES_LOCKED : EXERCISES_AVAILABLE;
 	}
 
-	/// <summary>The week's turn for a player, once its week and the reckoning after it are over: a ranked commander's class reward
-	/// (the weekly_money and weekly_core of the class of the points) and a ranker's reward by the place (ranker_rewards, with its
-	/// degree) go to the present box as the kinds the home screen shows (PRESENT_TYPE.RANK_REWARD_*, rare the class or the place),
-	/// the week's points are kept (bp_max_prev_week), and the player's next week begins.</summary>
+	/// <summary>The week's turn for a player, once its week and the reckoning after it are over: a ranked commander gets the class
+	/// reward (the weekly_money and weekly_core of the class of the points) and a ranker's reward by the place (ranker_rewards, with
+	/// its degree), each told by a present of the kinds the home screen shows once and the present box leaves out
+	/// (PRESENT_TYPE.RANK_REWARD_*, rare the class or the place); the week's points are kept (bp_max_prev_week), and the player's
+	/// next week begins.</summary>
 	void TurnExercisesWeek(Player p)
 	{
 		DateTime now = DateTime.Now;
@@ -106,16 +107,20 @@ public sealed partial class GameServer
 		{
 			const string info = "演習 週間報酬";
 			JsonNode rank = data["ranks"].AsArray().Last(r => (uint)r["bp"] <= p.Bp);
+			p.MoneyBonus += (uint)rank["weekly_money"];
+			p.Items[ITEM_CORE_CUBE] = p.ItemCount(ITEM_CORE_CUBE) + (uint)rank["weekly_core"];
 			AddPresent(p, PRESENT_RANK_MONEY, 0, (ulong)rank["weekly_money"], info).Rare = (byte)rank["rank_id"];
 			AddPresent(p, PRESENT_RANK_ITEM, ITEM_CORE_CUBE, (ulong)rank["weekly_core"], info).Rare = (byte)rank["rank_id"];
 			int order = ExercisesOrder(p);
 			JsonNode top = data["ranker_rewards"].AsArray().FirstOrDefault(r => (int)r["rank"] <= order && order <= (int)r["rank_border"]);
-			if (top != null)
+			for (int i = 0; top != null && i < 2; i++)
 			{
-				for (int i = 0; i < 2; i++) AddPresent(p, PRESENT_RANK_TOP, (uint)top["item_id" + i], (ulong)top["item_num" + i], info).Rare = (byte)order;
-				int degree = (int)top["degree_id"];
-				if (degree != 0 && !p.Degrees.Contains(degree)) p.Degrees.Add(degree);
+				int item = (int)top["item_id" + i];
+				p.Items[item] = p.ItemCount(item) + (uint)top["item_num" + i];
+				AddPresent(p, PRESENT_RANK_TOP, (uint)item, (ulong)top["item_num" + i], info).Rare = (byte)order;
 			}
+			int degree = top == null ? 0 : (int)top["degree_id"];
+			if (degree != 0 && !p.Degrees.Contains(degree)) p.Degrees.Add(degree);
 		}
 		p.BpPrevWeek = p.Bp;
 		p.ExercisesWeekEnd = WeekEnd(now);

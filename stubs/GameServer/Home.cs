@@ -177,8 +177,7 @@ public sealed partial class GameServer
 		return new JsonObject { ["set_present_id"] = set };
 	}
 
-	/// <summary>Takes presents out of the box: coins, gold, points, items, units (at the present's rarity), costumes, degrees and
-	/// the exercises' weekly rewards.</summary>
+	/// <summary>Takes presents out of the box: coins, gold, points, items, units (at the present's rarity), costumes and degrees.</summary>
 	JsonObject SendPresentReceive(Request req)
 	{
 		Player p = req.Player;
@@ -193,10 +192,10 @@ public sealed partial class GameServer
 			if (present == null) continue;
 			switch (present.Type)
 			{
-				case PRESENT_MONEY: case PRESENT_RANK_MONEY: p.MoneyBonus += (uint)present.Num; break;
+				case PRESENT_MONEY: p.MoneyBonus += (uint)present.Num; break;
 				case PRESENT_GOLD: p.Gold += (uint)present.Num; break;
 				case PRESENT_IRON: p.Iron += (uint)present.Num; break;
-				case PRESENT_ITEM: case PRESENT_RANK_TOP: case PRESENT_RANK_ITEM:
+				case PRESENT_ITEM:
 					p.Items[(int)present.Id] = p.ItemCount((int)present.Id) + (uint)present.Num;
 					items.Add((int)present.Id);
 					break;
