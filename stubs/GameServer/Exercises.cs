@@ -4,8 +4,8 @@
 // exercises ticket or 10 coins. The opponents offered are the commanders nearest in points, drawn anew once a period for free
 // or at once for a coin. A result adds points for a victory, with the rewards and degree of each class reached. The special
 // exercises offer the day's map of the data to two of the player's teams. The week ends by the server's clock (data/config.json):
-// the season closes before its end and is locked after it while its rewards are reckoned, and at its turn a ranked player's class
-// and place rewards go to the present box.
+// the season closes before its end and is locked after it while its rewards are reckoned, and at its turn a ranked player gets
+// the class's and the place's rewards.
 using System;
 using System.Collections.Generic;
 using System.Linq;
