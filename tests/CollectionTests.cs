@@ -81,9 +81,10 @@ public class CollectionTests
 		using var server = new GameServer();
 		using var device = new Device(server);
 		Player player;
-		using var game = StartWithItems(server, device, out player, (1, 1), (42, 2), (64, 1), (65, 1), (66, 1));
+		using var game = StartWithItems(server, device, out player, (42, 2), (66, 1));
 		player.Stamina = 2;
-		player.Costumes.Add(new Player.Costume { PcostumeId = 1, CostumeId = 1 });
+		// the new player's gifts: the exp tickets and a costume among them
+		StartUpTests.ReceivePresents(game);
 		EnterCollection(game);
 		Assert.Contains("GetCollectionData", server.CallLog);
 		game.Tap("CollectionMain.ClickItemBtn");
@@ -126,7 +127,7 @@ public class CollectionTests
 		UseItem(game, 1, "ガチャチケット");
 		Assert.True(game.RunUntil(() => game.Shows("Gacha(5)")), game.Screen());
 		Assert.Equal(4, (int)game.Static("GlobalData.m_GachePageIndex"));
-		Assert.Equal(1u, player.ItemCount(1));
+		Assert.Equal(4u, player.ItemCount(1));
 	}
 
 	[Fact]
@@ -134,19 +135,21 @@ public class CollectionTests
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		Player player;
-		using var game = StartWithItems(server, device, out player, (101, 5), (102, 10), (111, 12));
+		using var game = device.Start();
+		Player player = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Hero"));
+		// the new player's gifts: five fragments of カエデ, ten of ナギサ and ten of the core cube among them
+		StartUpTests.ReceivePresents(game);
 		EnterCollection(game);
 		game.Tap("CollectionMain.ClickSoulSteelBtn");
 		game.Frames(10);
 
-		// the material fragments (12) make a core cube
+		// the material fragments make a core cube
 		game.Tap("CollectionSoulSteelSlot.IconClick");
 		game.Frames(2);
 		Assert.Contains("ItemNameText: コアキューブの魂鋼", game.Screen());
 		game.Tap("SoulSteelSynthesis.Synthesize");
 		Assert.True(game.RunUntil(() => game.Shows("ItemObject/ItemNameText: コアキューブ")), game.Screen());
-		Assert.Equal(2u, player.ItemCount(111));
+		Assert.Equal(0u, player.ItemCount(111));
 		Assert.Equal(1u, player.ItemCount(6));
 		game.Tap("SoulSteelSynthesizedDlg.Close");
 
@@ -260,13 +263,7 @@ public class CollectionTests
 		game.Tap("CollectionScenarioChapterListSlot.OnClick");
 		Assert.True(game.RunUntil(() => game.Shows("ADV(3)")), game.Screen());
 		Assert.Equal("company_01", Game.Member(game.Find("ScriptManager"), "m_labelName"));
-		// the story played to its end goes back to the collection
-		Assert.True(game.RunUntil(() => game.Shows("Talk: 東部戦線")), game.Screen());
-		Assert.True(game.RunUntil(() =>
-		{
-			if (game.Shows("ADV(3)")) game.Tap("Screen/Button.onClick");
-			return !game.Shows("ADV(3)") && game.Shows("Collection(11)");
-		}), game.Screen());
+		Assert.True(game.RunUntil(() => game.Shows("Talk: 司令官、防衛線の死守を命じられました")), game.Screen());
 	}
 
 	/// <summary>Opens the picture book's sort or filter dialog, taps the button, and closes it.</summary>

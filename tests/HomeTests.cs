@@ -155,14 +155,21 @@ public class HomeTests
 	}
 
 	[Fact]
-	public void ANewDayGivesThePreRegistrationRewardTheDailyPackageOnceAndAStampAndAnExtraStampCostsACoin()
+	public void APreRegisteredNameGetsItsRewardAndANewDayTheWeeksExercisesRewardsTheDailyPackageOnceAStampAndOneForACoin()
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
 		Player player;
 		using (var game = device.Start())
 		{
-			player = server.FindPlayer(Home(game));
+			// a name pre-registered (data/config.json): the reward is given first, then the login bonus stamps the day
+			player = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Nanami"));
+			Assert.True(game.RunUntil(() => player.PreRegistered == null), game.Screen());
+			Assert.Contains(player.Presents, p => p.Info == "事前登録報酬");
+			Assert.True(Open(game.Find("PreRegistrationDlgMng"), "m_PreRegistrationDlg"));
+			Assert.False(game.Shows("GetLoginBonusGetNum"));
+			game.Tap("PreRegistrationDlgMng.PreRegistWindowEnd");
+			Assert.True(game.RunUntil(() => game.Shows("GetLoginBonusGetNum: ")), game.Screen());
 			// without a bought coin the card offers no extra stamp
 			game.Tap("LoginBonusMng.ClickAddLoginBonusBtn");
 			Assert.False(Open(game.Find("LoginBonusMng"), "m_loginAddDlg"));
@@ -173,31 +180,33 @@ public class HomeTests
 			game.Tap("BGMSlider/UnityEngine.UI.Slider.set_value", "0.25");
 		}
 
-		// the next day: a pre-registered player with a daily package, three bought coins, oil spent, and last week's ranking rewards
+		// the next day, the exercises' week over (its points, 1200, are the battles' of that week): a daily package, three bought
+		// coins, oil spent
 		player.LoginDay = DateTime.Today.AddDays(-1);
-		player.PreRegistered = DateTime.Now;
+		player.ExercisesWeekEnd = DateTime.Now.AddDays(-1);
+		player.Bp = player.BpMax = 1200;
 		player.PackageDaysLeft = 2;
 		player.Money = 3;
 		player.Oil = 10;
-		var ranking = new Player.Present { PresentId = 900001, Type = 8, Id = 3, Num = 2, Rare = 4, Name = "SSRガチャチケット" };
-		player.Presents.Add(ranking);
 		int stamps = player.LoginDay.Month == DateTime.Today.Month ? 2 : 1;
 		server.CallLog.Clear();
 		using (var game = device.Start())
 		{
 			StartUpTests.StartFromTitle(game);
-			StartUpTests.GoHome(game, "Hero");
-			// the ranking reward shows once
-			Assert.True(game.RunUntil(() => ranking.Shown), game.Screen());
-			Assert.Contains("ItemName: SSRガチャチケット", game.Screen());
-			Assert.Contains("ItemAmount: 2", game.Screen());
+			StartUpTests.GoHome(game, "Nanami");
+			// the week's rewards, given at its turn, show once: the first place's, then the class's
+			Assert.True(game.RunUntil(() => game.Shows("MainDoubleWindow/Test2Double: 1 位")), game.Screen());
+			Assert.Contains("ItemName1: SSRガチャチケット", game.Screen());
+			Assert.Contains("ItemAmount1: 2", game.Screen());
+			game.Tap("ItemDialog.OnOk");
+			Assert.True(game.RunUntil(() => game.Shows("MainDoubleWindow/Test2Double: 一等兵")), game.Screen());
+			Assert.Contains("ItemAmount1: 15", game.Screen());
+			game.Tap("ItemDialog.OnOk");
+			Assert.True(game.RunUntil(() => player.Presents.Where(p => p.Type >= 8).All(p => p.Shown)), game.Screen());
+			Assert.Equal(4, player.Presents.Count(p => p.Type >= 8));
+			Assert.Equal((2u, 5u, 30u, 1200u), (player.ItemCount(3), player.ItemCount(42), player.ItemCount(6), player.BpPrevWeek));
 
-			// the pre-registration reward is given, then the login bonus stamps the day and the daily package is handed out
-			Assert.True(game.RunUntil(() => player.PreRegistered == null), game.Screen());
-			Assert.Contains(player.Presents, p => p.Info == "事前登録報酬");
-			Assert.True(Open(game.Find("PreRegistrationDlgMng"), "m_PreRegistrationDlg"));
-			Assert.False(game.Shows("GetLoginBonusGetNum"));
-			game.Tap("PreRegistrationDlgMng.PreRegistWindowEnd");
+			// the login bonus stamps the day and the daily package is handed out
 			Assert.True(game.RunUntil(() => game.Shows("GetLoginBonusGetNum: ")), game.Screen());
 			Assert.Equal(stamps, player.LoginCount);
 			Assert.True(game.RunUntil(() => player.PackageDaysLeft == 1));
@@ -246,18 +255,18 @@ public class HomeTests
 
 		// the new gifts, filtered by kind
 		game.Tap("HomeMain.OpenPresentDlg");
-		Assert.True(game.RunUntil(() => game.Shows("AmountText: 6／100件")), game.Screen());
+		Assert.True(game.RunUntil(() => game.Shows("AmountText: 19／100件")), game.Screen());
 		game.Tap("HomePresentDlgMng.ClickFilterMoneyGoldIron");
 		Assert.Contains("AmountText: 4／100件", game.Screen());
 		Assert.DoesNotContain("NameText: アオイ", game.Screen());
 		game.Tap("HomePresentDlgMng.ClickFilterUnit");
-		Assert.Contains("AmountText: 1／100件", game.Screen());
+		Assert.Contains("AmountText: 2／100件", game.Screen());
 
-		// one present: the unit joins the player
+		// one present: the units (three SSR ナギサ) join the player
 		game.Tap("HomePresentSlot.ClickReceiveBtn");
-		Assert.True(game.RunUntil(() => game.Shows("AmountText: 5／100件")), game.Screen());
-		Assert.Equal(4, player.Units.Count);
-		Assert.Equal(4, (int)Game.Member(Game.Member(game.Static("GlobalData.s_instance"), "m_unitData"), "Count"));
+		Assert.True(game.RunUntil(() => game.Shows("AmountText: 18／100件")), game.Screen());
+		Assert.Equal(3, player.Units.Count(u => u.CardId == 6 && u.Rare == 5));
+		Assert.Equal(6, (int)Game.Member(Game.Member(game.Static("GlobalData.s_instance"), "m_unitData"), "Count"));
 
 		// all the shown ones (the currencies): the coins and gold reach the player and the status bar; the history lists them
 		game.Tap("HomePresentDlgMng.ClickFilterMoneyGoldIron");
@@ -265,7 +274,7 @@ public class HomeTests
 		game.Frames(2);
 		Assert.Equal(4, (int)Game.Member(Game.Member(Game.Member(game.Find("HomePresentDlgMng"), "m_PresentAllReceiveSlotParent"), "transform"), "childCount"));
 		game.Tap("HomeReceiveDlgMng.ClickReceiveBtn");
-		Assert.True(game.RunUntil(() => game.Shows("AmountText: 1／100件")), game.Screen());
+		Assert.True(game.RunUntil(() => game.Shows("AmountText: 14／100件")), game.Screen());
 		Assert.Equal(22000u, player.Gold);
 		Assert.Equal(150u, player.MoneyBonus);
 		game.Tap("HomePresentDlgMng.SetReceivedList");
@@ -274,19 +283,19 @@ public class HomeTests
 		Assert.Contains("Gold: 22000", game.Screen());
 
 		// a unit present that the full unit box cannot take is refused
-		player.Presents.Add(new Player.Present { PresentId = 900001, Type = 5, Id = 5, Num = 496, Rare = 1, Name = "カエデ" });
+		player.Presents.Add(new Player.Present { PresentId = 900001, Type = 5, Id = 5, Num = 494, Rare = 1, Name = "カエデ" });
 		player.Presents.Add(new Player.Present { PresentId = 900002, Type = 5, Id = 6, Num = 1, Rare = 1, Name = "ナギサ", Upd = DateTime.Now.AddMinutes(-1) });
 		game.Tap("HomeMain.OpenPresentDlg");
-		Assert.True(game.RunUntil(() => game.Shows("NameText: ナギサ")), game.Screen());
+		Assert.True(game.RunUntil(() => game.Shows("AmountText: 16／100件")), game.Screen());
 		game.Tap("HomePresentDlgMng.ClickFilterUnit");
 		game.Tap("HomePresentSlot.ClickReceiveBtn");
-		Assert.True(game.RunUntil(() => player.Units.Count == 500 && !game.Shows("NameText: カエデ")), game.Screen());
+		Assert.True(game.RunUntil(() => player.Units.Count == 500 && game.Shows("AmountText: 15／100件")), game.Screen());
 		game.Tap("HomePresentDlgMng.ClickFilterUnit");
 		game.Tap("HomePresentSlot.ClickReceiveBtn");
 		Assert.True(game.RunUntil(() => game.Shows("ConfirmationCheckText: 所持枠がいっぱいのため / 受け取ることができません。"), 60), game.Screen());
 		game.Frames(30);
 		Assert.Equal(500, player.Units.Count);
-		Assert.Contains("NameText: ナギサ", game.Screen());
+		Assert.Contains("NameText: ナギサ\n", game.Screen());
 	}
 
 	[Fact]

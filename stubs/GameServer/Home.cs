@@ -177,7 +177,7 @@ public sealed partial class GameServer
 		return new JsonObject { ["set_present_id"] = set };
 	}
 
-	/// <summary>Takes presents out of the box: coins, gold, points, items, units, costumes and degrees.</summary>
+	/// <summary>Takes presents out of the box: coins, gold, points, items, units (at the present's rarity), costumes and degrees.</summary>
 	JsonObject SendPresentReceive(Request req)
 	{
 		Player p = req.Player;
@@ -200,7 +200,12 @@ public sealed partial class GameServer
 					items.Add((int)present.Id);
 					break;
 				case PRESENT_UNIT:
-					for (ulong n = 0; n < present.Num; n++) units.Add(UnitJson(GiveUnit(p, present.Id)));
+					for (ulong n = 0; n < present.Num; n++)
+					{
+						Player.Unit unit = GiveUnit(p, present.Id);
+						unit.Rare = present.Rare;
+						units.Add(UnitJson(unit));
+					}
 					break;
 				case PRESENT_COSTUME:
 					var costume = new Player.Costume { PcostumeId = m_nextId++, CostumeId = present.Id };
