@@ -93,16 +93,16 @@ public class CollectionTests
 		Assert.DoesNotContain("Name: コアキューブの魂鋼", game.Screen());
 
 		// the exp ticket runs; the other one is refused while it does
-		UseItem(game, 4, "経験値2倍チケット");
+		UseItem(game, 9, "経験値2倍チケット");
 		Assert.True(game.RunUntil(() => game.Shows(ITEM_USED)), game.Screen());
 		Assert.Equal(64, player.TicketInUse);
-		OpenItem(game, 4, "経験値3倍チケット");
+		OpenItem(game, 9, "経験値3倍チケット");
 		Assert.Contains("「経験値２倍チケット」使用中。", game.Screen());
 		Assert.ThrowsAny<Exception>(() => game.Tap("YesBtn/Button.onClick"));
 		game.Tap("ItemDetailCanUse/CollectionItemSlot.UseConfirmDlgCloseClick");
 
 		// one more unit-box level; the exercises ticket fills the sorties once, then the full sorties refuse it
-		UseItem(game, 5, "格納庫拡張チケット");
+		UseItem(game, 4, "格納庫拡張チケット");
 		Assert.True(game.RunUntil(() => player.UnitBoxLv == 1 && !game.Shows(DETAIL)), game.Screen());
 		Assert.Equal(0u, player.ItemCount(66));
 		UseItem(game, 3, "演習チケット");
@@ -113,7 +113,7 @@ public class CollectionTests
 
 		// the tank is full from the start
 		game.Tap("ItemDetailCanUse/CollectionItemSlot.UseConfirmDlgCloseClick");
-		UseItem(game, 5, "補給缶(小)");
+		UseItem(game, 4, "補給缶(小)");
 		Assert.True(game.RunUntil(() => game.Shows("オイルは満タンです")), game.Screen());
 		Assert.Equal(3u, player.ItemCount(67));
 
