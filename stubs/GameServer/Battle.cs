@@ -11,7 +11,7 @@ public sealed partial class GameServer
 	{
 		m_api["BuyRevivalTicket"] = req =>
 		{
-			if (SpendCoins(req.Player, REVIVAL_TICKET_COIN, false, out _, out _)) req.Player.Items[ITEM_REVIVAL_TICKET] = req.Player.ItemCount(ITEM_REVIVAL_TICKET) + 1;
+			if (SpendCoins(req.Player, REVIVAL_TICKET_COIN, false, out _, out _)) req.Player.AddItem(ITEM_REVIVAL_TICKET, 1);
 			return ItemJson(ITEM_REVIVAL_TICKET, req.Player.ItemCount(ITEM_REVIVAL_TICKET));
 		};
 		m_api["UseRevivalTicket"] = req =>

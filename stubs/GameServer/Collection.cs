@@ -237,7 +237,7 @@ public sealed partial class GameServer
 		}
 		else
 		{
-			p.Items[(int)target] = p.ItemCount((int)target) + 1;
+			p.AddItem((int)target, 1);
 			answer["synthesized_item"] = new JsonArray(ItemJson((int)target, p.ItemCount((int)target)));
 		}
 		return answer;

@@ -108,7 +108,7 @@ public sealed partial class GameServer
 			const string info = "演習 週間報酬";
 			JsonNode rank = data["ranks"].AsArray().Last(r => (uint)r["bp"] <= p.Bp);
 			p.MoneyBonus += (uint)rank["weekly_money"];
-			p.Items[ITEM_CORE_CUBE] = p.ItemCount(ITEM_CORE_CUBE) + (uint)rank["weekly_core"];
+			p.AddItem(ITEM_CORE_CUBE, (uint)rank["weekly_core"]);
 			AddPresent(p, PRESENT_RANK_MONEY, 0, (ulong)rank["weekly_money"], info).Rare = (byte)rank["rank_id"];
 			AddPresent(p, PRESENT_RANK_ITEM, ITEM_CORE_CUBE, (ulong)rank["weekly_core"], info).Rare = (byte)rank["rank_id"];
 			int order = ExercisesOrder(p);
@@ -116,7 +116,7 @@ public sealed partial class GameServer
 			for (int i = 0; top != null && i < 2; i++)
 			{
 				int item = (int)top["item_id" + i];
-				p.Items[item] = p.ItemCount(item) + (uint)top["item_num" + i];
+				p.AddItem(item, (uint)top["item_num" + i]);
 				AddPresent(p, PRESENT_RANK_TOP, (uint)item, (ulong)top["item_num" + i], info).Rare = (byte)order;
 			}
 			int degree = top == null ? 0 : (int)top["degree_id"];
@@ -351,7 +351,7 @@ public sealed partial class GameServer
 				if (id != 0 && !p.Degrees.Contains(id)) p.Degrees.Add(degree = id);
 			}
 			p.MoneyBonus += money;
-			p.Items[ITEM_CORE_CUBE] = p.ItemCount(ITEM_CORE_CUBE) + core;
+			p.AddItem(ITEM_CORE_CUBE, core);
 		}
 		p.ExercisesStarted = false;
 		var answer = new JsonObject
@@ -446,7 +446,7 @@ public sealed partial class GameServer
 			foreach (JsonNode item in row["items"].AsArray())
 			{
 				int id = (int)item["item_id"];
-				p.Items[id] = p.ItemCount(id) + (uint)item["num"];
+				p.AddItem(id, (uint)item["num"]);
 				drops.Add(ItemJson(id, p.ItemCount(id)));
 			}
 		}

@@ -84,7 +84,7 @@ public sealed partial class GameServer
 			reward += (uint)cubes[Math.Min(unit.Rare, cubes.Count - 1)];
 			p.Units.Remove(unit);
 		}
-		p.Items[ITEM_CORE_CUBE] = p.ItemCount(ITEM_CORE_CUBE) + reward;
+		p.AddItem(ITEM_CORE_CUBE, reward);
 		return new JsonObject { ["success"] = ItemJson(ITEM_CORE_CUBE, p.ItemCount(ITEM_CORE_CUBE)) };
 	}
 

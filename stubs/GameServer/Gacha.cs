@@ -111,7 +111,7 @@ public sealed partial class GameServer
 		if (equip)
 		{
 			uint item = draws[0].Id;
-			p.Items[(int)item] = p.ItemCount((int)item) + 1;
+			p.AddItem((int)item, 1);
 			answer["item_data"] = ItemJson((int)item, p.ItemCount((int)item));
 			p.GachaLog.AddRange(draws);
 		}

@@ -196,7 +196,7 @@ public sealed partial class GameServer
 				case PRESENT_GOLD: p.Gold += (uint)present.Num; break;
 				case PRESENT_IRON: p.Iron += (uint)present.Num; break;
 				case PRESENT_ITEM:
-					p.Items[(int)present.Id] = p.ItemCount((int)present.Id) + (uint)present.Num;
+					p.AddItem((int)present.Id, (uint)present.Num);
 					items.Add((int)present.Id);
 					break;
 				case PRESENT_UNIT:

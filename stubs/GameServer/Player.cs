@@ -123,6 +123,11 @@ public sealed class Player
 		return Items.TryGetValue(itemId, out n) ? n : 0;
 	}
 
+	public void AddItem(int itemId, uint num)
+	{
+		Items[itemId] = ItemCount(itemId) + num;
+	}
+
 	public sealed class Unit
 	{
 		public ulong PcardId;

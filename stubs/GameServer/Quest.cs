@@ -314,7 +314,7 @@ public sealed partial class GameServer
 			{
 				int slot = Enumerable.Range(0, 4).FirstOrDefault(s => ids[i] > 0 && (ulong)map["item_id" + s] == ids[i] && nums[i] <= (ulong)map["item_num" + s], -1);
 				if (slot < 0) continue;
-				p.Items[(int)ids[i]] = p.ItemCount((int)ids[i]) + (uint)nums[i];
+				p.AddItem((int)ids[i], (uint)nums[i]);
 				found.Add((int)ids[i]);
 			}
 			foreach (int id in found) drops.Add(ItemJson(id, p.ItemCount(id)));
@@ -325,7 +325,7 @@ public sealed partial class GameServer
 				{
 					int id = (int)map["complete_item_id" + n];
 					if (id == 0 || (uint)map["complete_item_num" + n] == 0) continue;
-					p.Items[id] = p.ItemCount(id) + (uint)map["complete_item_num" + n];
+					p.AddItem(id, (uint)map["complete_item_num" + n]);
 					perfect.Add(ItemJson(id, p.ItemCount(id)));
 				}
 			}

@@ -107,7 +107,7 @@ public sealed partial class GameServer
 		{
 			int itemId = (int?)row["item_id" + i] ?? 0;
 			if (itemId == 0) continue;
-			p.Items[itemId] = p.ItemCount(itemId) + (uint)row["item_num" + i];
+			p.AddItem(itemId, (uint)row["item_num" + i]);
 			given.Add(ItemJson(itemId, p.Items[itemId]));
 		}
 		return given;
