@@ -138,20 +138,16 @@ public class GachaTests
 	{
 		using var server = new GameServer();
 		using var device = new Device(server);
-		Player player;
-		using (var game = device.Start())
+		Player player = null;
+		// the new player's gifts taken, two SR equipment tickets among them; 200 bought coins, a unit-box ticket and 490 units,
+		// read at the next start
+		using var again = StartUpTests.StartArranged(server, device, p =>
 		{
-			player = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Hero"));
-			// the new player's gifts: two SR equipment tickets among them
-			StartUpTests.ReceivePresents(game);
-		}
-		// 200 bought coins, a unit-box ticket and 490 units, read at the next start
-		player.Items[66] = 1;
-		player.Money = 200;
-		while (player.Units.Count < 490) player.Units.Add(new Player.Unit { PcardId = 9000000 + (ulong)player.Units.Count, CardId = 4, Rare = 1 });
-		using var again = device.Start();
-		StartUpTests.StartFromTitle(again);
-		StartUpTests.GoHome(again, "Hero");
+			player = p;
+			p.Items[66] = 1;
+			p.Money = 200;
+			while (p.Units.Count < 490) p.Units.Add(new Player.Unit { PcardId = 9000000 + (ulong)p.Units.Count, CardId = 4, Rare = 1 });
+		}, presents: true);
 		OpenGacha(again);
 
 		// the equipment gacha (the last page): a ticket for an ore; the animation skipped, then played through
