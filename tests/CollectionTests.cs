@@ -128,6 +128,20 @@ public class CollectionTests
 		Assert.True(game.RunUntil(() => game.Shows("Gacha(5)")), game.Screen());
 		Assert.Equal(4, (int)game.Static("GlobalData.m_GachePageIndex"));
 		Assert.Equal(4u, player.ItemCount(1));
+
+		// 1-1 won while the x2 exp ticket runs: twice its 30 exp
+		game.Tap("MenuMain.MenuOpen");
+		game.Tap("QuestBtn/MenuSceneBtn.SceneChange");
+		Assert.True(game.RunUntil(() => game.Shows("Quest(8)") && game.Find("QuestCountrySlot") != null), game.Screen());
+		game.Tap("QuestCountrySlot.OnClick");
+		game.Tap("QuestStageSlot.OnClick");
+		game.Tap("QuestMapSlot.OnClick");
+		game.Tap("QuestMapDataDlg.ClickCheckBtn");
+		game.Frames(2);
+		game.Tap("QuestStartMng.QuestStart", "false");
+		QuestTests.WinInAuto(game);
+		Assert.Equal(1u, player.Maps[1].ClearCount);
+		Assert.Equal(60ul, player.Exp);
 	}
 
 	[Fact]
@@ -163,6 +177,8 @@ public class CollectionTests
 		game.Tap("CollectionSoulSteelMng.SelectRarity", "4");
 		game.Frames(2);
 		game.Tap("CollectionSoulSteelSlot.IconClick");
+		Assert.Contains("TopUnit/UnitNameText: ナギサの魂鋼", game.Screen());
+		Assert.DoesNotContain("ItemNameText", game.Screen());
 		game.Tap("SoulSteelSynthesis.Synthesize");
 		Assert.True(game.RunUntil(() => game.Shows("UnitObject/UnitNameText: ナギサ")), game.Screen());
 		Assert.Equal(0u, player.ItemCount(102));

@@ -179,6 +179,7 @@ public class QuestTests
 			player = p;
 			p.Maps[1] = new Player.MapRecord { ClearCount = 1, ExClear0 = 1, ExClear1 = 1, ExClear2 = 1 };
 		});
+		uint before = player.ItemCount(32);
 		game.Tap("QuestCountrySlot.OnClick");
 		game.Tap("QuestStageSlot.OnClick");
 		for (int i = 0; i < 2; i++)
@@ -194,7 +195,7 @@ public class QuestTests
 			Assert.True(game.RunUntil(() => game.Shows("Quest(8)") && game.Idle), game.Screen());
 		}
 		Assert.Equal(3U, player.Maps[1].ClearCount);
-		Assert.True(player.ItemCount(32) > 0);
+		Assert.True(player.ItemCount(32) > before);
 	}
 
 	[Fact]
@@ -380,7 +381,7 @@ public class QuestTests
 	}
 
 	/// <summary>The battle played in auto mode (from its menu) to the end of its result.</summary>
-	static void WinInAuto(Game game)
+	internal static void WinInAuto(Game game)
 	{
 		Assert.True(game.RunUntil(() => game.Shows("Battle(7)") && game.Find("ButtonExtention") != null), game.Screen());
 		game.Tap("MenuBtn/Button.onClick");

@@ -273,8 +273,8 @@ public sealed partial class GameServer
 	/// <summary>The result of the quest started last (the exercises' and special exercises' results come with their areas). A
 	/// victory clears the map, marks its EX goals, and adds the map's exp, gold and iron, the gold found, the drops that its
 	/// battle offers (one a wave), exp to the party's units, and on the first completion of all three goals its complete rewards
-	/// and coins; event points and the CG pieces of its first clear. A defeat adds only the iron that every result brings; a result
-	/// for another map than the one started, nothing.</summary>
+	/// and coins; event points and the CG pieces of its first clear; an exp ticket in use multiplies the exp. A defeat adds only the
+	/// iron that every result brings; a result for another map than the one started, nothing.</summary>
 	JsonObject GetQuestResult(Request req)
 	{
 		if (req["exercises"] == "1") return ExercisesResult(req);
@@ -330,6 +330,10 @@ public sealed partial class GameServer
 				}
 			}
 			unitExp = (uint)Enumerable.Range(0, 6).Sum(i => (int)map["enemy_exp" + i]);
+			// an exp ticket in use multiplies the quest's exp by its item_value
+			uint rate = TicketInUse(p) == 0 ? 1 : (uint)Row("items", "item_id", TicketInUse(p))["item_value"];
+			exp *= rate;
+			unitExp *= rate;
 			GiveUnitExp(p, unitExp, (int)req.Long("friendSlotNo"), req.ULong("MVP_unit"), req["isBossMap"] == "1", (int)req.Long("BossLv"));
 			p.Exp += exp;
 			p.Gold += gold;
