@@ -34,6 +34,8 @@ public class GachaTests
 		return icons.Cast<object>().ToArray();
 	}
 
+	static bool Animating(Game game) { return (bool)Game.Member(Game.Member(game.Find("GachaMng"), "m_equipGachaAnimPanel"), "activeSelf"); }
+
 	static uint Card(object icon) { return (uint)Game.Member(Game.Member(icon, "m_unitData"), "card_id"); }
 
 	static int ClientUnitCount(Game game) { return ((ICollection)Game.Member(game.Find("GlobalData"), "m_unitData")).Count; }
@@ -155,7 +157,7 @@ public class GachaTests
 		again.Tap("GachaMng.ClickNormalBtn");
 		Assert.True(again.RunUntil(() => again.Shows("SR装備ガチャチケットを使用して / 【装備ガチャ】を1回まわします。")), again.Screen());
 		again.Tap("GachaDlg.ClickGachaBtn");
-		Assert.True(again.RunUntil(() => (bool)Game.Member(Game.Member(again.Find("GachaMng"), "m_equipGachaAnimPanel"), "activeSelf")), again.Screen());
+		Assert.True(again.RunUntil(() => Animating(again)), again.Screen());
 		again.Tap("GachaMng.ClickSkipBtn");
 		Assert.True(again.RunUntil(() => again.Shows("ElementNameText: ")), again.Screen());
 		Assert.Equal(1u, player.ItemCount(40));
@@ -164,9 +166,22 @@ public class GachaTests
 		Assert.Equal(1u, player.ItemCount((int)ore.Id));
 		Assert.Contains("PreTicketCount: 1", again.Screen());
 		again.Tap("GachaMng.ClickElementRepetBtn");
-		Assert.True(again.RunUntil(() => player.ItemCount(40) == 0 && again.Shows("ElementNameText: ")), again.Screen());
+		Assert.True(again.RunUntil(() => player.ItemCount(40) == 0 && Animating(again)), again.Screen());
+		again.Tap("GachaMng.ClickSkipBtn");
+		Assert.True(again.RunUntil(() => again.Shows("ElementNameText: ")), again.Screen());
 		Assert.Contains("PostTicketCount: <color=#aaaaaa>0</color>", again.Screen());
 		Assert.False((bool)Game.Member(Game.Member(again.Find("GachaMng"), "m_elementRepetBtn"), "interactable"));
+		again.Tap("GachaMng.CloseElementGachaResultDlg");
+		// the SSR ticket's daily pull: an SSR ore; both SR tickets' pulls gave SR or better
+		again.Frames(30);
+		again.Tap("GachaMng.ClickDairyBtn");
+		Assert.True(again.RunUntil(() => again.Shows("SSR装備ガチャチケットを使用して")), again.Screen());
+		again.Tap("GachaDlg.ClickGachaBtn");
+		Assert.True(again.RunUntil(() => player.ItemCount(41) == 0 && Animating(again)), again.Screen());
+		again.Tap("GachaMng.ClickSkipBtn");
+		Assert.True(again.RunUntil(() => again.Shows("ElementNameText: ")), again.Screen());
+		Assert.Equal(3, player.GachaLog.Count);
+		Assert.True(player.GachaLog.Take(2).All(d => d.Rare >= 4) && player.GachaLog[2].Rare == 5, string.Join(" ", player.GachaLog.Select(d => d.Rare)));
 		again.Tap("GachaMng.CloseElementGachaResultDlg");
 
 		// the keep gacha (page 4): ten units kept, not yet given nor paid

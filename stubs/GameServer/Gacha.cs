@@ -11,8 +11,8 @@ public sealed partial class GameServer
 {
 	// the player's unit box: GlobalData.DEFAULT_CARD_MAX, plus CARD_BOX_LV_BONUS a box level
 	const int UNIT_BOX_DEFAULT = 500, UNIT_BOX_LV_BONUS = 10;
-	// NoticeMng: a notice of type 1 tells of an SSR (rare 5) from the gacha
-	const int NOTICE_GACHA = 1, RARE_SSR = 5;
+	// NoticeMng: a notice of type 1 tells of an SSR (rare 5) from the gacha; an SR is rare 4
+	const int NOTICE_GACHA = 1, RARE_SSR = 5, RARE_SR = 4;
 	// the gacha log shows the last 100 pulls
 	const int GACHA_LOG_MAX = 100;
 
@@ -105,8 +105,10 @@ public sealed partial class GameServer
 		}
 		if (daily && type < 100) p.GachaDailyDay[id] = DateTime.Today;
 
+		// a pull paid with an SR ticket (the normal pull) draws SR and above, one with an SSR ticket (the daily pull) SSR
+		int rare = type >= 100 && type < 400 && !box ? daily ? RARE_SSR : RARE_SR : 0;
 		var draws = new List<Player.GachaDraw>();
-		for (int i = 0; i < count; i++) draws.Add(Draw(gacha));
+		for (int i = 0; i < count; i++) draws.Add(Draw(gacha, rare));
 		var answer = new JsonObject { ["sucess"] = 1 };
 		if (equip)
 		{
@@ -155,10 +157,10 @@ public sealed partial class GameServer
 		return true;
 	}
 
-	/// <summary>One draw from the gacha's pool by its rates.</summary>
-	Player.GachaDraw Draw(JsonNode gacha)
+	/// <summary>One draw from the gacha's pool, its rows of that rarity and above, by their rates.</summary>
+	Player.GachaDraw Draw(JsonNode gacha, int rare)
 	{
-		JsonArray pool = gacha["pool"].AsArray();
+		List<JsonNode> pool = gacha["pool"].AsArray().Where(e => (int)e["rare"] >= rare).ToList();
 		int roll = m_random.Next(pool.Sum(e => (int)e["par"]));
 		JsonNode entry = pool.First(e => (roll -= (int)e["par"]) < 0);
 		return new Player.GachaDraw { GachaId = (uint)gacha["gacha_id"], Id = (uint)entry["id"], Rare = (byte)entry["rare"], Name = DrawName(gacha, (uint)entry["id"]) };
