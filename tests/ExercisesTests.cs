@@ -61,7 +61,7 @@ public class ExercisesTests
 	[Fact]
 	public void TheLobbyShowsTheRecordSortiesAndRankersTheRankingsAndRewardsAndALockedSeasonSendsTheCommanderHome()
 	{
-		using var server = new GameServer();
+		using var server = new GameServer { ExercisesStatus = 0 };
 		using var device = new Device(server);
 		using var game = device.Start();
 		Player p = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Hero"));
@@ -119,7 +119,7 @@ public class ExercisesTests
 	[Fact]
 	public void TheTeamIsEditedAndKeptASortieNeedsATeamAndSpendsOneAndALockedSeasonUndoesAnEdit()
 	{
-		using var server = new GameServer();
+		using var server = new GameServer { ExercisesStatus = 0 };
 		using var device = new Device(server);
 		using var game = device.Start();
 		Player p = server.FindPlayer(StartUpTests.CreateAccountAndGoHome(game, "Hero"));
@@ -202,7 +202,7 @@ public class ExercisesTests
 	[Fact]
 	public void OpponentsChangeForACoinOrFreeOnceThePeriodTurnsAndWithoutCoinsThePurchaseDialogOpens()
 	{
-		using var server = new GameServer();
+		using var server = new GameServer { ExercisesStatus = 0 };
 		using var device = new Device(server);
 		Player p = null;
 		using var game = StartUpTests.StartArranged(server, device, player => { p = player; p.MoneyBonus = 1; });
@@ -243,7 +243,7 @@ public class ExercisesTests
 	[Fact]
 	public void WithoutSortiesTheDialogRefillsThemWithATicketOrTenCoinsAndTooFewCoinsOfferThePurchase()
 	{
-		using var server = new GameServer();
+		using var server = new GameServer { ExercisesStatus = 0 };
 		using var device = new Device(server);
 		Player p = null;
 		using var game = StartUpTests.StartArranged(server, device, player =>
@@ -297,7 +297,7 @@ public class ExercisesTests
 	[Fact]
 	public void TheSpecialExercisesShowTheirTwoTeamsAndSendThemToTheDaysMap()
 	{
-		using var server = new GameServer();
+		using var server = new GameServer { ExercisesStatus = 0 };
 		using var device = new Device(server);
 		using var game = StartUpTests.StartArranged(server, device, p =>
 		{
@@ -385,7 +385,7 @@ public class ExercisesTests
 	[Fact]
 	public void AVictoryAddsPointsAndTheClassReachedGivesItsDegreeCoinsAndCubes()
 	{
-		using var server = new GameServer();
+		using var server = new GameServer { ExercisesStatus = 0 };
 		using var device = new Device(server);
 		using var game = StartWithTeam(server, device, 20000, 950, out Player p);
 		uint coins = p.MoneyBonus, cubes = p.ItemCount(6);
@@ -423,7 +423,7 @@ public class ExercisesTests
 	[Fact]
 	public void ADefeatEndsTheStreakWithoutPointsAResultOfTheClosingSeasonIsSavedAndOneOfTheLockedSeasonIsNot()
 	{
-		using var server = new GameServer();
+		using var server = new GameServer { ExercisesStatus = 0 };
 		using var device = new Device(server);
 		using var game = StartWithTeam(server, device, 0, 950, out Player p);
 		p.WinStreak = 2;
@@ -454,7 +454,7 @@ public class ExercisesTests
 	[Fact]
 	public void TheSpecialBattleGivesBothTeamsExpAndTheDaysRewardsAndADefeatOnlyCountsTheChallenge()
 	{
-		using var server = new GameServer();
+		using var server = new GameServer { ExercisesStatus = 0 };
 		using var device = new Device(server);
 		Player p = null;
 		using var game = StartUpTests.StartArranged(server, device, player =>

@@ -86,7 +86,7 @@ public class HomeTests
 	[Fact]
 	public void TheHomeButtonsOpenTheirScenesAndDialogs()
 	{
-		using var server = new GameServer();
+		using var server = new GameServer { ExercisesStatus = 0 };
 		server.Notices.Add(new System.Text.Json.Nodes.JsonObject { ["Type"] = 1, ["PlayerName"] = "Alice", ["UnitName"] = "レイカ", ["Rare"] = 5, ["Ins"] = "2026-01-02 03:04:05" });
 		using var device = new Device(server);
 		using var game = device.Start();
@@ -225,6 +225,10 @@ public class HomeTests
 			Assert.True(game.RunUntil(() => game.Shows("TextTitle(Clone)/Text: ")), game.Screen());
 			Assert.Equal(1, player.NewPlayerBonusDays);
 			game.Tap("NewsDlgManager.DlgClose");
+			// the present box reloads the presents: the week's notices, shown, are not shown again at the next home (below)
+			game.Tap("HomeMain.OpenPresentDlg");
+			Assert.True(game.RunUntil(() => game.Shows("AmountText: ") && game.Idle), game.Screen());
+			game.Tap("HomeMain.ClosePresentDlg");
 
 			// the volume was kept; the oil refill offers the supply cans
 			game.Tap("HomeMain.OpenConfigDlg");
@@ -239,6 +243,8 @@ public class HomeTests
 			game.Tap("MenuMain.MenuOpen");
 			game.Tap("HomeBtn/MenuSceneBtn.SceneChange");
 			Assert.True(game.RunUntil(() => player.LoginDay == DateTime.Today && game.Shows("GetLoginBonusGetNum: ")), game.Screen());
+			Assert.DoesNotContain("MainDoubleWindow", game.Screen());
+			Assert.Equal(player.MoneyBonus, (uint)Game.Member(Game.Call(game.Find("GlobalData"), "GetUserData"), "money_bonus"));
 			Assert.Single(server.CallLog, "DailyDistributionOfPackage");
 			Assert.Equal(1, player.PackageDaysLeft);
 		}

@@ -883,6 +883,7 @@ public partial class ServerData : MonoBehaviour
 					data[i].info = node["present_data"][i]["info"];
 					data[i].id = node["present_data"][i]["id"].AsUInt;
 					data[i].rare = node["present_data"][i]["rare"].AsByte;
+					data[i].show_flg = node["present_data"][i]["show_flg"].AsByte;
 					data[i].num = node["present_data"][i]["num"].AsULong;
 					data[i].upd = DateTime.ParseExact(node["present_data"][i]["upd"], "yyyy-MM-dd HH:mm:ss", null);
 				}
