@@ -132,15 +132,17 @@ public class EquipTests
 		using var server = new GameServer();
 		using var device = new Device(server);
 		Player player = null;
-		// a fast ticket, 199 cores, and slot 2's analysis (a guard element) done; two ores from the gacha: a guard and an attack one
+		// a fast ticket, 199 cores, and slot 2's analysis (a guard element) done; two ores from the gacha's plain tickets
+		// (its box button): a guard and an attack one
 		using var game = StartUpTests.StartArranged(server, device, p =>
 		{
 			player = p;
 			p.Items[7] = 1;
 			for (int i = p.Equips.Count; i < 199; i++) p.Equips.Add(new Player.Equip { PitemId = 2000000UL + (ulong)i, ItemId = 3 });
 			p.Analyses[1] = new Player.Analysis { ItemId = 12, End = DateTime.Now.AddMinutes(-1) };
+			p.Items[39] = 1;
 		});
-		PullOres(game, "Normal", "Normal");
+		PullOres(game, "Box", "Box");
 		Assert.Equal((1u, 1u), (player.ItemCount(11), player.ItemCount(12)));
 		OpenEquip(game);
 		game.Tap("EquipMain.ClickAnalyzeBtn");
@@ -342,14 +344,16 @@ public class EquipTests
 		using var server = new GameServer();
 		using var device = new Device(server);
 		Player player = null;
-		// the guard core locked, the life core worn by レイカ; three ores from the gacha: a guard one and two attack ones
+		// the guard core locked, the life core worn by レイカ; three ores from the gacha's plain tickets (its box
+		// button): a guard one and two attack ones
 		using var game = StartUpTests.StartArranged(server, device, p =>
 		{
 			player = p;
 			p.Equips.First(e => e.ItemId == 3).LockFlg = 1;
 			p.Units.First(u => u.CardId == 1).PitemId[3] = Pitem(p, 5);
+			p.Items[39] = 2;
 		});
-		PullOres(game, "Normal", "Normal", "Box");
+		PullOres(game, "Box", "Box", "Box");
 		Assert.Equal((2u, 1u), (player.ItemCount(11), player.ItemCount(12)));
 		uint gold = player.Gold;
 		OpenEquip(game);
