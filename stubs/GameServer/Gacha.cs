@@ -1,7 +1,8 @@
 // Game-server stand-in: the gacha. data/gacha.json holds the pages (GachaData.GACHA_TYPE by gacha_type) with their prices
 // and pools; a pull takes the price (coins, iron or a ticket), draws from the pool by its rates (par, in 1/100 %) with the
-// server's seeded random, and puts the units in the player's box (the equipment gacha: an ore among the items). A keep gacha's
-// pull waits until it is bought with paid coins or reset.
+// server's seeded random (an SR ticket's pull from the SR-and-above rows, an SSR ticket's from the SSR ones), and puts the units
+// in the player's box (the equipment gacha: an ore among the items). A keep gacha's pull waits until it is bought with paid
+// coins or reset.
 using System;
 using System.Collections.Generic;
 using System.Linq;
