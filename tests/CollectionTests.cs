@@ -133,9 +133,7 @@ public class CollectionTests
 		game.Tap("MenuMain.MenuOpen");
 		game.Tap("QuestBtn/MenuSceneBtn.SceneChange");
 		Assert.True(game.RunUntil(() => game.Shows("Quest(8)") && game.Find("QuestCountrySlot") != null), game.Screen());
-		game.Tap("QuestCountrySlot.OnClick");
-		game.Tap("QuestStageSlot.OnClick");
-		game.Tap("QuestMapSlot.OnClick");
+		QuestTests.OpenMap(game, 1, "1-1 上陸阻止");
 		game.Tap("QuestMapDataDlg.ClickCheckBtn");
 		game.Frames(2);
 		game.Tap("QuestStartMng.QuestStart", "false");

@@ -44,11 +44,11 @@ public class EquipTests
 			game.Tap("GachaMng.Click" + button + "Btn");
 			Assert.True(game.RunUntil(() => game.Shows("【装備ガチャ】を1回まわします。")), game.Screen());
 			game.Tap("GachaDlg.ClickGachaBtn");
-			Assert.True(game.RunUntil(() => (bool)Game.Member(Game.Member(game.Find("GachaMng"), "m_equipGachaAnimPanel"), "activeSelf")), game.Screen());
+			Assert.True(game.RunUntil(() => GachaTests.Animating(game)), game.Screen());
 			game.Tap("GachaMng.ClickSkipBtn");
 			Assert.True(game.RunUntil(() => game.Shows("ElementNameText: ")), game.Screen());
 			game.Tap("GachaMng.CloseElementGachaResultDlg");
-			Assert.True(game.RunUntil(() => !(bool)Game.Member(Game.Member(game.Find("GachaMng"), "m_equipGachaAnimPanel"), "activeSelf")), game.Screen());
+			Assert.True(game.RunUntil(() => !GachaTests.Animating(game)), game.Screen());
 		}
 		game.Tap("MenuMain.MenuOpen");
 	}

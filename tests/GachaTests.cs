@@ -34,7 +34,7 @@ public class GachaTests
 		return icons.Cast<object>().ToArray();
 	}
 
-	static bool Animating(Game game) { return (bool)Game.Member(Game.Member(game.Find("GachaMng"), "m_equipGachaAnimPanel"), "activeSelf"); }
+	internal static bool Animating(Game game) { return (bool)Game.Member(Game.Member(game.Find("GachaMng"), "m_equipGachaAnimPanel"), "activeSelf"); }
 
 	static uint Card(object icon) { return (uint)Game.Member(Game.Member(icon, "m_unitData"), "card_id"); }
 
@@ -173,7 +173,7 @@ public class GachaTests
 		Assert.False((bool)Game.Member(Game.Member(again.Find("GachaMng"), "m_elementRepetBtn"), "interactable"));
 		again.Tap("GachaMng.CloseElementGachaResultDlg");
 		// the SSR ticket's daily pull: an SSR ore; both SR tickets' pulls gave SR or better
-		again.Frames(30);
+		Assert.True(again.RunUntil(() => !Animating(again)), again.Screen());
 		again.Tap("GachaMng.ClickDairyBtn");
 		Assert.True(again.RunUntil(() => again.Shows("SSR装備ガチャチケットを使用して")), again.Screen());
 		again.Tap("GachaDlg.ClickGachaBtn");

@@ -58,7 +58,7 @@ public class QuestTests
 
 	/// <summary>The first country and chapter, then the map at that place in the list as the screen lists it: its detail, which
 	/// names it.</summary>
-	static void OpenMap(Game game, int place, string map)
+	internal static void OpenMap(Game game, int place, string map)
 	{
 		game.Tap("QuestCountrySlot.OnClick");
 		game.Tap("QuestStageSlot.OnClick");
