@@ -136,7 +136,11 @@ public sealed class GameHost
 			object e = evt is PropertyInfo ? ((PropertyInfo)evt).GetValue(target) : ((FieldInfo)evt).GetValue(target);
 			MethodInfo invoke = e.GetType().GetMethod("Invoke");
 			ParameterInfo[] eps = invoke.GetParameters();
-			return invoke.Invoke(e, eps.Length == 0 ? null : new[] { Convert(arg, eps[0].ParameterType) });
+			try { return invoke.Invoke(e, eps.Length == 0 ? null : new[] { Convert(arg, eps[0].ParameterType) }); }
+			catch (TargetInvocationException ex) {
+				PlayerLoop.LogException(ex);
+				return null;
+			}
 		}
 		ParameterInfo[] ps = method.GetParameters();
 		object[] args = new object[ps.Length];
