@@ -414,6 +414,7 @@ public class EquipAnalyzeMng : MonoBehaviour
 
 					// もう一度選択肢を出す
 					StartCoroutine( WaitElementSelect() );
+					yield break;
 				}
             }
 
