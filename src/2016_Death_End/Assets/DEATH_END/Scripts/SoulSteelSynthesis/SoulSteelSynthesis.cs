@@ -153,7 +153,10 @@ public class SoulSteelSynthesis : MonoBehaviour
             LoadWaitDlgManager.LoadEnd();    //ローディング終了
 
             Close();
-            m_soulSteelSynthesizedDlg.Open(GlobalData.GetUnitData(newUnitId), this);
+            if (newUnitId != 0)
+            {
+                m_soulSteelSynthesizedDlg.Open(GlobalData.GetUnitData(newUnitId), this);
+            }
         }
 
         // ITEM_PARTS_10
