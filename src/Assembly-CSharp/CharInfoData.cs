@@ -413,6 +413,9 @@ public class CharInfoData : MonoBehaviour
 
 		if (_res.LoadResourceAsync("charaheikiimg", data.card_id.ToString("D3")) == false)
 		{
+			_res.Finalization();
+			GameObjectEx.SetLayerRecursively(m_sdParent, "Default");
+			LoadWaitDlgManager.LoadEnd();
 			yield break;
 		}
 
@@ -468,6 +471,9 @@ public class CharInfoData : MonoBehaviour
 
 		if (_res.LoadResourceAsync("charainfoimg", data.stand_img) == false)
 		{
+			_res.Finalization();
+			GameObjectEx.SetLayerRecursively(m_sdParent, "Default");
+			LoadWaitDlgManager.LoadEnd();
 			yield break;
 		}
 
