@@ -32,7 +32,10 @@ namespace Battle.Script.Objects.Treasures
                 m_Data.Destory();
                 m_Data = null;
             }
-            s_Instance = null;
+            if (s_Instance == this)
+            {
+                s_Instance = null;
+            }
         }
 
         /// <summary>インスタンスした宝箱を取得</summary>
