@@ -19,7 +19,7 @@ namespace Battle.Script.Skills {
 			m_DmgGaugeUpperList.Clear();
 		}
 
-		void OnDestroy() { s_Instance = null; }
+		void OnDestroy() { if ( s_Instance == this ) s_Instance = null; }
 
 		/** スキルの発動可否判定 */
 		public bool IsActivate(ushort skill_id, UnitCore core) {
@@ -167,7 +167,7 @@ namespace Battle.Script.Skills {
 
 			byte set_turn = GlobalData.GetSkillData(para.fluct.skill_id0).charge_turn;
 			int corret = SkillActivateManager.Instance().GetBuffAbilityValue(core, ABILITY.ACTIVE_TURN_DOWN) - SkillActivateManager.Instance().GetBuffAbilityValue(core, ABILITY.ACTIVE_TURN_UP);
-			core.ActiveChargeTurn = (byte)Math.Max(0, set_turn + corret);
+			core.ActiveChargeTurn = (byte)Math.Max(0, set_turn - corret);
 		}
 
 
