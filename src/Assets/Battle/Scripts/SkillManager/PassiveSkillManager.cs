@@ -19,7 +19,7 @@ namespace Battle.Script.Skills {
 
 		public Sprite[] PassiveSkillSprite;
 
-		void OnDestroy() { s_Instance = null; }
+		void OnDestroy() { if ( s_Instance == this ) s_Instance = null; }
 
 		public void PassiveActivate( UnitCore my, ushort skill_id, UnitCore target, ABILITY? overrideAbility = null ){
 			SkillActivateManager skill_effets = SkillActivateManager.Instance();
