@@ -115,6 +115,6 @@ namespace Battle.Script.Skills {
 			}
 		}
 
-		void OnDestroy() { s_Instance = null; }
+		void OnDestroy() { if (s_Instance == this) s_Instance = null; }
 	}
 }
