@@ -285,6 +285,11 @@ public class CollectionItemSlot : MonoBehaviour {
 		IEnumerator	async = ServerData.ItemUse(item_id);
 		yield return async;
 
+		if ( !(async.Current is ExercisesData.ServerStatuses) || (ExercisesData.ServerStatuses)async.Current != ExercisesData.ServerStatuses.Success ) {
+			LoadWaitDlgManager.LoadEnd();
+			yield break;
+		}
+
 		GlobalData.UseItem(item_id,(uint)1);
 		LoadWaitDlgManager.LoadEnd();
 		m_collectionItemListMng.ItemUseMessage();
