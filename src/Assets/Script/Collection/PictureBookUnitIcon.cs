@@ -79,6 +79,7 @@ public class PictureBookUnitIcon : MonoBehaviour
 		if (m_unitData != null)
 		{
 			m_CardName.text = m_unitData.name;
+			m_CardName.enabled = true;
 		byte rank = (byte)m_unitData.rare;
 		if(m_unitData.rare > 5) rank = 5;
 			m_unitImg.sprite = GlobalData.GetUnitIconSprite(m_unitData.card_id, rank);
