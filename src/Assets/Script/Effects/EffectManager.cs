@@ -35,7 +35,7 @@ namespace Battle.Script.Effects
 
 		void OnDestroy()
 		{
-			s_Instance = null;
+			if (s_Instance == this) s_Instance = null;
 		}
 
 		/// <summary>
