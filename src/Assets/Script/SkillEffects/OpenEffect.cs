@@ -425,7 +425,7 @@ namespace Battle.Script.SkillEffects
             int total = 0;
             foreach (PassiveEffect item in Passive)
             {
-                if (item.Receiver == receiver && item.Data.ability == ability)
+                if (item.Enabled && item.Receiver == receiver && item.Data.ability == ability)
                 {
                     if (!checkTrigger || item.IsPassiveTriggered)
                     {
@@ -441,7 +441,7 @@ namespace Battle.Script.SkillEffects
             int total = 0;
             foreach (PassiveEffect item in Passive)
             {
-                if (item.Receiver == receiver
+                if (item.Enabled && item.Receiver == receiver
                     && item.Data.attack_timing == timing
                     && item.Data.ability == ability)
                 {
@@ -458,7 +458,7 @@ namespace Battle.Script.SkillEffects
         {
             foreach (PassiveEffect item in Passive)
             {
-                if (item.Receiver == receiver
+                if (item.Enabled && item.Receiver == receiver
                     && item.Data.ability == ability)
                 {
                     return item.Data.skill_id;
