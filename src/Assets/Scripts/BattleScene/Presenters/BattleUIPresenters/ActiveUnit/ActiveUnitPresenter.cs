@@ -200,12 +200,12 @@ namespace Battle.Script.UIs.ActiveUnit
                 //Enemyのところではアクティブスプラインがない
                 if (this._View.CmdSkill.AnimationState == null)
                 {
-                    this._View.CmdSkill.Skeleton.SetToSetupPose();
+                    this._View.CmdSkill.Initialize(false);
                 }
 
                 if (this._View.CmdSp.AnimationState == null)
                 {
-                    this._View.CmdSp.Skeleton.SetToSetupPose();
+                    this._View.CmdSp.Initialize(false);
                 }
 
                 if (this.Model.IsWorkSkill)
