@@ -331,7 +331,7 @@ public class QuestMapSelectMng : MonoBehaviour
         {
             for (int i = 0; i < countryData.Length; i++)
             {
-                if (stageData[0].country_id == countryData[i].country_id)
+                if (countryId == countryData[i].country_id)
                 {
                     m_storyTitle.text = "ルート:" + countryData[i].country_name;
                     break;
