@@ -58,7 +58,9 @@ public partial class GlobalData : MonoBehaviour {
 					res.Finalization();
 					res = null;
 				}
-				s_instance.m_cgPieceIconImg [i].icon = s_cgIconSprites [s_instance.m_cgPieceIconImg [i].photo_id];
+				if (s_cgIconSprites.ContainsKey(s_instance.m_cgPieceIconImg [i].photo_id)) {
+					s_instance.m_cgPieceIconImg [i].icon = s_cgIconSprites [s_instance.m_cgPieceIconImg [i].photo_id];
+				}
 			}
 		}
 	}
@@ -931,7 +933,7 @@ public partial class GlobalData : MonoBehaviour {
 		Dictionary<string, Sprite> bytes = new Dictionary<string, Sprite>();
 		for (int i = 0; i < resCollection.Collection.Count; i++) {
 			Dictionary<string, Sprite> x = res [i].UpdateSpriteAryResource();
-			foreach(KeyValuePair<string, Sprite> e in x) {
+			if (null != x) foreach(KeyValuePair<string, Sprite> e in x) {
 				bytes.Add(e.Key, e.Value);
 			}
 			res[i].ReleaseResource ();
