@@ -30,7 +30,7 @@ public partial class GlobalData : MonoBehaviour
                 return s_instance.m_userGrowData[i].oil + plus;
             }
         }
-        return s_instance.m_userGrowData[s_instance.m_userGrowData.Length - 1].oil;
+        return s_instance.m_userGrowData[s_instance.m_userGrowData.Length - 1].oil + plus;
     }
 
     public static string GetUserGoldString( uint gold )
@@ -141,9 +141,9 @@ public partial class GlobalData : MonoBehaviour
         }
         var nowTime = System.DateTime.Now;
         var oilTime = nowTime - s_instance.m_userData.update_time_oil;
-        int minutes = oilTime.Minutes;
+        int minutes = (int)oilTime.TotalMinutes;
         int seconds = oilTime.Seconds;
-        s_instance.m_oilCheckTime = (float)( minutes * HYPER_EVO_LV + seconds );
+        s_instance.m_oilCheckTime = (float)( minutes * 60 + seconds );
     }
     public static void UpdateUserOil( uint oil )
     {
