@@ -151,12 +151,12 @@ public class ConfirmationDlg : MonoBehaviour
 
         if (m_confirmCallback != null || m_cancelCallback != null)
         {
-            if (m_cancelCallback != null)
-            {
-                m_cancelCallback();
-            }
-
+            System.Action callback = m_cancelCallback;
             Close();
+            if (callback != null)
+            {
+                callback();
+            }
         }
 	}
 	
@@ -167,13 +167,12 @@ public class ConfirmationDlg : MonoBehaviour
 
         if (m_confirmCallback != null || m_cancelCallback != null)
         {
-            if (m_confirmCallback != null)
+            System.Action callback = m_confirmCallback;
+            Close();
+            if (callback != null)
             {
-                m_confirmCallback();
-
+                callback();
             }
-
-            Close();                
 
         }
 	}
