@@ -166,7 +166,7 @@ public class EquipListDlg : MonoBehaviour {
 		SelectpItemId = 0;
 		SelectItemId = 0;
 		// リスト昇順降順
-		m_listAsc = false;
+		m_listAsc = EquipSortFilterManager.s_isAscendingOrder;
 	}
 
 	public void OpenEquipList()
