@@ -84,7 +84,7 @@ public partial class GlobalData : MonoBehaviour {
 				{
 					if( s_instance.m_costumeData[i_costume].costume_id == costumeId )
 					{
-						card_sd_id = s_instance.m_costumeData[i_costume].costume_id;
+						card_sd_id = (uint)s_instance.m_costumeData[i_costume].sd_id;
 						break;
 					}
 				}
@@ -132,7 +132,7 @@ public partial class GlobalData : MonoBehaviour {
 				{
 					if( s_instance.m_costumeData[i_costume].costume_id == costumeId )
 					{
-						card_sd_id = s_instance.m_costumeData[i_costume].costume_id;
+						card_sd_id = (uint)s_instance.m_costumeData[i_costume].sd_id;
 						break;
 					}
 				}
@@ -240,7 +240,7 @@ public partial class GlobalData : MonoBehaviour {
 				{
 					if( s_instance.m_costumeData[i_costume].costume_id == costumeId )
 					{
-						card_sd_id = s_instance.m_costumeData[i_costume].costume_id;
+						card_sd_id = (uint)s_instance.m_costumeData[i_costume].sd_id;
 						break;
 					}
 				}
@@ -286,7 +286,7 @@ public partial class GlobalData : MonoBehaviour {
 				{
 					if( s_instance.m_costumeData[i_costume].costume_id == costumeId )
 					{
-						card_sd_id = s_instance.m_costumeData[i_costume].costume_id;
+						card_sd_id = (uint)s_instance.m_costumeData[i_costume].sd_id;
 						break;
 					}
 				}
@@ -338,7 +338,7 @@ public partial class GlobalData : MonoBehaviour {
 				{
 					if( s_instance.m_costumeData[i_costume].costume_id == costumeId )
 					{
-						card_sd_id = s_instance.m_costumeData[i_costume].costume_id;
+						card_sd_id = (uint)s_instance.m_costumeData[i_costume].sd_id;
 						break;
 					}
 				}
@@ -391,7 +391,7 @@ public partial class GlobalData : MonoBehaviour {
 				{
 					if( s_instance.m_costumeData[i_costume].costume_id == costumeId )
 					{
-						card_sd_id = s_instance.m_costumeData[i_costume].costume_id;
+						card_sd_id = (uint)s_instance.m_costumeData[i_costume].sd_id;
 						break;
 					}
 				}
