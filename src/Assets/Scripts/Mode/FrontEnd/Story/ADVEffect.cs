@@ -159,7 +159,7 @@ public class ADVEffect : MonoBehaviour {
 			// 画像を読み込む
 			bool isCatchLoad = true;
 			string extension = Path.GetExtension(pFile);
-			string trueFile = pFile.Replace(extension, string.Empty);
+			string trueFile = string.IsNullOrEmpty(extension) ? pFile : pFile.Replace(extension, string.Empty);
 			isCatchLoad = obj.GetComponent<ADVLoadRawImageOnly>().RequestLoadRawImage(trueFile, m_main);
 			if (isCatchLoad) {
 				// Fix Dummy null Object
@@ -174,6 +174,7 @@ public class ADVEffect : MonoBehaviour {
 			{
 				Vector3 vtemp = obj.transform.localScale;
 				vtemp.Set((obj.transform.localScale.x * -1), obj.transform.localScale.y, obj.transform.localScale.z);
+				obj.transform.localScale = vtemp;
 			}
 
 			if (obj.GetComponent<RawImage>() != null)
@@ -359,7 +360,7 @@ public class ADVEffect : MonoBehaviour {
 			if (m_main.IsEffectSkip())
 			{
 				// 登録しているのなら破棄
-				Destroy(obj);
+				Destroy(obj.transform.parent.gameObject);
 
 				// マップからも削除しておく
 				m_effectNo2Menu.Remove(no);
@@ -469,7 +470,7 @@ public class ADVEffect : MonoBehaviour {
 			m_effectNo2Menu.TryGetValue(no, out obj);
 			if (obj != null)
 			{
-				Destroy(obj);
+				Destroy(obj.transform.parent.gameObject);
 			}
 		}
 
