@@ -328,7 +328,7 @@ public class NoticeMng : MonoBehaviour
 		m_noticeDetailOpenTime = Time.realtimeSinceStartup;
 		EventLog.Log( "NoticeDetailOpen" );
 
-		for( int i = 0; i < Mathf.Min( s_noticeDataList.Count, 50 ); i++ )
+		for( int i = 0; s_noticeDataList != null && i < Mathf.Min( s_noticeDataList.Count, 50 ); i++ )
 		{
 			if( i < m_noticeDetailSlotList.Count )
 			{
