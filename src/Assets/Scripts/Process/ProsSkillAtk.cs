@@ -730,7 +730,7 @@ namespace Battle.Script.Process {
 
             //クリティカル
             bool cri = false;
-			if (receive.UnitParameter.Value.fluct.luck + skillAct.GetTotalCurrent(attack, BUFF_STATUS.LUCK) > (RandManager.RandVal(100) + 1)) {
+			if (attack.UnitParameter.Value.fluct.luck + skillAct.GetTotalCurrent(attack, BUFF_STATUS.LUCK) > (RandManager.RandVal(100) + 1)) {
                 float critical = skillAct.GetTotalCurrent(attack, BUFF_STATUS.CRITICAL) * 0.01f;
                 float lucky = 1.0f;
                 lucky += 0.01f * attack.UnitParameter.Value.fluct.critical + critical;
