@@ -227,7 +227,7 @@ public class RemodelEvolutionMng : MonoBehaviour {
 			for( int i = 0 ; i < m_materialItemParent.transform.childCount ; i++ )
 			{
 				// 素材設定
-				m_materialItemParent.GetChild( i ).SetActive( unitEvoTable.item_id.Length > i );
+				m_materialItemParent.GetChild( i ).SetActive( unitEvoTable.item_id != null && unitEvoTable.item_id.Length > i );
 				if( m_materialItemParent.GetChild( i ).activeSelf )
 				{
 					m_materialItemParent.GetChild( i ).GetComponent<Image>().sprite = GlobalData.GetItemIconSprite( unitEvoTable.item_id[i], true );
@@ -292,7 +292,7 @@ public class RemodelEvolutionMng : MonoBehaviour {
 			for( int i = 0 ; i < m_blueBackParent.transform.childCount ; i++ )
 			{
 				// 素材設定
-				m_blueBackParent.GetChild( i ).SetActive( unitEvoTable.item_id.Length > i );
+				m_blueBackParent.GetChild( i ).SetActive( unitEvoTable.item_id != null && unitEvoTable.item_id.Length > i );
 				if ( m_blueBackParent.GetChild( i ).activeSelf )
 				{
 					m_blueBackParent.GetChild( i ).GetChild( 0 ).GetComponent<Image>().sprite = GlobalData.GetItemIconSprite( unitEvoTable.item_id[i], true );
