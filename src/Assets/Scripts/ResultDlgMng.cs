@@ -139,7 +139,7 @@ public class ResultDlgMng : MonoBehaviour {
 								tresureWave = ( ushort )i;
 							}
 							else {
-								tresureWave = ( ushort )( i - 1 );
+								tresureWave = ( ushort )Mathf.Max( i - 1, 0 );
 							}
 							if( m_getNebels > m_MapData.drop_tresure_rare[ tresureWave ] ) {
 								m_MapData.drop_tresure_rare[ tresureWave ] = m_getNebels;
