@@ -62,11 +62,11 @@ public class ResultLevelLabel : MonoBehaviour {
 
 		// 経験値からレベルに変換
 		ulong oldLevel = GlobalData.GetUnitLv( data.exp );
-		ulong newLevel = ( ulong )( GlobalData.GetUnitLv( data.exp + exp ) + 1 );
+		ulong newLevel = ( ulong )( GlobalData.GetUnitLv( data.exp + exp ) );
 		
 		if( lvUp ) {
 			// レベルアップする時は再計算
-			oldLevel = newLevel - 1;
+			oldLevel = GlobalData.GetUnitLv( data.exp );
 		}
 
 		// 旧レベル描画
