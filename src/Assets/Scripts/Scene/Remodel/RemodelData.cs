@@ -275,7 +275,7 @@ public class RemodelData : SceneDataBase
             yield break;
         }
 
-        if (async.Current is bool)
+        if (async.Current is bool && (bool)async.Current)
         {
             GlobalData.UnitData mainData = GlobalData.GetUnitData(pcard_id);
             GlobalData.UnitData mat = GlobalData.GetUnitData(material_id);
