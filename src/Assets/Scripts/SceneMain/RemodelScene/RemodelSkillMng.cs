@@ -197,7 +197,7 @@ public class RemodelSkillMng : MonoBehaviour
                 m_SkillBtn.interactable = (m_unitMng.m_selectUnit.skill_lv0 + 1 < 10);
 
                 //確認ダイアログ
-                for (int i = 0; i < m_blueBackParent.transform.childCount; i++)
+                for (int i = 0; i < m_blueBackParent.transform.childCount && i < skillLvTable.item_id.Length; i++)
                 {
                     m_blueBackParent.GetChild(i).GetChild(0).GetComponent<Image>().sprite = GlobalData.GetItemIconSprite(skillLvTable.item_id[i], true);
                     if (m_blueBackParent.GetChild(i).GetChild(0).GetComponent<Image>().sprite == null)
