@@ -208,7 +208,7 @@ public class UnitIcon : MonoBehaviour {
 				}
 				m_equipNumDisplay.gameObject.SetActive( true );
 				m_equipNumDisplay.EnterNumbers( (uint)num );
-				m_new2Icon.enabled = false;
+				if( m_new2Icon != null ){ m_new2Icon.enabled = false; }
 
 				break;
 			case INFO_TYPE.SKILL:
@@ -234,7 +234,7 @@ public class UnitIcon : MonoBehaviour {
 				}
 				m_skillSpLvDisplay.gameObject.SetActive( true );
 				m_skillSpLvDisplay.EnterNumbers( (uint)(m_unitData.skill_lv0 + 1) );
-				m_new2Icon.enabled = false;
+				if( m_new2Icon != null ){ m_new2Icon.enabled = false; }
                 if (m_effectSSR != null)
                 {
                     m_effectSSR.SetActive(false);
@@ -246,7 +246,7 @@ public class UnitIcon : MonoBehaviour {
 				m_skillSpLvBase.sprite = m_skillSP;
 				m_skillSpLvDisplay.gameObject.SetActive(true);
 				m_skillSpLvDisplay.EnterNumbers( (uint)(m_unitData.skill_lv_sp + 1) );
-				m_new2Icon.enabled = false;
+				if( m_new2Icon != null ){ m_new2Icon.enabled = false; }
                 if(m_effectSSR != null)
                 {
                     m_effectSSR.SetActive(false);
@@ -350,6 +350,9 @@ public class UnitIcon : MonoBehaviour {
 	// データセット
 	public void SetKeepUnitData( GachaData.GachaKeepUnitData data ){
 		m_iconBtn.interactable = true;
+		UnRegisterLockSprite();
+		m_unitData = null;
+		m_limitBreakLv.sprite = null;
 
 		Sprite tex = GlobalData.GetUnitIconSprite( data.card_id, data.rare, 0, data.costume_id );
 		if( tex != null ){
@@ -380,7 +383,7 @@ public class UnitIcon : MonoBehaviour {
 		m_equipBase.enabled = false;
 		m_equipNumDisplay.gameObject.SetActive(false);
 
-		m_new2Icon.enabled = false;
+		if( m_new2Icon != null ){ m_new2Icon.enabled = false; }
 
 		m_lockIcon.enabled = false;
 
