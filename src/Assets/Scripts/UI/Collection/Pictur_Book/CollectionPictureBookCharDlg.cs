@@ -489,6 +489,7 @@ public class CollectionPictureBookCharDlg : MonoBehaviour {
             ResourceManager res = new ResourceManager();
 
             if (!res.LoadResourceAsync("charainfoimg", data.stand_img, null, true, false, false, false)) {
+                LoadWaitDlgManager.LoadEnd();
                 yield break;
             }
 
@@ -550,6 +551,7 @@ public class CollectionPictureBookCharDlg : MonoBehaviour {
 
             if (!res.LoadResourceAsync("charaheikiimg", data.card_id.ToString("D3"), null, true, false, false, false))
             {
+                LoadWaitDlgManager.LoadEnd();
                 yield break;
             }
 
