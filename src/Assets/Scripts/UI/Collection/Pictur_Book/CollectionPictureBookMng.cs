@@ -106,6 +106,8 @@ public class CollectionPictureBookMng : BaseMain
 		    StartCoroutine( m_standCharacter.StartLoadData( homeUnit.stand_img, 0, GlobalData.GetCostumeStandImageName( homeUnit.equip_pcostume_id ) ) );
         }
 
+		SetState( null, (byte)STATE.MENU_WAIT );
+
 	}
 
 	/// <summary>
@@ -136,6 +138,7 @@ public class CollectionPictureBookMng : BaseMain
         resMag = new ResourceManager();
 
         if (!resMag.LoadResourceAsync("picture_book", no.ToString("D3"), null, true, false, false, false)) {
+            LoadWaitDlgManager.LoadEnd();
             resMag = null;
             yield break;
         }
