@@ -26,6 +26,7 @@ public class MilitaryHistory : BaseMain
 	public UnityEngine.UI.Image m_userExpGaugeImage;
 	private TouchScreenKeyboard m_keyboard;
 	private bool m_isOpenKeyBoard;
+	private bool m_isRename;
 
 	[SerializeField]
 	public StandCharacter m_standCharMng;
@@ -44,12 +45,18 @@ public class MilitaryHistory : BaseMain
 	{
 		if(m_isOpenKeyBoard && null != m_keyboard && m_keyboard.done) {
 			m_isOpenKeyBoard = false;
+			if(m_isRename) {
+				m_isRename = false;
+				m_userName.text = NgWord.CensorString(m_keyboard.text);
+				StartCoroutine(SendUserName(m_userName.text));
+			} else {
 			int max_str_byte = 64;
 			m_userAWord_db = NgWord.CensorString (m_keyboard.text);
 			string tmp_str = MidB(m_userAWord_db, 1, max_str_byte);
 			m_userAWord.text = tmp_str.Replace(" ", "\u00A0");
 
 			StartCoroutine(SendPlayerAWord(tmp_str));
+			}
 
 		}
 		
@@ -159,6 +166,7 @@ public class MilitaryHistory : BaseMain
 	{
 		m_keyboard = TouchScreenKeyboard.Open(m_userName.text, TouchScreenKeyboardType.Default);
 		m_isOpenKeyBoard = true;
+		m_isRename = true;
 	}
 	
 	public IEnumerator SendUserName(string name)
@@ -177,6 +185,7 @@ public class MilitaryHistory : BaseMain
 	{
 		m_keyboard = TouchScreenKeyboard.Open(m_userAWord_db, TouchScreenKeyboardType.Default);
 		m_isOpenKeyBoard = true;
+		m_isRename = false;
 	}
 	
 	public IEnumerator SendPlayerAWord(string AWord)
