@@ -621,6 +621,7 @@ public class ScriptDLL : MonoBehaviour {
         string file = IntPtrToString(script.GetCmdStr(), 260);
         string file2 = IntPtrToString(script.GetCmdStr2(), 260);
         int l = script.GetCmdL();
+        if (m_advSound == null) return;
         if (m_advMain != null && !m_advMain.IsADVState(ADVMain.ADV_STATE.MSGRUN_STATE_JUMP))
             m_advSound.SoundLoad(ADVAudioManager.SOUND_TYPE.ADV_BGM, file, true, (uint)n, (l == 0 ? false : true), 0.0f, false, false, false);
         else
@@ -634,6 +635,7 @@ public class ScriptDLL : MonoBehaviour {
         string file = IntPtrToString(script.GetCmdStr(), 260);
         string file2 = IntPtrToString(script.GetCmdStr2(), 260);
         int l = script.GetCmdL();
+        if (m_advSound == null) return;
         if (m_advMain != null && !m_advMain.IsADVState(ADVMain.ADV_STATE.MSGRUN_STATE_JUMP))
             m_advSound.SoundLoad(ADVAudioManager.SOUND_TYPE.ADV_BGM, file, true, (uint)n, (l == 0 ? false : true), 0.0f, false, false, false);
         else
