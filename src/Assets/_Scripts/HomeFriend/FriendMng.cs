@@ -603,7 +603,10 @@ public class FriendMng : MonoBehaviour
     //
     public void StartEnterSearchID()
     {
-        m_searchID = ulong.Parse(m_friendIdField.text);
+        if (!ulong.TryParse(m_friendIdField.text, out m_searchID))
+        {
+            m_searchID = 0;
+        }
 
         m_friendSearchRunBtn.interactable = !(m_searchID == 0) & !(m_searchID == GlobalData.GetUserData().id);
     }
