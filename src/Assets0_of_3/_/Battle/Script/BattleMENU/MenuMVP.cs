@@ -55,7 +55,7 @@ namespace Battle.Script.UIs.Menus
 		// メニューボタンのオン・オフ
 		private ReactiveProperty<bool> m_IsMenuCmd;
 		public IReadOnlyReactiveProperty<bool> IsMenuCmd{ get{ return m_IsMenuCmd;} }
-		public void SetIsMenu( bool Is ){m_IsMenuCmdParent.Value = Is;}
+		public void SetIsMenu( bool Is ){m_IsMenuCmd.Value = Is;}
 
         private ReactiveProperty<bool> m_IsCutIn;
         public IReadOnlyReactiveProperty<bool> IsCutIn {get{ return m_IsCutIn;} }
