@@ -70,6 +70,9 @@ namespace Battle.Script.UIs.Dialogs
         private void OnEnable()
         {
            _TapBlock.SetActive( false );
+           _UseBtn.interactable = true;
+           _SurrenderBtn.interactable = true;
+           _CloseBtn.interactable = true;
         }
 
         private IEnumerator UseRevivalTicket()
