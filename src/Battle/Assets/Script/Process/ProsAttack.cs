@@ -632,7 +632,7 @@ namespace Battle.Script.Process
 			}
 			float atk = attack.UnitParameter.Value.fluct.attack;
 			atk *= atkBuff;		//bufferからデータ追加
-			if(skillAct.CheckAbnormalState(receive, ABNORMAL_STATE.BESERK))
+			if(skillAct.CheckAbnormalState(attack, ABNORMAL_STATE.BESERK))
 			{
 				atk *= 1.2f;
 			}
