@@ -150,6 +150,7 @@ public class GachaMng : MonoBehaviour
 
 	private bool m_trg;
 	private bool m_isElementSkip;
+	private bool m_isKeepResetting;
 	public GameObject m_equipGachaBlockPanel;
 
     public GameObject m_gachaLogBtnObj = null;
@@ -164,6 +165,12 @@ public class GachaMng : MonoBehaviour
 		{
 			s_instance = this;
 		}
+	}
+
+	void OnDisable()
+	{
+		// 無効になると止まるリセットを、次の Update でまた始められるように
+		m_isKeepResetting = false;
 	}
 
 	void Update()
@@ -498,6 +505,7 @@ public class GachaMng : MonoBehaviour
 			m_normalBtn.transform.gameObject.SetActive(true);
 			m_boxBtn.transform.gameObject.SetActive(true);
 			m_dairyBtn.transform.gameObject.SetActive(true);
+			m_dairyBtn.interactable = true;
 			
 			m_normalBtn.GetComponent<Image>().sprite = m_gachaBtnTicketSR[0];
 			m_boxBtn.GetComponent<Image>().sprite = m_gachaBtnTicket[0];
@@ -1207,6 +1215,14 @@ public class GachaMng : MonoBehaviour
 		
 		LoadWaitDlgManager.LoadEnd();
 
+		if(async.Current == null || async.Current.ToString() != "1" || m_gachaData.m_gachaElementData == null)
+		{
+			//ホームに戻って更新
+			AudioMain.CheckFadeOutBgm( SceneManager.GAME_SCENE.HOME );
+			SceneManager.SetScene( SceneManager.GAME_SCENE.HOME, SceneManager.TRANS_EFFECT.LOADING );
+			yield break;
+		}
+
 		m_isElementSkip = false;
 		m_equipGachaAnimPanel.SetActive(true);
 		m_equipGachaAnimation.state.SetAnimation(0, "in", false);
@@ -1591,7 +1607,11 @@ public class GachaMng : MonoBehaviour
 				}
 				else if( m_gachaDataCell.gacha_id != 0 )
 				{
-					StartCoroutine(ResetKeepGacha(0));
+					if( !m_isKeepResetting )
+					{
+						m_isKeepResetting = true;
+						StartCoroutine(ResetKeepGacha(0));
+					}
 					m_keepCheckBtn.transform.GetChild(0).GetComponent<Text>().text = "---";
 				}
 			}
@@ -1640,6 +1660,7 @@ public class GachaMng : MonoBehaviour
 			KeepResetMoecoinDlg.s_instance.gameObject.SetActive(false);
 		}
 		LoadWaitDlgManager.LoadEnd();
+		m_isKeepResetting = false;
 	}
 
 	//後払いガチャをリセットする為の資金不足
