@@ -48,7 +48,7 @@ public class DisplayNumbers3D : MonoBehaviour {
 			
 				bool sur3 = number / sur2 == 0;
 
-				if( sur3 && mod == 0 )
+				if( sur3 && mod == 0 && j > 0 )
 				{
 					m_numberSRenderer[j].enabled = false;
 				}
