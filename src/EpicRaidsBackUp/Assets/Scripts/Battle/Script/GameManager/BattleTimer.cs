@@ -38,7 +38,7 @@ namespace BATTLEMAIN
 
 		void OnDestroy()
 		{
-			m_Instance = null;
+			if(m_Instance == this) m_Instance = null;
 		}
 		
 		public static void Init()
