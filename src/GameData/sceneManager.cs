@@ -216,7 +216,7 @@ public class SceneManager : MonoBehaviour
 			return;
 		}
 		lock (s_Instance.m_lockScene) {
-			s_Instance.m_tempScene.Add ((int)s_Instance.m_scene [s_Instance.m_scene.Count - 1].scene - (int)GAME_SCENE.SCENE_MAX);
+			s_Instance.m_tempScene.Add ((int)s_Instance.GetNowScene () - (int)GAME_SCENE.SCENE_MAX);
 			s_Instance.m_isEffect.Add (effect);
 			s_Instance.m_BackLoadList.Add (null);
 			s_Instance.m_btnOnOff.SetButtonControlOnOff (false);
@@ -766,7 +766,7 @@ public class SceneManager : MonoBehaviour
 
 		if (s_Instance.m_scene != null && s_Instance.m_scene.Count > 0) {
 			// ホーム画面をキャンセル時のシーン切り替え先にしないためのキャンセル処理
-			sceneNext = s_Instance.m_scene [s_Instance.m_scene.Count - 1].scene;
+			sceneNext = s_Instance.GetNowScene ();
 		}
 
 		s_Instance.StartCoroutine(
