@@ -349,7 +349,11 @@ public class EquipSortFilterManager : MonoBehaviour
 
 	public static void OpenEquipSortDlg(EquipSortManager.EquipSortState preSortState)
 	{
+		bool[] equipFilter = EquipFilter;
+		bool[] elementFilter = ElementFilter;
 		s_instance.Init();
+		EquipFilter = equipFilter;
+		ElementFilter = elementFilter;
 
 		IsActive = true;
 		GameObject obj = Instantiate(s_instance.m_equipSortObj);
@@ -379,7 +383,11 @@ public class EquipSortFilterManager : MonoBehaviour
 
 	public static void OpenElementSortDlg(EquipSortManager.ElementSortState preSortState)
 	{
+		bool[] equipFilter = EquipFilter;
+		bool[] elementFilter = ElementFilter;
 		s_instance.Init();
+		EquipFilter = equipFilter;
+		ElementFilter = elementFilter;
 
 		IsActive = true;
 		GameObject obj = Instantiate(s_instance.m_equipSortObj);
@@ -427,7 +435,9 @@ public class EquipSortFilterManager : MonoBehaviour
 
 	public static void OpenEquipFilterDlg(bool[] preFilterState)
 	{
+		bool[] elementFilter = ElementFilter;
 		s_instance.Init();
+		ElementFilter = elementFilter;
 
 		IsActive = true;
 
@@ -435,6 +445,7 @@ public class EquipSortFilterManager : MonoBehaviour
 
 		GameObject obj = Instantiate(s_instance.m_equipFilterObj);
 		obj.GetComponent<EquipFilterManager>().OpenEquipFilterDlg(preFilterState);
+		ElementFilter.CopyTo(obj.GetComponent<EquipFilterManager>().ElementFilter, 0);
 		GameObjectEx.SetParent(obj, s_instance.gameObject, false);
 	}
 
@@ -460,7 +471,9 @@ public class EquipSortFilterManager : MonoBehaviour
 
 	public static void OpenElementFilterDlg(bool[] preFilterState)
 	{
+		bool[] equipFilter = EquipFilter;
 		s_instance.Init();
+		EquipFilter = equipFilter;
 
 		IsActive = true;
 
@@ -468,6 +481,7 @@ public class EquipSortFilterManager : MonoBehaviour
 
 		GameObject obj = Instantiate(s_instance.m_equipFilterObj);
 		obj.GetComponent<EquipFilterManager>().OpenElementFilterDlg(preFilterState);
+		EquipFilter.CopyTo(obj.GetComponent<EquipFilterManager>().EquipFilter, 0);
 		GameObjectEx.SetParent(obj, s_instance.gameObject, false);
 	}
 
