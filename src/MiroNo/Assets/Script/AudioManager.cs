@@ -605,6 +605,7 @@ public class AudioManager : MonoBehaviour
 				if (!res.LoadResourceAsync("bgm", filename, null, isAsync, false, true, false))
 				{
 					res.Finalization();
+					m_res[System.Array.IndexOf(m_res, res)] = null;
 					res = null;
 					yield break;
 				}
@@ -615,6 +616,7 @@ public class AudioManager : MonoBehaviour
 				if (!res.LoadResourceAsync("voice", filename, null, isAsync, false, true, false))
 				{
 					res.Finalization();
+					m_res[System.Array.IndexOf(m_res, res)] = null;
 					res = null;
 					yield break;
 				}
@@ -624,6 +626,7 @@ public class AudioManager : MonoBehaviour
 				if (!res.LoadResourceAsync(seName, filename, null, isAsync, false, true, false))
 				{
 					res.Finalization();
+					m_res[System.Array.IndexOf(m_res, res)] = null;
 					res = null;
 					yield break;
 				}
@@ -637,6 +640,10 @@ public class AudioManager : MonoBehaviour
 
 		res.ReleaseResource();
 		res.Finalization();
+		for (int i = 0; i < m_res.Length; i++)
+		{
+			if (m_res[i] == res) m_res[i] = null;
+		}
 		res = null;
 
 		if (clip == null)
@@ -830,6 +837,7 @@ public class AudioManager : MonoBehaviour
 		isAsync = true;
 		if (!res.LoadResourceAsync("character_voice", filename, card_id, false, true, false)) {
 			res.Finalization();
+			m_res[System.Array.IndexOf(m_res, res)] = null;
 			res = null;
 			yield break;
 		}
@@ -840,6 +848,10 @@ public class AudioManager : MonoBehaviour
 
 		res.ReleaseResource();
 		res.Finalization();
+		for (int i = 0; i < m_res.Length; i++)
+		{
+			if (m_res[i] == res) m_res[i] = null;
+		}
 		res = null;
 
 		if (clip == null)
@@ -930,7 +942,7 @@ public class AudioManager : MonoBehaviour
 				float now = tempSource.volume;
 				bool end = (time <= dTime);
 				float adv = ((time > 0) ? ((float)dTime / time) : 0f);
-				float val = end ? toVolume : ((ushort)((toVolume - now) * adv)) + now;
+				float val = end ? toVolume : ((toVolume - now) * adv) + now;
 				uint next = ((!end) ? (time - (uint)dTime) : 0);
 
 				time = next;
@@ -947,7 +959,7 @@ public class AudioManager : MonoBehaviour
 				}
 				else
 				{
-					tempSource.volume = val / 100f;
+					tempSource.volume = val;
 				}
 			}
 
@@ -980,7 +992,7 @@ public class AudioManager : MonoBehaviour
 	///@return true:成功 false:失敗
 	private bool IsPlaySameFile(AudioSource audio, string name)
 	{
-		if(audio.clip == null)
+		if(audio.clip == null || !audio.isPlaying)
 		{
 			return false;
 		}	
