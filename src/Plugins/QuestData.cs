@@ -53,6 +53,7 @@ public class QuestData : SceneDataBase
         public bool slot_frame_created; 
         public bool slot_chara_created;
         public bool weapon_created;
+        public bool cg_piece_created;
     }
     public bool CountryDataFinshed = false;
     public bool MapDataFinshed = false;
@@ -254,6 +255,8 @@ public class QuestData : SceneDataBase
             // 素材ファイル取得
             res = new ResourceManager();
             if (!res.LoadResourceAllAsync("week_quest", 0, itemList, true, false, false, false)) {
+                WeekDataFinshed = true;
+                StartCoroutine(LoadDataOther());
                 yield break;
             }
             while (res.IsLoading())
@@ -263,6 +266,8 @@ public class QuestData : SceneDataBase
             res.Finalization();
             res = null;
             if (bytesAry == null) {
+                WeekDataFinshed = true;
+                StartCoroutine(LoadDataOther());
                 yield break;
             }
 
@@ -290,7 +295,7 @@ public class QuestData : SceneDataBase
         DataAssets created_flags;
 
         // ステージボス
-        for( int i = 0;i<m_questAllData.map_data.Length; i++ ) {
+        for( int i = 0;m_questAllData.map_data != null && i<m_questAllData.map_data.Length; i++ ) {
             GlobalData.GetUnitIconSprite(m_questAllData.map_data[i].enemy_id0, 1, 0, 0);
             GlobalData.GetUnitIconSprite(m_questAllData.map_data[i].enemy_id1, 1, 0, 0);
             GlobalData.GetUnitIconSprite(m_questAllData.map_data[i].enemy_id2, 1, 0, 0);
@@ -361,10 +366,10 @@ public class QuestData : SceneDataBase
             created_flags.weapon_created = true;
         }).AddTo(gameObject);
 
-        created_flags.weapon_created = false;
+        created_flags.cg_piece_created = false;
         Observable.FromCoroutine(GlobalData.LoadCgPieceIconSprite, false).Subscribe(_ =>
         {
-            created_flags.weapon_created = true;
+            created_flags.cg_piece_created = true;
         }).AddTo(gameObject);
 
         while( true ) {
@@ -373,6 +378,14 @@ public class QuestData : SceneDataBase
                 yield return null;
                 continue;
             };
+            if( !created_flags.cg_piece_created ) {
+                yield return null;
+                continue;
+            }
+            if( !created_flags.icon_chara_created ) {
+                yield return null;
+                continue;
+            }
             if( !created_flags.icon_bg_created ) {
                 yield return null;
                 continue;
