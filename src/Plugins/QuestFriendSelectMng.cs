@@ -58,6 +58,7 @@ public class QuestFriendSelectMng : MonoBehaviour
         m_friendSlotParent.GetComponent<RectTransform>().sizeDelta = sizeDelta;
 
 
+        int slot_idx = 0;
         for( int i=0; i<data.Length; i++ ) {
             if (data[i].unit == null) {
                 continue;
@@ -69,9 +70,11 @@ public class QuestFriendSelectMng : MonoBehaviour
             GameObjectEx.SetParent(item, m_friendSlotParent, false);
 
 			Vector2 anchoredPosition;
-            int icon_num_row = i % ICON_NUM_ROW;
+            int icon_num_row = slot_idx % ICON_NUM_ROW;
+            int icon_row = slot_idx / ICON_NUM_ROW;
             anchoredPosition.x = item.GetComponent<RectTransform>().sizeDelta.x * icon_num_row + ICON_SPACE * icon_num_row;
-			anchoredPosition.y = - item.GetComponent<RectTransform>().sizeDelta.y * i - ICON_SPACE * i;
+			anchoredPosition.y = - item.GetComponent<RectTransform>().sizeDelta.y * icon_row - ICON_SPACE * icon_row;
+            slot_idx++;
             
 			item.GetComponent<RectTransform>().anchoredPosition = anchoredPosition;
         }
