@@ -11,7 +11,10 @@ namespace Battle.Script.GameManager
 		}
 		private void OnDestroy() 
 		{
-			s_Instance = null;
+			if (s_Instance == this)
+			{
+				s_Instance = null;
+			}
 		}
 
 		TIME_SPEED m_PreSpeed;
