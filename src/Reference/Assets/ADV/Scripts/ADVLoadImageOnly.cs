@@ -17,6 +17,9 @@ public class ADVLoadImageOnly : MonoBehaviour {
 
 	private bool m_isSynchronis = true;
 
+	private Texture2D m_texture;
+	private Sprite m_sprite;
+
 	public void RequestLoadImage( string pname, int width=-1, int height=-1 ){
 	
 		Image	image = GetComponent<Image>();
@@ -76,9 +79,10 @@ public class ADVLoadImageOnly : MonoBehaviour {
 
 		if( texBytes != null ){
 			
-			Texture2D	cloneTexture = new Texture2D(1,1);
+			ReleaseLoaded();
+			Texture2D	cloneTexture = m_texture = new Texture2D(1,1);
 			cloneTexture.LoadImage( texBytes );
-			image.sprite = Sprite.Create( cloneTexture, 
+			image.sprite = m_sprite = Sprite.Create( cloneTexture, 
 				new Rect(0 , 0 , cloneTexture.width , cloneTexture.height ), Vector2.zero );
 			
 			int width = ( m_width < 0 ) ? cloneTexture.width : m_width;
@@ -138,9 +142,10 @@ public class ADVLoadImageOnly : MonoBehaviour {
 
 		if( texBytes != null ){
 			
-			Texture2D	cloneTexture = new Texture2D(1,1);
+			ReleaseLoaded();
+			Texture2D	cloneTexture = m_texture = new Texture2D(1,1);
 			cloneTexture.LoadImage( texBytes );
-			image.sprite = Sprite.Create( cloneTexture, 
+			image.sprite = m_sprite = Sprite.Create( cloneTexture, 
 				new Rect(0 , 0 , cloneTexture.width , cloneTexture.height ), Vector2.zero );
 			int width = ( m_width < 0 ) ? cloneTexture.width : m_width;
 			int height = ( m_height < 0 ) ? cloneTexture.height : m_height;
@@ -162,6 +167,13 @@ public class ADVLoadImageOnly : MonoBehaviour {
 		CutSprite();
     }
 	
+	private void ReleaseLoaded(){
+		if( m_sprite != null ) Destroy( m_sprite );
+		if( m_texture != null ) Destroy( m_texture );
+		m_sprite = null;
+		m_texture = null;
+	}
+
 	/**
 	 * 画像切り
 	 */
