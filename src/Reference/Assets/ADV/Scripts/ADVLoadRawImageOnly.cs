@@ -146,6 +146,9 @@ public class ADVLoadRawImageOnly : MonoBehaviour {
 		
 		if( ! resMag.LoadResourceAsync( folderName, fileName, null, true )){
 			resMag = null;
+			// 呼び出し元が読み込み中にしてから解除する
+			yield return null;
+			advMain.SetADVState( ADVMain.ADV_STATE.STATE_LOADING_ASYNC, false );
 			yield break;
 		}
 		
