@@ -89,7 +89,7 @@ namespace Battle.Script.Units
                 }
                 m_FallOutAllyList = null;
             }
-            s_Instance = null;
+            if (s_Instance == this) s_Instance = null;
         }
         /// <summary>
         /// 出陣してるボスユニットがいるかどうか
@@ -687,13 +687,17 @@ namespace Battle.Script.Units
                     listSpecialForm.Add(listUserForm[GlobalData.m_PreBattleData.special_formation_index1]);
                     for (int i = 0; i < listSpecialForm.Count; i++)
                     {
+                        bool isFriendSet = false;
                         for (int j = 0; j < listSpecialForm[i].pcard_id.Length; j++)
                         {
                             bool isFriend = false;
                             if (GlobalData.m_PreBattleData.friend_unit != null)
                             {
-                                if (GlobalData.m_PreBattleData.friend_unit[i] != null)
+                                if (GlobalData.m_PreBattleData.friend_unit[i] != null && listSpecialForm[i].pcard_id[j] == 0ul && isFriendSet == false)
+                                {
                                     isFriend = true;
+                                    isFriendSet = true;
+                                }
                             }
 
                             if (listSpecialForm[i].pcard_id[j] == 0ul && isFriend == false)
@@ -706,16 +710,18 @@ namespace Battle.Script.Units
                     len = 0;
                     for (int i = 0; i < listSpecialForm.Count; i++)
                     {
+                        bool isFriendSet = false;
                         for (int j = 0; j < listSpecialForm[i].pcard_id.Length; j++)
                         {
                             ulong friend_user_id = 0ul;
                             GlobalData.UnitData friendData = null;
                             if (GlobalData.m_PreBattleData.friend_unit != null)
                             {
-                                if (GlobalData.m_PreBattleData.friend_unit[i] != null)
+                                if (GlobalData.m_PreBattleData.friend_unit[i] != null && listSpecialForm[i].pcard_id[j] == 0ul && isFriendSet == false)
                                 {
                                     friendData = GlobalData.m_PreBattleData.friend_unit[i];
                                     friend_user_id = GlobalData.m_PreBattleData.friend_user_id[i];
+                                    isFriendSet = true;
                                 }
                             }
                             if (listSpecialForm[i].pcard_id[j] == 0ul && friendData == null)
