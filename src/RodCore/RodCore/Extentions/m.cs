@@ -120,12 +120,12 @@ public static class m
 
     public static int ToEpochSeconds(this System.DateTime dttm)
     {
-        return (int)(System.DateTime.UtcNow - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc)).TotalSeconds;
+        return (int)(dttm.ToUniversalTime() - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc)).TotalSeconds;
     }
 
     public static long ToEpochMilliseconds(this System.DateTime dttm)
     {
-        return (long)(System.DateTime.UtcNow - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc)).TotalMilliseconds;
+        return (long)(dttm.ToUniversalTime() - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc)).TotalMilliseconds;
     }
 
     [Conditional("BUILD_D_TO_QA")]
