@@ -135,7 +135,7 @@ namespace Zalletix
 									{
 										if (j == m_allIds.Count - 1)
 										{
-											m_allIds.Add( item );
+											m_allIds.Insert( j, item );
 										}
 										else
 										{
