@@ -134,10 +134,13 @@ public class CharInfoCostume : MonoBehaviour
 				currentSlotY	+= slot.GetComponent<RectTransform>().sizeDelta.y;
 				slot.Init(pCosID, this);
 				
-				m_bgImages[i+1]			= slot.CharImage;
-				m_cosNameImages[i+1]	= slot.CostumeImage;
-				m_charNameImages[i+1]	= slot.CharNameImage;
-				m_assetStrings[i+1]		= m_costumeData[i].costume_id.ToString();
+				if(i + 1 < COSTUME_MAX)
+				{
+					m_bgImages[i+1]			= slot.CharImage;
+					m_cosNameImages[i+1]	= slot.CostumeImage;
+					m_charNameImages[i+1]	= slot.CharNameImage;
+					m_assetStrings[i+1]		= m_costumeData[i].costume_id.ToString();
+				}
 				m_slots[i]				= slot;
 			}
 
