@@ -56,7 +56,7 @@ public class MessageDlg : MonoBehaviour
 		{
 			yield break;
 		}
-		if (MessageDlg.s_instance.m_messageDebugDlg == null)
+		if (MessageDlg.s_instance.m_messageDlg == null)
 		{
 			yield break;
 		}
