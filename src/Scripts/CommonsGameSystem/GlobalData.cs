@@ -889,7 +889,7 @@ public partial class GlobalData : MonoBehaviour
             {
                 if (s_instance.m_costumeData[i].costume_id == costumeId)
                 {
-					cards = (uint)s_instance.m_costumeData[i].costume_id;
+					cards = (uint)s_instance.m_costumeData[i].sd_id;
                     break;
                 }
             }
@@ -1067,7 +1067,7 @@ public partial class GlobalData : MonoBehaviour
 			{
 				if (s_instance.m_costumeData[i].costume_id == costumeId)
 				{
-					cards = (uint)s_instance.m_costumeData[i].costume_id;
+					cards = (uint)s_instance.m_costumeData[i].sd_id;
 					break;
 
 				}
@@ -1143,7 +1143,7 @@ public partial class GlobalData : MonoBehaviour
         {
             if (s_instance.m_unitBgSlotImg[i].rare == rare)
             {
-                if (rare >= 6)
+                if (rare >= 4)
                 {
                     if (terrain == TERRAIN.SKY)
                     {
