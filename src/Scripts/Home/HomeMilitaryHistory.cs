@@ -51,6 +51,7 @@ public class HomeMilitaryHistory : BaseMain
 
     private TouchScreenKeyboard keyboard = null;
     private bool isOpenKeyBoard = false;
+    private bool isRenameKeyBoard = false;
 
     [SerializeField]
     public StandCharacter m_standCharMng = null;
@@ -66,17 +67,25 @@ public class HomeMilitaryHistory : BaseMain
             isOpenKeyBoard = false;
 
             keyboard.text = MidB(keyboard.text, 1, 64);
-            m_userAWord_db = NgWord.CensorString(keyboard.text);
-
-
-            if (false == NgWord.IsValidText(m_userAWord_db))
+            if (isRenameKeyBoard)
             {
-                StartCoroutine(MessageDlg.ViewMessage("絵文字、特殊文字は使用できません。", null));
+                m_userName.text = NgWord.CensorString(keyboard.text);
+                StartCoroutine(SendUserName(m_userName.text));
             }
             else
             {
-                m_userAWord.text = m_userAWord_db;
-                StartCoroutine(SendPlayerAWord(m_userAWord_db));
+                m_userAWord_db = NgWord.CensorString(keyboard.text);
+
+
+                if (false == NgWord.IsValidText(m_userAWord_db))
+                {
+                    StartCoroutine(MessageDlg.ViewMessage("絵文字、特殊文字は使用できません。", null));
+                }
+                else
+                {
+                    m_userAWord.text = m_userAWord_db;
+                    StartCoroutine(SendPlayerAWord(m_userAWord_db));
+                }
             }
         }
         
@@ -232,6 +241,7 @@ public class HomeMilitaryHistory : BaseMain
     {
         keyboard = TouchScreenKeyboard.Open(m_userName.text, TouchScreenKeyboardType.Default);
         isOpenKeyBoard = true;
+        isRenameKeyBoard = true;
     }
     /// <summary>
     /// ユーザ名をサーバーに送信する
@@ -253,6 +263,7 @@ public class HomeMilitaryHistory : BaseMain
     {
         keyboard = TouchScreenKeyboard.Open(m_userAWord_db, TouchScreenKeyboardType.Default);
         isOpenKeyBoard = true;
+        isRenameKeyBoard = false;
     }
 
     /// <summary>
