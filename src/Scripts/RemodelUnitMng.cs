@@ -321,9 +321,13 @@ public class RemodelUnitMng : MonoBehaviour {
                 }
             }
             
-            if (m_selectUnitRare.equip_pcostume_id == 0)
+            if (m_selectUnit.equip_pcostume_id == 0)
             {
                 m_evo_costume_id = unit_rare.costume_id;
+            }
+            else
+            {
+                m_evo_costume_id = 0;
             }
         }
     }
