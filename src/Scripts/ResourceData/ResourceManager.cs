@@ -446,6 +446,7 @@ public class ResourceManager
         public void CreateStartListAsync( string assetName )
         {
             m_isBreak = false;
+            m_isLoading = true;
             StartCoroutine(CreateResourceListAsync(assetName));
         }
 
@@ -534,6 +535,7 @@ public class ResourceManager
                     break;
                 }
             }
+            m_isLoading = false;
             if (fileNo == -1)
             {
                 // 見つからなかった
@@ -1108,10 +1110,21 @@ public class ResourceManager
                 asset.SetAsCached();
             }
 
-            for (var i = inList.list.Count - 1; i >= 0; --i)
+            var srcList = inList;
+            if (srcList == null)
             {
-                if (inList.list[i].fileNo != fileNo)
-                    inList.list.RemoveAt(i);
+                yield return CreateResourceListAsync(assetName);
+                m_isLoading = true;
+                srcList = m_resultList;
+            }
+            inList = new ResourceList(assetName);
+            if (srcList != null)
+            {
+                for (var i = 0; i < srcList.list.Count; ++i)
+                {
+                    if (srcList.list[i].fileNo == fileNo)
+                        inList.list.Add(srcList.list[i]);
+                }
             }
 
             if (m_assetBundle != null)
