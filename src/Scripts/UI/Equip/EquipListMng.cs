@@ -387,7 +387,7 @@ public class EquipListMng : MonoBehaviour
         {
             m_selectUnitIdList.Remove(pcardId);
         }
-        else if (m_selectItemIdList.Count < m_selectMax)
+        else if (m_selectUnitIdList.Count < m_selectMax)
         {
             m_selectUnitIdList.Add(pcardId);
         }
