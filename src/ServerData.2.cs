@@ -104,10 +104,10 @@ public partial class ServerData : MonoBehaviour
             }
             if (node["battle_map"]["drop_item_No"].Count > 0)
             {
-                data.drop_item_no = new ushort[3, node["battle_map"]["drop_item_No"].Count];
+                data.drop_item_no = new ushort[3, node["battle_map"]["drop_item_No"][0].Count];
                 for (int i = 0; i < 3; i++)
                 {
-                    for (int j = 0; j < node["battle_map"]["drop_item_No"].Count; j++)
+                    for (int j = 0; j < data.drop_item_no.GetLength(1); j++)
                     {
                         data.drop_item_no[i, j] = node["battle_map"]["drop_item_No"][i][j].AsUShort;
                     }
