@@ -611,6 +611,7 @@ public class ADVAudioManager : MonoBehaviour
 		}
 
 		float toVolume = toVol;
+		AudioClip fadeClip = tempSource.clip;
 
 		DataManager pData = SceneManager.GetDataManager();
 		if( pData == null )
@@ -623,6 +624,8 @@ public class ADVAudioManager : MonoBehaviour
 		
 		while( true )
 		{
+			if( tempSource.clip != fadeClip ) yield break;
+
 			UInt64 nowTime = (UInt64)DateTime.Now.Hour * 60 * 60 * 1000 + (UInt64)DateTime.Now.Minute * 60 * 1000 + (UInt64)DateTime.Now.Second * 1000 + (UInt32)DateTime.Now.Millisecond;
 
 			// 	経過時間
@@ -649,7 +652,7 @@ public class ADVAudioManager : MonoBehaviour
 			
 			// 	このフレームで設定する音量
 			float setVol = ( isLastTime )	?	toVolume
-											:	(UInt16)(((toVolume-now_vol)*percent)) + now_vol;
+											:	((toVolume-now_vol)*percent) + now_vol;
 			
 			// 	次のセット用に時間を短縮
 			uint next_time = isLastTime?0:( time - (uint)dTime );
@@ -675,7 +678,7 @@ public class ADVAudioManager : MonoBehaviour
 				//	再生終了
 				break;
 			}
-			tempSource.volume = setVol / 100;
+			tempSource.volume = setVol;
 			
 			yield return null;
 		}
