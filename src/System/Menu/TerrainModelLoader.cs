@@ -74,7 +74,7 @@ namespace Zalletix
                                     {
                                         if(j == (m_allIds.Count - 1))
                                         {
-                                            m_allIds.Add(terrainId);
+                                            m_allIds.Insert(j, terrainId);
                                         }
                                         else
                                         {
