@@ -29,7 +29,10 @@ namespace Battle.Script.UIs.Waves
         }
         private void OnDestroy()
         {
-            _Instance = null;
+            if (_Instance == this)
+            {
+                _Instance = null;
+            }
         }
         public void SetNum(int num)
         {
