@@ -34,6 +34,7 @@ public class UserCreateDlg : MonoBehaviour {
 		if( m_isOpenKeyBoard ){
 			if( m_keyboard != null && m_keyboard.done ){
 				m_name.text	= m_keyboard.text;
+				m_isOpenKeyBoard = false;
 
 				//指定文字数が超えていたら
 				int length = m_name.text.Length;
