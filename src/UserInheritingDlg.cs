@@ -76,6 +76,7 @@ public class UserInheritingDlg : MonoBehaviour {
 	private IEnumerator UserID_InheritingCodeCheck() {
         ulong a_UserId = 0;
         ulong a_InheritingCode = 0;
+        ulong a_InputUserId, a_InputInheritingCode;
 
         IEnumerator async = ServerData.UserID_InheritingCodeCheck(m_userId, m_inheritingCode);
         yield return async;
@@ -89,10 +90,10 @@ public class UserInheritingDlg : MonoBehaviour {
             a_InheritingCode = node["inheriting_code"].AsULong;
         }
 
-		if(a_UserId != System.Convert.ToUInt64(m_userId)) {
+		if(!ulong.TryParse(m_userId, out a_InputUserId) || a_UserId != a_InputUserId) {
 			m_ErrorDlgText.text = "ユーザーIDが間違っています。\n\n正しいユーザーIDを入力してください。";
 			m_ErrorDlg.SetActive(true);
-		}else if(a_InheritingCode != System.Convert.ToUInt64(m_inheritingCode)) {
+		}else if(!ulong.TryParse(m_inheritingCode, out a_InputInheritingCode) || a_InheritingCode != a_InputInheritingCode) {
 			m_ErrorDlgText.text = "引継ぎコードが間違っています。\n\n正しい引継ぎコードを入力してください。";
 			m_ErrorDlg.SetActive(true);
 		}else {
