@@ -158,7 +158,7 @@ public class RemodelLimitBreakMng : MonoBehaviour
             m_limitBreakNextImage[i].sprite = ( i < (int)unitData.limit_break_lv + 1 ) ? m_limitBreakOnSprite : m_limitBreakOffSprite;
         }
 
-        m_cost = m_useMoneyArray[ unitData.limit_break_lv ];
+        m_cost = ( m_useMoneyArray.Length > (int)unitData.limit_break_lv ) ? m_useMoneyArray[ unitData.limit_break_lv ] : 0;
 
         uint gold = GlobalData.GetUserData().gold;
         m_goldOk = ( gold >= m_cost );
@@ -240,7 +240,7 @@ public class RemodelLimitBreakMng : MonoBehaviour
         {
             nextLv = 4;
         }
-        m_nextMaxLvDisplay.EnterNumbers( nextLv );
+        m_nextMaxLvDisplay.EnterNumbers( (ulong)GlobalData.GetUnitLvMax( nextLv ) );
     }
 
     public void ClickLimitBreakBtn()
@@ -334,6 +334,8 @@ public class RemodelLimitBreakMng : MonoBehaviour
             m_limitBreakCurImage[i].sprite = ( i < (int)m_unitMng.m_selectUnit.limit_break_lv ) ? m_limitBreakOnSprite : m_limitBreakOffSprite;
             m_limitBreakNextImage[i].sprite = ( i < (int)m_unitMng.m_selectUnit.limit_break_lv + 1 ) ? m_limitBreakOnSprite : m_limitBreakOffSprite;
         }
+
+        m_cost = ( m_useMoneyArray.Length > (int)m_unitMng.m_selectUnit.limit_break_lv ) ? m_useMoneyArray[ m_unitMng.m_selectUnit.limit_break_lv ] : 0;
 
         uint gold = GlobalData.GetUserData().gold;
         m_goldOk = ( gold >= m_cost );
