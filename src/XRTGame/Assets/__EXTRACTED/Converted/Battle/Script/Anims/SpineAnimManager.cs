@@ -182,9 +182,9 @@ public class SpineAnimManager : MonoBehaviour
 			if (unit_id.Contains(unitList[i].UnitParameter.Value.fix.card_id))
 			{
 				// #99923 遅いけどやるしかない
-				for (int j = 0; j < unitList.Count; j++)
+				for (int j = 0; j < i; j++)
 				{
-					if (unitList[i].UnitParameter.Value.fix.card_id == unit_id[j])
+					if (unitList[i].UnitParameter.Value.fix.card_id == unitList[j].UnitParameter.Value.fix.card_id)
 					{
 						atlasData.GetAttachment()[i].region = (j + 1).ToString("D3");
 						charas[i] = _DammyTexture;
@@ -589,7 +589,7 @@ public class SpineAnimManager : MonoBehaviour
 			m_SpineAnimData = null;
 		}
 
-		s_Instance = null;
+		if (s_Instance == this) s_Instance = null;
 	}
 }
 }
