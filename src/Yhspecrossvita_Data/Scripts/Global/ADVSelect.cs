@@ -36,6 +36,10 @@ public class ADVSelect : MonoBehaviour
         {
             pSelData.InsertRange(0, m_selectOrder);
             m_selectOrder.Clear();
+            if (pSelData.Count == 0)
+            {
+                return false;
+            }
             int max = pSelData.Count;
 
             if (max < 1)
