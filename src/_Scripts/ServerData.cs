@@ -108,6 +108,7 @@ public partial class ServerData : MonoBehaviour {
 			
 			// 設定されるResultと同じ結果となるのでそのまま使い手続きを続ける
 			result = preloadedQuestResult;
+			preloadedQuestResult = null;
 		}
 		
 		if (result.Current == null)
