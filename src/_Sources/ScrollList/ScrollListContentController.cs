@@ -790,6 +790,7 @@ public class ScrollListContentController : MonoBehaviour
                 
                 for (int i = firstIconIndex; i < lastIconIndex; i++)
                 {
+                    keyValue.Value[iIcon].SetActive(true);
                     switch(m_listType)
                     {
                         case ScrollListHandler.ListTypes.UnitData:
@@ -900,6 +901,7 @@ public class ScrollListContentController : MonoBehaviour
                             keyValue.Value[iIcon].GetComponent<EquipListIcon>().SetItemData(m_itemDataList[i].item_id, m_itemDataList[i].num, true);
                             if(m_sellItemManager != null)
                             {
+                                EquipItemManager.RemoveListenersAudioSafe(keyValue.Value[iIcon].GetComponent<ButtonExtention>());
                                 int objectIndex = iIcon;
                                 keyValue.Value[iIcon].GetComponent<ButtonExtention>().onClick.AddListener(() =>
                                 {
@@ -913,6 +915,11 @@ public class ScrollListContentController : MonoBehaviour
                     keyValue.Value[iIcon].GetComponent<RectTransform>().localPosition = new Vector3( m_iconWidth * (i - firstIconIndex),
                                                                                                      m_iconHeight * -rowNr,
                                                                                                      keyValue.Value[iIcon++].GetComponent<RectTransform>().position.z);
+                }
+
+                for (int j = iIcon; j < keyValue.Value.Count; j++)
+                {
+                    keyValue.Value[j].SetActive(false);
                 }
 
                 m_iconsPerRowCollection.Add(rowNr, keyValue.Value);
