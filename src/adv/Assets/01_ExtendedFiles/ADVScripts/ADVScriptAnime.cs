@@ -218,8 +218,8 @@ public class ADVScriptAnime : MonoBehaviour
 	{
 		Init();
 		this.m_initVal.pos = m_moveTransform.localPosition;
-		this.m_initVal.rot = transform.localRotation;
-		this.m_initVal.scale = transform.localScale;
+		this.m_initVal.rot = m_roteTransform.localRotation;
+		this.m_initVal.scale = m_scaleTransform.localScale;
 		if (transform.GetComponent<Image>() != null)
 		{
 			m_initVal.color = transform.GetComponent<Image>().color;
@@ -898,40 +898,40 @@ public class ADVScriptAnime : MonoBehaviour
 						break;
 					case AnimeKind.ANIME_ROT:
 						tmpQuat = Quaternion.Euler(x, y, z);
-						tmpRot.x = transform.localRotation.x + (tmpQuat.x - transform.localRotation.x) / (1.0f - rate) * normTimeElapsed;
-						tmpRot.y = transform.localRotation.y + (tmpQuat.y - transform.localRotation.y) / (1.0f - rate) * normTimeElapsed;
-						tmpRot.z = transform.localRotation.z + (tmpQuat.z - transform.localRotation.z) / (1.0f - rate) * normTimeElapsed;
-						tmpRot.w = transform.localRotation.w + (tmpQuat.w - transform.localRotation.w) / (1.0f - rate) * normTimeElapsed;
+						tmpRot.x = m_roteTransform.localRotation.x + (tmpQuat.x - m_roteTransform.localRotation.x) / (1.0f - rate) * normTimeElapsed;
+						tmpRot.y = m_roteTransform.localRotation.y + (tmpQuat.y - m_roteTransform.localRotation.y) / (1.0f - rate) * normTimeElapsed;
+						tmpRot.z = m_roteTransform.localRotation.z + (tmpQuat.z - m_roteTransform.localRotation.z) / (1.0f - rate) * normTimeElapsed;
+						tmpRot.w = m_roteTransform.localRotation.w + (tmpQuat.w - m_roteTransform.localRotation.w) / (1.0f - rate) * normTimeElapsed;
 						m_roteTransform.localRotation = tmpRot;
 						break;
 					case AnimeKind.ANIME_ROT_D:
 						tmpQuat = Quaternion.Euler(x * normTimeElapsed, y * normTimeElapsed, z * normTimeElapsed);
-						tmpRot = transform.localRotation;
+						tmpRot = m_roteTransform.localRotation;
 						tmpRot *= tmpQuat;
 						m_roteTransform.localRotation = tmpRot;
 						break;
 					case AnimeKind.ANIME_ROT_DA:
 						tmpQuat = Quaternion.Euler(x * dTime / 2.0f, y * dTime / 2.0f, z * dTime / 2.0f);
-						tmpRot = transform.localRotation;
+						tmpRot = m_roteTransform.localRotation;
 						tmpRot *= tmpQuat;
 						m_roteTransform.localRotation = tmpRot;
 						break;
 					case AnimeKind.ANIME_SCALE:
-						tmpPos.x = transform.localScale.x + (x / 100.0f - transform.localScale.x) / (1.0f - rate) * normTimeElapsed;
-						tmpPos.y = transform.localScale.y + (y / 100.0f - transform.localScale.y) / (1.0f - rate) * normTimeElapsed;
-						tmpPos.z = transform.localScale.z + (z - transform.localScale.z) / (1.0f - rate) * normTimeElapsed;
+						tmpPos.x = m_scaleTransform.localScale.x + (x / 100.0f - m_scaleTransform.localScale.x) / (1.0f - rate) * normTimeElapsed;
+						tmpPos.y = m_scaleTransform.localScale.y + (y / 100.0f - m_scaleTransform.localScale.y) / (1.0f - rate) * normTimeElapsed;
+						tmpPos.z = m_scaleTransform.localScale.z + (z - m_scaleTransform.localScale.z) / (1.0f - rate) * normTimeElapsed;
 						m_scaleTransform.localScale = tmpPos;
 						break;
 					case AnimeKind.ANIME_SCALE_D:
-						tmpPos.x = transform.localScale.x + (x / 100.0f) * normTimeElapsed;
-						tmpPos.y = transform.localScale.y + (y / 100.0f) * normTimeElapsed;
-						tmpPos.z = transform.localScale.z + (z) * normTimeElapsed;
+						tmpPos.x = m_scaleTransform.localScale.x + (x / 100.0f) * normTimeElapsed;
+						tmpPos.y = m_scaleTransform.localScale.y + (y / 100.0f) * normTimeElapsed;
+						tmpPos.z = m_scaleTransform.localScale.z + (z) * normTimeElapsed;
 						m_scaleTransform.localScale = tmpPos;
 						break;
 					case AnimeKind.ANIME_SCALE_DA:
-						tmpPos.x = transform.localScale.x + (x / 100.0f) * dTime / 2.0f;
-						tmpPos.y = transform.localScale.y + (y / 100.0f) * dTime / 2.0f;
-						tmpPos.z = transform.localScale.z + (z) * dTime / 2.0f;
+						tmpPos.x = m_scaleTransform.localScale.x + (x / 100.0f) * dTime / 2.0f;
+						tmpPos.y = m_scaleTransform.localScale.y + (y / 100.0f) * dTime / 2.0f;
+						tmpPos.z = m_scaleTransform.localScale.z + (z) * dTime / 2.0f;
 						m_scaleTransform.localScale = tmpPos;
 						break;
 					case AnimeKind.ANIME_COLOR:
