@@ -64,7 +64,10 @@ public class BannerMng : MonoBehaviour {
 				byte[] reqImg = m_res.UpdateResource();
 				//画像ロード
 				Texture2D tex = new Texture2D( 1, 1 );
-				tex.LoadImage( reqImg );
+				if ( reqImg != null )
+				{
+					tex.LoadImage( reqImg );
+				}
 
 				//バナースプライトに作った画像を張り付ける
 				m_bannerSprite[ spriteCnt ] = Sprite.Create(
