@@ -885,6 +885,8 @@ public class CollectionData : SceneDataBase
 
 	public struct ScenarioViewDataGroup
 	{
+		public string name;
+
 		public string stand_char;
 
 		public ScenarioViewData[] ScenarioView_data;

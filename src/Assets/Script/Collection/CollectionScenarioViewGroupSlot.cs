@@ -24,7 +24,7 @@ public class CollectionScenarioViewGroupSlot : MonoBehaviour
 	{
 		m_ScenarioViewMng = mng;
 		m_dataGroup = data;
-		m_groupName.text = "m_dataGroup.name";
+		m_groupName.text = m_dataGroup.name;
 	}
 
 	public void OnClick()
