@@ -158,7 +158,7 @@ public class ExercisesStaminaDlg : MonoBehaviour
         LoadWaitDlgManager.LoadStart(true, 0.5f);
         var async = ServerData.ItemUse(EXERCISES_STAMINA_ITEM_ID); 
 		yield return async;
-        if (async.Current != null && async.Current is ExercisesData.ServerStatuses && (ExercisesData.ServerStatuses)async.Current != ExercisesData.ServerStatuses.Success)
+        if (!(async.Current is ExercisesData.ServerStatuses) || (ExercisesData.ServerStatuses)async.Current != ExercisesData.ServerStatuses.Success)
 		{
             m_exercisesMain.CloseStaminaDlg();
             LoadWaitDlgManager.LoadEnd();
