@@ -195,7 +195,16 @@ public class BuyDlg : MonoBehaviour
 
                     LoadWaitDlgManager.LoadStart(true, 0.5f);
 
-                    yield return ServerData.ItemUse(m_itemUsed.item_id);
+                    IEnumerator async = ServerData.ItemUse(m_itemUsed.item_id);
+                    yield return async;
+                    if (!(async.Current is ExercisesData.ServerStatuses) || (ExercisesData.ServerStatuses)async.Current != ExercisesData.ServerStatuses.Success)
+                    {
+                        GlobalData.UpdateUnitBoxLv(GlobalData.GetUnitBoxLv() - 1);
+                        LoadWaitDlgManager.LoadEnd();
+                        if (m_cancelCallback != null)
+                            m_cancelCallback();
+                        yield break;
+                    }
 
                     GlobalData.UseItem(m_itemUsed.item_id, 1);
 
