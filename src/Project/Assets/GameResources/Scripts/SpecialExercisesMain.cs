@@ -223,6 +223,7 @@ public class SpecialExercisesMain : BaseMain
 		GlobalData.m_PreBattleData.map_id = m_exercisesData.m_specialExercisesDataGroup.map_id;
 		GlobalData.m_PreBattleData.is_exercises = false;
 		GlobalData.m_PreBattleData.is_special = true;
+		GlobalData.m_PreBattleData.friend_unit = null;
 		GlobalData.m_PreBattleData.special_formation_index0 = m_exercisesData.m_specialExercisesDataGroup.form_index0;
 		GlobalData.m_PreBattleData.special_formation_index1 = m_exercisesData.m_specialExercisesDataGroup.form_index1;
 
