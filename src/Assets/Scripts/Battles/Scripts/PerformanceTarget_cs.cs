@@ -19,7 +19,7 @@ namespace Battle.Script.GameManager
 
 		void OnDestroy()
 		{
-			s_Instance = null;
+			if (s_Instance == this) s_Instance = null;
 		}
 
 		public bool Use_Skill
