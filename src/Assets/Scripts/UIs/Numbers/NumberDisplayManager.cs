@@ -69,7 +69,7 @@ namespace Battle.Script.UIs.Numbers
             m_NumList = null;
             m_CriticalNumList = null;
             m_HealingNumList = null;
-            s_Instance = null;
+            if (s_Instance == this) s_Instance = null;
         }
 
         /// <summary>
