@@ -29,7 +29,7 @@ namespace Battle.Script.Units
 
 		void OnDestroy()
 		{
-			s_Instance = null;
+			if (s_Instance == this) s_Instance = null;
 		}
 	}
 }
