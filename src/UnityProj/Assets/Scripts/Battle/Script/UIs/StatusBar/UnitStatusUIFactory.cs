@@ -15,7 +15,7 @@ namespace Battle.Script.UIs.StatusBar
         }
         private void OnDestroy()
         {
-            s_Instance = null;
+            if (s_Instance == this) s_Instance = null;
         }
         #endregion
         [SerializeField] private Camera _3DCamera;
