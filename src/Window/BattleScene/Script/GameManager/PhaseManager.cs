@@ -469,7 +469,7 @@ namespace Battle.Script.GameManager.Phase
 
         void OnDestroy()
         {
-            s_Instance = null;
+            if (s_Instance == this) s_Instance = null;
         }
 
         #endregion Monobehaviourから継承
