@@ -62,7 +62,7 @@ namespace Battle.Script.GameManager
         {
             m_AttackTurnUnit = null;
             m_TargetUnit = null;
-            s_Instance = null;
+            if (s_Instance == this) s_Instance = null;
         }
 
         public ushort TurnCalc()
