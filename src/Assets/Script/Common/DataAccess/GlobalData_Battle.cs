@@ -38,7 +38,7 @@ public partial class GlobalData : MonoBehaviour
         for (int i = 0; i < assetCollection.DelayedCollection.Count; i++)
         {
             Dictionary<string, Sprite> file = res[i].UpdateSpriteAryResource();
-            foreach (var pair in file)
+            if (file != null) foreach (var pair in file)
                 bytes.Add(pair.Key, pair.Value);
             res[i].ReleaseResource();
             res[i].Finalization();
