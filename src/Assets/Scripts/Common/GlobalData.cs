@@ -566,7 +566,7 @@ public partial class GlobalData : MonoBehaviour {
 			{
 				if (s_instance.m_costumeData[i].costume_id == costumeId)
 				{
-					cardId2 = s_instance.m_costumeData[i].costume_id;
+					cardId2 = (uint)s_instance.m_costumeData[i].sd_id;
 					break;
 				}
 			}
