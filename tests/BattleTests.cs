@@ -362,6 +362,7 @@ public class BattleTests
 		Assert.True(game.RunUntil(() => game.Find("Battle.Script.UIs.Dialogs.BattleDefeatDlg") != null), game.Screen());
 		Assert.Equal((1U, 5U), (player.ItemCount(63), player.MoneyBonus));
 		game.Tap("BattleDefeatDlg.OnRevival");
+		Assert.True((bool)Game.Member(Game.Member(game.Find("Battle.Script.UIs.Dialogs.BattleDefeatItemDlg"), "_UseBtn"), "interactable"));
 		game.Tap("BattleDefeatItemDlg.OnAgree");
 		Assert.True(game.RunUntil(() => Units(game, "ally").Count == 3), game.Screen());
 

@@ -142,6 +142,27 @@ public class CollectionTests
 		Assert.Equal(60ul, player.Exp);
 	}
 
+	/// <summary>An item the server refuses to use stays in the box: the sorties came back full after the box was read.</summary>
+	[Fact]
+	public void AnItemTheServerRefusesStaysInTheBox()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		Player player;
+		using var game = StartWithItems(server, device, out player, (42, 2));
+		player.Stamina = 2;
+		EnterCollection(game);
+		game.Tap("CollectionMain.ClickItemBtn");
+		game.Frames(10);
+		player.Stamina = GameServer.EXERCISES_STAMINA_MAX;
+		UseItem(game, 3, "演習チケット");
+		Assert.True(game.RunUntil(() => server.CallLog.Contains("ItemUse") && game.Idle), game.Screen());
+		game.Frames(30);
+		Assert.DoesNotContain(ITEM_USED, game.Screen());
+		Assert.Equal("2", Game.Member(Game.Member(Slot(game, "CollectionItemSlot", "m_item_id", (ushort)42), "m_itemNumText"), "text"));
+		Assert.Equal(2u, player.ItemCount(42));
+	}
+
 	[Fact]
 	public void SoulSteelMakesAnItemAndAUnitFromTenFragmentsAndRefusesFewer()
 	{
@@ -353,6 +374,12 @@ public class CollectionTests
 		game.Tap("CollectionMain.ClickMilitaryHistoryBtn");
 		game.Frames(2);
 		Assert.Contains("MilitaryHistory/UserName: Admiral", game.Screen());
+		// the history renames the commander too; the comment stays
+		game.Tap("MilitaryHistory.UserRename");
+		game.Type("Marshal");
+		Assert.True(game.RunUntil(() => player.Name == "Marshal" && game.Idle), game.Screen());
+		Assert.Contains("MilitaryHistory/UserName: Marshal", game.Screen());
+		Assert.Equal(string.Empty, player.AWord);
 		game.Tap("MilitaryHistory.IDCopyClick");
 		Assert.Equal(player.Id.ToString(), game.Static("UniClipboard.s_Text"));
 		Assert.True(game.RunUntil(() => game.Shows("IDコピー完了")), game.Screen());

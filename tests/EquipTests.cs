@@ -64,7 +64,8 @@ public class EquipTests
 		Assert.Equal("reika_A", Game.Member(Game.Member(game.Find("EquipMain"), "m_standCharMng"), "m_fileName"));
 		foreach (string button in new[] { "解析", "装着", "強化", "売却", "分解", "戻る" }) Assert.Contains(button, game.Screen());
 
-		// the list: the three cores, sorted by rarity, filtered to the attack cores, in the other order; no element yet
+		// the list: the three cores, sorted by rarity, in the other order (kept when the list opens again), filtered to the
+		// attack cores; no element yet
 		game.Tap("EquipMain.ClickListBtn");
 		game.Frames(10);
 		Assert.Contains("DlgObj/NumText: 3", game.Screen());
@@ -74,6 +75,16 @@ public class EquipTests
 		game.Tap("EquipSortManager.ClickSortUpdate");
 		game.Frames(5);
 		Assert.Contains("SortText: ソート/レアリティ", game.Screen());
+		string Order() => string.Join(",", FormationTests.All(game, "EquipListIcon").Select(i => Game.Member(Game.Member(i, "m_equipItemData"), "item_id")));
+		Assert.Equal("5,3,1", Order());
+		game.Tap("EquipListDlg.SetSortOrder");
+		game.Frames(5);
+		Assert.True((bool)game.Static("EquipSortFilterManager.s_isAscendingOrder"));
+		Assert.Equal("1,3,5", Order());
+		game.Tap("EquipListDlg.ClickReturnBtn");
+		game.Tap("EquipMain.ClickListBtn");
+		game.Frames(10);
+		Assert.Equal("1,3,5", Order());
 		game.Tap("EquipListDlg.ClickNarrowBtn");
 		game.Frames(5);
 		game.Tap("EquipFilterManager.ClickEquipKindAtkBtn");
@@ -81,9 +92,6 @@ public class EquipTests
 		game.Frames(5);
 		Assert.Contains("DlgObj/NumText: 1", game.Screen());
 		Assert.Single(Cores(game, 1));
-		game.Tap("EquipListDlg.SetSortOrder");
-		game.Frames(5);
-		Assert.True((bool)game.Static("EquipSortFilterManager.s_isAscendingOrder"));
 		game.Tap("EquipListDlg.ClickElementTabBtn");
 		game.Frames(5);
 		Assert.Contains("DlgObj/NumText: 0", game.Screen());
@@ -149,11 +157,16 @@ public class EquipTests
 		Assert.True(game.RunUntil(() => State(Slot(game, 2)) == "ANALYZED"), game.Screen());
 		Assert.Equal("OPEN", State(Slot(game, 1)));
 
-		// slot 1: the element picked from the list, confirmed; an hour for its rarity, counting down
+		// slot 1: the element picked from the list (cancelled, the list stays for another pick), confirmed; an hour for its
+		// rarity, counting down
 		game.Tap("AnalyzeSlot1/EquipAnalyzeSlot.ClickActBtn");
 		game.Frames(10);
 		Assert.Contains("DlgObj/NumText: 2", game.Screen());
-		TapIcon(game, FormationTests.All(game, "EquipListIcon").First(i => (ushort)Game.Member(i, "m_itemId") == 11));
+		TapIcon(game, Element(game, 11));
+		game.Tap("ConfirmationDlg.ClickCancelBtn");
+		game.Frames(10);
+		Assert.Contains("DlgObj/NumText: 2", game.Screen());
+		TapIcon(game, Element(game, 11));
 		Assert.Contains("攻撃の鉱石を鑑定します。", game.Screen());
 		game.Tap("ConfirmationDlg.ClickCompleteBtn");
 		Assert.True(game.RunUntil(() => State(Slot(game, 1)) == "ANALYZE"), game.Screen());

@@ -337,6 +337,55 @@ public class ExercisesTests
 		Assert.Equal(1, Convert.ToInt32(Game.Member(battle, "special_formation_index1")));
 	}
 
+	[Fact]
+	public void TheLastQuestsHelperDoesNotJoinTheSpecialExercises()
+	{
+		using var server = new GameServer { ExercisesStatus = 0 };
+		using (var allyDevice = new Device(server))
+		using (var ally = allyDevice.Start())
+		{
+			StartUpTests.CreateAccountAndGoHome(ally, "Ally");
+		}
+		using var device = new Device(server);
+		using var game = StartUpTests.StartArranged(server, device, p => p.Formations[1].PcardId[0] = p.Units.First(u => u.CardId == 3).PcardId);
+
+		// 1-1 with the ally's unit as the helper in the first slot, withdrawn, the helper befriended, and back home
+		Assert.True(game.RunUntil(() => game.Idle), game.Screen());
+		game.Tap("HomeMain.ClickQuestBtn");
+		Assert.True(game.RunUntil(() => game.Shows("Quest(8)") && game.Find("QuestCountrySlot") != null), game.Screen());
+		QuestTests.OpenMap(game, 1, "1-1 上陸阻止");
+		game.Tap("QuestMapDataDlg.ClickCheckBtn");
+		game.Frames(2);
+		game.Tap("QuestStartMng.SelectFriendStart");
+		Assert.True(game.RunUntil(() => game.Shows("UserName: Ally")), game.Screen());
+		game.Tap("FriendSlot(Clone)/QuestFriendSlot.OnClick");
+		game.Frames(2);
+		game.Tap("Slot1-1/UnitSlot.ClickSlot");
+		game.Frames(2);
+		game.Tap("QuestStartMng.QuestStart", "false");
+		Assert.True(game.RunUntil(() => game.Shows("NamePlateText")), game.Screen());
+		game.Tap("MenuBtn/Button.onClick");
+		game.Tap("BattleMenuDialog.OnWithdrawal");
+		Assert.True(game.RunUntil(() => ResultDone(game)), game.Screen());
+		game.Tap("ResultDlg.GoNext");
+		Assert.True(game.RunUntil(() => game.Shows("FriendText: ")), game.Screen());
+		game.Tap("ResultDlg.SendFriend");
+		Assert.True(game.RunUntil(() => game.Shows("Quest(8)") && !game.Shows("Result(10)") && game.Idle), game.Screen());
+		game.Tap("QuestMain.ClickReturnBtn");
+		game.Tap("QuestMain.ClickReturnBtn");
+		game.Tap("QuestMain.ClickReturnBtn");
+		GoHome(game);
+
+		// the special exercises' battle: only the two teams' own units (3 and 1), no helper
+		Assert.True(game.RunUntil(() => game.Idle), game.Screen());
+		game.Tap("HomeMain.ClickSPExercisesBtn");
+		Assert.True(game.RunUntil(() => State(game, "SpecialExercisesMain") == 3), game.Screen());
+		game.Tap("SpecialExercisesMain.StartSpecialExercises");
+		Assert.True(game.RunUntil(() => game.Shows("NamePlateText")), game.Screen());
+		var allies = (Array)Game.Member(game.Static("Battle.Script.Units.UnitDataManager.s_Instance"), "UnitAllyAry");
+		Assert.Equal(new ulong[4], allies.Cast<object>().Select(u => (ulong)Game.Member(u, "friend_user_id")));
+	}
+
 	/// <summary>From the lobby, a sortie against the opponent of that name: its battle shows its first turn.</summary>
 	static void Sortie(Game game, string opponent)
 	{

@@ -136,6 +136,32 @@ public class GachaTests
 	}
 
 	[Fact]
+	public void AfterTheDailyPullTheEquipmentGachasSSRTicketButtonStillPulls()
+	{
+		using var server = new GameServer();
+		using var device = new Device(server);
+		// 5 bought coins for the coin gacha's daily pull, an SSR equipment ticket
+		using var game = StartUpTests.StartArranged(server, device, p =>
+		{
+			p.Money = 5;
+			p.Items[41] = 1;
+		});
+		OpenGacha(game);
+		game.Tap("GachaMng.ClickDairyBtn");
+		Assert.True(game.RunUntil(() => game.Shows("5個</color>使用して")), game.Screen());
+		game.Tap("GachaDlg.ClickGachaBtn");
+		Assert.Single(SkipToResult(game));
+		game.Tap("GachaMain.ClickReturnBtn");
+		game.Frames(1);
+		Assert.False((bool)Game.Member(Game.Member(game.Find("GachaMng"), "m_dairyBtn"), "interactable"));
+		// the equipment gacha (the last page): its SSR ticket's button is on again
+		game.Tap("GachaMng.ClickLeftAllow");
+		Assert.True((bool)Game.Member(Game.Member(game.Find("GachaMng"), "m_dairyBtn"), "interactable"));
+		game.Tap("GachaMng.ClickDairyBtn");
+		Assert.True(game.RunUntil(() => game.Shows("SSR装備ガチャチケットを使用して")), game.Screen());
+	}
+
+	[Fact]
 	public void TheEquipmentGachaGivesAnOreAndTheKeepGachaIsViewedBoughtAndResetAndAFullBoxOpensTheBuyDialog()
 	{
 		using var server = new GameServer();

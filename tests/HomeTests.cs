@@ -259,6 +259,12 @@ public class HomeTests
 		Player player = server.FindPlayer(Home(game));
 		CloseFirstDialogs(game, player);
 
+		// without gacha notices the ticker's detail opens empty, again after a close
+		game.Tap("NoticeMng.NoticeDetailOpen");
+		game.Tap("NoticeMng.NoticeDetailClose");
+		game.Tap("NoticeMng.NoticeDetailOpen");
+		Assert.True(Open(game.Find("NoticeMng"), "m_NoticeDetail"));
+
 		// the new gifts, filtered by kind
 		game.Tap("HomeMain.OpenPresentDlg");
 		Assert.True(game.RunUntil(() => game.Shows("AmountText: 19／100件")), game.Screen());
@@ -395,6 +401,10 @@ public class HomeTests
 			game.Tap("FriendMng.ClickSearchRunBtn");
 			Assert.True(game.RunUntil(() => game.Shows("FriendResultErrMes: 存在しないIDです。")), game.Screen());
 			game.Tap("FriendMng.CloseResultDlg");
+			// a cleared id turns the search off again
+			game.Type("");
+			game.Tap("FriendMng.StartEnterSearchID");
+			Assert.False((bool)Game.Member(Game.Member(game.Find("FriendMng"), "m_friendSearchRunBtn"), "interactable"));
 			game.Type(bob.ToString());
 			game.Tap("FriendMng.StartEnterSearchID");
 			game.Tap("FriendMng.ClickSearchRunBtn");
@@ -489,6 +499,13 @@ public class HomeTests
 			game.Type("よろしくばかです");
 			Assert.True(game.RunUntil(() => player.AWord == "よろしく**です"), game.Screen());
 			Assert.Contains("UserAWord: よろしく**です", game.Screen());
+
+			// a new name is kept as the name, the comment staying
+			game.Tap("HomeMilitaryHistory.UserRename");
+			game.Type("Admiral");
+			Assert.True(game.RunUntil(() => player.Name == "Admiral"), game.Screen());
+			Assert.Equal("よろしく**です", player.AWord);
+			Assert.Contains("MilitaryHistoryUI/UserName: Admiral", game.Screen());
 
 			// the PvP record: emblem from the points, rank, points, wins and streak
 			player.Bp = 1200;

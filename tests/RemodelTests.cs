@@ -266,6 +266,15 @@ public class RemodelTests
 		game.Tap("MaterialBtn/Button.onClick");
 		TapIcon(game, nagisa[1].PcardId);
 		game.Tap("RemodelSkillSPMng.OpenConfirmationDlg");
+		// the material locked on the server meanwhile: refused, the SP level stays and the material is still listed
+		nagisa[1].LockFlg = 1;
+		TapAndWait(game, "YesBtn");
+		Assert.Equal(0, (int)(ushort)Game.Member(Game.Member(game.Find("RemodelUnitMng"), "m_selectUnit"), "skill_lv_sp"));
+		game.Tap("CloseBtn/Button.onClick");
+		nagisa[1].LockFlg = 0;
+		game.Tap("MaterialBtn/Button.onClick");
+		TapIcon(game, nagisa[1].PcardId);
+		game.Tap("RemodelSkillSPMng.OpenConfirmationDlg");
 		TapAndWait(game, "YesBtn");
 		Assert.Equal(1, (int)nagisa[0].SkillLvSp);
 		Assert.Contains("Dlg/DlgText: 必殺技がLv.1からLV.2に覚醒しました。", game.Screen());

@@ -193,6 +193,16 @@ public class StartUpTests
 		{
 			Assert.True(game.RunUntil(() => game.Shows("Title(1)")));
 			game.Frames(120);
+			// an id with a letter is a wrong id
+			game.Tap("TitleMain.ClickInheritingBtn");
+			game.Type(id + "x");
+			game.Tap("UserInheritingDlg.InputUserId");
+			game.Type(code);
+			game.Tap("UserInheritingDlg.InputInheritingCode");
+			game.Tap("UserInheritingDlg.ClickInheritingBtn");
+			Assert.True(game.RunUntil(() => game.Shows("ユーザーIDが間違っています")), game.Screen());
+
+			game.Tap("UserInheritingDlg.ErrorDlgClose");
 			game.Tap("TitleMain.ClickInheritingBtn");
 			game.Type(id.ToString());
 			game.Tap("UserInheritingDlg.InputUserId");
