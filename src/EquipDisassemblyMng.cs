@@ -371,7 +371,7 @@ public class EquipDisassemblyMng : MonoBehaviour
 			{
 				string eventName = "EquipDisassembly";
 				Dictionary<string, object> parames = new Dictionary<string, object>();
-				parames.Add("ItemIds", m.ToCSV(m_pItemId, ", "));
+				parames.Add("ItemIds", RodCoreExtensions.ToCSV(m_pItemId, ", "));
 				parames.Add("CountR", reply.equip_disassembly_data.count_r);
 				parames.Add("CountSR", reply.equip_disassembly_data.count_sr);
 				parames.Add("CountSSR", reply.equip_disassembly_data.count_ssr);

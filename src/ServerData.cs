@@ -101,8 +101,8 @@ public partial class ServerData : MonoBehaviour{
 		uint	drop_gold,
 		bool	isPicUp
 	){
-		string itemIdArray = m.ToCSV<ushort>(item_id, ",");
-		string itemNumArray = m.ToCSV<ushort>(item_num, ",");
+		string itemIdArray = RodCoreExtensions.ToCSV<ushort>(item_id, ",");
+		string itemNumArray = RodCoreExtensions.ToCSV<ushort>(item_num, ",");
 
 		QuestServerReply data = new QuestServerReply();
 
@@ -369,8 +369,8 @@ public partial class ServerData : MonoBehaviour{
 		ushort[]item_id,
 		ushort[]item_num
 	){
-		string itemIdArray = m.ToCSV<ushort>(item_id, ",");
-		string itemNumArray = m.ToCSV<ushort>(item_num, ",");
+		string itemIdArray = RodCoreExtensions.ToCSV<ushort>(item_id, ",");
+		string itemNumArray = RodCoreExtensions.ToCSV<ushort>(item_num, ",");
 
 		IEnumerator iee = FuncBase(
 			 new FuncBaseParams("type", "UnitTraining")
@@ -631,7 +631,7 @@ public partial class ServerData : MonoBehaviour{
 	//-----------------------------
 	public static IEnumerator EquipItemSale(ulong[] pitem_id){
 		bool callSucceeded = false;
-		string idArray = m.ToCSV<ulong>(pitem_id, ",");
+		string idArray = RodCoreExtensions.ToCSV<ulong>(pitem_id, ",");
 		IEnumerator iee = FuncBase(
 			new FuncBaseParams("type", "EquipItemSale"),
 			new FuncBaseParams("pitemId", idArray)
@@ -654,8 +654,8 @@ public partial class ServerData : MonoBehaviour{
 	{
 		uint receive_gold = 0;
 
-		string idArray = m.ToCSV<ushort>(item_id, ",");
-		string saleCountArray = m.ToCSV<int>(saleCount, ",");
+		string idArray = RodCoreExtensions.ToCSV<ushort>(item_id, ",");
+		string saleCountArray = RodCoreExtensions.ToCSV<int>(saleCount, ",");
 
 		IEnumerator iee = FuncBase(
 			 new FuncBaseParams("type", "ElementItemSale")

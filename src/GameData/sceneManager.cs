@@ -508,7 +508,7 @@ public class SceneManager : MonoBehaviour
 
 	private IEnumerator SceneTrans(GAME_SCENE inScene, int param, TRANS_EFFECT effect, GAME_SCENE[] backLoad = null, SceneControlKind sceneCtlkind = SceneControlKind.NON) {
 
-		m.LogFormat ("~~~~ {0}  SceneTrans param:{1} eff:{2}", inScene, param, effect);
+		RodCoreExtensions.LogFormat ("~~~~ {0}  SceneTrans param:{1} eff:{2}", inScene, param, effect);
 
 		// シーン切り替え直前
 

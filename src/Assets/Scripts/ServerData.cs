@@ -396,7 +396,7 @@ public partial class ServerData : MonoBehaviour
     {
         GlobalData.UserFormationData formationData = GlobalData.GetUserFormationForwardData();
         int index = GlobalData.GetUserFormationForward();
-        String id_array = m.ToCSV(formationData.pcard_id, ",");
+        String id_array = RodCoreExtensions.ToCSV(formationData.pcard_id, ",");
 
         IEnumerator incomingResult = null;
 
@@ -420,7 +420,7 @@ public partial class ServerData : MonoBehaviour
     {
         var formationData = GlobalData.GetUserFormationExercisesData();
         const int index = 6;
-        String id_array = m.ToCSV(formationData.pcard_id, ",");
+        String id_array = RodCoreExtensions.ToCSV(formationData.pcard_id, ",");
 
         IEnumerator incomingResult = null;
 
@@ -454,7 +454,7 @@ public partial class ServerData : MonoBehaviour
 
     public static IEnumerator SendRetire(ulong core_num, ulong[] retire_id)
     {
-        String retire_id_array = m.ToCSV(retire_id, ",");
+        String retire_id_array = RodCoreExtensions.ToCSV(retire_id, ",");
 
         IEnumerator incomingResult = null;
 

@@ -300,7 +300,7 @@ public class ExercisesRewardMng : MonoBehaviour
                 userSlot.SetData(data[userIndex], true, clampUserRank);
             }
             yield return null; //ScrollPosition data load delay
-            m.SetVerticalScrollPos(m_userListRect, data.Length, userIndex);
+            RodCoreExtensions.SetVerticalScrollPos(m_userListRect, data.Length, userIndex);
         }
         else
         {

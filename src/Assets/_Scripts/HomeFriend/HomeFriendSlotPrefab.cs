@@ -159,7 +159,7 @@ public class HomeFriendSlotPrefab : MonoBehaviour
         if (stTarget == null || stTarget == "null" || stTarget == string.Empty)
         { return string.Empty; }
         //文字コード取得
-        Encoding enc = m.GetPlatformEncoding();
+        Encoding enc = RodCoreExtensions.GetPlatformEncoding();
         byte[] bData = enc.GetBytes(stTarget);
         int iGetByte;
 

@@ -64,7 +64,7 @@ public partial class ServerData : UnityEngine.MonoBehaviour
 	 */
 	public static IEnumerator SendEquipDisassembly(UInt64[] pitemId, byte rarity)
 	{
-		string pitemIdArray = m.ToCSV(pitemId, ",");
+		string pitemIdArray = RodCoreExtensions.ToCSV(pitemId, ",");
 		IEnumerator result = null;
 		yield return result = FuncBase (new FuncBaseParams ("type", "EquipDisassembly"), new FuncBaseParams ("pitemId", pitemIdArray), new FuncBaseParams ("rarity", rarity.ToString()));
 		if(result.Current == null)

@@ -60,12 +60,12 @@ namespace Battle.Script.Units
 			yield return ChangeAnim(state);
 			m_isAnimating = true;
 
-			yield return m.WaitForEvent(40.0f,()=>true,null,()=>"ChangeAnimWait("+state+")",()=>IsCheckAnimation() && IsAnimEnd,()=> m_isAnimating = false);
+			yield return RodCoreExtensions.WaitForEvent(40.0f,()=>true,null,()=>"ChangeAnimWait("+state+")",()=>IsCheckAnimation() && IsAnimEnd,()=> m_isAnimating = false);
 		}
 
 		public IEnumerator ChangeAnimWaitOn(MOTION_STATE state)
 		{
-			yield return m.WaitForEvent(40.0f,()=>true,null,()=>"ChangeAnimWaitOn("+state+")",()=>IsCheckAnimation() && IsAnimEnd);
+			yield return RodCoreExtensions.WaitForEvent(40.0f,()=>true,null,()=>"ChangeAnimWaitOn("+state+")",()=>IsCheckAnimation() && IsAnimEnd);
 			yield return ChangeAnim(state);
 		}
 
@@ -88,7 +88,7 @@ namespace Battle.Script.Units
 			// アニメーション再生中は再生が終わるまで待つ
 			if (m_isAnimating)
 			{
-				yield return m.WaitForEvent(40.0f, () => m_isAnimating, () => new WaitForSeconds(0.0167f),()=>"ChangeAnim 1 now - "+m_NowState+" new- "+state );
+				yield return RodCoreExtensions.WaitForEvent(40.0f, () => m_isAnimating, () => new WaitForSeconds(0.0167f),()=>"ChangeAnim 1 now - "+m_NowState+" new- "+state );
 
 			}
 
@@ -135,7 +135,7 @@ namespace Battle.Script.Units
 			else {
 				m_Anim.SetTrigger(trg);
 			}
-			yield return m.WaitForEvent(40.0f, ()=>m_Anim.GetCurrentAnimatorStateInfo(0).fullPathHash != nextHash, ()=>new UnityEngine.WaitForSeconds(0.0167f), ()=> "ChangeAnim 2 next- "+trg );
+			yield return RodCoreExtensions.WaitForEvent(40.0f, ()=>m_Anim.GetCurrentAnimatorStateInfo(0).fullPathHash != nextHash, ()=>new UnityEngine.WaitForSeconds(0.0167f), ()=> "ChangeAnim 2 next- "+trg );
 
 			m_AnimChange = true;
 			AnimSetting(state);

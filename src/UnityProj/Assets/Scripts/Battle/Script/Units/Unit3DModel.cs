@@ -188,7 +188,7 @@ namespace Battle.Script.Units
             }
             else
             {
-                yield return m.WaitForEvent(40f, () => true, null,
+                yield return RodCoreExtensions.WaitForEvent(40f, () => true, null,
                     () => "waiting for " + AttackObj.name, () => AttackObj.transform.localScale.x > 1.5f, null);
             }
         }

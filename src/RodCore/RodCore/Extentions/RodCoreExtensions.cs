@@ -11,7 +11,7 @@ using RodUtility;
 using Debug = UnityEngine.Debug;
 using UnityEngine.UI;
 
-public static class m
+public static class RodCoreExtensions
 {
 	[Obsolete("This is obsolete, please use ToCSV () instead!", true)]
 	public static string CreateCSVFromArray<T>(this T[] arr)
