@@ -82,7 +82,7 @@ public class LoadWaitDlgManager : MonoBehaviour
         {
             if (assetVer.IsValid && assetVer.TryAndGetCacheStatus(out var hit) && !hit)
             {
-                loadingList.Add(() => Strt(assetVer));
+                loadingList.Add(() => DownloadAndCache(assetVer));
             }
         }
         if (GlobalData.playerId != 0)
@@ -100,15 +100,13 @@ public class LoadWaitDlgManager : MonoBehaviour
 			loadingList.Add(new System.Func<IEnumerator>(LoadStandCharacter));
 		}
 		loadingList.Add(new System.Func<IEnumerator>(Cleanup));
-		float total = (float)loadingList.Count;
+		float total = loadingList.Count;
 		int ct = 0;
         foreach (System.Func<IEnumerator> task in loadingList)
 		{
 			yield return task();
-			DownloadObjManager downloadObjManager2 = downLoadObjMng;
-			int num;
-			ct = (num = ct + 1);
-			downloadObjManager2.LoadVerSet((float)num / total);
+			ct++;
+			downLoadObjMng.LoadVerSet(ct / total);
 		}
 		while (!downLoadObjMng.IsComplete)
 		{
@@ -118,11 +116,11 @@ public class LoadWaitDlgManager : MonoBehaviour
         GameObjectEx.DestroyChildObject(s_instance.gameObject);
 	}
 
-    private static IEnumerator Strt(AssetBundleVer ver)
+    private static IEnumerator DownloadAndCache(AssetBundleVer ver)
     {
         var go = new GameObject(ver.name);
-        var ori = go.AddComponent<ResourceManager.ResourceCache>();
-        yield return ori.DownloadAndCache(ver);
+        var cache = go.AddComponent<ResourceManager.ResourceCache>();
+        yield return cache.DownloadAndCache(ver);
         Destroy(go);
     }
 
