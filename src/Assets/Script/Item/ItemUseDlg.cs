@@ -115,7 +115,7 @@ public class ItemUseDlg : MonoBehaviour
                 LoadWaitDlgManager.LoadEnd();
             }
             //進化アイテムが使用失敗したらゲームを戻す
-            if (m_item.item_id == 42 && 
+            if (m_item.item_id == (ushort)GlobalData.Item_ID.EXERCISES_STAMINA_TICKET && 
                 func.Current is ExercisesData.ServerStatuses &&
                 (ExercisesData.ServerStatuses)func.Current != ExercisesData.ServerStatuses.Success)
             {

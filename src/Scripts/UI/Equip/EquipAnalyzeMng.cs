@@ -311,12 +311,12 @@ public class EquipAnalyzeMng : MonoBehaviour
 	public IEnumerator FastAnalyze( float completionTime )
 	{
 		m_fastAnalyzeDlg.SetActive(true);
-        m_preFastTicketCountText.text = GlobalData.GetItemCount(7).ToString();
-        var postCount = (int)GlobalData.GetItemCount(7) - 1;
+        m_preFastTicketCountText.text = GlobalData.GetItemCount((uint)GlobalData.Item_ID.EQUIP_FAST_ANALYZE_TICKET).ToString();
+        var postCount = (int)GlobalData.GetItemCount((uint)GlobalData.Item_ID.EQUIP_FAST_ANALYZE_TICKET) - 1;
         if (postCount < 0)
             postCount = 0;
         m_postFastTicketCountText.text = postCount.ToString();
-        m_fastAnalyzeBtn.interactable = (GlobalData.GetItemCount(7) == 0) ?  false : true;
+        m_fastAnalyzeBtn.interactable = (GlobalData.GetItemCount((uint)GlobalData.Item_ID.EQUIP_FAST_ANALYZE_TICKET) == 0) ?  false : true;
 
 		m_isCanselFastAnalyze = false;
 		m_isUseFastAnalyze = false;

@@ -208,7 +208,7 @@ public class CollectionItemSlot : MonoBehaviour {
 				StartCoroutine(MessageDlg.ViewMessage("曜日クエストのプレイ制限回数が最大のため使用できません"));
 			}
 		}
-		else if(GetComponent<CollectionItemSlot>().m_item_id == 66)
+		else if(GetComponent<CollectionItemSlot>().m_item_id == (ushort)GlobalData.Item_ID.USER_UNIT_LIMIT_TICKET)
 		{
 			//全ボックス解放
 			if(GlobalData.GetUserUnitMax() < 900)

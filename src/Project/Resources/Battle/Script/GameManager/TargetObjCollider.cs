@@ -81,7 +81,7 @@ namespace Battle.Script.GameManager
 			{
 				var rayFrist	 = m_iCamera.ScreenPointToRay(Input.mousePosition());
 				if(true == Physics.Raycast( rayFrist.origin, rayFrist.direction, out m_Hit,
-					                       float.PositiveInfinity, 1 << 9)){
+					                       float.PositiveInfinity, (int)LAYER.UNIT)){
 					var iHitCore 	= m_Hit.transform.gameObject.GetComponent<UnitCore>();
                     if (GlobalData.GetUserData().tutorial_step != 0)
                     {
