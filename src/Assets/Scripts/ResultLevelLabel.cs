@@ -62,7 +62,7 @@ public class ResultLevelLabel : MonoBehaviour {
 
 		// 経験値からレベルに変換
 		ulong oldLevel = GlobalData.GetUnitLv( data.exp );
-		ulong newLevel = ( ulong )( GlobalData.GetUnitLv( data.exp + exp ) );
+		ulong newLevel = GlobalData.GetUnitLv( data.exp + exp );
 		
 		if( lvUp ) {
 			// レベルアップする時は再計算

@@ -178,8 +178,8 @@ public class GachaResultMng : MonoBehaviour
 			
 			LoadWaitDlgManager.LoadEnd();
 			
-			m_gachaMng.m_gachaData.m_gachaDataGroup.gacha_data[m_gachaMng.m_pageIndex].complete = (byte)1;
-			m_gachaMng.m_gachaData.m_gachaDataGroup.gacha_data[m_gachaMng.m_pageIndex].keep = (byte)0;
+			m_gachaMng.m_gachaData.m_gachaDataGroup.gacha_data[m_gachaMng.m_pageIndex].complete = 1;
+			m_gachaMng.m_gachaData.m_gachaDataGroup.gacha_data[m_gachaMng.m_pageIndex].keep = 0;
 			m_gachaMng.m_keepGachaBtn.interactable = false;
 			m_gachaMng.m_keepCheckBtn.interactable = false;
 			m_gachaMng.m_keepResetBtn.interactable = true;

@@ -410,7 +410,7 @@ public class ADVBg : MonoBehaviour {
 
 		// 作成時に親の子にしておく
 		obj.transform.SetParent(transform, false);
-		obj.transform.localPosition = new Vector3(obj.transform.localPosition.x, obj.transform.localPosition.y, (float)(-no));
+		obj.transform.localPosition = new Vector3(obj.transform.localPosition.x, obj.transform.localPosition.y, -no);
 
 		// 番号の小さい背景が奥になるように、同じ番号までの後ろに並べる
 		int index = 0;
