@@ -107,7 +107,7 @@ public partial class ServerData : MonoBehaviour{
 		QuestServerReply data = new QuestServerReply();
 
 		// サーバー通信
-		IEnumerator iee = FuncBase(
+		IEnumerator result = FuncBase(
 			new FuncBaseParams("type", "GetQuestResult"),
 			new FuncBaseParams("map_id", map_id.ToString() ),
 			new FuncBaseParams("result",battle_result.ToString() ),
@@ -134,7 +134,7 @@ public partial class ServerData : MonoBehaviour{
             new FuncBaseParams("drop_gold", drop_gold.ToString()),
             new FuncBaseParams("isPicUp", (isPicUp == true ? 1 : 0).ToString())
 		);
-		yield return iee; IEnumerator result = iee; if( result.Current==null ) yield break;
+		yield return result; if( result.Current==null ) yield break;
 
 		JSONNode json = (JSONNode)result.Current;
 		if(json != null && json.Count >0){
@@ -264,10 +264,10 @@ public partial class ServerData : MonoBehaviour{
 	// 演習開始時のスタミナ送信
 	//-----------------------------
 	public static IEnumerator SendExercisesStart(){
-		IEnumerator iee = FuncBase(
+		IEnumerator result = FuncBase(
 			new FuncBaseParams("type", "SendExercisesStart")
 		);
-		yield return iee; IEnumerator result = iee; if( result.Current==null ) yield break;
+		yield return result; if( result.Current==null ) yield break;
 
 		JSONNode json = (JSONNode)result.Current;
 		ExercisesData.ServerStatuses server_reply = (ExercisesData.ServerStatuses)json["server_status"].AsByte;
@@ -283,10 +283,10 @@ public partial class ServerData : MonoBehaviour{
 	// スタミナの回復値を更新
 	//-----------------------------
 	public static IEnumerator UpdateStamina(){
-		IEnumerator iee = FuncBase(
+		IEnumerator result = FuncBase(
 			new FuncBaseParams("type", "UpdateStamina")
 		);
-		yield return iee; IEnumerator result = iee; if( result.Current==null ) yield break;
+		yield return result; if( result.Current==null ) yield break;
 
 		JSONNode json = (JSONNode)result.Current;
 		ExercisesData.ServerStatuses server_reply = (ExercisesData.ServerStatuses)json["server_status"].AsByte;
@@ -303,10 +303,10 @@ public partial class ServerData : MonoBehaviour{
 	// 特別演習の派遣時送信
 	//-----------------------------
 	public static IEnumerator SendSpecialExercisesStart(){
-		IEnumerator iee = FuncBase(
+		IEnumerator result = FuncBase(
 			new FuncBaseParams("type", "SendSpecialExercisesStart")
 		);
-		yield return iee; IEnumerator result = iee; if( result.Current==null ) yield break;
+		yield return result; if( result.Current==null ) yield break;
 
 		JSONNode json = (JSONNode)result.Current;
 		yield return null;
@@ -317,14 +317,14 @@ public partial class ServerData : MonoBehaviour{
 	//-----------------------------
 	public static IEnumerator SendOilRecov(uint plusOil, uint nextMoney, uint nextMoneyBonus, uint nextGold){
 		// サーバー通信
-		IEnumerator iee = FuncBase(
+		IEnumerator result = FuncBase(
 			new FuncBaseParams("type", "SendOilRecov"),
 			new FuncBaseParams("plusOil", plusOil.ToString() ),
 			new FuncBaseParams("nextMoney", nextMoney.ToString() ),
 			new FuncBaseParams("nextMoneyBonus", nextMoneyBonus.ToString() ),
 			new FuncBaseParams("nextGold", nextGold.ToString() )
 		);
-		yield return iee; IEnumerator result = iee; if( result.Current==null ) yield break;
+		yield return result; if( result.Current==null ) yield break;
 
 		JSONNode json = (JSONNode)result.Current;
 		if(json != null && json.Count >0){
@@ -372,13 +372,13 @@ public partial class ServerData : MonoBehaviour{
 		string itemIdArray = RodCoreExtensions.ToCSV<ushort>(item_id, ",");
 		string itemNumArray = RodCoreExtensions.ToCSV<ushort>(item_num, ",");
 
-		IEnumerator iee = FuncBase(
+		IEnumerator result = FuncBase(
 			 new FuncBaseParams("type", "UnitTraining")
 			,new FuncBaseParams("pcardId", pcard_id.ToString())
 			,new FuncBaseParams("itemIdArray", itemIdArray)
 			,new FuncBaseParams("itemNumArray", itemNumArray)
 		);
-		yield return iee; IEnumerator result = iee; if( result.Current==null ) yield break;
+		yield return result; if( result.Current==null ) yield break;
 
 		JSONNode json = (JSONNode)result.Current;
 		ulong exp = GlobalData.GetUnitData(pcard_id).exp;
@@ -396,12 +396,12 @@ public partial class ServerData : MonoBehaviour{
 		ulong	pcard_id,
 		uint	money
 	){
-		IEnumerator iee = FuncBase(
+		IEnumerator result = FuncBase(
 			 new FuncBaseParams("type", "UnitEvolution")
 			,new FuncBaseParams("pcardId", pcard_id.ToString())
 			,new FuncBaseParams("money", money.ToString())
 		);
-		yield return iee; IEnumerator result = iee; if( result.Current==null ) yield break;
+		yield return result; if( result.Current==null ) yield break;
 
 		JSONNode json = (JSONNode)result.Current;
 		RemodelData.ReceiveEvolution data = new RemodelData.ReceiveEvolution();
@@ -507,12 +507,12 @@ public partial class ServerData : MonoBehaviour{
 		ulong	card_id,
 		uint	rare
 	){
-		IEnumerator iee = FuncBase(
+		IEnumerator result = FuncBase(
 			 new FuncBaseParams("type", "UnitRare")
 			,new FuncBaseParams("cardId", card_id.ToString())
 			,new FuncBaseParams("rare", rare.ToString())
 		);
-		yield return iee; IEnumerator result = iee; if( result.Current==null ) yield break;
+		yield return result; if( result.Current==null ) yield break;
 
 		JSONNode json = (JSONNode)result.Current;
 		GlobalData.UnitRare data = new GlobalData.UnitRare();
@@ -562,7 +562,7 @@ public partial class ServerData : MonoBehaviour{
 		ushort itemid1,
 		ushort itemid2
 	){
-		IEnumerator iee = FuncBase(
+		IEnumerator result = FuncBase(
 			 new FuncBaseParams("type", "UnitLimitBreak")
 			,new FuncBaseParams("pcardId", pcard_id.ToString())
 			,new FuncBaseParams("itemnum1", itemnum1.ToString())
@@ -571,7 +571,7 @@ public partial class ServerData : MonoBehaviour{
 			,new FuncBaseParams("itemid2", itemid2.ToString())
 			,new FuncBaseParams("money", money.ToString())
 		);
-		yield return iee; IEnumerator result = iee; if( result.Current==null ) yield break;
+		yield return result; if( result.Current==null ) yield break;
 
 		JSONNode json = (JSONNode)result.Current;
 		ulong limit_break_lv = GlobalData.GetUnitData(pcard_id).limit_break_lv;
@@ -588,11 +588,11 @@ public partial class ServerData : MonoBehaviour{
 	public static IEnumerator UnitSkillLvUp(
 		ulong	pcard_id
 	){
-		IEnumerator iee = FuncBase(
+		IEnumerator result = FuncBase(
 			new FuncBaseParams("type", "UnitSkillLvUp"),
 			new FuncBaseParams("pcardId", pcard_id.ToString())
 		);
-		yield return iee; IEnumerator result = iee; if( result.Current==null ) yield break;
+		yield return result; if( result.Current==null ) yield break;
 
 		JSONNode json = (JSONNode)result.Current;
 		bool success = false;
@@ -610,12 +610,12 @@ public partial class ServerData : MonoBehaviour{
 		ulong	pcard_id,
 		ulong	material_id
 	){
-		IEnumerator iee = FuncBase(
+		IEnumerator result = FuncBase(
 			 new FuncBaseParams("type", "UnitSkillSPLvUp")
 			,new FuncBaseParams("pcardId", pcard_id.ToString())
 			,new FuncBaseParams("materialId", material_id.ToString())
 	 	);
-		yield return iee; IEnumerator result = iee; if( result.Current==null ) yield break;
+		yield return result; if( result.Current==null ) yield break;
 
 		JSONNode json = (JSONNode)result.Current;
 		bool success = false;
@@ -632,11 +632,11 @@ public partial class ServerData : MonoBehaviour{
 	public static IEnumerator EquipItemSale(ulong[] pitem_id){
 		bool callSucceeded = false;
 		string idArray = RodCoreExtensions.ToCSV<ulong>(pitem_id, ",");
-		IEnumerator iee = FuncBase(
+		IEnumerator result = FuncBase(
 			new FuncBaseParams("type", "EquipItemSale"),
 			new FuncBaseParams("pitemId", idArray)
 		);
-		yield return iee; IEnumerator result = iee; if( result.Current==null ) yield break;
+		yield return result; if( result.Current==null ) yield break;
 
 		JSONNode json = (JSONNode)result.Current;
 		if(json != null && json.Count >0){
@@ -657,13 +657,13 @@ public partial class ServerData : MonoBehaviour{
 		string idArray = RodCoreExtensions.ToCSV<ushort>(item_id, ",");
 		string saleCountArray = RodCoreExtensions.ToCSV<int>(saleCount, ",");
 
-		IEnumerator iee = FuncBase(
+		IEnumerator result = FuncBase(
 			 new FuncBaseParams("type", "ElementItemSale")
 			,new FuncBaseParams("itemId", idArray)
 			,new FuncBaseParams("saleCount", saleCountArray)
 			,new FuncBaseParams("gold", gold.ToString())
 		);
-		yield return iee; IEnumerator result = iee; if( result.Current==null ) yield break;
+		yield return result; if( result.Current==null ) yield break;
 
 		JSONNode json = (JSONNode)result.Current;
 		if(json != null && json.Count >0){
