@@ -167,57 +167,7 @@ namespace Battle.Script.Maps
 		/// <summary>現在のバトル地形を取得</summary>
 		public Battle.Script.Units.TERRAIN GetPhaseTerrain() {
 			int phase_num = Battle.Script.GameManager.Phase.PhaseManager.Instance().NowPhaseValue;
-			switch (_ServerData.MapData.field[phase_num]) {
-
-				case BATTLEFIELD.SOGEN1:
-				case BATTLEFIELD.SOGEN2:
-				case BATTLEFIELD.SOGEN3:
-				case BATTLEFIELD.SOGEN4:
-				case BATTLEFIELD.SOGEN5:
-				case BATTLEFIELD.SABAKU1:
-				case BATTLEFIELD.SABAKU2:
-				case BATTLEFIELD.SABAKU3:
-				case BATTLEFIELD.SABAKU4:
-				case BATTLEFIELD.SABAKU5:
-				case BATTLEFIELD.SHINRIN1:
-				case BATTLEFIELD.SHINRIN2:
-				case BATTLEFIELD.SHINRIN3:
-				case BATTLEFIELD.SHINRIN4:
-				case BATTLEFIELD.SHINRIN5:
-				case BATTLEFIELD.SIGAITHI1:
-				case BATTLEFIELD.SIGAITHI2:
-				case BATTLEFIELD.SIGAITHI3:
-				case BATTLEFIELD.SIGAITHI4:
-				case BATTLEFIELD.SIGAITHI5:
-				case BATTLEFIELD.KUKO1:
-				case BATTLEFIELD.KUKO2:
-				case BATTLEFIELD.KUKO3:
-				case BATTLEFIELD.KUKO4:
-				case BATTLEFIELD.KUKO5:
-				case BATTLEFIELD.SIGAITHI2_1:
-				case BATTLEFIELD.SIGAITHI2_2:
-				case BATTLEFIELD.SIGAITHI2_3:
-				case BATTLEFIELD.SIGAITHI2_4:
-				case BATTLEFIELD.SIGAITHI2_5:
-				case BATTLEFIELD.JYANGURU1:
-				case BATTLEFIELD.JYANGURU2:
-				case BATTLEFIELD.JYANGURU3:
-				case BATTLEFIELD.JYANGURU4:
-				case BATTLEFIELD.JYANGURU5:
-				case BATTLEFIELD.ASIA1:
-				case BATTLEFIELD.ASIA2:
-				case BATTLEFIELD.ASIA3:
-				case BATTLEFIELD.ASIA4:
-				case BATTLEFIELD.ASIA5:
-				case BATTLEFIELD.SIGAITHI3_1:
-				case BATTLEFIELD.SIGAITHI3_2:
-				case BATTLEFIELD.SIGAITHI3_3:
-				case BATTLEFIELD.SIGAITHI3_4:
-				case BATTLEFIELD.SIGAITHI3_5:
-					return Battle.Script.Units.TERRAIN.LAND;
-			}
-			return Battle.Script.Units.TERRAIN.OCEAN;
-
+			return GetTerrain(_ServerData.MapData.field[phase_num]);
 		}
 
 		public GameObject GetPhaseMap() {
