@@ -23,7 +23,7 @@ public static class GameInfo
   /// <summary>
 	/// Server URL for application settings and other referenced files.
 	/// </summary>
-	public const string InfoServerUrl = "http://gameserver.example:14080/build/info/info.php";
+	public const string InfoServerUrl = "https://gameserver.example:14080/build/info/info.php";
 
   /// <summary>
   /// Unique ID of this build.
@@ -33,7 +33,7 @@ public static class GameInfo
   /// <summary>
   /// Server URL for all WebAPI calls.
   /// </summary>
-  public const string ServerFuncUrl = "http://gameserver.example:14080/build/";
+  public const string ServerFuncUrl = "https://gameserver.example:14080/build/";
 
   /// <summary>
   /// Server host:port for all Script Server calls.

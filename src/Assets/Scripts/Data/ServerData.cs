@@ -554,7 +554,7 @@ public partial class ServerData : MonoBehaviour
 					yield break;
 				}
 			}
-			ServerData.ServerCall sc = new ServerData.ServerCall("none", "http://build-info.example:14080/build/info/info.php");
+			ServerData.ServerCall sc = new ServerData.ServerCall("none", "https://build-info.example:14080/build/info/info.php");
 			sc.Add("id", "YOUR_BUILD_ID");
 			sc.Add("unique", "YOUR_BUILD_UNIQUE_KEY");
 			yield return sc.RunAsync();
