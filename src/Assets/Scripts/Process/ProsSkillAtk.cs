@@ -708,7 +708,6 @@ namespace Battle.Script.Process {
                 skillAct.IsAbilityTriggered(receive, ABILITY.PARALYSIS_DEFENSELESS)) {
                 defBuff -= 0.01f * skillAct.GetTotalCurrent(receive, ABILITY.PARALYSIS_DEFENSELESS);
             }
-            defBuff += atk_defBuff;
             defBuff *= 0.01f;
 
             if (atk < 1) {
