@@ -142,8 +142,8 @@ public class TitleMain : SceneMainBase {
 		// 引継ぎ処理
 		LoadWaitDlgManager.LoadStart(true, 0.5f);
 		IEnumerator async = AccountManager.InheritingUser( ulong.Parse( id ), code );
-		LoadWaitDlgManager.LoadEnd();
 		yield return async;
+		LoadWaitDlgManager.LoadEnd();
 
 		if (async.Current is bool && (bool)async.Current ) {
 			yield return GoHome();

@@ -215,6 +215,9 @@ public class StartUpTests
 			game.Type(code);
 			game.Tap("UserInheritingDlg.InputInheritingCode");
 			game.Tap("UserInheritingDlg.ClickInheritingBtn");
+			// the loading dialog covers the screen while the transfer (the account's id is set for it) waits for the server
+			for (int frame = 0; (ulong)game.Static("GlobalData.playerId") != id && frame < 600; frame++) game.Frames(1);
+			Assert.NotEqual(0, (int)Game.Member(Game.Member(game.Static("LoadWaitDlgManager.s_instance"), "transform"), "childCount"));
 			Assert.Equal(id, GoHome(game, "Alice"));
 		}
 
