@@ -34,9 +34,9 @@ public class MissionLogMng : MonoBehaviour
 
     void Awake()
     {
-        IsInitialized = false;
         if(s_instance == null)
         {
+            IsInitialized = false;
             s_instance = this;
             StartCoroutine(Initialize());
             return;
