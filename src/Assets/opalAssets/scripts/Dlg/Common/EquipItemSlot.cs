@@ -90,6 +90,12 @@ public class EquipItemSlot : MonoBehaviour
             {
                 m_name.text += "+" + data.limit_break_lv.ToString();
             }
+            m_hp.text = GlobalData.GetEquipStatusParam(data, GlobalData.EQUIP_STATUS.HP).ToString();
+            m_atk.text = GlobalData.GetEquipStatusParam(data, GlobalData.EQUIP_STATUS.ATK).ToString();
+            m_def.text = GlobalData.GetEquipStatusParam(data, GlobalData.EQUIP_STATUS.DEF).ToString();
+            m_luck.text = GlobalData.GetEquipStatusParam(data, GlobalData.EQUIP_STATUS.LUCK).ToString();
+            m_avoid.text = GlobalData.GetEquipStatusParam(data, GlobalData.EQUIP_STATUS.CRITICAL).ToString();
+            m_speed.text = GlobalData.GetEquipStatusParam(data, GlobalData.EQUIP_STATUS.SPEED).ToString();
 
             for (int i = 0; i < m_starParent.transform.childCount; i++)
             {
