@@ -241,6 +241,7 @@ public class RemodelUnitMng : MonoBehaviour {
 
         m_cardBgImg.sprite = GlobalData.GetUnitCardBgSprite(unit.rare, unit.terrain);
         m_cardFrameImg.sprite = GlobalData.GetUnitCardFrameSprite(unit.rare);
+        m_cardImg.sprite = GlobalData.GetUnitCardSprite(unit.card_id, unit.rare, unit.equip_pcostume_id);
         m_cardNameImg.sprite = GlobalData.GetUnitCardNameSprite(unit.card_id);
         m_cardWeaponIconImg.sprite = GlobalData.GetUnitCardWeaponIconSprite(unit.weapon);
         m_cardImg.SetNativeSize();
